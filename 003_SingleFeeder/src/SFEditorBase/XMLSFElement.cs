@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+
+namespace SFEditorBase
+{
+    internal class XMLSFElement
+    {
+        public string name;
+        public sfElement element;
+        public static List<sfElement> allowedChildren;
+        public XMLSFElement parent;
+        public List<XMLSFElement> children = null;
+        /// <summary>
+        /// The parent must be non-null and have a non-null children list, or the constructor
+        /// throws. allowedChildren is static, so each new element overwrites it for all instances.
+        /// </summary>
+        public XMLSFElement(sfElement element, XMLSFElement parent)
+        {
+            name = element.ToString();
+            this.element = element;
+            allowedChildren = XMLSFElementHelper.getAllowedChildrenForElement(this);
+            this.parent = parent;
+            parent.children.Add(this);
+        }
+
+        public XMLSFElement(XMLSFElement parent, string name)
+        {
+            this.name = name;
+            this.parent = parent; // these are just text elements without children
+            parent.children.Add(this);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace sfEditor_
+{
+    public partial class App : Application
+    {
+    }
+}

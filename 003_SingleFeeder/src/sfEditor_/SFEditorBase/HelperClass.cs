@@ -1,0 +1,13 @@
+namespace sfEditor_.SFEditorBase
+{
+    /// <summary>
+    /// This class declares no members.
+    /// </summary>
+    public class HelperClass
+    {
+        
+    }
+
+    
+
+}

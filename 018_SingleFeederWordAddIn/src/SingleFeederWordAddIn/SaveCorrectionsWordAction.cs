@@ -1,0 +1,85 @@
+using System.Windows;
+using Word = Microsoft.Office.Interop.Word;
+using System.Windows.Forms;
+using SharedFunctions;
+using SingleFeeder;
+using System.IO.Compression;
+
+namespace SingleFeederWordAddIn
+{
+    [WordAction(WordAction.ApplyCorrections)]
+    public class SaveCorrectionsWordAction : ActionBase, IAddInAction
+    {
+
+        #region Custom Method(s)
+
+        private const Word.WdFieldType idFieldType = Word.WdFieldType.wdFieldSet;
+
+        private bool idFieldError = false;
+        private TOCHelper tocHelper = new TOCHelper();
+
+        #endregion
+
+        private WordSaveHelper helper;
+
+        public SaveCorrectionsWordAction(ThisAddIn addIn, WPFWordController controller)
+            : base(addIn, controller)
+        {
+            helper = new WordSaveHelper(addIn);
+        }
+
+        public void PerformAction(WPFWordActionEventArgs actionEventArgs)
+        {
+            // The document is saved twice in sequence; either failure ends the action without
+            // reaching NextStep.
+            if (actionEventArgs.Step == SFAddInStep.BeginSave && addIn.IsDocumentOpen)
+            {
+                helper.CopyDocumentToClipboard();
+
+                        if (!helper.SaveInFileSystem(actionEventArgs))
+                        {
+                            actionEventArgs.Finish();
+                            return;
+                        }
+
+                if (!helper.SaveInFileSystem(actionEventArgs))
+                {
+                    actionEventArgs.Finish();
+                    return;
+                }
+
+                actionEventArgs.NextStep();
+            }
+            else
+                if (actionEventArgs.Step == SFAddInStep.NoCurrentSentence ||
+                    actionEventArgs.Step == SFAddInStep.NotAuthorized)
+                {
+                    actionEventArgs.NextStep();
+                }
+                else
+                    if (actionEventArgs.Step == SFAddInStep.ApplyingSymbols)
+                    {
+                            actionEventArgs.NextStep();
+                            actionEventArgs.Pause();
+                    }
+                    else
+                                if (actionEventArgs.Step == SFAddInStep.ExportOriginalFilenames)
+                                    actionEventArgs.NextStep();
+                                else
+                                        actionEventArgs.Finish();
+        }
+
+        public bool BeforeNextAction(WPFWordActionEventArgs actionArgs)
+        {
+            // Closing is attempted first, so the document is closed even for a non-base language,
+            // which then still returns false.
+            bool success = helper.TryToCloseDocument(actionArgs);
+
+            if (actionArgs.Language != SFSpan.GetBaseLanguageShort())
+            {
+                return false;
+            }
+            return success;
+        }
+    }
+}

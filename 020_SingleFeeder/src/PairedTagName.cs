@@ -1,0 +1,12 @@
+namespace SingleFeeder
+{
+    /// <summary>
+    /// Tag names that take an opening and a closing tag.
+    /// </summary>
+    public enum PairedTagName
+    {
+        style,
+        sup,
+        url
+    }
+}

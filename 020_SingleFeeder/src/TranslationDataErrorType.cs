@@ -1,0 +1,13 @@
+namespace SingleFeeder
+{
+    /// <summary>
+    /// Kinds of error recorded for translation data.
+    /// </summary>
+    public enum TranslationDataErrorType
+    {
+        StyleBounds,
+        Simplification,
+        UnknownErrorFallback,
+        AutoTranslation
+    }
+}
