@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.IO;
 using Nini.Config;
-using SF_Interface;
 using System.Threading;
 using Ninject.Modules;
 using Ninject;

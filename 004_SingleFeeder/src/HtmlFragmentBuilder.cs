@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Media.Imaging;
 using System.Collections.Specialized;
-using SharedFuntions;
 
 namespace SingleFeeder
 {

@@ -1,4 +1,3 @@
-using SingleFeeder.Exporting;
 using System.Linq;
 using System.Xml;
 

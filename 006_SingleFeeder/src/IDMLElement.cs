@@ -1,4 +1,3 @@
-using SharedFuntions;
 using System.Xml;
 
 namespace SingleFeeder

@@ -1,6 +1,5 @@
 using Ionic.Zip;
 using System.Xml;
-using SharedFuntions;
 using System.IO;
 
 namespace SingleFeeder

@@ -1,4 +1,3 @@
-using SF;
 using System.Xml;
 
 namespace SingleFeeder

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Xml;
-using SF_Interface;
 
 namespace SingleFeeder
 {

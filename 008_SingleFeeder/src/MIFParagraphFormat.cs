@@ -1,5 +1,4 @@
 using System.Xml;
-using SharedFuntions;
 
 namespace SingleFeeder
 {

@@ -128,7 +128,41 @@ namespace SingleFeeder
         /// variable_name is last, so appending new members here leaves the existing values
         /// unchanged.
         /// </summary>
-        variable_name
+        variable_name,
+        CaptionStyle,
+        Fixed,
+        PictureFormatXPosType,
+        PictureStyle,
+        Position,
+        BackgroundColor,
+        CharacterSpacing,
+        Comment,
+        CommentId,
+        DisplayType,
+        FieldHash,
+        FontColor,
+        FootNote,
+        FormatStart,
+        Hyperlink,
+        ImageHash,
+        IsOblique,
+        MD_Status,
+        Marker,
+        MoveIds,
+        OwnCommentId,
+        Picture,
+        SpaceType,
+        SpanLength,
+        SpanStart,
+        TextColor,
+        TextDecorations,
+        TextPosition,
+        Typeface,
+        VariableHash,
+        VariableName = variable_name,
+        XRef,
+        XrefHash,
+        xrefid = XRefId
     }
 
     /// <summary>

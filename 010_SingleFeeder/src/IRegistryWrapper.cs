@@ -21,7 +21,9 @@ namespace SingleFeeder
     {
         MainApp,
         FrameMakerClient,
-        WordAddIn
+        WordAddIn,
+        Main = MainApp,
+        FrameMaker = FrameMakerClient
     }
 
 

@@ -6,6 +6,8 @@ namespace SingleFeeder
     public enum OfficeDocumentType
     {
         DOCX,
-        PPTX
+        PPTX,
+        Sheet,
+        Template
     }
 }

@@ -13,7 +13,15 @@ namespace SingleFeeder
         SF_DatabaseManager,
         SF_Editor,
         Error,
-        NoFormatting
+        NoFormatting,
+        ALL,
+        CONSOLE,
+        EXCEPTION,
+        LOGGING_AREA,
+        formatted,
+        status,
+        status_label,
+        status_label_and_log
     }
 
     /// <summary>
@@ -27,7 +35,9 @@ namespace SingleFeeder
         underlined,
         strike_trough,
         sub_script,
-        super_script
+        super_script,
+        NONE,
+        welcomeMessage
     }
 
     /// <summary>

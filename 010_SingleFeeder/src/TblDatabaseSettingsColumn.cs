@@ -12,6 +12,16 @@ namespace SingleFeeder
         maxNumberOfNewDocumentsDuringLastYear = 1,
         maxTranslationPercentage = 2,
         maxPublishedPagesDuringLastYear = 3,
-        maxReusageRate = 4
+        maxReusageRate = 4,
+        模具单束抽头数_TP = 5,
+        模具标长_TL = 6,
+        模具跳束数_PP = 7,
+        模具进线抽头数_ND = 8,
+        模款楞距_RR = 9,
+        DbFileLimitWarn = 10,
+        DbLastUpdatedTime = 11,
+        LicenseLastUpdatedTime = 12,
+        NumberOfLanguagesWarn = 13,
+        NumberOfNodesWarn = 14
     }
 }

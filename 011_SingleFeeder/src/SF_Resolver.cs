@@ -14,7 +14,10 @@ namespace SingleFeeder
         {
             Main,
             FrameMakerClient,
-            WordAddIn
+            WordAddIn,
+            FrameMaker = FrameMakerClient,
+            Production = FrameMakerClient,
+            ForceResolve = WordAddIn
         }
         
         private static ResolverMode mode = ResolverMode.Main;

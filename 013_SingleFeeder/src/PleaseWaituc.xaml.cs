@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using BasicInterface;
-using SharedFunctions;
 using SharedControls;
 using System.Windows.Media.Animation;
 

@@ -83,7 +83,7 @@ namespace SingleFeeder
                 b.AppendLine(SharedTextResources.SendEMail_msgSendingEmail_Format_Part05);
                 b.AppendFormat(SharedTextResources.SendEMail_msgSendingEmail_Format_Part06, exportFinishedArgs.IsMIF ? mifEMailEmbed : docxEMailEmbed);
             }
-            int? returnValue = SharedFuntions.MAPIMailWrapper.SendMail(exportFinishedArgs.FilePath, exportFinishedArgs.DocumentName, b.ToString());
+            int? returnValue = MAPIMailWrapper.SendMail(exportFinishedArgs.FilePath, exportFinishedArgs.DocumentName, b.ToString());
             // Any non-null return counts as success, whatever its value; null gives false, and
             // setting DialogResult closes the window.
             window.DialogResult = returnValue != null;

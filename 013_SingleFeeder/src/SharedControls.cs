@@ -6,17 +6,13 @@ using System.Windows.Shapes;
 using System.Windows.Media.Imaging;
 using ImageSnappingToPixels;
 using System.Windows.Input;
-using SF_Interface;
 
 
 using System.Windows.Media.Animation;
-using SharedFunctions.TranslationsAccess;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Windows.Resources;
-using SharedFunctions;
-using SF_Resolver;
 
 namespace SingleFeeder
 {
@@ -304,7 +300,7 @@ namespace SingleFeeder
         public string GetReportEntry()
         {
             // The report entry shows only the percentage limit, not the sets that were found.
-            return string.Format(SharedFunctions.SharedTextResources.TranslationReadInReport_TextLengthVariance_Format, MaxPercentage);
+            return string.Format(SharedTextResources.TranslationReadInReport_TextLengthVariance_Format, MaxPercentage);
         }
         #endregion
 

@@ -15,7 +15,7 @@ namespace SingleFeeder
             // Runs only once per process; later calls with other file names are ignored.
             if (!LoggingActive)
             {
-                var directory = new DirectoryInfo(SimpleHelper.GetUserDirectory(SingleFeeder.UserDirectoryPart.ROOTDIR, SingleFeeder.UserDirectoryPart.LOGDIR));
+                var directory = new DirectoryInfo(SimpleHelper.GetUserDirectory(SingleFeeder.UserDirectoryPart.SingleFeeder, SingleFeeder.UserDirectoryPart.Logs));
 
                 if (!directory.Exists)
                 {

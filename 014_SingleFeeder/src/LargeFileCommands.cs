@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using SF_Interface;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
 

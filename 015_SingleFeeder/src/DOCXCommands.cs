@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data.Common;
-using Rb;
 namespace SingleFeeder
 {
     internal class DOCXCommands

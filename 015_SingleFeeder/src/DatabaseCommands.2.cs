@@ -5,27 +5,14 @@ using System.Text;
 using System.Data;
 using System.Windows.Forms;
 using System.IO;
-using SF_Resolver;
 using Ninject.Modules;
 
 namespace SingleFeeder
 {
     using Ninject;
 
-    using SharedFunctions;
-    using SingleFeederDBCore;
     public partial class DatabaseCommands : NinjectModule, IDatabaseCommands, IInitializable, IDatabaseConnector
     {
-        private WriteTranslationCommands writeTranslation;
-        private ReadTranslationCommands readTranslation;
-        private TranslationRelationshipCommands transRel;
-        private DOCXCommands docx;
-        private DOCXCommandsShared docxShared;
-        private PPTXCommands pptx;
-        private ParagraphCommands para;
-        private CategoryCommands cat;
-        private StatisticCommandsShared statisticCom;
-        private LargeFileCommands large;
 
         private IHelperFunctions helperFunc;
 
@@ -658,7 +645,7 @@ namespace SingleFeeder
             return this.large.SizeAllowed(data);
         }
         
-        public bool DeleteOfficeDocumentLargeFile(SingleFeederDBCore.OfficeDocumentType type, int officeDocumentId)
+        public bool DeleteOfficeDocumentLargeFile(OfficeDocumentType type, int officeDocumentId)
         {
             return this.large.DeleteOfficeDocumentLargeFile( type,  officeDocumentId);
         }

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.IO;
 using Ninject;
 using Ninject.Modules;
-using SF_Interface;
 
 namespace SingleFeeder
 {

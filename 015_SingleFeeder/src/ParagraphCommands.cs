@@ -1,4 +1,3 @@
-using SharedFunctions;
 using System.Data;
 using System.Collections.Generic;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Linq;
 
-using SharedFunctions;
 
 namespace SingleFeeder {
   /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Data.Common;
 using MySql.Data.MySqlClient;
-using SF_Interface;
 
 namespace SingleFeeder
 {

@@ -1,5 +1,3 @@
-using SF_Interface;
-using SFEditorInterface;
 
 namespace SingleFeeder
 {

@@ -16,7 +16,6 @@ using Rect = System.Windows.Rect;
 using Thread = System.Threading.Thread;
 using ThreadStart = System.Threading.ThreadStart;
 using Timer = System.Windows.Threading.DispatcherTimer;
-using Variable = MIF_Editor.Variable;
 
 namespace SingleFeeder
 {

@@ -1,7 +1,5 @@
-using SFEditorInterface;
 using System.Xml.Serialization;
 using System.Xml.Schema;
-using SF_Interface;
 
 namespace SingleFeeder
 {
@@ -32,12 +30,12 @@ namespace SingleFeeder
         /// <summary>
         /// Document node (from B++ interface)
         /// </summary>
-        private DocumentTree _tree = null;
+        private DocumentTree? _tree = null;
 
         /// <summary>
         /// Document node (from B++ interface)
         /// </summary>
-        public DocumentTree Tree
+        public DocumentTree? Tree
         {
             // XmlSerializer leaves out the element when Tree is null, so such a request reads back
             // with Tree still null.

@@ -1,5 +1,3 @@
-using SF_Interface;
-using SharedFuntions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using SharedFuntions;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ namespace SingleFeeder
     using System.Linq;
     using System.Text;
 
-    using SharedFuntions;
 
     public class StyleBoundsComparer : IEqualityComparer<List<SFSpan>>
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using SharedFuntions;
 
 namespace SingleFeeder
 {

@@ -5,7 +5,6 @@ namespace SingleFeeder
     using System.Linq;
     using System.Text;
 
-    using SharedFuntions;
 
     /// <summary>
     /// The style comparer.

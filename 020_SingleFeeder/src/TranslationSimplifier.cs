@@ -1,4 +1,3 @@
-using SharedFuntions;
 using SingleFeeder;
 using System;
 using System.Collections.Generic;

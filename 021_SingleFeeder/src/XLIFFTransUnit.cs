@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Text.RegularExpressions;
-using XamlInterface;
 
 namespace SingleFeeder
 {

@@ -2,7 +2,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 
-namespace GartaFen {
+namespace SingleFeeder {
     internal class CharsFont {
         public static readonly Comparer comparer = new Comparer();
 

@@ -1,4 +1,3 @@
-extern alias BIF;
 
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -7,12 +6,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DocumentFormat.OpenXml.Packaging;
-using GartaFen.Konvertierer.DOCX;
 using Console = System.Console;
 using Array = System.Array;
-using BIF::SF_Resolver.BasicInterface.Enums;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     public class DOCXFieldInfo
     {

@@ -13,7 +13,7 @@ using System.Windows;
 using System.Windows.Media;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Handles DOCX import into editor paragraphs and export back to DOCX in a chosen language. The

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml;
-using SF_Styles;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     public class DOCXParagraph
     {

@@ -16,7 +16,7 @@ using Stylesheet = Telerik.Windows.Documents.Model.Styles.Stylesheet;
 using StyleDefinition = Telerik.Windows.Documents.Model.Styles.StyleDefinition;
 using StyleType = Telerik.Windows.Documents.Model.Styles.StyleType;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     public class DOCXStyleConverter : OfficeStyleConverter
     {

@@ -8,11 +8,8 @@ using System.Text;
 using System.Threading;
 using System.Windows;
 using Microsoft.Office.Interop.Excel;
-using SF_Resolver;
-using SQLite;
-using ConfigManager;
 
-namespace GartaFen
+namespace SingleFeeder
 {
 	public class ExcelFileCreatorSimplified : ExcelFileCreatorBase, ITranslationImportReporter
 	{

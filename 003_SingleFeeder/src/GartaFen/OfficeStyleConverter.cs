@@ -1,4 +1,4 @@
-namespace GartaFen
+namespace SingleFeeder
 {
   #region Using
 

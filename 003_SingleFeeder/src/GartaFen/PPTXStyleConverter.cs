@@ -10,7 +10,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Drawing;
 using VerticalPositionValues = DocumentFormat.OpenXml.Wordprocessing.VerticalPositionValues;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     class PPTXStyleConverter : OfficeStyleConverter
     {

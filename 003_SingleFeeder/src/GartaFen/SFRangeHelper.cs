@@ -4,7 +4,7 @@ using System.Linq;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Model;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Builds table of contents data on one RadDocument: assigns heading ids and module positions,

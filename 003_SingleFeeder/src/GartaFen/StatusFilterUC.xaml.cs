@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Interaktionslogik für StatusFilterUC.xaml

@@ -7,7 +7,7 @@ using System.Diagnostics;
 using Microsoft.Office.Interop.Excel;
 using System.Threading;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// This class enables you to convert MS Excel contents into GartaFen string format.

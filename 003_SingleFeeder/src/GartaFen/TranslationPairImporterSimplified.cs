@@ -5,11 +5,10 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Excel;
-using Sf.Resolver;
 using Array = System.Array;
 using Path = System.IO.Path;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     public class TranslationPairImporterSimplified : ExcelFileImporterBase, ITranslationImportReporter
     {

@@ -7,7 +7,7 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
 using System.Windows.Input;
 
-namespace GartaFen
+namespace SingleFeeder
 {
 	public partial class UCVariantExportSelection : System.Windows.Controls.UserControl
 	{

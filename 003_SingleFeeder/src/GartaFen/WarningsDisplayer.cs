@@ -1,4 +1,4 @@
-namespace GartaFen
+namespace SingleFeeder
 {
   using System.Collections.Generic;
 

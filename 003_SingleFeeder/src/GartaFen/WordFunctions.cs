@@ -4,7 +4,7 @@ using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Wordprocessing;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     internal class OpenXmlElementComparer
     {

@@ -5,7 +5,7 @@ using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// End marker of a module range; it creates moduleRangeStart as its paired start.

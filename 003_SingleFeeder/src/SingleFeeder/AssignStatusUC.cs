@@ -6,10 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using SF_Database;
-using SF_Database.Status_Mgmt_Namespace;
-using SF_Database.Global;
-using SF_Database.Interface;
 using System.Data.SqlClient;
 using SingleFeeder;
 
@@ -78,7 +74,7 @@ namespace SingleFeeder
             get
             {
                 // Resolved on first use and shared by all instances through the static field.
-                SF_ResolverLib.SF_Resolver.ResolveOnce(ref _dbmanager);
+                SF_Resolver.ResolveOnce(ref _dbmanager);
                 return _dbmanager;
             }
         }
@@ -88,7 +84,7 @@ namespace SingleFeeder
         {
             get
             {
-                SF_ResolverLib.SF_Resolver.ResolveOnce(ref _helper);
+                SF_Resolver.ResolveOnce(ref _helper);
                 return _helper;
             }
         }

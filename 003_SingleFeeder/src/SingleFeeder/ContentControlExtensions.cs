@@ -7,7 +7,6 @@ namespace SingleFeeder
     using DocumentFormat.OpenXml;
     using DocumentFormat.OpenXml.Packaging;
     using DocumentFormat.OpenXml.Wordprocessing;
-    using ApplTfCs;
     using System.Reflection;
 
     /// <summary>

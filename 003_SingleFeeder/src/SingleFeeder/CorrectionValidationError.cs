@@ -1,4 +1,3 @@
-using Interfaces.Shared;
 using System;
 
 namespace SingleFeeder

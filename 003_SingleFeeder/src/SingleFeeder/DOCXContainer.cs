@@ -1,7 +1,6 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using VELRALIX.SF.BL;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

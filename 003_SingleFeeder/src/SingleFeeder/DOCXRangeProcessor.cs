@@ -4,9 +4,6 @@ using System.Linq;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
-using HelperFunctions;
-using MetaDataElements;
-using XamlInterface;
 
 namespace SingleFeeder
 {

@@ -29,7 +29,7 @@ namespace SingleFeeder
         private static Regex regexSplitRunText = new Regex(string.Format("([\t{0}])", string.Concat("–", "◊", "¬")), RegexOptions.Compiled);
         private static PictureTranslationHelper dummyPicHelper = new PictureTranslationHelper();
         private static TagsContainer dummyTagsContainer = new TagsContainer();
-        private static HelperFunctions _helper;
+        private static IHelperFunctions _helper;
 
         private string _txt;
         private Image _image;
@@ -187,13 +187,13 @@ namespace SingleFeeder
 
         public List<OpenXmlElement> UnsupportedObjects { get; private set; }
 
-        private static HelperFunctions Helper
+        private static IHelperFunctions Helper
         {
             get
             {
                 if (_helper == null)
                 {
-                    _helper = SF_Resolver.Resolve<HelperFunctions>();
+                    _helper = SF_Resolver.Resolve<IHelperFunctions>();
                 }
                 return _helper;
             }

@@ -1,6 +1,4 @@
 using DocumentFormat.OpenXml.Wordprocessing;
-using SF_Resolver;
-using SF_Resolver.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -119,7 +117,7 @@ namespace SingleFeeder
 			this.BookmarkStarts = new List<string>();
 			this.BookmarkEnds = new List<string>();
 			this.IgnoreBookmarkIds = new List<string>();
-			this.RangeProcessor = new RangeProcessing.DOCXRangeProcessor(this);
+			this.RangeProcessor = new DOCXRangeProcessor(this);
 
 			this.FieldInfoStack = new List<DOCXFieldInfo>();
 			this.AllCommentIdsExceptModules = new List<string>();
@@ -152,7 +150,7 @@ namespace SingleFeeder
 		/// <summary>
 		/// range processor
 		/// </summary>
-		public RangeProcessing.DOCXRangeProcessor RangeProcessor { get; private set; }
+		public DOCXRangeProcessor RangeProcessor { get; private set; }
 		// doc range processor treats the Run serialization
 
 		/// <summary>

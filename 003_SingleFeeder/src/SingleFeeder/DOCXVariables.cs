@@ -75,7 +75,7 @@ namespace SingleFeeder
 
             // Creates the custom properties part if it is missing, so export can write into
             // documents that had no custom properties.
-            Properties properties = GetDocumentCustomProperties(document, true);
+            DocumentFormat.OpenXml.CustomProperties.Properties properties = GetDocumentCustomProperties(document, true);
             if (properties == null)
             {
                 Console.WriteLine(DateTime.Now.ToString() + " - Fehler in DOCXVariables.UpdateDOCXProperties(...): Properties == null");
@@ -116,7 +116,7 @@ namespace SingleFeeder
         /// <param name="document">OpenXML-Dokument aus welchem die existierenden Properties ausgelesen werden sollen.</param>
         /// <param name="createIfMissing">Ist die Option true werden die noch nicht existierenden Custom-Properties angelegt.</param>
         /// <returns>OpenXML-Properties-Objekt welches aus der Ie <paramref name="document"/> extrahiert wurde.</returns>
-        private static Properties GetDocumentCustomProperties(WordprocessingDocument document, bool createIfMissing = true)
+        private static DocumentFormat.OpenXml.CustomProperties.Properties GetDocumentCustomProperties(WordprocessingDocument document, bool createIfMissing = true)
         {
             // https://msdn.microsoft.com/en-us/library/office/hh298172.aspx
             CustomFilePropertiesPart custom = document.CustomFilePropertiesPart;
@@ -130,7 +130,7 @@ namespace SingleFeeder
                     custom = document.AddCustomFilePropertiesPart();
                     // A newly added part has no Properties root, so one is set here before any
                     // child can be appended.
-                    custom.Properties = new Properties();
+                    custom.Properties = new DocumentFormat.OpenXml.CustomProperties.Properties();
                     Console.WriteLine(DateTime.Now.ToString() + " - DOCXVariables.GetDocumentCustomProperties(...): Neuer CustomFilePropertiesPART wurde erfolgreich angelegt.");
                 }
                 catch (Exception ex)
@@ -154,7 +154,7 @@ namespace SingleFeeder
         /// <param name="newValue">Neuer Wert welcher definiert werden soll.</param>
         /// <param name="existingProperties">Properties-Knoten aus dem die Eigenschaft ausgelsen werden soll.</param>
         /// <returns>true wenn die CustomDocumentProperty den neuen Wert besitzt, sonst false</returns>
-        private static bool UpdateSingleDOCXProperty(string propName, string newValue, Properties existingProperties)
+        private static bool UpdateSingleDOCXProperty(string propName, string newValue, DocumentFormat.OpenXml.CustomProperties.Properties existingProperties)
         {
             CustomDocumentProperty prop = GetCustomProperty(existingProperties, propName);
             if (prop == null)
@@ -209,7 +209,7 @@ namespace SingleFeeder
         /// <param name="existingProperties">Properties-Knoten aus dem die Eigenschaft ausgelsen werden soll.</param>
         /// <param name="propName">Name der zu suchenden Eigenschaft.</param>
         /// <returns>Liefert bei Erfolg die gesuchte Eigenschaft, sonst null.</returns>
-        private static CustomDocumentProperty GetCustomProperty(Properties existingProperties, string propName)
+        private static CustomDocumentProperty GetCustomProperty(DocumentFormat.OpenXml.CustomProperties.Properties existingProperties, string propName)
         {
             try
             {
@@ -232,7 +232,7 @@ namespace SingleFeeder
         /// </summary>
         /// <param name="existingProperties">Properties-Knoten der existierenden Eigenschaften.</param>
         /// <returns>Falls keine Eigenschaften existieren, oder kein Eintrag mit einem Wert für die PropertyIdentifier --> 1 ansonsten den maximalen PropertyIdentifier.</returns>
-        private static int GetMaxPID(Properties existingProperties)
+        private static int GetMaxPID(DocumentFormat.OpenXml.CustomProperties.Properties existingProperties)
         {
             var existingCustomDocumentProperties = existingProperties
                 .OfType<CustomDocumentProperty>()
@@ -254,7 +254,7 @@ namespace SingleFeeder
         {
             // Read-only path: passes false so a document without custom properties is left
             // untouched, and the method simply returns.
-            Properties properties = GetDocumentCustomProperties(document, false);
+            DocumentFormat.OpenXml.CustomProperties.Properties properties = GetDocumentCustomProperties(document, false);
             if (properties == null)
             {
                 return;

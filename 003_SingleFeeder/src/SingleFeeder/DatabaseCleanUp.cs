@@ -3,15 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
-using ConfigManager.Properties;
-using IDMLInterface;
 using Microsoft.VisualBasic;
-using SF_Interface;
-using SF_Resolver;
 using SharedControls;
-using SharedFunctions;
 using Telerik.Windows.Controls;
-using XamlInterface;
 
 namespace SingleFeeder
 {

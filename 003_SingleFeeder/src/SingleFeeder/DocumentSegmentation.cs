@@ -35,14 +35,12 @@ using Telerik.Windows.Documents.FormatProviders.Xaml;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using Telerik.Windows.Documents.FormatProviders.Rtf;
 
-using HelperFunctions;
 using System.Text.RegularExpressions;
 using System.Xml.XPath;
 using System.Drawing;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Selection;
 using System.Windows.Forms;
-using SharedFuntions;
 using Telerik.Windows.Documents.Media;
 using Telerik.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
@@ -54,16 +52,10 @@ using System.Drawing;
 using System.Diagnostics;
 using FixedDocument = Telerik.Windows.Documents.Fixed.Model.FixedDocument;
 
-using ICSharpCode.SharpZipLib.Core;
-using ICSharpCode.SharpZipLib.Zip;
 using System.Windows.Controls;
 using Telerik.Windows;
 using System.Data;
 using Telerik.Windows.Documents.Model.Styles;
-using BasicInterface;
-using ToastNotifications;
-using MelroRio.Sweet.Datasheet;
-using MelroRio.Sweet.Mif;
 using System.Diagnostics.CodeAnalysis;
 
 namespace SingleFeeder

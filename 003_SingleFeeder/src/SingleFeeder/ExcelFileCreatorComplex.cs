@@ -1,7 +1,5 @@
 using Microsoft.CSharp.RuntimeBinder;
 using Microsoft.Office.Interop.Excel;
-using SF_ConfigManager;
-using SF_Resolver;
 using SharedControls;
 using System;
 using System.Collections.Generic;
@@ -12,7 +10,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using StyledSFMessageBoxLib;
 using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace SingleFeeder

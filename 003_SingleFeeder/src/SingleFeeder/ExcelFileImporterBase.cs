@@ -5,12 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows;
-using WelraTra;
-using WelraTra.SDLTMAccess;
-using HelperFunctions;
 using OfficeOpenXml;
 using Microsoft.Office.Interop.Excel;
-using ConfigManager;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace SingleFeeder

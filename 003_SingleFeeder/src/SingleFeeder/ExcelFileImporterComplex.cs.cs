@@ -12,12 +12,7 @@ namespace SingleFeeder
     using Microsoft.Office.Interop.Excel;
     using OfficeOpenXml;
     using OfficeOpenXml.Style;
-    using SFInterfaces;
-    using SharedControls.Classes;
-    using SharedControls.Classes.ConvertionInterfaces;
-    using SharedFuntions;
     using Telerik.Windows.Controls;
-    using SharedTextResources = SharedControls.Properties.Resources;
 
     /// <summary>
     /// This class derives from ExcelFileImporterBase and implements its

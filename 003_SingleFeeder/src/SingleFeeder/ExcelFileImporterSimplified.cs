@@ -1,16 +1,9 @@
 using Microsoft.Office.Interop.Excel;
-using SharedControls.Localize;
-using SharedFuntions;
-using SharedTypes;
-using sferrors;
-using SF_Interface.PictureTranslation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using XlRange = Microsoft.Office.Interop.Excel.Range;
 using PxlRange = OfficeOpenXml.ExcelRange;
-using sfconvert;
-using SF_FileImport;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 
 namespace SingleFeeder

@@ -6,7 +6,6 @@ using sfEditor_;
 using sfEditor_.Assist;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Controls;
-using IDMLPackage;
 using System.Windows.Threading;
 using Telerik.Windows.Documents.Model.Styles;
 using Telerik.Windows.Documents.FormatProviders.Xaml;

@@ -1,8 +1,6 @@
 using DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Presentation;
-using Interfaces.Shared;
-using LanguageCodeComboBox;
 using System;
 using System.Collections.Generic;
 using System.Linq;

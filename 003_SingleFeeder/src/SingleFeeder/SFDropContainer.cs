@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ConfigManager;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Model;

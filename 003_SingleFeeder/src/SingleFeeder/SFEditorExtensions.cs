@@ -1,4 +1,3 @@
-using SF_Interface;
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;

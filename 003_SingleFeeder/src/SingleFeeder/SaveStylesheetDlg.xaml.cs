@@ -1,4 +1,3 @@
-using Resources;
 using System;
 using System.Windows;
 using System.Windows.Input;

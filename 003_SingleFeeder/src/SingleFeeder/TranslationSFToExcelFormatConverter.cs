@@ -3,12 +3,10 @@ using System;
 using System.Windows.Media;
 using System.Collections.Generic;
 using System.Linq;
-using SF_Interface;
 using System.Windows;
 using System.Threading;
 using System.Runtime.InteropServices;
 using System.Xml;
-using ConfigManager;
 
 namespace SingleFeeder
 {

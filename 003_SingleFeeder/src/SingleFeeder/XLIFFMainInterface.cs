@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Threading;
-using SFEditorInterface;
 using SingleFeeder;
 using sfEditor_;
 using Microsoft.Win32;
@@ -15,7 +14,6 @@ using Telerik.Windows.Documents.Model;
 using System.IO;
 using Telerik.Windows.Documents.Model.Styles;
 using sfEditor_.Assist;
-using ConfigManager;
 
 namespace SingleFeeder
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using sfEditor_.Assist;
-using SharedFunctions.Extensions;
 
 namespace SingleFeeder
 {

@@ -10,8 +10,6 @@ using System.Windows.Threading;
 using System.Threading;
 using System.Collections.Generic;
 using sfEditor_;
-using sfEditor_.structfinderDBServicesV2;
-using HelperFunctions;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.RichTextBoxCommands;
 using Telerik.Windows.Documents;
@@ -19,10 +17,6 @@ using Telerik.Windows.Documents.Model.Styles;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.RichTextBoxUI;
 using System.Text.RegularExpressions;
-using SF_Resolver;
-using BasicInterface;
-using SFEditorInterface;
-using SF_Interface;
 
 namespace SingleFeeder
 {
@@ -551,7 +545,7 @@ namespace SingleFeeder
 			}
 
 			var tagContainer = new TagsContainer();
-			spanObjects = new FormatStringConverter(spanObjects, new sfEditor_.PictureTranslationHelper()).GetSpans(ref tagContainer);
+			spanObjects = new FormatStringConverter(spanObjects, new SingleFeeder.PictureTranslationHelper()).GetSpans(ref tagContainer);
 		}
 
 		public void Close()

@@ -1,6 +1,4 @@
 using Microsoft.Win32;
-using SF_Interface;
-using SFEditorInterface;
 using SharedControls;
 using sfEditor_.Intellisence;
 using sfEditor_.Assist;
@@ -36,7 +34,6 @@ using SingleFeeder;
 using Telerik.Windows.Controls.Primitives;
 using Telerik.Windows.Documents.Layout.Layouters;
 using Telerik.Windows.Controls.Docking;
-using XamlInterface;
 using Telerik.Windows.Documents.Layout.Layouters.Tables;
 using Telerik.Windows.Controls.RichTextBoxUI.Dialogs;
 
@@ -371,7 +368,6 @@ namespace sfEditor_
             }
         }
 
-        private enum EditMode { NONE, INSERTED, DELETED };
         /// <summary>
         /// Set table borders of the newly inserted/deleted multicolumn text table cell.
         /// </summary>

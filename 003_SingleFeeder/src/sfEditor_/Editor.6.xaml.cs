@@ -8,24 +8,16 @@ using System.Windows.Input;
 using System.IO;
 using SingleFeeder;
 using System.ComponentModel;
-using HelperFunctions;
 using System.ServiceModel;
 using System.Web;
-using ConfigManager;
-using MetroDemo.Converter;
 using Telerik.Windows.Documents.Model;
-using TelerikXamlElements;
 using Telerik.Windows.Documents.FormatProviders.OpenXml;
 using Telerik.Windows.Documents.FormatProviders.Html;
 using Telerik.Windows.Documents.FormatProviders.Txt;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
 using Telerik.Windows.Controls.RichTextBoxUI.FillColorPicker;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
-using SF_Resolver;
-using StylesBasic;
 using Telerik.Windows.Shortcuts;
-using IDMLInterface;
-using XLIFFInterface;
 using Telerik.Windows;
 using Telerik.Windows.RichTextBoxCommands;
 using Telerik.Windows.Data;
@@ -34,8 +26,6 @@ using Telerik.Windows.Documents.Proofing;
 using Telerik.Windows.Controls.RichTextBoxUI;
 using System.Windows.Automation.Peers;
 using Microsoft.Win32;
-using MIFInterface;
-using MIFEditorInterface;
 
 
 namespace sfEditor_

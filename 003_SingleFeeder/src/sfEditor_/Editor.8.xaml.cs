@@ -2,122 +2,9 @@ using System;
 using System.Security;
 using System.Security.Permissions;
 using System.Security.Policy;
-using ConfigManager;
+using SingleFeeder;
 namespace sfEditor_ {
-   public partial class Editor : System.Windows.Controls.UserControl, GartaFen.IEditorImageClient, System.Windows.Markup.IComponentConnector {
-      private sealed partial class eo {
-         public void bbh(System.Object sender , System.EventArgs e) {
-            // Stops the timer so the restore runs once per rebuild.
-            restoreScrollingTimer.IsEnabled = false;
-
-            if (bbg.tempVerticalOffset > 0d) {
-               int tempFirstVisibleTranslationID = bbg.tempFirstVisibleTranslationId;
-               int tempFirstVisiblePosNumber     = bbg.tempFirstVisiblePosNumber;
-
-               double tempVerticalOffset = bbg.tempVerticalOffset;
-
-               // The saved values are cleared before scrolling, so a later tick cannot apply the
-               // same restore again.
-               bbg.tempFirstVisibleTranslationId = -1;
-               bbg.tempVerticalOffset            = -1;
-
-               // Falls back to the raw offset when unit-based restore is off, no unit id was saved
-               // (ids start at 1), or scrolling to the unit fails. ScrollBackToTranslationUnit is
-               // called only when the first two checks pass.
-               if (!bbg.restoreByTranslationUnit || tempFirstVisibleTranslationID < 1 || !bbg.ScrollBackToTranslationUnit(tempFirstVisibleTranslationID, tempFirstVisiblePosNumber))
-                  bbg.ScrollBackToOffset(tempVerticalOffset);
-            }
-
-            // PointF.Empty means no caret point was saved, so the caret is placed by translation
-            // id and span index instead.
-            if (bbg.tempCaretPos != Telerik.Windows.Documents.Model.PointF.Empty) {
-               bbg.richTextBox_editor.Document.CaretPosition.SetPosition(bbg.tempCaretPos);
-
-               // After placing the caret at the saved point, it is moved forward
-               // tempCaretPosNumber steps. A value of 0 leaves it at that point.
-               for (int j = 0 ; j < bbg.tempCaretPosNumber ; j++)
-                  bbg.richTextBox_editor.Document.CaretPosition.MoveToNext();
-
-               bbg.richTextBox_editor.Focus();
-            }
-            else {
-               if (bbg.tempCaretPosTranslationId > 0) {
-                  System.Collections.Generic.List<Telerik.Windows.Documents.Model.Span> inlinesWithTranslationId = bbg.GetSpansWithTranslationId(bbg.tempCaretPosTranslationId);
-
-                  // tempCaretPosNumber is a zero-based index into the spans of that unit. If it is
-                  // out of range, the caret is not moved and the editor does not get focus.
-                  if (inlinesWithTranslationId.Count > bbg.tempCaretPosNumber) {
-                     bbg.richTextBox_editor.Document.CaretPosition.MoveToInline(inlinesWithTranslationId[bbg.tempCaretPosNumber]);
-                     bbg.richTextBox_editor.Focus();
-                  }
-               }
-            }
-         }
-      }
-
-      private sealed class eq {
-         public System.String existingPart;
-
-         public System.String notFoundPart;
-
-         public eq() {
-         }
-
-         /// <summary>
-         /// Matches spans whose tag contains either part. Spans with a null tag are excluded before
-         /// Contains is called.
-         /// </summary>
-         public System.Boolean bbi(Telerik.Windows.Documents.Model.Span span) => span.Tag != null && (span.Tag.Contains(this.existingPart) || span.Tag.Contains(this.notFoundPart));
-      }
-
-      private sealed class er {
-         public System.Double scrollOffset;
-
-         public er() {
-         }
-
-         /// <summary>
-         /// Matches spans whose first layout box starts strictly below the scroll offset and that
-         /// hold visible text, so whitespace-only spans are skipped.
-         /// </summary>
-         public System.Boolean bbj(Telerik.Windows.Documents.Model.Span span) => span.FirstLayoutBox.BoundingRectangle.Top > this.scrollOffset && !System.String.IsNullOrWhiteSpace(span.Text);
-      }
-
-      private sealed class es {
-         public GartaFen.DOCXMainInterface docxMainInterface;
-
-         public es() {
-         }
-
-         /// <summary>
-         /// Shows the warnings collected during the DOCX import.
-         /// </summary>
-         public void bbk() => GartaFen.WarningsDisplayer.ShowDOCXWarnings(this.docxMainInterface.warningsSave, GartaFen.DOCXWarningSource.IMPORT);
-      }
-
-      private sealed class et {
-         public Editor bbl;
-
-         public System.Boolean addInMode;
-
-         public System.Boolean neverOpen;
-
-         public System.Boolean canCancelDueToNotFounds;
-
-         public et() {
-         }
-
-         /// <summary>
-         /// Passes the captured mode flags to the export worker, because DoWork receives only
-         /// sender and arguments.
-         /// </summary>
-         public void bbm(System.Object sender , System.ComponentModel.DoWorkEventArgs e) => this.bbl.bgwExportDOCX_DoWork(sender , e , this.addInMode , this.canCancelDueToNotFounds);
-
-         /// <summary>
-         /// Passes the captured flags to the completion handler in the same way.
-         /// </summary>
-         public void bbn(System.Object sender , System.ComponentModel.RunWorkerCompletedEventArgs e) => this.bbl.bgwExportDOCX_RunWorkerCompleted(sender , e , this.addInMode , this.neverOpen);
-      }
+   public partial class Editor : System.Windows.Controls.UserControl, SingleFeeder.IEditorImageClient, System.Windows.Markup.IComponentConnector {
       private enum EditMode {
          NONE,
          DELETED,
@@ -140,7 +27,7 @@ namespace sfEditor_ {
    }
 }
 
-namespace GartaFen {
+namespace SingleFeeder {
    [System.Serializable()]
    class IsolatedDOCXSave {
       private void SaveDocument(DocumentFormat.OpenXml.Packaging.WordprocessingDocument DOCXDocument , System.String filepath) {

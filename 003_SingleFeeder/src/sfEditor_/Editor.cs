@@ -9,7 +9,6 @@
   using System.Windows.Media;
   using System.Windows.Threading;
   using SingleFeeder;
-  using SingleFeeder.Editor.Helper;
   using sfEditor_.Windows;
   using sfEditor_.Assist;
   using Telerik.Windows.Controls;
@@ -20,18 +19,13 @@
   using System.Drawing.Printing;
   using Telerik.Windows.Documents.UI.Commands;
   using Telerik.Windows.Documents.Model;
-  using sfEditor_.Proofing;
-  using sfEditor_.Import.Modules;
   using sfEditor_.Intellisence;
-  using sfEditor_.Settings;
-  using sfEditor_.Assist.TabColors;
   using Telerik.Windows.Documents.FormatProviders.Txt;
   using Telerik.Windows.Documents.Model.Styles;
   using Telerik.Windows.Documents.FormatProviders.Pdf;
   using Telerik.Windows.Documents.Layout;
   using Telerik.Windows.Documents.AutomaticContentBuilding.Headers;
   using System.Windows.Media.Effects;
-  using SingleFeeder.BasicInterface;
   using Telerik.Windows.Documents.FormatProviders.Xaml;
   using Telerik.Windows.Documents.UI;
 
@@ -438,8 +432,8 @@
             if (howManyTabsHasBeenOpened > 0)
             {
                 // The ViewCustom setting maps to paged layout and Web maps to flow layout.
-                if (cfgManager.getEditorLayout() == SingleFeeder.ConfigManager.pageLayout.ViewCustom.ToString()) this.richTextBox_editor.LayoutMode = DocumentLayoutMode.Paged;
-                else if (cfgManager.getEditorLayout() == SingleFeeder.ConfigManager.pageLayout.Web.ToString()) this.richTextBox_editor.LayoutMode = DocumentLayoutMode.Flow;
+                if (cfgManager.getEditorLayout() == pageLayout.PageLayout.ToString()) this.richTextBox_editor.LayoutMode = DocumentLayoutMode.Paged;
+                else if (cfgManager.getEditorLayout() == pageLayout.WebLayout.ToString()) this.richTextBox_editor.LayoutMode = DocumentLayoutMode.Flow;
             }
             howManyTabsHasBeenOpened++;
 

@@ -13,7 +13,6 @@ using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.Input;
 using System.IO;
 
-using TRADOS;
 using sfEditor_.Assist;
 using sfEditor_;
 using sfEditor_.XMLSchema;
@@ -22,10 +21,8 @@ using Microsoft.Win32;
 
 
 using System.Security.Permissions;
-using HelperFunctions;
 using SingleFeeder;
 
-using sfEditor_.OfficeSpecific.Word;
 
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
@@ -38,9 +35,6 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Proofing;
 using Telerik.Windows.Controls.RichTextBoxUI;
-using IDMLInterface;
-using XLIFFInterface;
-using MIFInterface;
 
 namespace sfEditor_
 {
@@ -48,34 +42,10 @@ namespace sfEditor_
     {
         #region Private fields
 
-        /// <summary>
-        /// Whether the current document was saved again since it has been opened.
-        /// </summary>
-        private bool currentDocumentSaved;
-        private string bookName;
-        public int bookId;
-        private Func<DocumentTree, int, int, string, string, string, SaveUnderResult> recallSaveUnder;
-        private Action<string, bool, string, int, DocumentTree, bool, tabObject> recallFunction;
-        private Action recallForEmptyDocument;
-
-        public tabObject currentTab;
-        private bool isReadOnlyDocument;
-        public Func<IMain> main;
-
-        SFImageManager imageManager;
-
-        private IDatabaseCommands dbmanager;
-        private IHelperFunctions helperFunc;
-
-        public EventHandler SavedTabAsync;
-        private bool dbChange = false;
-
-        List<LanguageWrapper> availablelanguages;
         #endregion
 
         #region Public properties
 
-        public tabObject CurrentTab { get { return currentTab; } }
 
         public bool IsReadOnlyDocument { get { return isReadOnlyDocument; } }
         #endregion

@@ -1,8 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using BasicInterface;
-using HelperFunctions;
+using SingleFeeder;
 
 namespace sfEditor_
 {

@@ -1,4 +1,4 @@
-namespace GartaFen {
+namespace SingleFeeder {
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -7,15 +7,10 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using FrameMakerFilter;
-using MainMIFInterface;
-using SF_BasicModuleInterface;
-using SFEditorInterface;
-using SFInterface;
-using SharedFunctions;
 using SharedControls;
 using System.Xml;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Holds one MIF document as XML and links it to its database record, its inset data and its

@@ -1,7 +1,3 @@
- using MIFInterface;
-using SF_Interface;
-using SF_Resolver;
-using SharedFunctions;
 using System;
 using System.Collections.Generic;
 using System.Web;

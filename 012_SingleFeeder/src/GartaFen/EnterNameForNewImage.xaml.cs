@@ -17,7 +17,7 @@ using System.Windows.Threading;
 using System.Windows.Markup;
 using System.Windows.Controls.Primitives;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Interaction logic for EnterNameForNewImage.xaml

@@ -30,7 +30,8 @@ namespace SingleFeeder
         {
             Empty,
             AllowCreatingTranslations,
-            Strict
+            Strict,
+            NotApplicable
         }
 
         /// <summary>

@@ -6,10 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
-using SharedFuntions;
 
-using SF_Interface;
-using SF_Resolver;
 
 #endregion
 

@@ -1,5 +1,4 @@
 using SharedControls;
-using SharedFuntions;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using SF_Interface;
-using SF_Resolver;
 
 namespace SingleFeeder
 {

@@ -8,10 +8,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media;
-using SF.Main.Interfaces;
-using SF.Resolver.Interfaces;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     public partial class TranslationImportReport : UserControl
     {

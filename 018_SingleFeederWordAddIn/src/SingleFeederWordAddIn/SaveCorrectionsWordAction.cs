@@ -1,7 +1,6 @@
 using System.Windows;
 using Word = Microsoft.Office.Interop.Word;
 using System.Windows.Forms;
-using SharedFunctions;
 using SingleFeeder;
 using System.IO.Compression;
 

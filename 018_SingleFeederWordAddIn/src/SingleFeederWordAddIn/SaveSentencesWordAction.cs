@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using Word = Microsoft.Office.Interop.Word;
 using System.Windows.Forms;
-using SharedFunctions;
 using SingleFeeder;
 using Microsoft.Office.Core;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using SharedFuntions;
 using System.Windows.Forms;
 using System.IO;
 using SingleFeeder;

@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using System.Reflection;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     public class UCSelector
     {

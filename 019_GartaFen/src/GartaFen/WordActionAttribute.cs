@@ -1,7 +1,6 @@
-using SF_Interface;
 using System;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Tags action and control classes with the WordAction they handle, so they can be looked up by

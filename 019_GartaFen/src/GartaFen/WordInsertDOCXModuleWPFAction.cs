@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Converts the chosen module to a text block and saves it to the file system. Variables from

@@ -1,4 +1,4 @@
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.InsertDOCXTextBlock)]
     class WordInsertDOCXTextBlockWPFAction : IWordWPFAction

@@ -3,12 +3,10 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using GartaFen.SharedControls;
-using GartaFen.SharedFuntions;
 
 #endregion
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     ///     Interaction logic for WordInsertDataBaseImageUC.xaml

@@ -1,8 +1,7 @@
 using System;
 using System.Windows;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.InsertDataBaseImage)]
     class WordInsertDataBaseImageWPFAction : IWordWPFAction

@@ -1,7 +1,6 @@
 using System;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.InsertFileSystemImage)]
     class WordInsertFileSystemImageWPFAction : IWordWPFAction

@@ -2,9 +2,8 @@ using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.InsertVariable)]
     class WordInsertVariableWPFAction : IWordWPFAction

@@ -1,8 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.OpenDOCXDocument)]
     public partial class WordOpenDOCXDocumentUC : UserControl, IWordActionUC

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Exports the stored document, then each child module in turn. mainInterface holds the

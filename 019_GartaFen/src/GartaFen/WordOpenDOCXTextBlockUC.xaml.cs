@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.OpenDOCXTextBlock)]
     public partial class WordOpenDOCXTextBlockUC : UserControl, IWordActionUC

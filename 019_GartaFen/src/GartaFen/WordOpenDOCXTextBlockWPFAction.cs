@@ -1,7 +1,6 @@
-using SF_Interface;
 using System;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     [WordActionAttribute(WordAction.OpenDOCXTextBlock)]
     public class WordOpenDOCXTextBlockWPFAction : IWordWPFAction

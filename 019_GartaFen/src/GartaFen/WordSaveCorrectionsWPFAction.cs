@@ -8,7 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Multi-step correction save. It compares the corrected spans in the open document with the

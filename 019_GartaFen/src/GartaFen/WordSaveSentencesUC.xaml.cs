@@ -2,9 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Interaction logic for WordSaveSentencesUC.xaml

@@ -1,9 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Threading;
-using SF_Interface;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// The first WPF step only advances, the second saves, and any other step finishes the action.

@@ -5,7 +5,7 @@ using Telerik.Windows.Documents.FormatProviders.Xaml;
 using Telerik.Windows.Documents.Model;
 using System.Windows.Threading;
 
-namespace GartaFen
+namespace SingleFeeder
 {
     /// <summary>
     /// Converts the open document and stores it in the database. Depending on the database

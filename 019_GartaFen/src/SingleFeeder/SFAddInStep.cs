@@ -23,6 +23,15 @@ namespace SingleFeeder
         FourthAddInStep,
         FifthWPFStep,
         FifthAddInStep,
-        Finished
+        Finished,
+        ActionBody,
+        ApplyingSymbols,
+        BeginSave,
+        DoAction,
+        ExportOriginalFilenames,
+        NoCurrentSentence,
+        NotAuthorized,
+        Start,
+        VariableInserted
     }
 }

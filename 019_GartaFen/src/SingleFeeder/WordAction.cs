@@ -17,6 +17,13 @@ namespace SingleFeeder
         InsertFileSystemImage,
         SaveCorrections,
         InsertVariable,
-        Settings
+        Settings,
+        ApplyCorrections,
+        Create,
+        CreateSaved,
+        InsertVariableFromDb,
+        InsertVariableToDb,
+        RunX,
+        Save
     }
 }

@@ -4,9 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
-using SharedFuntions;
 
-namespace GartaFen
+namespace SingleFeeder
 {
 	/// <summary>
 	/// This class could be considered as Metadata of the Spans in Word

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls.RichTextBoxUI.FloatingToolbar;
-using GartaFen;
+using SingleFeeder;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Controls;

@@ -11,7 +11,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 
-using sfEditor_.Properties;
 
 
 using System.Xml.XPath;
