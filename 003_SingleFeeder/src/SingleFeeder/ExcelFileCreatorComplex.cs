@@ -366,21 +366,21 @@ namespace SingleFeeder
             readOnlyRange = excelApp.get_Range((object)"A:XFD", System.Type.Missing);
             readOnlyRange.Locked = false;
             ExcelHelper.ReleaseComObject(readOnlyRange);
-            rangeTextHeader = ((_Worksheet)_Sheet).get_Range((object)"A1", (object)"A1");
+            rangeTextHeader = _Sheet.get_Range((object)"A1", (object)"A1");
             rangeTextHeader.Value2 = "IDs";
             // Headers are locked individually. Rows A to C and E to G are locked together after
             // the loop.
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = ((_Worksheet)_Sheet).get_Range((object)"B1", (object)"B1");
+            rangeTextHeader = _Sheet.get_Range((object)"B1", (object)"B1");
             rangeTextHeader.Value2 = isWordAddinMode ? CorrectionSourceHeader : sourceLang;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = ((_Worksheet)_Sheet).get_Range((object)"C1", (object)"C1");
+            rangeTextHeader = _Sheet.get_Range((object)"C1", (object)"C1");
             rangeTextHeader.Value2 = Resources.SharedTextResources.Status;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = ((_Worksheet)_Sheet).get_Range((object)"D1", (object)"D1");
+            rangeTextHeader = _Sheet.get_Range((object)"D1", (object)"D1");
             rangeTextHeader.Value2 = isWordAddinMode ? CorrectionTargetHeader : lang;
             rangeTextHeader.Locked = true;
             if (addFieldLength)
