@@ -141,7 +141,11 @@ namespace SingleFeeder
         Open = 1,
         Continue = 2,
         Close = 4,
-        WithTimestamp = 8
+        WithTimestamp = 8,
+        NEW_COMMAND = Open,
+        PREPARE = Continue,
+        COMMIT = Close,
+        TIMESTAMP = WithTimestamp
     }
 
     /// <summary>

@@ -7,6 +7,9 @@ namespace SingleFeeder
     {
         GeneralException,
         RowSizeTooLarge,
-        DuplicatePictureCRC
+        DuplicatePictureCRC,
+        DuplicateEntries,
+        MaxAllowedPacketExceeded,
+        MaxAllowedPacket = MaxAllowedPacketExceeded
     }
 }

@@ -1,0 +1,54 @@
+// Stands in for the missing DB model enums DatabaseItemType, EditorType, BookSaveState and
+// DatabaseConnectionParameter. BookSaveState is stored as int in tbl_document.save_state.
+namespace SingleFeeder
+{
+    public enum DatabaseItemType
+    {
+        Unknow,
+        Document,
+        Book = Document,
+        Category,
+        Image,
+        Picture = Image,
+        ImageForEditor,
+        Story,
+        MediaDatabase,
+        Project,
+        ProjectReview,
+        Textart
+    }
+
+    public enum EditorType
+    {
+        None,
+        unknown = None,
+        Text,
+        Document,
+        Word,
+        MIF,
+        frameMaker = MIF,
+        IDML,
+        SfMainApp
+    }
+
+    public enum BookSaveState
+    {
+        Saved = 0,
+        MODIFIED = 1,
+        Edited = MODIFIED,
+        ChangeInSpans = 2,
+        SegmentsSaved = 3,
+        DocumentGenerated = 4,
+        isInEditMode = 5,
+        isReadOnly = 6
+    }
+
+    public enum DatabaseConnectionParameter
+    {
+        Server,
+        Port,
+        User,
+        Password,
+        Name
+    }
+}
