@@ -17,7 +17,7 @@ namespace SingleFeeder
         }
 
         public string Name { get; private set; }
-        public bool IsSystemDatabase { get; private set; }
+        public bool IsSystemDatabase { get; set; }
         public bool IsSingleFeederDatabase { get; set; }
         public bool IsError { get; set; }
 

@@ -1,0 +1,47 @@
+// Stands in for the missing SharedExtensions: the extension methods that the code calls and that
+// nothing declares (here the members the database commands use).
+using System.Collections.Generic;
+
+namespace SingleFeeder
+{
+    public static class SharedExtensions
+    {
+        #region CommaSeperated
+
+        /// <summary>The items joined by commas, e.g. for an SQL IN (...) list.</summary>
+        public static string CommaSeperated<T>(this IEnumerable<T> items)
+        {
+            return string.Join(",", items);
+        }
+
+        #endregion
+
+        #region GetArray
+
+        public static T[] GetArray<T>(this T item)
+        {
+            return new T[] { item };
+        }
+
+        #endregion
+
+        #region GetList
+
+        public static List<T> GetList<T>(this T item)
+        {
+            return new List<T> { item };
+        }
+
+        #endregion
+
+        #region Quoted
+
+        /// <summary>The text as an SQL string literal in single quotes.</summary>
+        public static string Quoted(this string text)
+        {
+            return "'" + text.Replace("\\", "\\\\").Replace("'", "''") + "'";
+        }
+
+        #endregion
+    }
+}
