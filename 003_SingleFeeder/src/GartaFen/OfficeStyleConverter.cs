@@ -15,7 +15,6 @@ namespace GartaFen
   using Telerik.Windows.Documents.Model.Styles;
   using Telerik.Windows.Documents.UI.TextDecorations.DecorationProviders;
 
-  using PointFormatConverter = Telerik.Windows.Documents.UI.Converters.FormatConverters.PointFormatConverter;
 
   #endregion
 

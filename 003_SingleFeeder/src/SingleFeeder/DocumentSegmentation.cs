@@ -5,35 +5,15 @@ using System.Text;
 
 using System.Text.RegularExpressions;
 
-using Telerik.Windows.Documents.Extensibility;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Documents.Fixed.Model;
 using Telerik.Windows.Documents.Spreadsheet;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.Serialization;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.TextBased;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.Model;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.OpenXml.Xlsx.Export;
 
 
-using Telerik.Windows.Documents.Fixed.FormatProviders;
-using Telerik.Windows.Documents.Fixed;
-using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf;
-using Telerik.Windows.Documents.Fixed.FormatProviders.Pdf.Export;
-using Telerik.Windows.Documents.Fixed.Model.Editing;
-using Telerik.Windows.Documents.Fixed.Model.Editing.Flow;
-using Telerik.Windows.Documents.Fixed.Model.Editing.Tables;
-using Telerik.Windows.Documents.Fixed.Model.Localization;
 
 using Telerik.Windows.Documents.FormatProviders;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
-using Telerik.Windows.Documents.FormatProviders.Html;
-using Telerik.Windows.Documents.FormatProviders.Rtf;
 
 using HelperFunctions;
 using System.Text.RegularExpressions;
@@ -43,8 +23,6 @@ using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Selection;
 using System.Windows.Forms;
 using SharedFuntions;
-using Telerik.Windows.Documents.Media;
-using Telerik.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
 using FontStyle = System.Windows.FontStyle;
 using ListBox = System.Windows.Controls.ListBox;
@@ -52,7 +30,6 @@ using TextBox = System.Windows.Controls.TextBox;
 using CheckBox = System.Windows.Controls.CheckBox;
 using System.Drawing;
 using System.Diagnostics;
-using FixedDocument = Telerik.Windows.Documents.Fixed.Model.FixedDocument;
 
 using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;

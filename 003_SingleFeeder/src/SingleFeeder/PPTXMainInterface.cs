@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
 namespace SingleFeeder
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Documents.Model;
 
 

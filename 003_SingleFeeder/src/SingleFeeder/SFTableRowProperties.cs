@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Telerik.Windows.Documents.Model.Styles;
-using Telerik.Windows.Documents.Model.Revisions;
 
 namespace SingleFeeder
 {

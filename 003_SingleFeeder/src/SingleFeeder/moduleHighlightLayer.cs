@@ -5,7 +5,6 @@ using System.Windows.Shapes;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.UI;
-using Telerik.Windows.Documents.UI.Extensibility;
 using Telerik.Windows.Documents.UI.Layers;
 namespace SingleFeeder
 {

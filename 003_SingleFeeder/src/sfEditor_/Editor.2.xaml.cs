@@ -19,26 +19,17 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.RichTextBoxUI;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.Layout;
-using Telerik.Windows.Documents.Media;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.Model.Styles;
 using Telerik.Windows.Documents.RichTextBoxCommands;
 using Telerik.Windows.Documents.Selection;
-using Telerik.Windows.Documents.Spreadsheet.Expressions.Functions;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders.Html;
-using Telerik.Windows.Documents.Spreadsheet.Utilities;
 using Telerik.Windows.Documents.UI;
 using Paragraph = Telerik.Windows.Documents.Model.Paragraph;
 using Table = Telerik.Windows.Documents.Model.Table;
 using Border = Telerik.Windows.Documents.Model.Border;
 using System.Linq;
 using SingleFeeder;
-using Telerik.Windows.Controls.Primitives;
-using Telerik.Windows.Documents.Layout.Layouters;
-using Telerik.Windows.Controls.Docking;
 using XamlInterface;
-using Telerik.Windows.Documents.Layout.Layouters.Tables;
-using Telerik.Windows.Controls.RichTextBoxUI.Dialogs;
 
 namespace sfEditor_
 {

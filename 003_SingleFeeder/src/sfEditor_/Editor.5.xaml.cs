@@ -12,17 +12,11 @@ using SingleFeeder;
 using SingleFeeder.interface_database;
 using SingleFeeder.interface_templates;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
-using Telerik.Windows.Controls.RichTextBoxUI.ColorPickers;
-using Telerik.Windows.Data;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
-using Telerik.Windows.Documents.FormatProviders.TextProviders;
-using Telerik.Windows.Documents.Media;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.RichTextBoxCommands;
-using Telerik.Windows.Documents.TableOfContents;
 using Image = System.Windows.Controls.Image;
 
 namespace sfEditor_

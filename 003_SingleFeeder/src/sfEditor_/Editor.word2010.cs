@@ -8,9 +8,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.ComponentModel;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.RibbonView;
 using Telerik.Windows.Controls.GridView;
-using Telerik.Windows.Controls.Input;
 using System.IO;
 
 using TRADOS;
@@ -29,13 +27,9 @@ using sfEditor_.OfficeSpecific.Word;
 
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
-using Telerik.Windows.Documents.FormatProviders.Rtf;
-using Telerik.Windows.Documents.FormatProviders.Html;
 using Telerik.Windows.Documents.UI;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Telerik.Windows.Documents.Spreadsheet.FormatProviders;
 using Telerik.Windows.Documents.Proofing;
 using Telerik.Windows.Controls.RichTextBoxUI;
 using IDMLInterface;

@@ -20,19 +20,14 @@ using SingleFeeder.IDMLInterface.IDMLXmlElements;
 using SingleFeeder.WS;
 using SingleFeeder.XLIFFInterface;
 using Telerik.Windows.Documents.FormatProviders;
-using Telerik.Windows.Documents.FormatProviders.Html;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
-using Telerik.Windows.Documents.FormatProviders.Rtf;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Pptx;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Media.Imaging;
-using Telerik.Windows.Documents.FormatProviders.OpenXml;
 namespace sfEditor_
 {
     public partial class Editor : UserControl, IEditorImageClient

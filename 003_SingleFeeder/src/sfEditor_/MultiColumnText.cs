@@ -8,7 +8,6 @@ using Telerik.Windows.Documents.Spreadsheet.Model;
 using Telerik.Windows.Documents.Selection;
 using Telerik.Windows.Documents.Proofing;
 using Telerik.Windows.Controls.Spreadsheet;
-using Telerik.Windows.Controls.Spreadsheet.Undo;
 
 namespace sfEditor_
 {

@@ -4,13 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
-using Telerik.Windows.Controls.RibbonView;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
 
 
 using Telerik.Windows.Documents.FormatProviders.Xaml;
-using Telerik.Windows.Documents.Model.Styles.Shading;
 using Telerik.Windows.Documents.Model.Styles;
 using System.Windows.Input;
 using System.Xml.Xsl;
@@ -23,11 +19,9 @@ using sfEditor_.WFChildWindows;
 using System.Timers;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Data;
 using Telerik.Windows.Controls.Spreadsheet;
 using Telerik.Windows.Controls.Spreadsheet.Worksheets;
 using Telerik.Windows.Documents.Spreadsheet.Model;
-using Telerik.Windows.Documents.Spreadsheet.Formatting;
 
 namespace sfEditor_
 {

@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Media;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;
-using Telerik.Windows.Documents.Model.Fields;
 using Telerik.Windows.Documents.Model.Styles;
 
 namespace SingleFeeder

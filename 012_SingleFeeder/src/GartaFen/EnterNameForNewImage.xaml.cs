@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Text.RegularExpressions;
 using Telerik.Windows.Documents.FormatProviders.Xaml;
-using Telerik.Windows.Documents.FormatProviders.Txt;
 using System.IO;
 using Microsoft.Win32;
 using System.Threading;

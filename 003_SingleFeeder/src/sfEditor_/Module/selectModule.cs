@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using Telerik.Windows.Data;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.DocumentStructure;
 using Telerik.Windows.Documents.FormatProviders;
-using Telerik.Windows.Documents.FormatProviders.OpenXml.Docx;
-using Telerik.Windows.Documents.FormatProviders.Txt;
-using Telerik.Windows.Documents.FormatProviders.Html;
-using Telerik.Windows.Documents.FormatProviders.Rtf;
 using Telerik.Windows.Documents.Layout;
 using Telerik.Windows.Documents.Model;
 
