@@ -211,7 +211,14 @@ namespace Telerik.Windows.Controls.ColorEditor
     [Flags]
     public enum ActiveSectionTypes { None = 0, Palette = 1, HexInput = 2, ColorComponents = 4, ColorModeSelector = 8, ColorField = 16 }
 
-    public class ColorChangeEventArgs : EventArgs { }
+    public class ColorChangeEventArgs : EventArgs
+    {
+        public ColorChangeEventArgs(object source, Color? oldColor, Color newColor) { Source = source; OldColor = oldColor; NewColor = newColor; }
+
+        public object Source { get; }
+        public Color? OldColor { get; }
+        public Color NewColor { get; }
+    }
     public class ColorModeEventArgs : EventArgs { }
 }
 

@@ -21,7 +21,7 @@ namespace Telerik.Windows.Documents.Model
 
         public DocumentElement Parent { get; internal set; }
         public DocumentElementCollection Children { get; }
-        public object Tag { get; set; }
+        public string Tag { get; set; }
         public LayoutBox FirstLayoutBox => GetAssociatedLayoutBoxes().FirstOrDefault();
 
         public DocumentElement NextSibling
@@ -117,9 +117,6 @@ namespace Telerik.Windows.Documents.Model
         public T First => this.FirstOrDefault<T>();
         public T Last => this.LastOrDefault<T>();
         public void Add(T item) => owner.Children.Add(item);
-        public void AddAfter(T existing, T item) => owner.Children.AddAfter(existing, item);
-        public void AddBefore(T existing, T item) => owner.Children.AddBefore(existing, item);
-        public bool Remove(T item) => owner.Children.Remove(item);
         public bool Detach(T item) => owner.Children.Remove(item);
         public void Clear() { foreach (T item in this) owner.Children.Remove(item); }
 
@@ -156,7 +153,7 @@ namespace Telerik.Windows.Documents.Model
         public StyleCollection StyleRepository { get; } = new StyleCollection();
         public DocumentLayoutBox DocumentLayoutBox => null;
 
-        public IEnumerable<ImageInline> GetAllImages() => EnumerateChildrenOfType<ImageInline>();
+        public List<ImageInline> GetAllImages() => EnumerateChildrenOfType<ImageInline>().ToList();
         public void UpdateLayout() { }
         public LayoutBox GetLayoutBoxByPosition(PointF position) => null;
 
@@ -168,7 +165,7 @@ namespace Telerik.Windows.Documents.Model
 
         public void InsertFragment(DocumentFragment fragment) => new RadDocumentEditor(this).InsertFragment(fragment);
         public void DeleteRange(DocumentPosition start, DocumentPosition end) => new RadDocumentEditor(this).DeleteRange(start, end);
-        public void UpdateSelectedParagraphsStyle(Action<Paragraph> update) { foreach (Paragraph p in Selection.GetSelectedParagraphs()) update(p); }
+        public void UpdateSelectedParagraphsStyle(Func<Paragraph, Paragraph> update) { foreach (Paragraph p in Selection.GetSelectedParagraphs().ToList()) update(p); }
     }
 
     public class DocumentFragment
@@ -176,12 +173,13 @@ namespace Telerik.Windows.Documents.Model
         private readonly RadDocument document;
 
         public DocumentFragment(RadDocument document) { this.document = (RadDocument)document.CreateDeepCopy(); }
+        public DocumentFragment(DocumentSelection selection) { document = selection.CopySelectedDocumentElements(true).ToDocument(); }
 
         public RadDocument ToDocument() => (RadDocument)document.CreateDeepCopy();
         public IEnumerable<T> EnumerateChildrenOfType<T>() where T : DocumentElement => document.EnumerateChildrenOfType<T>();
     }
 
-    public class Section : DocumentElement
+    public class Section : Block
     {
         public Section() { Blocks = new BlockCollection(this); }
 
@@ -194,11 +192,19 @@ namespace Telerik.Windows.Documents.Model
     public abstract class HeadersFootersBase<T>
     {
         public T Default { get; set; }
+        public T First { get; set; }
+        public T Even { get; set; }
         public event EventHandler Changed;
     }
 
-    public class Header { public RadDocument Body { get; set; } }
-    public class Footer { public RadDocument Body { get; set; } }
+    public abstract class HeaderFooterBase
+    {
+        public RadDocument Body { get; set; }
+        public bool IsEmpty => Body == null || !Body.EnumerateChildrenOfType<Inline>().Any();
+    }
+
+    public class Header : HeaderFooterBase { }
+    public class Footer : HeaderFooterBase { }
     public class Headers : HeadersFootersBase<Header> { }
     public class Footers : HeadersFootersBase<Footer> { }
 
@@ -212,13 +218,22 @@ namespace Telerik.Windows.Documents.Model
     {
         public Paragraph() { Inlines = new InlineCollection(this); }
 
+        /// <summary>A paragraph with the other's properties and no inlines.</summary>
+        public Paragraph(Paragraph other) : this() { CopyPropertiesFromOverride(other); }
+
         public InlineCollection Inlines { get; }
         public StyleDefinition Style { get; set; }
         public string StyleName { get; set; }
         public Color Background { get; set; }
         public double SpacingBefore { get; set; }
-        public double SpacingAfter { get; set; }
         public bool IsEmpty => !Inlines.Any();
+
+        protected override void CopyPropertiesFromOverride(DocumentElement fromElement)
+        {
+            base.CopyPropertiesFromOverride(fromElement);
+            Paragraph p = (Paragraph)fromElement;
+            Style = p.Style; StyleName = p.StyleName; Background = p.Background; SpacingBefore = p.SpacingBefore;
+        }
     }
 
     public class Table : Block
@@ -263,8 +278,10 @@ namespace Telerik.Windows.Documents.Model
     public class Border
     {
         public Border(BorderStyle style) { Style = style; }
+        public Border(BorderStyle style, Color color) { Style = style; Color = color; }
 
         public BorderStyle Style { get; }
+        public Color Color { get; }
     }
 
     public class TableBorders
@@ -299,9 +316,13 @@ namespace Telerik.Windows.Documents.Model
         public Span() { }
         public Span(string text) { Text = text; }
 
+        /// <summary>A span with the other's properties and text.</summary>
+        public Span(Span other) { CopyPropertiesFromOverride(other); }
+
         public string Text { get; set; }
         public StyleDefinition Style { get; set; }
         public string StyleName { get; set; }
+        public Color ForeColor { get; set; }
 
         protected override void CopyPropertiesFromOverride(DocumentElement fromElement)
         {
@@ -310,19 +331,21 @@ namespace Telerik.Windows.Documents.Model
             Text = span.Text;
             Style = span.Style;
             StyleName = span.StyleName;
+            ForeColor = span.ForeColor;
         }
     }
 
     public class ImageInline : Inline
     {
         public ImageInline() { }
-        public ImageInline(Stream stream) { RawData = new BinaryReader(stream).ReadBytes((int)stream.Length); }
+        public ImageInline(Stream stream) { RawData = Convert.ToBase64String(new BinaryReader(stream).ReadBytes((int)stream.Length)); }
 
-        public byte[] RawData { get; set; }
+        /// <summary>The image's bytes, Base64.</summary>
+        public string RawData { get; set; }
         public string Extension { get; set; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public BitmapSource ImageSource { get; set; }
+        public BitmapImage ImageSource { get; set; }
         public Uri UriSource { get; set; }
 
         protected override void CopyPropertiesFromOverride(DocumentElement fromElement)
@@ -336,6 +359,7 @@ namespace Telerik.Windows.Documents.Model
 
     public abstract class AnnotationMarkerBase : Inline
     {
+        public int AnnotationID { get; set; }
         public virtual bool SkipPositionBefore => false;
         public virtual bool IsCopyable => false;
         public virtual AnnotationMarkerDeleteBehavior BackspaceBehavior => AnnotationMarkerDeleteBehavior.DeleteMarkerWithPlaceHolder;
@@ -369,7 +393,6 @@ namespace Telerik.Windows.Documents.Model
     public abstract class FieldRangeEndBase : AnnotationRangeEnd { }
 
     public class FieldRangeStart : FieldRangeStartBase { public Field Field { get; set; } }
-    public class FieldRangeEnd : FieldRangeEndBase { protected override AnnotationRangeStart CreateRangeStartInstance() => new FieldRangeStart(); }
 
     public abstract class Field { }
     public class HyperlinkField : Field { public string LocationInFile { get; set; } }
@@ -381,7 +404,6 @@ namespace Telerik.Windows.Documents.Model
     public class HyperlinkInfo
     {
         public string NavigateUri { get; set; }
-        public bool IsAnchor { get; set; }
     }
 
     public class HyperlinkRangeStart : AnnotationRangeStart { public HyperlinkInfo HyperlinkInfo { get; set; } }
@@ -438,6 +460,11 @@ namespace Telerik.Windows.Documents.Model
 
         public float X { get; set; }
         public float Y { get; set; }
+
+        public static bool operator ==(PointF a, PointF b) => a.X == b.X && a.Y == b.Y;
+        public static bool operator !=(PointF a, PointF b) => !(a == b);
+        public override bool Equals(object obj) => obj is PointF p && p == this;
+        public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode();
     }
 
     public struct SizeF

@@ -41,9 +41,9 @@ namespace Telerik.Windows.Documents.Model.Styles
 
     public class Stylesheet
     {
-        public List<StyleDefinition> Styles { get; } = new List<StyleDefinition>();
-        public List<ListStyle> ListStyles { get; } = new List<ListStyle>();
-        public List<ListSerializationData> Lists { get; } = new List<ListSerializationData>();
+        public List<StyleDefinition> Styles { get; set; } = new List<StyleDefinition>();
+        public List<ListStyle> ListStyles { get; set; } = new List<ListStyle>();
+        public List<ListSerializationData> Lists { get; set; } = new List<ListSerializationData>();
 
         public void ExtractStylesheetFromDocument(RadDocument document, bool onlyUsedStyles)
         {

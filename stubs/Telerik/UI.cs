@@ -74,8 +74,6 @@ namespace Telerik.Windows.Documents.UI.Layers
 
     public class UILayersBuilder
     {
-        public void BuildUILayers(IUILayerContainer uiLayerContainer) => BuildUILayersOverride(uiLayerContainer);
-
         protected virtual void BuildUILayersOverride(IUILayerContainer uiLayerContainer) { }
     }
 
