@@ -48,7 +48,7 @@ namespace SingleFeeder
 
         public bool SetAppSettingsMySqlBinDirectory(string mySqlBinDirectory)
         {
-            return Set(SharedAppSettingsSection.Options, SharedAppSettingsKey.MySqlBinDirectory, mySqlBinDirectory);
+            return Set(SharedAppSettingsSection.Options, SharedAppSettingsKey.MySQLBinDirectory, mySqlBinDirectory);
         }
 
         public bool SetAppSettingsCanUpdate(bool canUpdate)

@@ -9,7 +9,10 @@ namespace SingleFeeder
 
         GeneralSettings,
 
-        Redirect
+        Redirect,
+        AppSettings,
+        ConnectionString,
+        Options
     }
 
 
@@ -24,6 +27,7 @@ namespace SingleFeeder
         /// <summary>
         /// to sits under the general settings comment; it is the key for the Redirect section.
         /// </summary>
-        to
+        to,
+        InputDirectory
     }
 }

@@ -7,7 +7,10 @@ namespace SingleFeeder
     {
         Exact,
         And,
-        Or
+        Or,
+        ContainsAll,
+        ContainsAny,
+        Phrase
     }
 
     public enum SizeUnit

@@ -198,6 +198,10 @@ namespace SingleFeeder
         TableStyle,
         Type,
         UIPriority,
+        BasedOn,
+        LinkedStyle,
+        StyleId,
+        StyleType
 
     }
 

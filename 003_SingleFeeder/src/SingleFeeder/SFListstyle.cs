@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Telerik.Windows.Controls.Navigation;
 using Telerik.Windows.Documents.Model;
 
 
@@ -33,21 +32,21 @@ namespace SingleFeeder
 
                 if (!string.IsNullOrEmpty(this.ID_))
                 {
-                    SFStyle.Add(ListStyleAttribute.id, this.ID);
+                    SFStyle.Add(ListStyleAttribute.ID, this.ID);
                 }
                 if (!string.IsNullOrEmpty(this.IsDefault_))
                 {
-                    SFStyle.Add(ListStyleAttribute.isDefault, this.IsDefault);
+                    SFStyle.Add(ListStyleAttribute.IsDefault, this.IsDefault);
                 }
                 if (!string.IsNullOrEmpty(this.NumStyleLink_))
                 {
-                    SFStyle.Add(ListStyleAttribute.numStyleLink, this.NumStyleLink);
+                    SFStyle.Add(ListStyleAttribute.NumStyleLink, this.NumStyleLink);
                 }
                 // Checks the property while the lines above check the field; both read the same
                 // StyleLink_ value.
                 if (!string.IsNullOrEmpty(this.StyleLink))
                 {
-                    SFStyle.Add(ListStyleAttribute.styleLink, this.StyleLink);
+                    SFStyle.Add(ListStyleAttribute.StyleLink, this.StyleLink);
                 }
 
                return SFStyle;

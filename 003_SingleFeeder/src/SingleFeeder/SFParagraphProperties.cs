@@ -308,7 +308,7 @@ namespace SingleFeeder
                 if (!(string.IsNullOrEmpty(this.FlowDirection_)))
                     tempDict.Add(ParagraphStyleAttribute.FlowDirection, this.FlowDirection);
                 if (!(string.IsNullOrEmpty(this.HasRevision_)))
-                    tempDict.Add(ParagraphStyleAttribute.HasRevision, this.HasRevision);
+                    tempDict.Add(ParagraphStyleAttribute.HasRevisions, this.HasRevision);
                 if (!(string.IsNullOrEmpty(this.IsLineBreakingRuleEnabled_)))
                     tempDict.Add(ParagraphStyleAttribute.IsLineBreakingRuleEnabled, this.IsLineBreakingRuleEnabled);
                 if (!(string.IsNullOrEmpty(this.LeftIndent_)))

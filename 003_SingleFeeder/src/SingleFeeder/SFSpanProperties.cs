@@ -174,57 +174,57 @@ namespace SingleFeeder
         /// converted to the attribute's own type. HasRevisions and StyleName are stored but never
         /// put into this dictionary.
         /// </summary>
-        public Dictionary<Telerik.Windows.Documents.Model.SpanStyleAttribute, object> Style
+        public Dictionary<SpanStyleAttribute, object> Style
         {
             get
             {
-                Dictionary<Telerik.Windows.Documents.Model.SpanStyleAttribute, object> _style = new Dictionary<Telerik.Windows.Documents.Model.SpanStyleAttribute, object>();
+                Dictionary<SpanStyleAttribute, object> _style = new Dictionary<SpanStyleAttribute, object>();
                 if (!string.IsNullOrEmpty(BaselineAlignment_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.BaselineAlignment, BaselineAlignment);
+                    _style.Add(SpanStyleAttribute.BaselineAlignment, BaselineAlignment);
                 if (!string.IsNullOrEmpty(FlowDirection_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.FlowDirection, FlowDirection);
+                    _style.Add(SpanStyleAttribute.FlowDirection, FlowDirection);
                 if (!string.IsNullOrEmpty(FontFamily_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.FontFamily, FontFamily);
+                    _style.Add(SpanStyleAttribute.FontFamily, FontFamily);
                 if (!string.IsNullOrEmpty(FontSize_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.FontSize, FontSize);
+                    _style.Add(SpanStyleAttribute.FontSize, FontSize);
                 if (!string.IsNullOrEmpty(FontStyle_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.FontStyle, FontStyle);
+                    _style.Add(SpanStyleAttribute.FontStyle, FontStyle);
                 if (!string.IsNullOrEmpty(FontWeight_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.FontWeight, FontWeight);
+                    _style.Add(SpanStyleAttribute.FontWeight, FontWeight);
                 if (!string.IsNullOrEmpty(ForeColor_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ForeColor, ForeColor);
+                    _style.Add(SpanStyleAttribute.ForeColor, ForeColor);
                 if (!string.IsNullOrEmpty(HighlightColor_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.HighlightColor, HighlightColor);
+                    _style.Add(SpanStyleAttribute.HighlightColor, HighlightColor);
                 if (!string.IsNullOrEmpty(OriginalProperties_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.OriginalProperties, OriginalProperties);
+                    _style.Add(SpanStyleAttribute.OriginalProperties, OriginalProperties);
                 if (!string.IsNullOrEmpty(OriginalStyleName_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.OriginalStyleName, OriginalStyleName);
+                    _style.Add(SpanStyleAttribute.OriginalStyleName, OriginalStyleName);
                 if (!string.IsNullOrEmpty(ParagraphSymbolStyleName_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ParagraphSymbolStyleName, ParagraphSymbolStyleName);
+                    _style.Add(SpanStyleAttribute.ParagraphSymbolStyleName, ParagraphSymbolStyleName);
                 if (!string.IsNullOrEmpty(RevisionInfo_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.RevisionInfo, RevisionInfo);
+                    _style.Add(SpanStyleAttribute.RevisionInfo, RevisionInfo);
                 if (!string.IsNullOrEmpty(Strikethrough_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.Strikethrough, Strikethrough);
+                    _style.Add(SpanStyleAttribute.Strikethrough, Strikethrough);
                 if (!string.IsNullOrEmpty(Style_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.Style, StyleGet);
+                    _style.Add(SpanStyleAttribute.Style, StyleGet);
                 if (!string.IsNullOrEmpty(ThemeFontFamily_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeFontFamily, ThemeFontFamily);
+                    _style.Add(SpanStyleAttribute.ThemeFontFamily, ThemeFontFamily);
                 if (!string.IsNullOrEmpty(ThemeForeColor_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeForeColor, ThemeForeColor);
+                    _style.Add(SpanStyleAttribute.ThemeForeColor, ThemeForeColor);
                 if (!string.IsNullOrEmpty(ThemeForeColorShade_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeForeColorShade, ThemeForeColorShade);
+                    _style.Add(SpanStyleAttribute.ThemeForeColorShade, ThemeForeColorShade);
                 if (!string.IsNullOrEmpty(ThemeForeColorTint_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeForeColorTint, ThemeForeColorTint);
+                    _style.Add(SpanStyleAttribute.ThemeForeColorTint, ThemeForeColorTint);
                 if (!string.IsNullOrEmpty(ThemeUnderlineColor_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeUnderlineColor, ThemeUnderlineColor);
+                    _style.Add(SpanStyleAttribute.ThemeUnderlineColor, ThemeUnderlineColor);
                 if (!string.IsNullOrEmpty(ThemeUnderlineColorShade_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeUnderlineColorShade, ThemeUnderlineColorShade);
+                    _style.Add(SpanStyleAttribute.ThemeUnderlineColorShade, ThemeUnderlineColorShade);
                 if (!string.IsNullOrEmpty(ThemeUnderlineColorTint_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.ThemeUnderlineColorTint, ThemeUnderlineColorTint);
+                    _style.Add(SpanStyleAttribute.ThemeUnderlineColorTint, ThemeUnderlineColorTint);
                 if (!string.IsNullOrEmpty(UnderlineColor_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.UnderlineColor, UnderlineColor);
+                    _style.Add(SpanStyleAttribute.UnderlineColor, UnderlineColor);
                 if (!string.IsNullOrEmpty(UnderlineDecoration_))
-                    _style.Add(Telerik.Windows.Documents.Model.SpanStyleAttribute.UnderlineDecoration, UnderlineDecoration);
+                    _style.Add(SpanStyleAttribute.UnderlineDecoration, UnderlineDecoration);
                 return _style;
             }
         }

@@ -6,17 +6,11 @@ using System.Windows.Controls;
 using SharedControls;
 using SingleFeeder;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
-using Telerik.Windows.Controls.RichTextBoxUI.ColorPickers;
-using Telerik.Windows.Data;
 using Telerik.Windows.Documents;
 using Telerik.Windows.Documents.FormatProviders;
 using Telerik.Windows.Documents.FormatProviders.Pdf;
-using Telerik.Windows.Documents.FormatProviders.TextProviders;
-using Telerik.Windows.Documents.Media;
 using Telerik.Windows.Documents.Model;
 using Telerik.Windows.Documents.RichTextBoxCommands;
-using Telerik.Windows.Documents.TableOfContents;
 using Image = System.Windows.Controls.Image;
 
 namespace sfEditor_

@@ -229,7 +229,7 @@ namespace SingleFeeder {
         }
 
         private static List<int> GetStatusIdsTranslationInProgress( string languageShort ) {
-            List<int> statusIdsTranslationInProgress = DbManager.GetStatusIdsWithFlag( TblStatusFlag.TranslationInProgress, languageShort );
+            List<int> statusIdsTranslationInProgress = DbManager.GetStatusIdsWithFlag( TblStatusFlag.translationInProgress, languageShort );
             if( statusIdsTranslationInProgress.Count == 0 ) {
                 // A missing or duplicated status is only logged. The callers then skip the update
                 // or use the first match.

@@ -148,7 +148,7 @@ namespace SingleFeeder
                                 case StyleDefAttribute.SpanProperties:
                                     BuildStyleObject<SpanProperties, SpanStyleAttribute>((Dictionary<SpanStyleAttribute, object>)values[key], def.SpanProperties);
                                     break;
-                                case StyleDefAttribute.TableCelProperties:
+                                case StyleDefAttribute.TableCellProperties:
                                     BuildStyleObject<TableCellProperties, TableCellStyleAttribute>((Dictionary<TableCellStyleAttribute, object>)values[key], def.TableCellProperties);
                                     break;
                                 case StyleDefAttribute.TableProperties:
