@@ -6,6 +6,7 @@ using System.Text;
 using System.Web;
 using System.Xml;
 using System.Text.RegularExpressions;
+using FrameMakerFilter;
 
 namespace SingleFeeder
 {

@@ -41,7 +41,7 @@ namespace SingleFeeder
         private Dictionary<int, List<string>> uniquesAndInsetIds;
         private string sharedDocumentDirectory;
         private MIFVariableHelper mifVariableHelper;
-        private MainMIFInterface.ExportMode _modeExport;
+        private ExportMode _modeExport;
 
         /// <summary>
         /// The database commands are resolved once and then shared by every container, which is why
