@@ -252,7 +252,7 @@ namespace SingleFeeder
             Microsoft.Win32.RegistryKey software = (currentUser ? Microsoft.Win32.Registry.CurrentUser : Microsoft.Win32.Registry.LocalMachine).OpenSubKey(softwareKey, !readOnly);
             // Read-only mode only opens existing keys and never creates them, so a missing key is
             // reported and fails here.
-            if (readOnly && !software.GetSubKeyNames().Contains(singleFeederKey))
+            if (readOnly && !software.GetSubKeyNames().Contains(singleFeederKey, StringComparer.OrdinalIgnoreCase))
             {
                 System.Console.WriteLine("'{0}' not found under '{1}'", singleFeederKey, softwareKey);
                 return false;
@@ -289,7 +289,7 @@ namespace SingleFeeder
                 return true;
             // Every mode other than Main and FrameMaker uses the Word add-in key.
             string regKey = Mode == SingleFeederRegistryMode.FrameMaker ? frameMakerClientKey : wordAddInKey;
-            if (readOnly && !singleFeeder.GetSubKeyNames().Contains(regKey))
+            if (readOnly && !singleFeeder.GetSubKeyNames().Contains(regKey, StringComparer.OrdinalIgnoreCase))
             {
                 System.Console.WriteLine("'{0}' not found under '{1}'", regKey, singleFeederKey);
                 return false;
