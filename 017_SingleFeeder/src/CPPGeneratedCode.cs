@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using InterfaceLibrary.FrameMaker.IO.Commands.Request;
-using InterfaceLibrary.FrameMaker.IO.Commands.Response;
 using System.Xml.Serialization;
-using InterfaceLibrary.FrameMaker.IO.Commands;
 
 namespace SingleFeeder
 {

@@ -1,7 +1,4 @@
 using System.Xml.Serialization;
-using InterfaceLibrary;
-using InterfaceLibrary.FrameMaker.IO.Commands;
-using InterfaceLibrary.FrameMaker.IO.Commands.Request;
 
 namespace SingleFeeder
 {
