@@ -17,7 +17,10 @@ namespace SingleFeeder
     {
         #region Fields
 
-        private FrameMakerMainWindow mainWindow;
+        // the main window's calls: kept as delegates, so that no field names the window's (WPF)
+        // type and the worker also runs where WPF does not (Mono)
+        private Action<SingleFeederRequest, SingleFeederResponse> requestDialog;
+        private Func<bool?> showNumbersTri;
         private IDatabaseCommands dbCommands;
         private IConfigManager config;
         // set by the main window's DialogFinished, which RequestDialog raises before it returns
@@ -33,13 +36,19 @@ namespace SingleFeeder
 
         public FMClientGUIWorker(FrameMakerMainWindow mainWindow)
         {
-            this.mainWindow = mainWindow;
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
             if (mainWindow != null)
             {
-                mainWindow.DialogFinished += mainWindow_DialogFinished;
+                JoinWindow(mainWindow);
             }
+        }
+
+        private void JoinWindow(FrameMakerMainWindow mainWindow)
+        {
+            requestDialog = mainWindow.RequestDialog;
+            showNumbersTri = mainWindow.ShowNumbersTri;
+            mainWindow.DialogFinished += mainWindow_DialogFinished;
         }
 
         #region Database
@@ -92,7 +101,7 @@ namespace SingleFeeder
             }
             NumbersDocument numbers;
             var validator = new NumbersValidator(dbCommands.GetNumber, config.getDBServer, config.getDBName);
-            if (!validator.GetNumbers(out numbers) && mainWindow.ShowNumbersTri() != true)
+            if (!validator.GetNumbers(out numbers) && showNumbersTri() != true)
             {
                 response = new SingleFeederRejectedResponse(SingleFeederRejectedResponse.RejectionCause.LoginFailed);
                 return false;
@@ -217,7 +226,7 @@ namespace SingleFeeder
         private SingleFeederResponse RequestDialog(SingleFeederRequest request, SingleFeederResponse response)
         {
             dialogResponse = null;
-            mainWindow.RequestDialog(request, response);
+            requestDialog(request, response);
             return dialogResponse;
         }
 
