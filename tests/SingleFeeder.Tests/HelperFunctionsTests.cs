@@ -7,19 +7,10 @@ namespace SingleFeeder.Tests
 {
     /// <summary>
     /// The jobs of IHelperFunctions that run without WPF, in the module that SF_Resolver loads.
-    /// IHelperFunctions itself names WPF types, so under Mono they are reached through the
-    /// module's HelperFunctionsBase.
     /// </summary>
     public class HelperFunctionsTests
     {
-        private readonly dynamic helper = CreateHelper();
-
-        private static object CreateHelper()
-        {
-            SF_Resolver.ResolveAll<ISingleFeederRegistry>().ToList();
-            var module = AppDomain.CurrentDomain.GetAssemblies().Single(a => a.GetName().Name == "HelperFunctions");
-            return Activator.CreateInstance(module.GetType("SingleFeeder.HelperFunctionsBase"));
-        }
+        private readonly IHelperFunctions helper = SF_Resolver.Resolve<IHelperFunctions>();
 
         [Fact]
         public void CRC32OfStringGivesTheStandardChecksumInHex()
