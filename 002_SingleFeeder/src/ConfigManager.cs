@@ -160,8 +160,8 @@ namespace SingleFeeder
             {
                 // get redirect path:
                 var redirectPath =
-                    source.Configs[SharedAppSettingsSection.Singlefeeder.ToString()].GetString(
-                        SharedAppSettingsKey.RedirectTo.ToString());
+                    source.Configs[SharedAppSettingsSection.Redirect.ToString()].GetString(
+                        SharedAppSettingsKey.to.ToString());
 
                 Console.WriteLine("redirect to: '{0}'", redirectPath);
 
@@ -213,7 +213,7 @@ namespace SingleFeeder
         /// </summary>
         private IEnumerable<IniConfig> GetConfigsNamedRedirect()
         {
-            var redirect = SharedAppSettingsSection.Singlefeeder.ToString();
+            var redirect = SharedAppSettingsSection.Redirect.ToString();
 
             // The name is compared exactly as written, so the section is matched by its
             // case-sensitive name.
@@ -363,7 +363,7 @@ namespace SingleFeeder
                 {
                     source.Configs.Add(outputDirectiories);
                 }
-                var adminKey = SharedAppSettingsSection.Administration.ToString();
+                var adminKey = SharedAppSettingsSection.GeneralSettings.ToString();
                 if (!sections.Contains(adminKey))
                 {
                     source.Configs.Add(adminKey);
@@ -463,7 +463,7 @@ namespace SingleFeeder
         /// <returns>true iff redirect could be established</returns>
         public bool SetRedirectPath(string path)
         {
-            var redirect = SharedAppSettingsSection.Singlefeeder.ToString();
+            var redirect = SharedAppSettingsSection.Redirect.ToString();
 
             // make sure we have the local ini file source and not any other
             LoadLocalIniSource();
@@ -517,7 +517,7 @@ namespace SingleFeeder
                     source.Configs.Add(config = new IniConfig(redirect, source));
                 }
                 // set new path value
-                config.Set(SharedAppSettingsKey.RedirectTo.ToString(), path);
+                config.Set(SharedAppSettingsKey.to.ToString(), path);
                 // This saves right away and does not use the delayed Save().
                 // RedirectFileIfNecessary below reads the in-memory source, and the local file
                 // needs the new path before the source may be switched to the target.
@@ -555,13 +555,13 @@ namespace SingleFeeder
         public double getManagementWidth()
         {
             avoidPresetManagementWidth = false;
-            return (Convert.ToDouble(getConfigValue(SharedAppSettingsSection.Administration.ToString(), "ManagementWidth", "1.0")));
+            return (Convert.ToDouble(getConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), "ManagementWidth", "1.0")));
         }
 
         public void setManagementWidth(double width)
         {
             if (!avoidPresetManagementWidth)
-                setConfigValue(SharedAppSettingsSection.Administration.ToString(), "ManagementWidth", width.ToString());
+                setConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), "ManagementWidth", width.ToString());
         }
 
         #region database connection
@@ -780,11 +780,11 @@ namespace SingleFeeder
         #region Document
         public void setFormatierungssymbole(bool enabled)
         {
-            setConfigValue(SharedAppSettingsSection.Administration.ToString(), "editor_show_formatting", enabled.ToString());
+            setConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), "editor_show_formatting", enabled.ToString());
         }
         public bool getFormatierungssymbole()
         {
-            String retvalstr = getConfigValue(SharedAppSettingsSection.Administration.ToString(), "editor_show_formatting", "false");
+            String retvalstr = getConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), "editor_show_formatting", "false");
             // Convert.ToBoolean throws on any value other than true or false, ignoring case, such
             // as a hand-edited "yes".
             return Convert.ToBoolean(retvalstr);
@@ -1341,24 +1341,24 @@ namespace SingleFeeder
 
         public void SetMysqlBinDirectory(string pathname)
         {
-            setConfigValue(SharedAppSettingsSection.Administration.ToString(), SharedAppSettingsKey.MysqlBinDirectory.ToString(),
+            setConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), SharedAppSettingsKey.MySQLBinDirectory.ToString(),
                 pathname);
         }
 
         public string GetMySQLBinDirectory()
         {
             var confg =
-                GetConfigByName(SharedAppSettingsSection.Administration.ToString(), true);
+                GetConfigByName(SharedAppSettingsSection.GeneralSettings.ToString(), true);
 
             var path =
-                confg.GetString(SharedAppSettingsKey.MysqlBinDirectory.ToString(), String.Empty);
+                confg.GetString(SharedAppSettingsKey.MySQLBinDirectory.ToString(), String.Empty);
 
             if (!String.IsNullOrEmpty(path))
             {
                 return path;
             }
 
-            confg.Set(SharedAppSettingsKey.MysqlBinDirectory.ToString(), String.Empty);
+            confg.Set(SharedAppSettingsKey.MySQLBinDirectory.ToString(), String.Empty);
 
             Save();
 
@@ -1369,7 +1369,7 @@ namespace SingleFeeder
 
         public string GetHighlightSpanFormat()
         {
-            var confg = GetConfigByName(SharedAppSettingsSection.Administration.ToString(), true);
+            var confg = GetConfigByName(SharedAppSettingsSection.GeneralSettings.ToString(), true);
 
             var key = "HighlightSpanFormat";
 
@@ -1393,14 +1393,14 @@ namespace SingleFeeder
 
         public void SetUpdatePermission(Boolean value)
         {
-            setConfigValue(SharedAppSettingsSection.Administration.ToString(), SharedAppSettingsKey.UpdatePermission.ToString(), value.ToString());
+            setConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), SharedAppSettingsKey.CanUpdate.ToString(), value.ToString());
         }
 
         public Boolean GetUpdatePermission()
         {
-            var confg = GetConfigByName(SharedAppSettingsSection.Administration.ToString());
+            var confg = GetConfigByName(SharedAppSettingsSection.GeneralSettings.ToString());
 
-            var key = SharedAppSettingsKey.UpdatePermission.ToString();
+            var key = SharedAppSettingsKey.CanUpdate.ToString();
 
             Boolean val = false;
 

@@ -43,17 +43,17 @@ namespace SingleFeeder
 
         public bool SetAppSettingsRedirect(string redirectTo)
         {
-            return Set(SharedAppSettingsSection.AppSettings, SharedAppSettingsKey.InputDirectory, redirectTo);
+            return Set(SharedAppSettingsSection.Redirect, SharedAppSettingsKey.to, redirectTo);
         }
 
         public bool SetAppSettingsMySqlBinDirectory(string mySqlBinDirectory)
         {
-            return Set(SharedAppSettingsSection.Options, SharedAppSettingsKey.MySQLBinDirectory, mySqlBinDirectory);
+            return Set(SharedAppSettingsSection.GeneralSettings, SharedAppSettingsKey.MySQLBinDirectory, mySqlBinDirectory);
         }
 
         public bool SetAppSettingsCanUpdate(bool canUpdate)
         {
-            return Set(SharedAppSettingsSection.Options, SharedAppSettingsKey.CanUpdate, canUpdate);
+            return Set(SharedAppSettingsSection.GeneralSettings, SharedAppSettingsKey.CanUpdate, canUpdate);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace SingleFeeder
         {
             try
             {
-                var section    = source.GetConfig(SharedAppSettingsSection.ConnectionString);
+                var section    = source.GetConfig(SharedAppSettingsSection.Database);
                 foreach (var P in connectionParameters)
                 {
                     // The password value is never written to the console. Every other key and
@@ -141,10 +141,10 @@ namespace SingleFeeder
             {
                 // GetConfig adds the section if it is absent. The whole section is then removed,
                 // along with any other keys it holds.
-                var sharedSection = source.GetConfig(SharedAppSettingsSection.AppSettings);
+                var sharedSection = source.GetConfig(SharedAppSettingsSection.Redirect);
                 if (sharedSection != null)
                 {
-                    sharedSection.Remove(SharedAppSettingsKey.InputDirectory.ToString());
+                    sharedSection.Remove(SharedAppSettingsKey.to.ToString());
 
                     source.Configs.Remove(sharedSection);
                 }

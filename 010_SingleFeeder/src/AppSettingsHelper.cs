@@ -9,10 +9,7 @@ namespace SingleFeeder
 
         GeneralSettings,
 
-        Redirect,
-        AppSettings,
-        ConnectionString,
-        Options
+        Redirect
     }
 
 
@@ -27,7 +24,6 @@ namespace SingleFeeder
         /// <summary>
         /// to sits under the general settings comment; it is the key for the Redirect section.
         /// </summary>
-        to,
-        InputDirectory
+        to
     }
 }

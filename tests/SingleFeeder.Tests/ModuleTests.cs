@@ -27,6 +27,15 @@ namespace SingleFeeder.Tests
             /// (Mono reads MONO_REGISTRY_PATH when the registry is first used), the program's key
             /// of the user's registry (Mono keeps it under the home folder) removed first.
             /// </summary>
+            public string[] Connection(string[] save)
+            {
+                var config = SF_Resolver.Resolve<IConfigManager>();
+                if (save != null)
+                    config.SaveDatabaseConnection(save[0], save[1], save[2], save[3], save[4]);
+                config.GetDatabaseConnection(out string server, out string name, out string pass, out string port, out string user);
+                return new[] { server, name, pass, port, user };
+            }
+
             public string[] CheckRegistry(string folder)
             {
                 Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", folder);
@@ -64,6 +73,30 @@ namespace SingleFeeder.Tests
             Assert.Equal(registry, result[0]);
             Assert.Contains("SingleFeederRegistry", result);
             Assert.Contains("HelperFunctions", result);
+            Assert.Contains("ConfigManager", result);
+        }
+
+        [Fact]
+        public void ASavedDatabaseConnectionIsReadBackByANewConfigManagerFromAppSettingsIni()
+        {
+            string ini = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppSettings.ini");
+            string[] before = InNewDomain(probe => probe.Connection(null));
+            string[] saved = { "db.invalid", "sf_config_test", "secret", "3399", "tester" };
+            try
+            {
+                InNewDomain(probe => probe.Connection(saved));
+                // ConfigManager writes the file from a thread of its own, shortly after the last change.
+                for (int i = 0; i < 100 && !File.ReadAllText(ini).Contains("sf_config_test"); i++)
+                    System.Threading.Thread.Sleep(50);
+
+                Assert.Equal(saved, InNewDomain(probe => probe.Connection(null)));
+                Assert.Contains("[" + SharedAppSettingsSection.Database + "]", File.ReadAllText(ini));
+            }
+            finally
+            {
+                InNewDomain(probe => probe.Connection(before));
+                System.Threading.Thread.Sleep(500);
+            }
         }
 
         [Fact]
