@@ -33,7 +33,18 @@ namespace SingleFeeder
         StyleBoundsError,
         StyleSimplificationError,
 
-        UnknownError
+        UnknownError,
+        AlreadyTranslated,
+        Ambiguous,
+        AutoTranslated,
+        BadTextChange,
+        BoundsMismatch,
+        MissingStyles,
+        OriginalSpansChanged,
+        OriginalSpansNotFound,
+        StyleMismatch,
+        TagSimplification,
+        UnknownWarning
     }
 
     //reporting
@@ -76,6 +87,8 @@ namespace SingleFeeder
 
         UserComments = 2,
 
-        TextLengths = 4
+        TextLengths = 4,
+        MissingSource = 0x8,
+        WILL_BE_SAVED = 0x10
     }
 }

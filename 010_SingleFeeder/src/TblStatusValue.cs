@@ -10,6 +10,7 @@ namespace SingleFeeder
         /// These values equal isTerminology and showInSatellite in TblStatusFlag.
         /// </summary>
         Terminology = 2,
-        ShowInSatellite = 3
+        ShowInSatellite = 3,
+        Edited = 4
     }
 }

@@ -436,7 +436,7 @@ namespace SingleFeeder
 					grSpan.ShowInReport = true;
 					foreach (TranslationGroupEqBounds dGroup in groups)
 					{
-						dGroup.CauseOfReport |= ReportingIssuesCategory.TEXT_LENGTHS;
+						dGroup.CauseOfReport |= ReportingIssuesCategory.TextLengths;
 					}
 				}
 			}

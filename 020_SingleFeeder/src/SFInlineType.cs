@@ -11,6 +11,7 @@ namespace SingleFeeder
         Span,
         Image,
         ImageSpan,
-        FloatingImage
+        FloatingImage,
+        ImageHolder
     }
 }

@@ -409,7 +409,7 @@ namespace SingleFeeder
 
         public static string ListToString(this List<SFInline> inlines)
         {
-            return string.Concat(inlines.Select(inline => inline).ToArray());
+            return string.Concat(inlines.Select(inline => (object)inline).ToArray());
         }
 
         public static void OverrideStyleNames(this List<SFSpan> spans, Dictionary<string, string> styleNamesDictionary)

@@ -179,7 +179,7 @@ namespace SingleFeeder
             // source sentence passes null, so the simplifier treats it as untranslated input. The
             // missing-target-styles flag is written straight into the backing field by the out
             // argument, bypassing the property setter.
-            this.SentenceSimple = TranslationSimplifier.SimplifyStyle<SentenceWrapper>(this, exactFormatting, out complexSpansToBeReplaced, out _targetStylesMissing, out Dictionary<StyleAttribute, object> excludedStyleBegin, out Dictionary<StyleAttribute, object> excludedStyleEnd, out bool notNormalized, out bool spaceFormattingIgnored, out bool styleSimpflificationError, sourceWrapperForTarget, languageShort, isTargetOverride);
+            this.SentenceSimple = TranslationSimplifier.SimplifyStyle(this, exactFormatting, out complexSpansToBeReplaced, out _targetStylesMissing, out Dictionary<StyleAttribute, object> excludedStyleBegin, out Dictionary<StyleAttribute, object> excludedStyleEnd, out bool notNormalized, out bool spaceFormattingIgnored, out bool styleSimpflificationError, sourceWrapperForTarget, languageShort, isTargetOverride);
             // Missing target styles only matter when the source spans more than one style group;
             // with a single group the flag is cleared. This dereferences the source sentence, so a
             // null source with the flag set would throw.

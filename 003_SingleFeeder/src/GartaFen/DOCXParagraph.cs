@@ -417,7 +417,7 @@ namespace SingleFeeder
 
             // Index entries share the buffer with bookmarks, keyed by their entry ID, with the
             // entry text as the value.
-            foreach (var info in _contentAndFieldRuns.SelectMany(run => run.FieldInfo.Where(info => info.Code == DOCXFieldCodeNames.INDEX_ENTRY && info.HasIndexEntryId)).Distinct())
+            foreach (var info in _contentAndFieldRuns.SelectMany(run => run.FieldInfo.Where(info => info.Code == DOCXFieldCodeNames.INDEXENTRY && info.HasIndexEntryId)).Distinct())
             {
                 bookmarkBuffer.Add(new KeyValuePair<int, string>(info.IndexEntryId, info.Value));
             }

@@ -203,7 +203,7 @@ namespace SingleFeeder
         {
             get
             {
-                var fieldInfo = FieldInfo.FirstOrDefault(info => info.Code == DOCXFieldCodeNames.TOC || info.Code == DOCXFieldCodeNames.TOCx);
+                var fieldInfo = FieldInfo.FirstOrDefault(info => info.Code == DOCXFieldCodeNames.TOC || info.Code == DOCXFieldCodeNames.TOCEntry);
                 return fieldInfo != null;
             }
         }

@@ -23,6 +23,8 @@ namespace SingleFeeder
             TranslationSetsWithParagraphNumbers = (1 << 2) | TranslationSets,
 
             All = ModulesOnly | TranslationSetsWithParagraphNumbers,
+            RemoveOld = 1 << 3,
+            Write = 1 << 4
         }
 
         private readonly int bookId;

@@ -1007,11 +1007,11 @@ namespace SingleFeeder
                 {
                     case SpanSegmentation.QuotationMarkPos.StringStart:
                     case SpanSegmentation.QuotationMarkPos.WordStart:
-                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.OpeningPrimary] : quotationMarks[QuotationMarkType.OpeningSecondary];
+                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.PrimaryStart] : quotationMarks[QuotationMarkType.SecondaryStart];
                         break;
                     case SpanSegmentation.QuotationMarkPos.WordEnd:
                     case SpanSegmentation.QuotationMarkPos.StringEnd:
-                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.ClosingPrimary] : quotationMarks[QuotationMarkType.ClosingSecondary];
+                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.PrimaryEnd] : quotationMarks[QuotationMarkType.SecondaryEnd];
                         break;
                     default:
                         break;
