@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+namespace SingleFeeder.Tests
+{
+    /// <summary>
+    /// Waits (left out of the test build, see the project) until SFSpan compiles in the core:
+    /// it needs SFImageInline, SimpleImageHelper (CRC32) and SimpleHelper of the shared helpers.
+    /// </summary>
+    public class SpanTranslationTests
+    {
+        [Fact]
+        public void TextWithTagsBecomesSpansAndBack()
+        {
+            var spans = new List<SFSpan> { new SFSpan { Text = "Press " }, new SFSpan { Text = "Start", StyleName = "Bold" } };
+
+            string tagged = new FormatStringConverter(spans, spans, null, FormatStringConverter.EncodingOptions.HardSpaceLeaveAsIs).ToString();
+            var tags = new TagsContainer();
+            List<SFSpan> back = new FormatStringConverter(tagged, null).GetSpans(ref tags);
+
+            Assert.Equal("Press <style:Bold>Start</style>", tagged);
+            Assert.Equal(new[] { "Press ", "Start" }, back.Select(span => span.Text));
+            Assert.Equal("Bold", back[1].StyleName);
+        }
+
+        [Fact]
+        public void FragmentedTagIsJoinedIntoTheRunItStartsIn()
+        {
+            var runs = new[] { new SFSpan { Text = "Press <sty" }, new SFSpan { Text = "le:Bold>Start</style>" } };
+
+            var corrected = FormatStringConverter.CorrectFragmentedTags(runs, "Press <style:Bold>Start</style>");
+
+            Assert.Equal("Press <style:Bold>", corrected[0].CorrectedText);
+            Assert.Equal("Start</style>", corrected[1].CorrectedText);
+        }
+
+        [Fact]
+        public void SentenceTheMemoryHoldsIsTranslatedAndOneItLacksIsNot()
+        {
+            var source = new List<SFSpan> { new SFSpan { Text = "Press Start" } };
+            var translator = new AutoTranslator("en", "de",
+                new Dictionary<int, Dictionary<int, List<SFSpan>>> { { 10, new Dictionary<int, List<SFSpan>> { { 11, new List<SFSpan> { new SFSpan { Text = "Press Start" } } } } } },
+                new Dictionary<int, Dictionary<int, List<SFSpan>>> { { 10, new Dictionary<int, List<SFSpan>> { { 11, new List<SFSpan> { new SFSpan { Text = "Start drücken" } } } } } });
+
+            List<SFSpan> translated, missing;
+            bool modified;
+            Assert.True(translator.AutoTranslate(12, source, 10, out translated, out modified));
+            Assert.Equal("Start drücken", translated.GetText());
+            Assert.False(modified);
+            Assert.False(translator.AutoTranslate(13, source, 99, out missing, out modified));
+        }
+    }
+}
