@@ -102,5 +102,16 @@ namespace SingleFeeder
         }
 
         #endregion
+
+        #region IsMatch
+
+        /// <summary>The regex matches the input and its group named after the enum member took part.</summary>
+        public static bool IsMatch(this System.Text.RegularExpressions.Regex regex, string input, System.Enum groupName)
+        {
+            System.Text.RegularExpressions.Match match = regex.Match(input);
+            return match.Success && match.Groups[groupName.ToString()].Success;
+        }
+
+        #endregion
     }
 }
