@@ -89,6 +89,7 @@ namespace SingleFeeder
 
         TextLengths = 4,
         MissingSource = 0x8,
-        WILL_BE_SAVED = 0x10
+        WILL_BE_SAVED = 0x10,
+        EmptyText = 0x20
     }
 }

@@ -170,6 +170,7 @@ namespace SingleFeeder
                     target.StyleSetId = styleSetId;
             }
             target.IsUserTranslated = true;
+            target.AssignToParent(this, false);
             target.NotifyBypassSpanStylesToGroup(mode.HasFlag(AddingMode.LookForLeftRemains));
             Parent.AddCachedTargetSentence(source.TranslationId, target);
             return target;

@@ -587,7 +587,7 @@ namespace SingleFeeder
 					catch (Exception e)
 					{
 						Console.WriteLine("Error in CreatExcelFileWithInterop: Translation Id: {0}\r\n\r\n{1}", translationIdsToShow.ElementAt(i), e);
-						BookTranslation.TranslationDataErrors.Add(new TranslationDataError { TranslationSetId = translationIdsToShow.ElementAt(i), Type = TranslationDataErrorType.AnyException });
+						BookTranslation.TranslationDataErrors.Add(new TranslationDataError { TranslationSetId = translationIdsToShow.ElementAt(i), Type = TranslationDataErrorType.Exception });
 					}
 				}
 				// Passing null flushes the variables of the final span group.
@@ -897,14 +897,14 @@ namespace SingleFeeder
 			}
 			else if (reportingOnly && spanGroup.ShowInReport)
 			{
-				if (boundsGroup.CauseOfReport.HasFlag(ReportingIssuesCategory.TargetLength))
+				if (boundsGroup.CauseOfReport.HasFlag(ReportingIssuesCategory.TextLengths))
 				{
 					line.ReportEntry = textLengthVariancesChecker.GetReportEntry();
 					// Categories are collected across all lines and files, so every file entry of
 					// a report gets the combined categories.
 					reportingIssuesCategories |= boundsGroup.CauseOfReport;
 				}
-				if (boundsGroup.CauseOfReport.HasFlag(ReportingIssuesCategory.UserComment))
+				if (boundsGroup.CauseOfReport.HasFlag(ReportingIssuesCategory.UserComments))
 				{
 					// The first cause found sets the entry text; later causes keep it and only add
 					// their data.
@@ -912,7 +912,7 @@ namespace SingleFeeder
 					reportingIssuesCategories |= boundsGroup.CauseOfReport;
 					line.UserComment = boundsGroup.UserComment;
 				}
-				if (this.reportTextChanges && boundsGroup.CauseOfReport.HasFlag(ReportingIssuesCategory.TextChange))
+				if (this.reportTextChanges && boundsGroup.CauseOfReport.HasFlag(ReportingIssuesCategory.TextChanges))
 				{
 					line.OldTargetSpans = boundsGroup.BufferedTargetSimpleSpans;
 					if (line.ReportEntry == null) line.ReportEntry = SharedTextResources.TranslationReadInReport_TextChanged;
@@ -958,7 +958,7 @@ namespace SingleFeeder
 				case TranslationReadInStatus.SpanChangeStarted:
 					return SharedTextResources.TranslationReadInError_SpanChangeNotAllowed;
 
-				case TranslationReadInStatus.TranslationUnitLocked:
+				case TranslationReadInStatus.TranslationUnitBlocked:
 					return SharedTextResources.TranslationReadInError_TranslationUnitBlocked;
 
 				case TranslationReadInStatus.ImageLoss:
@@ -1571,7 +1571,7 @@ namespace SingleFeeder
 				{
 					foreach (BookTranslationWrapper book in allBookTranslations)
 					{
-						if (book.TranslationDataErrors.Exists(error => error.Type == TranslationDataErrorType.DependentSetInAnotherBook || error.Type == TranslationDataErrorType.NoDependentSetInBook || error.Type == TranslationDataErrorType.AnyException))
+						if (book.TranslationDataErrors.Exists(error => error.Type == TranslationDataErrorType.DependentSetInAnotherBook || error.Type == TranslationDataErrorType.NoDependentSetInBook || error.Type == TranslationDataErrorType.Exception))
 						{
 							filesOfCategory.Add(new TranslationReportFileEntry(addTo) { ReportFileName = book.ReportPath, OriginalFileName = book.OriginalPath, SourceLanguage = book.SourceLanguageShort, TargetLanguage = book.TargetLanguageShort });
 						}

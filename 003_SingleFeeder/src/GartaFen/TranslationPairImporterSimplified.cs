@@ -733,7 +733,7 @@ namespace SingleFeeder
                     return reportEntry;
                 }
             }
-            else if (category == TranslationImportReportCategory.ImportFilesNotMoved)
+            else if (category == TranslationImportReportCategory.NotMovedToFinishedFolder)
             {
                 if (messagesFilesNotMoved.Count > 0)
                 {
@@ -742,7 +742,7 @@ namespace SingleFeeder
                     return reportEntry;
                 }
             }
-            else if (category == TranslationImportReportCategory.SegmentationError)
+            else if (category == TranslationImportReportCategory.SentenceSegmentationErrors)
             {
                 if (translationPairsToReport.Count > 0)
                 {

@@ -598,10 +598,10 @@ namespace SingleFeeder
                     // raw status value.
                     switch( readInError.Value)
                     {
-                        case TranslationReadInStatus.ERROR_SPAN_COUNT_CHANGED:
+                        case TranslationReadInStatus.SpanChangeNotAllowed:
                             rangeError.Value2 = TranslationImportInfo.MsgSpanChangeNotAllowedAddIn;
                             break;
-                        case TranslationReadInStatus.ERROR_LOCKED:
+                        case TranslationReadInStatus.TranslationUnitBlocked:
                             rangeError.Value2 = TranslationImportInfo.MsgTranslationUnitBlockedAddIn;
                             break;
                         default:

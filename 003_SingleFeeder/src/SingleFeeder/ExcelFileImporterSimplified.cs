@@ -698,7 +698,7 @@ namespace SingleFeeder
                 // line read from that row.
                 if (userComments.ContainsKey(line.ExcelRow))
                 {
-                    line.Group.CauseOfReport |= ReportingIssuesCategory.UserComment;
+                    line.Group.CauseOfReport |= ReportingIssuesCategory.UserComments;
                     line.Group.UserComment = userComments[line.ExcelRow];
                     line.Group.Parent.ShowInReport = true;
                 }

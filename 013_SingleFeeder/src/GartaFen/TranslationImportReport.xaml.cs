@@ -41,16 +41,16 @@ namespace SingleFeeder
             {
                 TranslationImportReportCategory.UnknownError,
 
-                TranslationImportReportCategory.UnknownRowsError,
+                TranslationImportReportCategory.UnknownRowErrors,
 
-                TranslationImportReportCategory.FileFormat,
-                TranslationImportReportCategory.Fundamental,
-                TranslationImportReportCategory.SentenceSegmentation,
+                TranslationImportReportCategory.FileFormatErrors,
+                TranslationImportReportCategory.FundamentalErrorsInData,
+                TranslationImportReportCategory.SentenceSegmentationErrors,
 
                 TranslationImportReportCategory.ErrorsAndWarnings,
 
                 TranslationImportReportCategory.ReportingIssues,
-                TranslationImportReportCategory.DifferentFileCopied,
+                TranslationImportReportCategory.NotMovedToFinishedFolder,
             };
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace SingleFeeder
 
         private bool DisplayFileFormatErrors(List<TranslationReportFileEntry> fileEntries)
         {
-            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.FileFormat);
+            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.FileFormatErrors);
             if (filter.Count > 0)
             {
                 var reportFileEntry = filter.First();
@@ -208,7 +208,7 @@ namespace SingleFeeder
         }
         private bool DisplayFundamentalErrors(List<TranslationReportFileEntry> fileEntries)
         {
-            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.Fundamental);
+            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.FundamentalErrorsInData);
             if (filter.Count > 0)
             {
                 var reportFileEntry = filter.First();
@@ -223,7 +223,7 @@ namespace SingleFeeder
 
         private void DisplaySentenceSegmentationErrors(List<TranslationReportFileEntry> fileEntries)
         {
-            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.SentenceSegmentation);
+            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.SentenceSegmentationErrors);
             if (filter.Count > 0)
             {
                 ReadInMaybeIncomplete();
@@ -253,7 +253,7 @@ namespace SingleFeeder
 
         private void DisplayUnknownRowErrors(List<TranslationReportFileEntry> fileEntries)
         {
-            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.UnknownRowsError);
+            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.UnknownRowErrors);
             if (filter.Count > 0)
             {
                 ReadInIncomplete();
@@ -292,7 +292,7 @@ namespace SingleFeeder
 
         private void DisplayIfFileNotMoved(List<TranslationReportFileEntry> fileEntries)
         {
-            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.DifferentFileCopied);
+            var filter = FilterByCategory(fileEntries, TranslationImportReportCategory.NotMovedToFinishedFolder);
             if (filter.Count > 0)
             {
                 AddRun(filter.First().Message, "ReportBoldRun");
@@ -306,7 +306,7 @@ namespace SingleFeeder
             // else-if chain: exactly one bullet is written even when several flags are set, with
             // priority TextChanged, then EmptyText, then UserComment. A value with none of these
             // flags writes nothing.
-            if (reportingIssuesCategory.HasFlag(ReportingIssuesCategory.TextChanged))
+            if (reportingIssuesCategory.HasFlag(ReportingIssuesCategory.TextChanges))
             {
                 AddRun(string.Format(bulletFormat, SharedTextResources.TranslationReadInReport_TextChanged));
             }
@@ -316,7 +316,7 @@ namespace SingleFeeder
                 // dictionaries, once, on first use.
                 AddRun(string.Format(bulletFormat, DummyCheckTextLengthVariances.GetReportEntry()));
             }
-            else if (reportingIssuesCategory.HasFlag(ReportingIssuesCategory.UserComment))
+            else if (reportingIssuesCategory.HasFlag(ReportingIssuesCategory.UserComments))
             {
                 AddRun(string.Format(bulletFormat, SharedTextResources.TranslationReadInReport_UserCommentFound));
             }
