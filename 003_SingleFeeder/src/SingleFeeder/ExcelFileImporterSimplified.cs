@@ -131,7 +131,7 @@ namespace SingleFeeder
 
             if (!OpenImportFile() || !DetectHeaderColumns())
             {
-                AddCriticalErrorToReport(TranslationImportReportCategory.cat4_InvalidImportFile);
+                AddCriticalErrorToReport(TranslationImportReportCategory.FileFormatErrors);
                 return false;
             }
 
@@ -532,7 +532,7 @@ namespace SingleFeeder
 
                 string reportFileName = GetConflictOrFinalReportFilename(true, false);
 
-                TranslationReportEntry errorEntry = GetReportEntryPrivate(TranslationImportReportCategory.cat5_FundamentalErrors);
+                TranslationReportEntry errorEntry = GetReportEntryPrivate(TranslationImportReportCategory.FundamentalErrorsInData);
                 errorEntry.Files.Add(new TranslationReportFileEntry(errorEntry)
                 {
                     ReportFileName = reportFileName,
@@ -593,7 +593,7 @@ namespace SingleFeeder
                 // this file.
                 if ((warning = ExcelHelper.MoveFileToFinishedFolderReturnMessage(CurrentImportFileName)) != null)
                 {
-                    TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.cat9_FileMoveWarning);
+                    TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.NotMovedToFinishedFolder);
                     reportEntry.Files.Add(new TranslationReportFileEntry(reportEntry) { Message = warning, OriginalFileName = CurrentImportFileName });
                 }
             }
@@ -949,19 +949,19 @@ namespace SingleFeeder
 
         public void MarkUnknownError()
         {
-            TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.cat1_UnkownErrorWhileImport);
+            TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.UnknownError);
             AddFileNameOnce(reportEntry);
         }
 
         public void MarkUnknownErrorContinue()
         {
-            TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.cat2_UnknownErrorImportContinued);
+            TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.UnknownErrorContinue);
             AddFileNameOnce(reportEntry);
         }
 
         private void MarkUnknownRowError()
         {
-            TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.cat3_UnknownErrorBookTransalationData);
+            TranslationReportEntry reportEntry = GetReportEntryPrivate(TranslationImportReportCategory.UnknownRowErrors);
             AddFileNameOnce(reportEntry);
         }
 
