@@ -38,13 +38,9 @@ namespace SingleFeeder
         Ambiguous,
         AutoTranslated,
         BadTextChange,
-        BoundsMismatch,
-        MissingStyles,
         OriginalSpansChanged,
         OriginalSpansNotFound,
-        StyleMismatch,
-        TagSimplification,
-        UnknownWarning
+        StyleMismatch
     }
 
     //reporting

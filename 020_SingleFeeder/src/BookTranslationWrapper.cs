@@ -338,22 +338,22 @@ namespace SingleFeeder
 						else if (elementBoundsError)
 						{
 							group.Warning = true;
-							group.Status = TranslationReadInStatus.BoundsMismatch;
+							group.Status = TranslationReadInStatus.StyleBoundsError;
 						}
 						else if (tagSimplification)
 						{
 							group.Warning = true;
-							group.Status = TranslationReadInStatus.TagSimplification;
+							group.Status = TranslationReadInStatus.StyleSimplificationError;
 						}
 						else if (unknownFallback)
 						{
 							group.Warning = true;
-							group.Status = TranslationReadInStatus.UnknownWarning;
+							group.Status = TranslationReadInStatus.UnknownError;
 						}
 						else if (missingStylesGroup)
 						{
 							group.Warning = true;
-							group.Status = TranslationReadInStatus.MissingStyles;
+							group.Status = TranslationReadInStatus.FormatsMissing;
 						}
 						else if (autoTranslated)
 						{

@@ -961,7 +961,7 @@ namespace SingleFeeder
 				case TranslationReadInStatus.TranslationUnitBlocked:
 					return SharedTextResources.TranslationReadInError_TranslationUnitBlocked;
 
-				case TranslationReadInStatus.ImageLoss:
+				case TranslationReadInStatus.BadImageTranslation:
 					if (boundsGroup.HasBadImageTranslation)
 					{
 						return GetBadTagErrorDescription(spanGroup.Status);
@@ -972,7 +972,7 @@ namespace SingleFeeder
 					}
 					break;
 
-				case TranslationReadInStatus.FieldLoss:
+				case TranslationReadInStatus.BadFieldTranslation:
 					if (boundsGroup.HasBadFieldTranslation)
 					{
 						return GetBadTagErrorDescription(spanGroup.Status);
@@ -983,7 +983,7 @@ namespace SingleFeeder
 					}
 					break;
 
-				case TranslationReadInStatus.XRefLoss:
+				case TranslationReadInStatus.BadXRefTranslation:
 					if (boundsGroup.HasBadXRefTranslation)
 					{
 						return GetBadTagErrorDescription(spanGroup.Status);
@@ -994,7 +994,7 @@ namespace SingleFeeder
 					}
 					break;
 
-				case TranslationReadInStatus.VariableLoss:
+				case TranslationReadInStatus.BadVariableTranslation:
 					if (boundsGroup.HasBadVariableTranslation)
 					{
 						return GetBadTagErrorDescription(spanGroup.Status);
@@ -1010,13 +1010,13 @@ namespace SingleFeeder
 						return string.Format(SharedTextResources.TranslationReadInError_FormatsMissing_Format, SharedTextResources.UCTranslationReadIn_cbFullImport);
 					break;
 
-				case TranslationReadInStatus.BoundingError:
+				case TranslationReadInStatus.StyleBoundsError:
 					return string.Join("\r\n", SharedTextResources.TranslationReadInError_StyleBoundsError, SharedTextResources.TranslationReadInError_CheckOutputFormat);
 
-				case TranslationReadInStatus.SpanRecombineError:
+				case TranslationReadInStatus.StyleSimplificationError:
 					return string.Join("\r\n", SharedTextResources.TranslationReadInError_StyleSimplificationError, SharedTextResources.TranslationReadInError_CheckOutputFormat);
 
-				case TranslationReadInStatus.UnknownReportError:
+				case TranslationReadInStatus.UnknownError:
 					{
 						return string.Join("\r\n",
 							SharedTextResources.TranslationReadInError_UnknownErrorFallback, SharedTextResources.TranslationReadInError_CheckOutputFormat);
@@ -1032,22 +1032,22 @@ namespace SingleFeeder
 			string problematicTag = null;
 			switch (status)
 			{
-				case TranslationReadInStatus.ImageLoss:
+				case TranslationReadInStatus.BadImageTranslation:
 					description.Append(SharedTextResources.TranslationReadInError_BadImageTranslation);
 					problematicTag = "###img###";
 					break;
 
-				case TranslationReadInStatus.FieldLoss:
+				case TranslationReadInStatus.BadFieldTranslation:
 					description.Append(SharedTextResources.TranslationReadInError_BadFieldTranslation);
 					problematicTag = "###field###";
 					break;
 
-				case TranslationReadInStatus.XRefLoss:
+				case TranslationReadInStatus.BadXRefTranslation:
 					description.Append(SharedTextResources.TranslationReadInError_BadXRefTranslation);
 					problematicTag = SFSpan.DummyXRefText;
 					break;
 
-				case TranslationReadInStatus.VariableLoss:
+				case TranslationReadInStatus.BadVariableTranslation:
 					description.Append(SharedTextResources.TranslationReadInError_BadVariableTranslation);
 					problematicTag = "###var###";
 					break;
