@@ -37,7 +37,11 @@ namespace SingleFeeder
         IDMLCharacterIndexes,
         XLIFFFileId,
         XLIFFUnitId,
-        XLIFFTextId
+        XLIFFTextId,
+        FileId,
+        GlossaryName,
+        TocEntryId,
+        XrefType
     }
 
     

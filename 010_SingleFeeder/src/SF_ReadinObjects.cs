@@ -33,7 +33,16 @@ namespace SingleFeeder
         StyleBoundsError,
         StyleSimplificationError,
 
-        UnknownError
+        UnknownError,
+        AlreadyTranslated,
+        Ambiguous,
+        AutoTranslated,
+        BadTextChange,
+        OriginalSpansChanged,
+        OriginalSpansNotFound,
+        StyleMismatch,
+        OriginalSpansNotFoundTranslationIsFieldCode,
+        OriginalSpansNotFoundTranslationLinkedElsewhere
     }
 
     //reporting
@@ -60,7 +69,9 @@ namespace SingleFeeder
 
         ReportingIssues,
 
-        NotMovedToFinishedFolder
+        NotMovedToFinishedFolder,
+        Errors = 10,
+        Warnings = 11
 
     }
 
@@ -76,6 +87,9 @@ namespace SingleFeeder
 
         UserComments = 2,
 
-        TextLengths = 4
+        TextLengths = 4,
+        MissingSource = 0x8,
+        WILL_BE_SAVED = 0x10,
+        EmptyText = 0x20
     }
 }

@@ -15,6 +15,12 @@ namespace SingleFeeder
         forDocuments = 101,
         forTranslations = 102,
         blocked = 103,
-        translationInProgress = 104
+        translationInProgress = 104,
+        Final = 105,
+        Frozen = 106,
+        Skip = 107,
+        closed = 108,
+        isAREDBinUSE = 109,
+        isTranslatedInXAMLeditor = 110
     }
 }

@@ -40,7 +40,8 @@ namespace SingleFeeder
             DataWidth,
             DataHeight,
             CommentIds,
-            NumberInDocument
+            NumberInDocument,
+            NumberInDocumentStr
         }
         /// <summary>
         /// These attributes are written only when true, as "Floating:True", and take no value group

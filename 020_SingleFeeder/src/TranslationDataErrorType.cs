@@ -8,6 +8,9 @@ namespace SingleFeeder
         StyleBounds,
         Simplification,
         UnknownErrorFallback,
-        AutoTranslation
+        AutoTranslation,
+        Exception,
+        RowError,
+        Unknown
     }
 }

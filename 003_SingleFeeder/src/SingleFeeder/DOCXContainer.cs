@@ -595,7 +595,7 @@ namespace SingleFeeder
         //For document export mode only, indicates that export started
         bool isExport = false;
 
-        DOCXContainer() : base(OfficeDocumentType.Word)
+        DOCXContainer() : base(OfficeDocumentType.DOCX)
         {
             DocumentLoading += new EventHandler(OfficeContainer_DocumentLoading);
             IgnoreBookmarkIds = new List<string>();

@@ -174,7 +174,7 @@ namespace SingleFeeder
             // chosen by the container type, not by T.
             if (typeof(T) == typeof(WordprocessingDocument) || typeof(T) == typeof(PresentationDocument))
             {
-                OfficeDocument = (type == OfficeDocumentType.Word) ?
+                OfficeDocument = (type == OfficeDocumentType.DOCX) ?
                     (OpenXmlPackage)WordprocessingDocument.Open(newStream, true) :
                     (OpenXmlPackage)PresentationDocument.Open(newStream, true);
                 // The stream is assigned after the package has been opened, so an open that fails
@@ -258,9 +258,9 @@ namespace SingleFeeder
             // one is known. This method may be called from a background worker.
             Dispatcher dispatcher = (bgwWrapper.ParentDispatcher != null) ? bgwWrapper.ParentDispatcher : Dispatcher.CurrentDispatcher;
             dispatcher.Invoke(DispatcherPriority.Normal, new Action(() => {
-                save = helper.SafeSaveFileDialog(String.Empty, (type == OfficeDocumentType.Word)
+                save = helper.SafeSaveFileDialog(String.Empty, (type == OfficeDocumentType.DOCX)
                                                     ? SharedTextResources.docxFilter : SharedTextResources.pptxFilter, false,
-                                                (type == OfficeDocumentType.Word)
+                                                (type == OfficeDocumentType.DOCX)
                                                     ? config.GetDOCXLastExportPath() : config.GetPPTXLastExportPath());
                 save.OverwritePrompt = true;
                 save.FileName = filename;
@@ -277,7 +277,7 @@ namespace SingleFeeder
                 // be locked and false is returned.
                 if (helper.IsFileLocked(new FileInfo(ExportFilePath)))
                 {
-                    FGMessageBox.Show(String.Format(SharedTextResources.Message_WriteProtected_Format, save.FileName, (type == OfficeDocumentType.Word) ? "Word" : "PowerPoint"), SharedTextResources.Message_WriteProtected_Header,
+                    FGMessageBox.Show(String.Format(SharedTextResources.Message_WriteProtected_Format, save.FileName, (type == OfficeDocumentType.DOCX) ? "Word" : "PowerPoint"), SharedTextResources.Message_WriteProtected_Header,
                         MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.OK);
                     return false;
                 }

@@ -44,7 +44,7 @@ namespace SingleFeeder
         private DocumentFormat.OpenXml.Drawing.ColorMap colorMap;
         private DocumentFormat.OpenXml.Drawing.ColorScheme colorScheme;
 
-        public PPTXContainer(string filePath) : base(OfficeDocumentType.Presentation)
+        public PPTXContainer(string filePath) : base(OfficeDocumentType.PPTX)
         {
             IsImporting = true;
             xamlBuilder = new StringBuilder();
@@ -68,7 +68,7 @@ namespace SingleFeeder
             IsImporting = false;
         }
 
-        public PPTXContainer(int pptxDocumentId) : base (OfficeDocumentType.Presentation)
+        public PPTXContainer(int pptxDocumentId) : base (OfficeDocumentType.PPTX)
         {
             PPTXDocumentId = pptxDocumentId;
 

@@ -547,7 +547,7 @@ namespace sfEditor_
                     {
                         aht(this, new OfficeExportFinishedEventArgs
                         {
-                            DocumentType = OfficeDocumentType.Word,
+                            DocumentType = OfficeDocumentType.DOCX,
                             FilePath = filePath,
                             DocumentName = docxMainInterface.DocxContainer.ExportDocumentName,
                             HasInternalFileLinks = docxMainInterface.ImageMarker && !docxMainInterface.DocxContainer.EmbedImages

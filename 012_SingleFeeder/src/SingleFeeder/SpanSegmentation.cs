@@ -1007,11 +1007,11 @@ namespace SingleFeeder
                 {
                     case SpanSegmentation.QuotationMarkPos.StringStart:
                     case SpanSegmentation.QuotationMarkPos.WordStart:
-                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.OpeningPrimary] : quotationMarks[QuotationMarkType.OpeningSecondary];
+                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.PrimaryStart] : quotationMarks[QuotationMarkType.SecondaryStart];
                         break;
                     case SpanSegmentation.QuotationMarkPos.WordEnd:
                     case SpanSegmentation.QuotationMarkPos.StringEnd:
-                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.ClosingPrimary] : quotationMarks[QuotationMarkType.ClosingSecondary];
+                        trueMark = isPrimary ? quotationMarks[QuotationMarkType.PrimaryEnd] : quotationMarks[QuotationMarkType.SecondaryEnd];
                         break;
                     default:
                         break;
@@ -1045,5 +1045,6 @@ namespace SingleFeeder
         HasQuotationMarksInText = 0x0020,
         PrimaryExceeded = 0x0002,
         SecondaryExceeded = 0x0004,
+        Replaced = 0x8
     }
 }
