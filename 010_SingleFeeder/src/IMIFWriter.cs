@@ -159,10 +159,9 @@ namespace SingleFeeder
         TextPosition,
         Typeface,
         VariableHash,
-        VariableName = variable_name,
+        VariableName,
         XRef,
-        XrefHash,
-        xrefid = XRefId
+        XrefHash
     }
 
     /// <summary>
