@@ -6,6 +6,23 @@ namespace SingleFeeder
 {
     public static class SharedExtensions
     {
+        #region AddSingle
+
+        /// <summary>Adds the value to the collection under the key, creating the collection on first use.</summary>
+        public static void AddSingle<TKey, TCollection, TValue>(this IDictionary<TKey, TCollection> items, TKey key, TValue value)
+            where TCollection : ICollection<TValue>, new()
+        {
+            TCollection values;
+            if (!items.TryGetValue(key, out values))
+            {
+                values = new TCollection();
+                items.Add(key, values);
+            }
+            values.Add(value);
+        }
+
+        #endregion
+
         #region CommaSeperated
 
         /// <summary>The items joined by commas, e.g. for an SQL IN (...) list.</summary>
