@@ -20,7 +20,7 @@ namespace SingleFeeder
         public bool IsEmpty { get; private set; }
 
         public ClipboardMIFContainer(XmlDocument originalXmlDocument, bool addInMode)
-            : base(getMIFClipboardXml, updateMIFClipboardXml, ContainerMode.Clipboard | ContainerMode.Export | (addInMode ? ContainerMode.AddInMode : 0))
+            : base(getMIFClipboardXml, updateMIFClipboardXml, ContainerMode.Clipboard | ContainerMode.Export | (addInMode ? ContainerMode.AddIn : 0))
         {
             // Works on a clone so that removing top-level elements leaves the caller's document
             // untouched.
@@ -78,7 +78,7 @@ namespace SingleFeeder
         /// Starts as empty and stays so when the id is not positive, the XML cannot be loaded, or
         /// no text flow wraps.
         /// </summary>
-        public ClipboardMIFContainer(int frameMakerDocumentId, bool addInMode) : base(getMIFClipboardXml, updateMIFClipboardXml, ContainerMode.NoIOMode | ContainerMode.Export | (addInMode ? ContainerMode.AddInMode : 0))
+        public ClipboardMIFContainer(int frameMakerDocumentId, bool addInMode) : base(getMIFClipboardXml, updateMIFClipboardXml, ContainerMode.NoIOMode | ContainerMode.Export | (addInMode ? ContainerMode.AddIn : 0))
         {
             IsEmpty = true;
             if (frameMakerDocumentId > 0 && LoadXml(frameMakerDocumentId))

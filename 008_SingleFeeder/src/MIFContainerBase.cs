@@ -115,7 +115,9 @@ namespace SingleFeeder
             Export = 0x02,
             Comparison = 0x04,
             Clipboard = 0x08,
-            AddIn = 0x10
+            AddIn = 0x10,
+            Database = 0x20,
+            NoIOMode = 0x40
         }
         private ContainerMode mode;
         public ContainerMode Mode

@@ -154,6 +154,8 @@ namespace SingleFeeder
         SFXRefName,
         SFInModuleRange,
         SFMIFModuleId,
-        SFStyleName
+        SFStyleName,
+        MovedParentRenamed,
+        MovedParentOriginal
     }
 }

@@ -132,19 +132,19 @@ namespace SingleFeeder
 					}
 					else
 					{
-						container.AddWarning(MIFWarning.Standard);
+						container.AddWarning(MIFWarning.OtherImageError);
 						Console.WriteLine("Warning: inset: {0} Image data could not be converted", id);
 					}
             }
             else
             {
-					container.AddWarning(MIFWarning.Standard);
+					container.AddWarning(MIFWarning.OtherImageError);
 					Console.WriteLine("Warning: inset: {0} Bytes could not be converted", id);
 				}
 			}
          else
          {
-				container.AddWarning(MIFWarning.Standard);
+				container.AddWarning(MIFWarning.OtherImageError);
 				Console.WriteLine("Warning: inset: {0} either there is no data or graphic Type could not be read", id);
 			}
 			return result;
@@ -203,7 +203,7 @@ namespace SingleFeeder
 						}
 						else
 						{
-							container.AddWarning(MIFWarning.Standard);
+							container.AddWarning(MIFWarning.OtherImageError);
 							Console.WriteLine("Warning: External Image \"{0}\": Data could not be converted", fileName);
 						}
 					}
@@ -217,13 +217,13 @@ namespace SingleFeeder
 				{
 					// A missing file logs only an intermediate warning; a failed conversion logs a
 					// standard one.
-					container.AddWarning(MIFWarning.Intermediate);
+					container.AddWarning(MIFWarning.ImagesNotFound);
 					Console.WriteLine("Warning: External Image \"{0}\": not found", fileName);
 				}
 			}
 			else
 			{
-				container.AddWarning(MIFWarning.Standard);
+				container.AddWarning(MIFWarning.OtherImageError);
 				Console.WriteLine("Warning: External Image \"{0}\": FileName could not be converted", importObjFileDI);
 			}
 

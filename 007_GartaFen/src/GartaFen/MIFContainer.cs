@@ -25,9 +25,9 @@ namespace SingleFeeder
         /// </summary>
         private static Dictionary<MIFWarning, string> warningMessages = new Dictionary<MIFWarning, string>
             {
-                {MIFWarning.MIFImagesNotFound, SharedTextResources.MIFContainer_msgMIFImagesNotFound},
-                {MIFWarning.MIFImageError, SharedTextResources.MIFContainer_msgMIFImageErrorGeneric},
-                {MIFWarning.CmdFileMissing, "Beispielwarnung. Bitte nicht verwenden."},
+                {MIFWarning.ImagesNotFound, SharedTextResources.MIFContainer_msgMIFImagesNotFound},
+                {MIFWarning.OtherImageError, SharedTextResources.MIFContainer_msgMIFImageErrorGeneric},
+                {MIFWarning.ExampleError, "Beispielwarnung. Bitte nicht verwenden."},
             };
 
         private static IDatabaseCommands _dbManager;
@@ -86,7 +86,7 @@ namespace SingleFeeder
         /// </summary>
         public MIFContainer(int framemakerDocumentId, int documentId, DocumentTree tree, bool addinMode,
                             ExportMode modeExport = ExportMode.Normal)
-            : this(MIFContainerBase.ContainerMode.Database | (addinMode ? MIFContainerBase.ContainerMode.Addin : 0))
+            : this(MIFContainerBase.ContainerMode.Database | (addinMode ? MIFContainerBase.ContainerMode.AddIn : 0))
         {
             try
             {
@@ -125,7 +125,7 @@ namespace SingleFeeder
         /// CreateInDB can store it in the database later.
         /// </summary>
         public MIFContainer(string filepath, int existingDocumentId, DocumentTree tree, bool addInMode)
-            : this(MIFContainerBase.ContainerMode.File | (addInMode ? MIFContainerBase.ContainerMode.Addin : 0))
+            : this(MIFContainerBase.ContainerMode.Import | (addInMode ? MIFContainerBase.ContainerMode.AddIn : 0))
         {
             var fi = new FileInfo(filepath);
             if (!fi.Exists)
@@ -228,7 +228,7 @@ namespace SingleFeeder
                     {
                         // The XRef name is read from the copy, because the stub no longer has any
                         // content.
-                        elem.SetAttribute(MIFSFXmlAttribute.XRefName.ToString(),
+                        elem.SetAttribute(MIFSFXmlAttribute.SFXRefName.ToString(),
                                           new MIFXRef(parentRenamed).XRefName);
                     }
                 }
@@ -489,7 +489,7 @@ namespace SingleFeeder
                 }
                 else
                 {
-                    var isTextInsetInline = element.Name == MIFElementName.TextInsetInline.ToString();
+                    var isTextInsetInline = element.Name == MIFElementName.Frame.ToString();
                     string unique = null;
 
                     if (!isTextInsetInline)
@@ -500,7 +500,7 @@ namespace SingleFeeder
                         // image warning and skipped.
                         if (uniqueText == null)
                         {
-                            AddWarning(MIFWarning.MIFImageError);
+                            AddWarning(MIFWarning.OtherImageError);
                             Console.WriteLine("MIF ImageWarning: ImportObject has no unique");
                             continue;
                         }
@@ -511,8 +511,8 @@ namespace SingleFeeder
                     var pictures = element.SelectNodes(
                         MIFImportObject.GetFilterXPath(
                             isTextInsetInline
-                                ? MIFImportObject.FilterXPathBegin.Imp_TxtIlin
-                                : MIFImportObject.FilterXPathBegin.ImportObject, unique, true));
+                                ? MIFImportObject.FilterXPathBegin.Frame
+                                : MIFImportObject.FilterXPathBegin.Self, unique, true));
                     foreach (XmlElement picture in pictures)
                     {
                         textRectsList.Add(new MIFImportObject(picture, this, textRectId));
@@ -554,7 +554,7 @@ namespace SingleFeeder
 
             MovePicturesToResultList(paragraph, pictures, -1);
 
-            var fromExport = Mode.HasFlag(ContainerMode.Exporting);
+            var fromExport = Mode.HasFlag(ContainerMode.Export);
             var isCreated = Mode.HasFlag(ContainerMode.Database);
 
             var allParagraphsInTextFlow = from tf in iTextFlows.OfType<MIFTextFlow>()
@@ -594,7 +594,7 @@ namespace SingleFeeder
         /// </summary>
         private void FillInParagraphs(Dictionary<int, IMIFParagraph> allParagraphs, params IMIFParagraph[] paragraphs)
         {
-            var fromExport = Mode.HasFlag(ContainerMode.Exporting);
+            var fromExport = Mode.HasFlag(ContainerMode.Export);
             var isCreated = Mode.HasFlag(ContainerMode.Database);
 
             foreach (var par in paragraphs)
@@ -701,7 +701,7 @@ namespace SingleFeeder
         public string[] GetAddedColorNames()
         {
             var elements = root.GetAddedColors();
-            return (from color in elements select color.GetAttribute(MIFSFXmlAttribute.ColorName.ToString())).ToArray
+            return (from color in elements select color.GetAttribute(MIFSFXmlAttribute.SFMIFString.ToString())).ToArray
                 ();
         }
 
@@ -907,7 +907,7 @@ namespace SingleFeeder
                     // Both calls must run on the new first line before any anchor or span is
                     // added.
                     textInsetConverter.SetTextInsetEndIfNecessary(curLine, this);
-                    if (idPos == MIFParagraphIdPosition.OnCreatedElem)
+                    if (idPos == MIFParagraphIdPosition.Line)
                     {
                         curLine.SetTextRectId(this, textRectId);
                     }
@@ -1237,12 +1237,12 @@ namespace SingleFeeder
 
         public void ShowWarnings()
         {
-            if (warnings != MIFWarning.Nothing)
+            if (warnings != MIFWarning.None)
             {
                 // One message box is shown per warning flag that is set, and the Nothing value is
                 // excluded.
                 foreach (var warning in
-                    Enum.GetValues(typeof (MIFWarning)).OfType<MIFWarning>().Except(MIFWarning.Nothing.GetArray()))
+                    Enum.GetValues(typeof (MIFWarning)).OfType<MIFWarning>().Except(MIFWarning.None.GetArray()))
                 {
                     if (warnings.HasFlag(warning) && warningMessages.ContainsKey(warning))
                     {
