@@ -35,12 +35,12 @@ namespace SingleFeeder
         }
 
         /// <summary>
-        /// Counts one step (or resets the count) and reports the percent done, if the worker
-        /// reports progress.
+        /// Counts one step (or starts counting the next operation) and reports the percent done,
+        /// if the worker reports progress.
         /// </summary>
-        public void ReportProgress(bool reset, bool isIntermediate)
+        public void ReportProgress(bool nextOperation, bool isIntermediate = false)
         {
-            currentRun = reset ? 0 : currentRun + 1;
+            currentRun = nextOperation ? 0 : currentRun + 1;
             if (BackgroundWorker != null && BackgroundWorker.WorkerReportsProgress && CurrentNumberOfRuns > 0)
             {
                 BackgroundWorker.ReportProgress(System.Math.Min(100, currentRun * 100 / CurrentNumberOfRuns), isIntermediate);
