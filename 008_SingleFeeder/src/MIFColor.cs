@@ -92,7 +92,7 @@ namespace SingleFeeder
 		private void AppendComponent(XmlName color, double value)
 		{
 			if(this.container != null)
-				AppendDoubleElement(this.container, color, value, 6, leadingZero: true);
+				AppendDoubleElement(this.container, color, value, 6, fixedLength: true);
 		}
 
 		/// <summary>

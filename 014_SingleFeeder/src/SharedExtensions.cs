@@ -1,6 +1,7 @@
 // Stands in for the missing SharedExtensions: the extension methods that the code calls and that
 // nothing declares (here the members the database commands use).
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 
 namespace SingleFeeder
 {
@@ -47,6 +48,16 @@ namespace SingleFeeder
         public static List<T> GetList<T>(this T item)
         {
             return new List<T> { item };
+        }
+
+        #endregion
+
+        #region Groups
+
+        /// <summary>The group of the match named by the enum member or name (its ToString()).</summary>
+        public static Group Groups(this Match match, object groupName)
+        {
+            return match.Groups[groupName.ToString()];
         }
 
         #endregion

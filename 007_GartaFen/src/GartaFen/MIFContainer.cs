@@ -106,7 +106,7 @@ namespace SingleFeeder
                 string originalLanguageShort = null;
                 // The file name and language come back through ref parameters, so locals are used
                 // because the properties cannot be passed by ref.
-                DBManager.GetFramemakerDocument(framemakerDocumentId, ref originalFilename, ref originalLanguageShort);
+                DBManager.GetFramemakerDocument(framemakerDocumentId, out originalFilename, out originalLanguageShort);
                 OriginalFilename = originalFilename;
                 OriginalLanguageShort = originalLanguageShort;
                 LoadXml();
@@ -297,7 +297,7 @@ namespace SingleFeeder
             else if (existing && FramemakerDocumentId > 0)
             {
                 DBManager.CopyFramemakerInsets(havingFramemakerDocumentId, FramemakerDocumentId,
-                                               ref insetIdsSourceTarget);
+                                               out insetIdsSourceTarget);
                 // The copied insets get new ids, and the XML placeholders must point at them
                 // before the XML is saved.
                 ReplaceInsetIds(insetIdsSourceTarget);
@@ -914,14 +914,14 @@ namespace SingleFeeder
 
                     //prepend old anchors
                     foreach (var af in paraFrames.Where(af =>
-                                                        af.Position == MIFAnchorPosition.Before &&
+                                                        af.Position == MIFAnchorPosition.LineStart &&
                                                         !af.GetIsInModuleRange()))
                     {
                         curLine.SetAFrame(this, af.Value);
                     }
 
                     foreach (var at in paraTables.Where(at =>
-                                                        at.Position == MIFAnchorPosition.Before &&
+                                                        at.Position == MIFAnchorPosition.LineStart &&
                                                         !at.GetIsInModuleRange()))
                     {
                         curLine.SetATbl(this, at.Value);
@@ -1037,13 +1037,13 @@ namespace SingleFeeder
 
                     //append old anchors
                     foreach (var af in paraFrames.Where(af =>
-                                                        af.Position == MIFAnchorPosition.Behind &&
+                                                        af.Position == MIFAnchorPosition.LineEnd &&
                                                         !af.GetIsInModuleRange()))
                     {
                         curLine.SetAFrame(this, af.Value);
                     }
                     foreach (var at in paraTables.Where(at =>
-                                                        at.Position == MIFAnchorPosition.Behind &&
+                                                        at.Position == MIFAnchorPosition.LineEnd &&
                                                         !at.GetIsInModuleRange()))
                     {
                         curLine.SetATbl(this, at.Value);
