@@ -117,7 +117,8 @@ namespace SingleFeeder
             Clipboard = 0x08,
             AddIn = 0x10,
             Database = 0x20,
-            NoIOMode = 0x40
+            NoIOMode = 0x40,
+            ExportFromResource = 0x80
         }
         private ContainerMode mode;
         public ContainerMode Mode

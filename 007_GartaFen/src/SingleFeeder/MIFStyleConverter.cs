@@ -122,7 +122,7 @@ namespace SingleFeeder
             if (index >= 0)
                 return (MIFFontPosition)index;
             else
-                return MIFFontPosition.Normal;  //Fallback: Normal
+                return MIFFontPosition.FNormal;  //Fallback: Normal
         }
 
         private string GetUnderlineDecoration(MIFFontUnderlining underline)
@@ -136,7 +136,7 @@ namespace SingleFeeder
             if (index >= 0)
                 return (MIFFontUnderlining)index;
             else
-                return MIFFontUnderlining.Normal;  //Fallback: kein Unterstrich
+                return MIFFontUnderlining.FNoUnderlining;  //Fallback: kein Unterstrich
         }
 
         /// <summary>
@@ -573,11 +573,11 @@ namespace SingleFeeder
             var styleAttributes = new Dictionary<StyleDefAttribute, object>();
             if (spanFormat.Count > 0)
             {
-                styleAttributes.Add(StyleDefAttribute.SpanFormat, spanFormat);
+                styleAttributes.Add(StyleDefAttribute.SpanProperties, spanFormat);
             }
             if (paraFormat.Count > 0)
             {
-                styleAttributes.Add(StyleDefAttribute.ParagraphFormat, paraFormat);
+                styleAttributes.Add(StyleDefAttribute.ParagraphProperties, paraFormat);
             }
 
             string mifStyleName;
@@ -604,7 +604,7 @@ namespace SingleFeeder
             var styleAttributes = new Dictionary<StyleDefAttribute, object>();
             if (spanFormat.Count > 0)
             {
-                styleAttributes.Add(StyleDefAttribute.SpanFormat, spanFormat);
+                styleAttributes.Add(StyleDefAttribute.SpanProperties, spanFormat);
             }
             if (styleAttributes.Count > 0)
             {
