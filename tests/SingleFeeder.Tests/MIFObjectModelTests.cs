@@ -136,6 +136,19 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
+        public void AnUpdateKeepsTheParagraphsWhoseContentIsUnchangedAndTakesTheChangedOnes()
+        {
+            var stored = new Container(Mif);
+            var update = new Container(Mif.Replace("Second", "Changed"));
+            MIFParagraph[] storedParagraphs = stored.Paragraphs, updateParagraphs = update.Paragraphs;
+
+            Assert.Equal(storedParagraphs, updateParagraphs);
+            Assert.True(storedParagraphs[0].CheckIfUnchanged(updateParagraphs[0]));
+            Assert.False(storedParagraphs[1].CheckIfUnchanged(updateParagraphs[1]));
+            Assert.False(storedParagraphs[0].CheckIfUnchanged(updateParagraphs[1]));
+        }
+
+        [Fact]
         public void BeforeVersion8TextIsEncodedAsMacRomanBytesAfterwardsOnlyReservedCharactersAreEscaped()
         {
             string text = "a\u00A0b > c's \\ \u2019";
