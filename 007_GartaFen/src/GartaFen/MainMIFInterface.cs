@@ -15,7 +15,7 @@ namespace SingleFeeder
     /// Interface class for the import of MIF files: step 1 reads the file into a MIFContainer and
     /// builds the paragraph XAML, step 2 turns it into a document on the UI thread.
     /// </summary>
-    public class MainMIFInterface : OfficeMainInterface, IDisposable
+    public class MainMIFInterface : OfficeMainInterface
     {
         #region Event
 
@@ -162,15 +162,18 @@ namespace SingleFeeder
         {
             int framemakerDocumentId = dbManager.GetFramemakerDocumentId(existingDocumentId);
             containerExisting = new MIFContainer(framemakerDocumentId, existingDocumentId, existingDocumentTree, false);
-            if (!string.Equals(containerExisting.OriginalLanguageShort, originalLanguageShort, StringComparison.OrdinalIgnoreCase))
+            // Only its ids are read after the comparison, so its temp files go right away.
+            using (containerExisting)
             {
-                throw new SFMIFException(string.Format(SharedTextResources.MainMIFInterface_ExMIFUpdateNotOriginalLanguage_Format,
-                    originalLanguageShort, containerExisting.OriginalLanguageShort));
+                if (!string.Equals(containerExisting.OriginalLanguageShort, originalLanguageShort, StringComparison.OrdinalIgnoreCase))
+                {
+                    throw new SFMIFException(string.Format(SharedTextResources.MainMIFInterface_ExMIFUpdateNotOriginalLanguage_Format,
+                        originalLanguageShort, containerExisting.OriginalLanguageShort));
+                }
+                containerExisting.FlagUnchangedExternalParagraphs(paragraphs, updatePictures);
+                containerExisting.FlagUnchangedExternalXRefFormats(containerImport.GetXRefFormats());
+                containerExisting.CopyPictureIdentifiersForUpdate(containerImport);
             }
-            containerExisting.FlagUnchangedExternalParagraphs(paragraphs, updatePictures);
-            containerExisting.FlagUnchangedExternalXRefFormats(containerImport.GetXRefFormats());
-            containerExisting.CopyPictureIdentifiersForUpdate(containerImport);
-
             TagsExisting = paragraphs.Values.OfType<MIFParagraph>().Where(para => para.GetIsExisting() && para.GetIsUnchanged())
                 .Select(para => new SFParagraphTag(para.Unique)).ToList();
             existingValidator = new XamlValidator(dbManager.GetDocumentXml(existingDocumentId), existingDocumentId, existingDocumentTree);
@@ -266,15 +269,6 @@ namespace SingleFeeder
             if (containerExisting != null)
             {
                 containerImport.ApplyDatabaseInfomationFrom(containerExisting);
-            }
-        }
-
-        public void Dispose()
-        {
-            if (containerExisting != null)
-            {
-                containerExisting.Dispose();
-                containerExisting = null;
             }
         }
 
