@@ -20,6 +20,9 @@ namespace SingleFeeder
 
         public BackgroundWorker BackgroundWorker { get; set; }
 
+        /// <summary>The UI dispatcher that the job shows its dialogs on.</summary>
+        public System.Windows.Threading.Dispatcher ParentDispatcher { get; set; }
+
         #endregion
 
         #region Progress

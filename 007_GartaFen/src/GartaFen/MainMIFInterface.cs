@@ -45,6 +45,7 @@ namespace SingleFeeder
         private Stylesheet stylesheet;
         private Dictionary<int, IMIFParagraph> paragraphs;
         private XamlValidator existingValidator;
+        private string exportDocumentName;
 
         /// <summary>
         /// Tags of the imported paragraphs that the stored document holds unchanged; their XAML
@@ -88,6 +89,20 @@ namespace SingleFeeder
             existingDocumentTree = tree;
             originalLanguageShort = languageShort;
             this.updatePictures = updatePictures;
+        }
+
+        /// <summary>
+        /// Writes the stored document bookId as MIF in the language languageShort, on the MIF
+        /// file it was imported from (container).
+        /// </summary>
+        public MainMIFInterface(string documentName, int bookId, DocumentTree tree, string languageShort, MIFContainer container,
+            XamlValidator validator, BackgroundWorkerWrapper bgwWrapper)
+            : base(bookId, tree, languageShort)
+        {
+            exportDocumentName = documentName;
+            containerImport = container;
+            _validator = validator;
+            this.bgwWrapper = bgwWrapper;
         }
 
         #endregion Constructors
@@ -273,5 +288,38 @@ namespace SingleFeeder
         }
 
         #endregion Update
+
+        #region Export
+
+        /// <summary>
+        /// Runs on the background thread: asks for the variable values, fills each paragraph with
+        /// its translation in the export language and writes the file. Returns false when the user
+        /// cancels.
+        /// </summary>
+        public bool Export(string filePath)
+        {
+            if (!IsExport || !GetExportVariableValuesFromUser())
+            {
+                return false;
+            }
+            containerImport.PrepareForExport(bgwWrapper, false, false, exportLanguageShort, filePath, exportVariables);
+            AutoTranslate(true);
+            var spans = Validator.ValidateXamlAndGetSpans(exportLanguageShort, bgwWrapper, DocumentType.MIF, true);
+            if (ExportHelper.WarnOrCancelDueToNotFounds(spans, exportDocumentName, exportLanguageShort, true))
+            {
+                return false;
+            }
+            // The language replacement marks the XML as changed, so it comes after the fill, which
+            // reloads changed XML first.
+            containerImport.FillParagraphsWithSpans(new MIFContainer.ExportData(spans), exportLanguageShort);
+            containerImport.ReplaceLanguages(exportLanguageShort);
+            using (var stream = File.Create(filePath))
+            {
+                containerImport.GetBackAndWriteMIF(stream);
+            }
+            return true;
+        }
+
+        #endregion Export
     }
 }
