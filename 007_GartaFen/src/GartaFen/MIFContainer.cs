@@ -104,8 +104,8 @@ namespace SingleFeeder
 
                 string originalFilename = null;
                 string originalLanguageShort = null;
-                // The file name and language come back through ref parameters, so locals are used
-                // because the properties cannot be passed by ref.
+                // The file name and language come back through out parameters, so locals are used
+                // because properties cannot be passed as out arguments.
                 DBManager.GetFramemakerDocument(framemakerDocumentId, out originalFilename, out originalLanguageShort);
                 OriginalFilename = originalFilename;
                 OriginalLanguageShort = originalLanguageShort;
