@@ -141,6 +141,13 @@ namespace SingleFeeder
                 }
                 bgwWrapper.ReportProgress(false, false);
             }
+            // The definitions of the cross-reference formats are translated as well; the export
+            // finds them again by their safe names.
+            foreach (var xRefFormat in containerImport.GetXRefFormats())
+            {
+                var inlines = new List<SFInline> { new SFSpan { Text = MIFContainer.MIFDecode(xRefFormat.Definition) } };
+                ValidateAndStoreInlines(new SFParagraphTag(containerImport.GetSafeXRefName(xRefFormat.Name), true), ref inlines);
+            }
             BuildXamlAndDoAddInSave(ApplyParagraphStyling);
         }
 
@@ -228,15 +235,19 @@ namespace SingleFeeder
         }
 
         /// <summary>
-        /// The pictures of an import object, as inlines under its unique.
+        /// The pictures of an import object (its insets, or else the file it links), as inlines
+        /// under its unique.
         /// </summary>
         private void ConvertPictures(MIFImportObject importObject)
         {
             var tag = new SFParagraphTag(importObject.GetUnique());
-            foreach (var inset in importObject.PictureInsets)
+            var inlines = importObject.PictureInsets.SelectMany(inset => containerImport.ConvertPicture(inset, importObject)).ToList();
+            if (inlines.Count == 0 && !string.IsNullOrEmpty(importObject.ImportObFileDI))
             {
-                containerImport.ConvertPicture(inset, importObject).ForEach(inline => StoreInline(tag, inline));
+                // A linked picture: the file named in the import object.
+                inlines = containerImport.ConvertPicture(importObject.ImportObFileDI, importObject);
             }
+            inlines.ForEach(inline => StoreInline(tag, inline));
         }
 
         /// <summary>
