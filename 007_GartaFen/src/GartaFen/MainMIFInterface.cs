@@ -223,7 +223,7 @@ namespace SingleFeeder
             }
             ValidateAndStoreInlines(new SFParagraphTag(paragraph.Unique), ref inlines);
 
-            foreach (var marker in paragraph.AllMarkers.Where(marker => marker.Type == MIFMarker.Types.Index))
+            foreach (var marker in paragraph.AllMarkers.Where(marker => marker.Type == MIFMarker.Types.Index && marker.TextParts != null))
             {
                 int part = 0;
                 foreach (var markerPart in marker.TextParts)
