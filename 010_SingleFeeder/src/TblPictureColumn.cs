@@ -20,6 +20,7 @@ namespace SingleFeeder
         statistic_id = 10,
         version = 11,
         id_picture_set = 12,
-        languages_short_id = 13
+        languages_short_id = 13,
+        unsupported = 14
     }
 }

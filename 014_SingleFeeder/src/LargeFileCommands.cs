@@ -47,10 +47,10 @@ namespace SingleFeeder
         {
             switch (type)
             {
-                case OfficeDocumentType.docx:
+                case OfficeDocumentType.DOCX:
                     return TableNamePart.docx_document;
 
-                case OfficeDocumentType.pptx:
+                case OfficeDocumentType.PPTX:
                     return TableNamePart.pptx_document;
 
                 default:

@@ -20,6 +20,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Security.Cryptography;
 using System.IO.Packaging;
+using SingleFeeder.Properties;
 
 namespace SingleFeeder
 {

@@ -627,7 +627,7 @@ namespace SingleFeeder
                         "value", MySqlWrapper.CreateParameter("@value" + count, DatabaseHelper.EncodeString(value.Value)),
                         "languages_short_id", value.LanguageShort,
                         "variable_value_id", value.VariableValueId,
-                        PrepareUpdateFilterOption.AndEquals);
+                        PrepareUpdateFilterOption.InnerOuter);
                 }
                 if (!connector.RunPreparedCommandScript())
                     return false;
@@ -828,7 +828,7 @@ namespace SingleFeeder
                     var options = connector.GetPrepareCommandOption(total, count, false);
                     connector.PrepareBulkUpdate(options,
                         "tbl_variable_value_set_entry", "variable_value_id", MySqlWrapper.CreateParameter("@variableValueId" + count, entry.VariableValueId), null, null, 
-                        "id_variable_value_set_entry", entry.Id, PrepareUpdateFilterOption.None);
+                        "id_variable_value_set_entry", entry.Id, PrepareUpdateFilterOption.Inner);
                 }
                 if (!connector.RunPreparedCommandScript())
                     return false;

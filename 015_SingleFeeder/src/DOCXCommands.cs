@@ -126,7 +126,7 @@ namespace SingleFeeder
 
             return RemoveVariantsFromDOCXDocument(docxDocumentId)
                 && dbCommands.RemoveLinkFilesFromDOCXDocument(docxDocumentId)
-                && dbCommands.DeleteOfficeDocumentLargeFile(OfficeDocumentType.WordDocument, docxDocumentId)
+                && dbCommands.DeleteOfficeDocumentLargeFile(OfficeDocumentType.DOCX, docxDocumentId)
                 && DeleteDOCXDocumentByDOCXDocumentId(docxDocumentId);
         }
 
@@ -231,7 +231,7 @@ ON docx_document_id = id_docx_document;
             n = changedPairs.Count();
             foreach (KeyValuePair<string, int> pair in changedPairs)
             {
-                this.dbCommands.PrepareBulkUpdate(this.dbCommands.GetPrepareCommandOption(n, i + 1, false), "tbl_docx_document_has_tbl_variant", "variant_id", pair.Value, "docx_document_id", docxDocumentId, "comment_id", pair.Key, PrepareUpdateFilterOption.AndEqual);
+                this.dbCommands.PrepareBulkUpdate(this.dbCommands.GetPrepareCommandOption(n, i + 1, false), "tbl_docx_document_has_tbl_variant", "variant_id", pair.Value, "docx_document_id", docxDocumentId, "comment_id", pair.Key, PrepareUpdateFilterOption.InnerOuter);
                 i++;
             }
 

@@ -80,7 +80,7 @@ namespace SingleFeeder
             }
 
             bool additionalRelationTableDelete = false; Type[] relatedTypes = null;
-            StyleValuesRelatedTo enumValue = StyleValuesRelatedTo.Default;
+            StyleValuesRelatedTo enumValue = StyleValuesRelatedTo.Stylesheet;
 
             // Some style types own child style tables; for those, the children are deleted
             // recursively (by their own parent id) before the parent rows themselves, keeping the
@@ -93,19 +93,19 @@ namespace SingleFeeder
                 noProblem = noProblem && this.ExecuteSql(String.Format("UPDATE tbl_{0} set LinkedStyle_id = null, BasedOn_id = null WHERE {1}_id = {2}", styleTableName1, recordIdColumnName, parentId)) == 1;
                 additionalRelationTableDelete = true;
                 relatedTypes = new Type[] { typeof(SectionStyleAttribute), typeof(SpanStyleAttribute), typeof(ParagraphStyleAttribute), typeof(TableStyleAttribute), typeof(TabeLookStyleAttribute), typeof(TableCellStyleAttribute), typeof(TableRowStyleAttribute) };
-                enumValue = StyleValuesRelatedTo.Paragraph;
+                enumValue = StyleValuesRelatedTo.StyleDefinition;
             }
             else if (typeof(T) == typeof(ListStyleAttribute))
             {
                 additionalRelationTableDelete = true;
                 relatedTypes = new Type[] { typeof(ListLevelStyleAttribute) };
-                enumValue = StyleValuesRelatedTo.ListLevel;
+                enumValue = StyleValuesRelatedTo.ListStyle;
             }
             else if (typeof(T) == typeof(ListLevelStyleAttribute))
             {
                 additionalRelationTableDelete = true;
                 relatedTypes = new Type[] { typeof(SpanStyleAttribute) };
-                enumValue = StyleValuesRelatedTo.Span;
+                enumValue = StyleValuesRelatedTo.ListLevelStyle;
             }
 
             if (additionalRelationTableDelete)

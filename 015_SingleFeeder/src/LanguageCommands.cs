@@ -224,19 +224,19 @@ namespace SingleFeeder
             int orderBy = 1;
             // The && chain stops at the first insert that fails, so the table can be left partly
             // filled.
-            if (AddFramemakerLanguage(MIFLanguageConstant.AmericanEnglish.ToString(), "American English", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.BritishEnglish.ToString(), "British English", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.German_Germany.ToString(), "Deutsch (neu)", orderBy++)
+            if (AddFramemakerLanguage(MIFLanguageConstant.USEnglish.ToString(), "American English", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.UKEnglish.ToString(), "British English", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.NewGerman.ToString(), "Deutsch (neu)", orderBy++)
                 && AddFramemakerLanguage("German", "Deutsch", orderBy++)
                 && AddFramemakerLanguage("SwissGerman", "Schweizerdeutsch", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.German_Swiss.ToString(), "Schweizerdeutsch (neu)", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.French_France.ToString(), "Français", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.French_Canadian.ToString(), "Canadien Français", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.NewSwissGerman.ToString(), "Schweizerdeutsch (neu)", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.French.ToString(), "Français", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.CanadianFrench.ToString(), "Canadien Français", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Catalan.ToString(), "Catalá", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Czech.ToString(), "Čeština", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Danish.ToString(), "Dansk", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Estonian.ToString(), "eesti", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Spanish_Spain.ToString(), "Español", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.Spanish.ToString(), "Español", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Croatian.ToString(), "Hrvatski", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Italian.ToString(), "Italiano", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Korean.ToString(), "Korean", orderBy++)
@@ -244,20 +244,20 @@ namespace SingleFeeder
                 && AddFramemakerLanguage(MIFLanguageConstant.Lithuanian.ToString(), "lietuvi", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Hungarian.ToString(), "magyar", orderBy++)
                 && AddFramemakerLanguage("Dutch", "Nederlands", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Dutch_Belgian.ToString(), "Nederlands (nieuw)", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.NewDutch.ToString(), "Nederlands (nieuw)", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Japanese.ToString(), "Nihongo", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Norwegian_Bokmal.ToString(), "Norsk", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Norwegian_Nynorsk.ToString(), "Nynorsk", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.Norwegian.ToString(), "Norsk", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.Nynorsk.ToString(), "Nynorsk", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Polish.ToString(), "polski", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Portuguese_Portugal.ToString(), "Português", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Portuguese_Brazilian.ToString(), "Português do Brasil", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.Portuguese.ToString(), "Português", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.Brazilian.ToString(), "Português do Brasil", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Romanian.ToString(), "Română", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Slovak.ToString(), "Slovenčina", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Slovenian.ToString(), "Slovenščina", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Finnish.ToString(), "Suomi", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Swedish.ToString(), "Svenska", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Chinese.ToString(), "Traditional Chinese", orderBy++)
-                && AddFramemakerLanguage(MIFLanguageConstant.Chinese_Simplified.ToString(), "Simplified Chinese", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.TraditionalChinese.ToString(), "Traditional Chinese", orderBy++)
+                && AddFramemakerLanguage(MIFLanguageConstant.SimplifiedChinese.ToString(), "Simplified Chinese", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Turkish.ToString(), "Türkçe", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Greek.ToString(), "Ελληνικά", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Bulgarian.ToString(), "Български", orderBy++)
@@ -741,10 +741,10 @@ namespace SingleFeeder
                     "en",
                     new Dictionary<Enum, string>
                     {
-                        {QuotationMarkType.double_opening, "“" },
-                        {QuotationMarkType.double_closing, "”" },
-                        {QuotationMarkType.single_opening, "‘" },
-                        {QuotationMarkType.single_closing, "’" }
+                        {QuotationMarkType.PrimaryStart, "“" },
+                        {QuotationMarkType.PrimaryEnd, "”" },
+                        {QuotationMarkType.SecondaryStart, "‘" },
+                        {QuotationMarkType.SecondaryEnd, "’" }
                     }
                 }
             };

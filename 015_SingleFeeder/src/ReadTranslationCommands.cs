@@ -1325,8 +1325,8 @@ ORDER BY COUNT(distinct id_style) DESC
 
 LIMIT {2}, {3};
 ",
-						StatusCommandsShared.GetStatusJoin(statusIdsYes, true),
-						StatusCommandsShared.GetStatusJoin(statusIdsNo, false),
+						StatusCommandsShared.GetStatusJoin(statusIdsYes, true, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
+						StatusCommandsShared.GetStatusJoin(statusIdsNo, false, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
 						offset,
 						count), GetLanguageParameters(languageShort)))
 			{

@@ -100,28 +100,28 @@ AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1})
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_document_has_tbl_paragraph",
                                         "paraunique", paraUnique,
-                                        "document_id", documentId, "paranum", paraNum, PrepareUpdateFilterOption.Two);
+                                        "document_id", documentId, "paranum", paraNum, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal void PrepareUpdateTranslationInParagraph(PrepareCommandOption option, string paraUnique, int pos, int translationId)
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_paragraph_has_tbl_translation_set",
                                         "translation_id", translationId,
-                                        "paraunique", paraUnique, "pos", pos, PrepareUpdateFilterOption.Three);
+                                        "paraunique", paraUnique, "pos", pos, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal void PrepareUpdateChildDocumentId(PrepareCommandOption option, int parentDocumentId, int posInDoc, int newChildDocumentId)
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_document_has_tbl_document",
                                         "child_document_id", newChildDocumentId,
-                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.Three);
+                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal void PrepareUpdateChildDocumentParanum(PrepareCommandOption option, int parentDocumentId, int posInDoc, int newParaNum)
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_document_has_tbl_document",
                                         "paranum", newParaNum,
-                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.Three);
+                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal bool RemoveChildDocuments(int documentId)
