@@ -159,10 +159,8 @@ namespace SingleFeeder
         TextPosition,
         Typeface,
         VariableHash,
-        VariableName = variable_name,
         XRef,
-        XrefHash,
-        xrefid = XRefId
+        XrefHash
     }
 
     /// <summary>

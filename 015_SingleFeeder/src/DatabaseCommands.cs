@@ -78,8 +78,8 @@ namespace SingleFeeder
 
         public void Initialize()
         {
-            helperFunc = SF_Resolver.Resolve<IHelperFunctions>();
-            cfgManager = SF_Resolver.Resolve<IConfigManager>();
+            helperFunc = ResolveIfLoadable<IHelperFunctions>();
+            cfgManager = ResolveIfLoadable<IConfigManager>();
 
             getConnectionString();
 

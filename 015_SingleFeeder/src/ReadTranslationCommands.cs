@@ -94,7 +94,7 @@ namespace SingleFeeder
                                 FROM
                                 tbl_style
 								WHERE style_set_id IN ({1})
-                                ORDER BY style_set_id, " + StyleAttribute.xrefid;
+                                ORDER BY style_set_id, " + StyleAttribute.XRefId;
 
         internal static string[] StyleAttributesList
         { get { return styleAttributesList; } }

@@ -962,7 +962,7 @@ namespace SingleFeeder
 				}
                 if (!string.IsNullOrEmpty(VariableName))
                 {
-                    style.Add(StyleAttribute.VariableName, VariableName);
+                    style.Add(StyleAttribute.variable_name, VariableName);
                 }
                 if (Spacing != SFSpanTag.SpaceType.None)
                 {
@@ -1223,7 +1223,7 @@ namespace SingleFeeder
                     case StyleAttribute.FieldValue:
                         fieldValue = (string)kv.Value;
                         break;
-                    case StyleAttribute.VariableName:
+                    case StyleAttribute.variable_name:
                         variableName = (string)kv.Value;
                         break;
                     case StyleAttribute.HLTextOnly:
@@ -1351,7 +1351,7 @@ namespace SingleFeeder
                     case StyleAttribute.FieldValue:
                         FieldValue = (string)kv.Value;
                         break;
-                    case StyleAttribute.VariableName:
+                    case StyleAttribute.variable_name:
                         VariableName = (string)kv.Value;
                         break;
                     case StyleAttribute.SpaceType:
@@ -1509,7 +1509,7 @@ namespace SingleFeeder
                                 FieldValue = null;
                             }
                             break;
-                        case StyleAttribute.VariableName:
+                        case StyleAttribute.variable_name:
                             if (VariableName == (string)style[key])
                             {
                                 VariableName = null;
@@ -1604,7 +1604,7 @@ namespace SingleFeeder
 							case StyleAttribute.FieldValue:
 								FieldValue = null;
 								break;
-                            case StyleAttribute.VariableName:
+                            case StyleAttribute.variable_name:
                                 VariableName = null;
                                 break;
                             case StyleAttribute.SpaceType:
