@@ -87,5 +87,119 @@ namespace SingleFeeder.Tests
                 Assert.True(db.GetCategoryId("Manuals", b, 0) <= 0);
             }
         }
+
+        [Fact]
+        public void DocumentIsStoredAndReadWithParagraphsAndTranslationUnits()
+        {
+            using (var t = new TestDatabase("sf_test_document"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                int doc = db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                Assert.True(doc > 0);
+
+                int spanId, styleSetId, translationId = 0;
+                var styles = new Dictionary<StyleAttribute, object> { { StyleAttribute.FontWeight, "Bold" } };
+                Assert.True(db.AddNewSpanAndStyle("Grüß Gott", "de", 9, 2, "1A2B3C4D", styles, out spanId, out styleSetId, ref translationId));
+                Assert.True(spanId > 0 && styleSetId > 0 && translationId > 0);
+
+                db.PrepareInsertParagraph("p-1", new Dictionary<Enum, object> { { SFParagraphAttribute.StyleName, "Body" } });
+                Assert.True(db.ExecuteParagraphBulkInsert());
+                db.PrepareAddParagraphToDocument(db.GetPrepareCommandOption(1, 1), doc, 1, "p-1");
+                db.PrepareAddTranslationToParagraph(db.GetPrepareCommandOption(1, 1), "p-1", 1, translationId);
+                Assert.True(db.ExecuteBulkInsert());
+
+                Assert.Equal(new List<int> { translationId }, db.GetTranslationIdsForDocument(doc, DocumentTree.Document, false));
+                Dictionary<string, Dictionary<Enum, object>> paragraphs = db.GetParagraphsForBook(doc);
+                Assert.Equal("Body", paragraphs["p-1"][SFParagraphAttribute.StyleName]);
+                Dictionary<int, string> spans;
+                Dictionary<int, List<int>> translationIds;
+                db.GetSpanTextsAndIds("de", out spans, out translationIds);
+                Assert.Equal("Grüß Gott", spans[spanId]);
+            }
+        }
+
+        [Fact]
+        public void LanguagesAreAddedReadAndDeleted()
+        {
+            using (var t = new TestDatabase("sf_test_languages"))
+            {
+                IDatabaseCommands db = t.Db;
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                Assert.True(db.AddLanguage("Français", "fr"));
+                Assert.Equal("fr", db.GetLanguageShort("Français"));
+                Assert.Equal("Deutsch", db.GetLanguageLong("de"));
+                Assert.True(db.UpdateLanguageLCID("de", 1031));
+                Assert.Equal(1031, db.GetLanguageLCID("de"));
+                Assert.False(db.LanguageInUse("fr"));
+                Assert.True(db.DeleteLanguage("fr"));
+                Assert.Equal(new List<string> { "de" }, db.GetAllLanguagesShort());
+            }
+        }
+
+        [Fact]
+        public void PictureIsStoredInASetAndRead()
+        {
+            using (var t = new TestDatabase("sf_test_picture"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                db.GetDatabaseId(true);
+                byte[] png = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3, 4 };
+                int pictureId;
+                int setId = db.AddPictureAndPictureSet(png, "png", "logo", 1, "CAFE0001", "uni", false, 16, 8, out pictureId);
+                Assert.True(setId > 0 && pictureId > 0);
+
+                Assert.Equal(pictureId, db.GetPictureIdByCRC("CAFE0001"));
+                Assert.Equal(setId, db.GetPictureSetId(pictureId));
+                Assert.Equal("logo", db.GetPictureName(pictureId));
+                bool unsupported;
+                using (MemoryStream data = db.GetPictureData(pictureId, out unsupported))
+                {
+                    Assert.Equal(png, data.ToArray());
+                }
+            }
+        }
+
+        [Fact]
+        public void VariableIsSavedWithValues()
+        {
+            using (var t = new TestDatabase("sf_test_variable"))
+            {
+                IDatabaseCommands db = t.Db;
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                var variable = new Variable("Produkt", "Name des Produkts");
+                Assert.True(db.SaveNewVariable(variable));
+                bool error;
+                Assert.True(db.DoesVariableExist(variable, out error));
+                Assert.True(db.AddValuesToVariable(variable, new List<VariableValue> { new VariableValue(variable, 0, "Zahnrad", "de") }));
+
+                List<VariableValue> values = db.GetVariableValues(variable);
+                Assert.Equal("Zahnrad", values.Single().Value);
+                Assert.Equal("Produkt", db.GetAllVariables().Single().Name);
+            }
+        }
+
+        [Fact]
+        public void LargeFileIsStoredInChunksAndRead()
+        {
+            using (var t = new TestDatabase("sf_test_large_file"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                db.GetDatabaseId(true);
+                TestDatabase.Execute(t.Name, "UPDATE tbl_database_settings SET large_file_chunk_size = 1000");
+                db.GetDatabaseId(true);
+                int doc = db.CreateDocument("Groß", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                int docx = db.AddDOCXDocument(doc, "gross.docx", "de");
+                byte[] content = Enumerable.Range(0, 4500).Select(i => (byte)(i % 251)).ToArray();
+
+                Assert.True(db.UpdateOfficeDocumentContent(OfficeDocumentType.DOCX, docx, new MemoryStream(content)));
+                var read = new MemoryStream();
+                Assert.True(db.GetOfficeDocumentContent(OfficeDocumentType.DOCX, docx, read));
+                Assert.Equal(content, read.ToArray());
+            }
+        }
     }
 }
