@@ -6,10 +6,8 @@ namespace SingleFeeder
     {
         Unknow,
         Document,
-        Book = Document,
         Category,
         Image,
-        Picture = Image,
         ImageForEditor,
         Story,
         MediaDatabase,
@@ -35,7 +33,6 @@ namespace SingleFeeder
     {
         Saved = 0,
         MODIFIED = 1,
-        Edited = MODIFIED,
         ChangeInSpans = 2,
         SegmentsSaved = 3,
         DocumentGenerated = 4,

@@ -1,6 +1,5 @@
 // Stands in for the missing DB model enums DocumentDetails and ChildDocumentDetails. GetNode reads
-// each column by the enum name, so the first name of a value is the column name (or alias) of the
-// document query; the other names are aliases of it.
+// each column by the enum name, so each name is the column name (or alias) of the document query.
 namespace SingleFeeder
 {
     public enum DocumentDetails
@@ -13,24 +12,7 @@ namespace SingleFeeder
         id_pptx_document,
         id_idml_document,
         id_xliff_document,
-        pic_count,
-        id = id_document,
-        DocumentId = id_document,
-        DocumentName = name,
-        category = category_id,
-        DocumentCategoryId = category_id,
-        frameMaker = id_framemaker_document,
-        FramemakerDocument = id_framemaker_document,
-        docx = id_docx_document,
-        DOCXDocument = id_docx_document,
-        pptx = id_pptx_document,
-        PPTXDocument = id_pptx_document,
-        idml = id_idml_document,
-        IDMLDocument = id_idml_document,
-        xliff = id_xliff_document,
-        XLIFFDocument = id_xliff_document,
-        numberOfPictures = pic_count,
-        PictureCount = pic_count
+        pic_count
     }
 
     public enum ChildDocumentDetails

@@ -141,11 +141,7 @@ namespace SingleFeeder
         Open = 1,
         Continue = 2,
         Close = 4,
-        WithTimestamp = 8,
-        NEW_COMMAND = Open,
-        PREPARE = Continue,
-        COMMIT = Close,
-        TIMESTAMP = WithTimestamp
+        WithTimestamp = 8
     }
 
     /// <summary>

@@ -9,7 +9,6 @@ namespace SingleFeeder
         RowSizeTooLarge,
         DuplicatePictureCRC,
         DuplicateEntries,
-        MaxAllowedPacketExceeded,
-        MaxAllowedPacket = MaxAllowedPacketExceeded
+        MaxAllowedPacketExceeded
     }
 }

@@ -6,8 +6,6 @@ namespace SingleFeeder
     public enum TblVariableColumn
     {
         name = 0,
-        id_variables = 1,
-        id_variable = id_variables,
-        variable_name = name
+        id_variables = 1
     }
 }

@@ -174,17 +174,17 @@ namespace SingleFeeder
         {
             // A missing key or a null value becomes -1 (or an empty name). A value that is present
             // must be a boxed int, or the cast throws InvalidCastException.
-            Id = item.ContainsKey(DocumentDetails.DocumentId) && item[DocumentDetails.DocumentId] != null ? (int)item[DocumentDetails.DocumentId] : -1;
-            Name = item.ContainsKey(DocumentDetails.DocumentName) && item[DocumentDetails.DocumentName] != null ? (string)item[DocumentDetails.DocumentName] : string.Empty;
-            CategoryId = item.ContainsKey(DocumentDetails.DocumentCategoryId) && item[DocumentDetails.DocumentCategoryId] != null ? (int)item[DocumentDetails.DocumentCategoryId] : -1;
-            FramemakerDocumentId = item.ContainsKey(DocumentDetails.FramemakerDocument) && item[DocumentDetails.FramemakerDocument] != null ? (int)item[DocumentDetails.FramemakerDocument] : -1;
-            DOCXDocumentId = item.ContainsKey(DocumentDetails.DOCXDocument) && item[DocumentDetails.DOCXDocument] != null ? (int)item[DocumentDetails.DOCXDocument] : -1;
-            PPTXDocumentId = item.ContainsKey(DocumentDetails.PPTXDocument) && item[DocumentDetails.PPTXDocument] != null ? (int)item[DocumentDetails.PPTXDocument] : -1;
-            IDMLDocumentId = item.ContainsKey(DocumentDetails.IDMLDocument) && item[DocumentDetails.IDMLDocument] != null ? (int)item[DocumentDetails.IDMLDocument] : -1;
-            XLIFFDocumentId = item.ContainsKey(DocumentDetails.XLIFFDocument) && item[DocumentDetails.XLIFFDocument] != null ? (int)item[DocumentDetails.XLIFFDocument] : -1;
+            Id = item.ContainsKey(DocumentDetails.id_document) && item[DocumentDetails.id_document] != null ? (int)item[DocumentDetails.id_document] : -1;
+            Name = item.ContainsKey(DocumentDetails.name) && item[DocumentDetails.name] != null ? (string)item[DocumentDetails.name] : string.Empty;
+            CategoryId = item.ContainsKey(DocumentDetails.category_id) && item[DocumentDetails.category_id] != null ? (int)item[DocumentDetails.category_id] : -1;
+            FramemakerDocumentId = item.ContainsKey(DocumentDetails.id_framemaker_document) && item[DocumentDetails.id_framemaker_document] != null ? (int)item[DocumentDetails.id_framemaker_document] : -1;
+            DOCXDocumentId = item.ContainsKey(DocumentDetails.id_docx_document) && item[DocumentDetails.id_docx_document] != null ? (int)item[DocumentDetails.id_docx_document] : -1;
+            PPTXDocumentId = item.ContainsKey(DocumentDetails.id_pptx_document) && item[DocumentDetails.id_pptx_document] != null ? (int)item[DocumentDetails.id_pptx_document] : -1;
+            IDMLDocumentId = item.ContainsKey(DocumentDetails.id_idml_document) && item[DocumentDetails.id_idml_document] != null ? (int)item[DocumentDetails.id_idml_document] : -1;
+            XLIFFDocumentId = item.ContainsKey(DocumentDetails.id_xliff_document) && item[DocumentDetails.id_xliff_document] != null ? (int)item[DocumentDetails.id_xliff_document] : -1;
             // The count arrives boxed as long, so it is unboxed as long and then narrowed to int.
             // If it is missing, -1 makes HasPictures false.
-            PictureCount = item.ContainsKey(DocumentDetails.PictureCount) && item[DocumentDetails.PictureCount] != null ? (int)(long)item[DocumentDetails.PictureCount] : -1;
+            PictureCount = item.ContainsKey(DocumentDetails.pic_count) && item[DocumentDetails.pic_count] != null ? (int)(long)item[DocumentDetails.pic_count] : -1;
             Tree = tree;
         }
         /// <summary>
@@ -235,7 +235,7 @@ namespace SingleFeeder
             if ((treeId = getDocumentId(newName, parentId, tree)) <= 0)
             {
                 // add to Database
-                if (((treeId = createDocument(newName, 1, parentId, tree, BookSaveState.Edited)) > 0))
+                if (((treeId = createDocument(newName, 1, parentId, tree, BookSaveState.MODIFIED)) > 0))
                 {
                     newNode = new DocumentNode(newName, treeId, parentId);
                     return true;

@@ -48,7 +48,7 @@ namespace SingleFeeder
             EditorType editorType = EditorType.unknown;
             if (documentType != null)
             {
-                if (documentType == DocumentType.FrameMaker && null != documentType)
+                if (documentType == DocumentType.MIF && null != documentType)
                 {
                     editorType = EditorType.frameMaker;
                 }

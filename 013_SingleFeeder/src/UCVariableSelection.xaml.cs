@@ -64,7 +64,7 @@ namespace SingleFeeder
                 {
                     // The modules note applies only to books where some variable also belongs to
                     // another document.
-                    String modulesNotAvailable = tree == DocumentTree.Book && variables.Exists(v => v.ParentDocumentIds.Exists(id => id != documentId)) ? SharedTextResources.UCVariableSelection_tbExportModules : string.Empty;
+                    String modulesNotAvailable = tree == DocumentTree.Document && variables.Exists(v => v.ParentDocumentIds.Exists(id => id != documentId)) ? SharedTextResources.UCVariableSelection_tbExportModules : string.Empty;
                     this.runExportMessage.Text = string.Format(SharedTextResources.UCVariableSelection_runExportMessage_Format, tree.GetBookWithArticleLabel(), modulesNotAvailable);
                     if (notFound)
                     {
@@ -97,7 +97,7 @@ namespace SingleFeeder
         /// <summary>
         /// Always update mode; the Book tree value is used only by export mode.
         /// </summary>
-        public UCVariableSelection(int documentId, string languageShort, List<Variable> variables) : this(Mode.UpdateDocumentVariables, documentId, DocumentTree.Book, languageShort, variables)
+        public UCVariableSelection(int documentId, string languageShort, List<Variable> variables) : this(Mode.UpdateDocumentVariables, documentId, DocumentTree.Document, languageShort, variables)
         {
         }
 

@@ -115,15 +115,15 @@ namespace SingleFeeder
         private static Array DocDetailsArray()
         {
             Array details = Array.CreateInstance(typeof(DocumentDetails), 9);
-            details.SetValue(DocumentDetails.id, 0);
+            details.SetValue(DocumentDetails.id_document, 0);
             details.SetValue(DocumentDetails.name, 1);
-            details.SetValue(DocumentDetails.category, 2);
-            details.SetValue(DocumentDetails.frameMaker, 3);
-            details.SetValue(DocumentDetails.docx, 4);
-            details.SetValue(DocumentDetails.pptx, 5);
-            details.SetValue(DocumentDetails.idml, 6);
-            details.SetValue(DocumentDetails.xliff, 7);
-            details.SetValue(DocumentDetails.numberOfPictures, 8);
+            details.SetValue(DocumentDetails.category_id, 2);
+            details.SetValue(DocumentDetails.id_framemaker_document, 3);
+            details.SetValue(DocumentDetails.id_docx_document, 4);
+            details.SetValue(DocumentDetails.id_pptx_document, 5);
+            details.SetValue(DocumentDetails.id_idml_document, 6);
+            details.SetValue(DocumentDetails.id_xliff_document, 7);
+            details.SetValue(DocumentDetails.pic_count, 8);
 
             return details;
         }
@@ -209,19 +209,19 @@ namespace SingleFeeder
             if(filter.HasValue)
             {
                 // set the filtered one to inner
-                if (filter.Value == DocumentType.Framemaker)
+                if (filter.Value == DocumentType.MIF)
                 {
                     frmJoin = "INNER";
                 }
-                else if(filter.Value == DocumentType.Docx)
+                else if(filter.Value == DocumentType.DOCX)
                 {
                     docxJoin = "INNER";
                 }
-                else if (filter.Value == DocumentType.Idml)
+                else if (filter.Value == DocumentType.IDML)
                 {
                     idmlJoin = "INNER";
                 }
-                else if (filter.Value == DocumentType.Xliff)
+                else if (filter.Value == DocumentType.XLIFF)
                 {
                     xliffJoin = "INNER";
                 }

@@ -40,8 +40,8 @@ namespace SingleFeeder
             // yields "M_7_", as DOCX "7_".
             string prefixPart = tree switch
             {
-                DocumentTree.MODULE => "M_",
-                DocumentTree.DOCX => string.Empty,
+                DocumentTree.Module => "M_",
+                DocumentTree.Document => string.Empty,
                 _ => "T_"
             };
 

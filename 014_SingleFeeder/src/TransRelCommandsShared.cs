@@ -211,9 +211,9 @@ ids, (int)childTree);
 
             // Modules are only children of DOCX documents; any other tree yields null, meaning no
             // child join.
-            if (includeModules && tree == DocumentTree.DOCX)
+            if (includeModules && tree == DocumentTree.Document)
             {
-                childTree = DocumentTree.MODULE;
+                childTree = DocumentTree.Module;
             }
 
             return childTree;

@@ -21,7 +21,7 @@ namespace SingleFeeder
         private const int ErrFatalRetries = 3;
         public const string nullAsString = "null";
         public const string colCreatedOn = "created_on";
-        private const PrepareCommandOption singleCommandOption = PrepareCommandOption.COMMIT | PrepareCommandOption.NEW_COMMAND;
+        private const PrepareCommandOption singleCommandOption = PrepareCommandOption.Close | PrepareCommandOption.Open;
         private const int bulkCommandLimit = 300;
         private MySqlWrapper _mySqlWrapper;
         public MySqlWrapper DbWrapper
@@ -253,19 +253,19 @@ namespace SingleFeeder
             }
             else if (count == 1)
             {
-                result = PrepareCommandOption.NEW_COMMAND;
+                result = PrepareCommandOption.Open;
             }
             else if (count == countTotal)
             {
-                result = PrepareCommandOption.COMMIT;
+                result = PrepareCommandOption.Close;
             }
             else
             {
-                result = PrepareCommandOption.PREPARE;
+                result = PrepareCommandOption.Continue;
             }
             if (withTimestamp)
             {
-                result |= PrepareCommandOption.TIMESTAMP;
+                result |= PrepareCommandOption.WithTimestamp;
             }
             return result;
         }

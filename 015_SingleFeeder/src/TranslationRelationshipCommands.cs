@@ -43,7 +43,7 @@ UNION
 SELECT 'module', pos, child_document_id, paranum, 'module'
 FROM tbl_document_has_tbl_document
 WHERE document_id = {0}
-AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1});", documentId, (int)DocumentTree.Module_Db);
+AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1});", documentId, (int)DocumentTree.Module);
             }
 
             using (var reader = dbCommands.ExecuteReader(sqlBuilder.ToString()))
@@ -562,7 +562,7 @@ ON spTrans.id_span = stsTrans.span_id
 AND spTrans.languages_short_id = '{2}'
 )
 ON sts.translation_id = stsTrans.translation_id
-WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTranslations(includeModules ? DocumentTree.Module_Db : (DocumentTree?)null,
+WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTranslations(includeModules ? DocumentTree.Module : (DocumentTree?)null,
                                                                                          true, documentId, modulesOnly),
                                 dbCommands.GetBaseLanguageShort(),
                                 langShort);
@@ -594,7 +594,7 @@ WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTran
 
             Dictionary<string, Dictionary<int, int>> newParaUniquesAndPosIds = new Dictionary<string, Dictionary<int, int>>();
 
-            GetPositionsAndIdsFromDocument(fromBookId, fromTree == DocumentTree.Translation_Db, out translationsPosIds, out modulesPosIds, out paraUniquesAndPosIds);
+            GetPositionsAndIdsFromDocument(fromBookId, fromTree == DocumentTree.Document, out translationsPosIds, out modulesPosIds, out paraUniquesAndPosIds);
 
             foreach (int posId in paraUniquesAndPosIds.Keys)
             {
@@ -639,7 +639,7 @@ WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTran
                 PrepareAddParagraphToDocument(option, toBookId, posId, paraUniquesAndPosIdsWithCorrectPair[posId]);
             }
 
-            if (fromTree == DocumentTree.Translation_Db && toTree == fromTree)
+            if (fromTree == DocumentTree.Document && toTree == fromTree)
             {
                 // move all the child documents
                 rowsAffected = modulesPosIds.Count;

@@ -25,12 +25,12 @@ namespace SingleFeeder
         /// </summary>
         public VariableNode(Dictionary<Enum, object> item)
         {
-            this.ID = (item.ContainsKey(TblVariableColumn.id_variable) && null != item[TblVariableColumn.id_variable])
-                ? (Int32)item[TblVariableColumn.id_variable]
+            this.ID = (item.ContainsKey(TblVariableColumn.id_variables) && null != item[TblVariableColumn.id_variables])
+                ? (Int32)item[TblVariableColumn.id_variables]
                 : -1;
 
-            this.name = (item.ContainsKey(TblVariableColumn.variable_name) && null != item[TblVariableColumn.variable_name])
-                ? (string)item[TblVariableColumn.variable_name]
+            this.name = (item.ContainsKey(TblVariableColumn.name) && null != item[TblVariableColumn.name])
+                ? (string)item[TblVariableColumn.name]
                 : string.Empty;
         }
 

@@ -576,19 +576,19 @@ namespace SingleFeeder
                 // rejection branch, and so never reaches the casts below.
                 DocumentTree? tree = req.Tree;
                 SingleFeederDocumentListRequest.NextAction? next = req.Next;
-                if (tree == DocumentTree.Documents && next == SingleFeederDocumentListRequest.NextAction.Open)
+                if (tree == DocumentTree.Document && next == SingleFeederDocumentListRequest.NextAction.Open)
                 {
                     caption = FMClient.FMChooseMIF_OpenDocument_title;
                 } else if (tree == DocumentTree.Module && next == SingleFeederDocumentListRequest.NextAction.Open)
                 {
                     caption = FMClient.FMChooseMIF_OpenModule_title;
-                } else if (tree == DocumentTree.TextBlock && next == SingleFeederDocumentListRequest.NextAction.Open)
+                } else if (tree == DocumentTree.Text && next == SingleFeederDocumentListRequest.NextAction.Open)
                 {
                     caption = FMClient.FMChooseMIF_OpenTextBlock_title;
                 } else if (tree == DocumentTree.Module && next == SingleFeederDocumentListRequest.NextAction.Import)
                 {
                     caption = FMClient.FMChooseMIF_ImportModule_title;
-                } else if (tree == DocumentTree.TextBlock && next == SingleFeederDocumentListRequest.NextAction.Import)
+                } else if (tree == DocumentTree.Text && next == SingleFeederDocumentListRequest.NextAction.Import)
                 {
                     caption = FMClient.FMChooseMIF_ImportTextBlock_title;
                 } else

@@ -1682,7 +1682,7 @@ namespace SingleFeeder
         internal SFSpan(SFSpan pattern, string fulltext)
             : this(pattern.SpanId, pattern.StyleId, pattern.StyleSetId, pattern.TranslationSetId, fulltext, pattern.Style)
         {
-            if (pattern.ChildDocumentId > 0 && pattern.ChildTree >= DocumentTree.Backmatter)
+            if (pattern.ChildDocumentId > 0 && pattern.ChildTree >= DocumentTree.Module)
             {
                 ChildDocumentId = pattern.ChildDocumentId;
                 ChildTree = pattern.ChildTree;
@@ -2257,7 +2257,7 @@ namespace SingleFeeder
 
         public static SFSpan CreateModulePlaceholder(int ModuleId, string childRefId = null)
         {
-            return new SFSpan() { Text = ModulePlaceholderText, ChildDocumentId = ModuleId, ChildTree = DocumentTree.Backmatter, ChildRefId = childRefId };
+            return new SFSpan() { Text = ModulePlaceholderText, ChildDocumentId = ModuleId, ChildTree = DocumentTree.Module, ChildRefId = childRefId };
         }
 
         public static bool XamlContainsModulePlaceholder(string xaml)

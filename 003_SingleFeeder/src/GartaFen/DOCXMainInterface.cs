@@ -86,7 +86,7 @@ namespace SingleFeeder
         /// Constructor used solely for import
         /// </summary>
         public DOCXMainInterface(string fileName, string languageShort, XamlFormatProvider xamlFormatProvider, BackgroundWorkerWrapper bgWraper, int existingDocumentId = 0,
-            DocumentTree existingDocumentTree = DocumentTree.MainTree, string overrideOriginalFilePath = null, Mode docxMode = default(OfficeMainInterface.Mode),
+            DocumentTree existingDocumentTree = DocumentTree.Document, string overrideOriginalFilePath = null, Mode docxMode = default(OfficeMainInterface.Mode),
             CorrectionsBehavior correctionsBehavior = CorrectionsBehavior.NotApplicable, Boolean IMPORT = true)
             : base(xamlFormatProvider)
         {
@@ -646,7 +646,7 @@ namespace SingleFeeder
                 throw new DOCXException(e.Message);
             }
 
-            XamlValidator childModuleValidator = new XamlValidator(mountPointDChildId, DocumentTree.ChildTree);
+            XamlValidator childModuleValidator = new XamlValidator(mountPointDChildId, DocumentTree.Module);
             // The child container inherits the complete variant assignment and the variant edit
             // mode, so child modules are exported with the same variants.
             DOCXContainer childModuleDocxContainer = new DOCXContainer(mountDOCXTransformRunsId, 
@@ -658,7 +658,7 @@ namespace SingleFeeder
             };
             childModuleDocxContainer.VariantEditMode = DocxContainer.VariantEditMode;
 
-            childModuleInterface = new DOCXMainInterface(DocxContainer.ExportDocumentName, mountPointDChildId, DocumentTree.ChildTree, languageShort, childModuleDocxContainer,
+            childModuleInterface = new DOCXMainInterface(DocxContainer.ExportDocumentName, mountPointDChildId, DocumentTree.Module, languageShort, childModuleDocxContainer,
                                                         childModuleValidator, bgwWrapper, EXPORT: true)
             {
                 childModuleIds = childModuleIds,

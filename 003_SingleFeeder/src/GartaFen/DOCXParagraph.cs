@@ -520,7 +520,7 @@ namespace SingleFeeder
                             // A span for a child article does not create runs. It reuses the
                             // existing module range, and the module counter follows the module
                             // order in this paragraph.
-                            if (span.ChildDocumentId > 0 && span.ChildTree == DocumentTree.Article)
+                            if (span.ChildDocumentId > 0 && span.ChildTree == DocumentTree.Module)
                             {
                                 affectedRuns = new List<DocumentFormat.OpenXml.Wordprocessing.Run>();
                                 UpdateModuleAndGetRange(span.ChildDocumentId, moduleUpdateCount++, out finalAffectedRuns, out afterRun);

@@ -846,7 +846,7 @@ namespace SingleFeeder
 
 		public string CreateModuleFilePath(int moduleDocumentId, string langShort)
 		{
-			return ModuleHelper.CreateModuleFilePath(DbManager.GetSharedDocumentDirectory(), moduleDocumentId, langShort, DocumentType.Module);
+			return ModuleHelper.CreateModuleFilePath(DbManager.GetSharedDocumentDirectory(), moduleDocumentId, langShort, DocumentType.MIF);
 		}
 
 		internal void UpdateModule(DOCXContainer container, DOCXFieldInfo ModuleInfo, int moduleId, string langShort)

@@ -692,7 +692,7 @@ namespace SingleFeeder
         /// <param name="spans"></param>
         public void NormalizeMIFMoveIds(List<SFSpan> spans)
         {
-            if (docType == DocumentType.mif)
+            if (docType == DocumentType.MIF)
             {
                 SFSpan span;
                 // Spans with visible text are handled before blank spans, so when a marker id

@@ -1446,7 +1446,7 @@ namespace SingleFeeder
             List<int> sentenceIds = new List<int>();
 
             // If in book, respect the TU lock of the book as a whole by determining book status
-            dbManager.GetSpansAndStyles(docid, lang, tree == DocumentTree.BookTree, out translationSetIds, out spanIds, out texts, out styleSetIds, out styleAttributesIndices, out allStyleAttributes);
+            dbManager.GetSpansAndStyles(docid, lang, tree == DocumentTree.Document, out translationSetIds, out spanIds, out texts, out styleSetIds, out styleAttributesIndices, out allStyleAttributes);
 
             // retrieve span texts
             bool ignoreUnknownLocks = true;

@@ -99,13 +99,13 @@ namespace sfEditor_
 
                 if (container != null)
                 {
-                    if (container.DataType == DatabaseItemType.Book)
+                    if (container.DataType == DatabaseItemType.Document)
                     {
                         MessageBoxResult result;
                         // In the document tree the dialog offers Yes for a reference link, No for
                         // a copy and Cancel. In the module tree only OK or Cancel is offered, and
                         // OK maps to IsLink = false.
-                        if (Tree == DocumentTree.DocumentTree)
+                        if (Tree == DocumentTree.Document)
                             result = MessageBox.Show(SharedTextResources.Editor_msgModulAsReferenceOrCopy, SharedTextResources.Editor_msgModulAsReferenceOrCopy_Title
                                 , MessageBoxButton.YesNoCancel, MessageBoxImage.Question);
                         else
@@ -115,7 +115,7 @@ namespace sfEditor_
                         {
                             // A module dropped into itself would reference itself, which is
                             // refused before any background work starts.
-                            if (Tree == DocumentTree.ModuleTree && container.Id == bookId) // check if user tries to drop module into itself
+                            if (Tree == DocumentTree.Module && container.Id == bookId) // check if user tries to drop module into itself
                             {
                                 MessageBox.Show(SharedTextResources.Editor_msgModuleInItself, SharedTextResources.HintHeader);
                             }
@@ -288,7 +288,7 @@ namespace sfEditor_
             // types.
             if (container != null && (Object)wrapper != null)
             {
-                XamlValidator validator = new XamlValidator(container.XAML, container.Id, DocumentTree.ModuleTree);
+                XamlValidator validator = new XamlValidator(container.XAML, container.Id, DocumentTree.Module);
                 Boolean isOutOfSync;
                 validator.validateXAMLAsync(container.LangShort, wrapper, out isOutOfSync);
                 // The validated XAML for the item's language replaces the raw XAML before the UI
@@ -526,12 +526,12 @@ namespace sfEditor_
 
         public RadDocument setXaml(string sXaml)
         {
-            return setXaml(sXaml, 0, DocumentTree.DocumentTree);
+            return setXaml(sXaml, 0, DocumentTree.Document);
         }
         // Same as above but references to other documents in search results
         public RadDocument setXaml(string sXaml, Dictionary<int, string> moduleXamls, Dictionary<int, string> moduleNames)
         {
-            return setXaml(sXaml, moduleXamls, moduleNames, 0, DocumentTree.DocumentTree);
+            return setXaml(sXaml, moduleXamls, moduleNames, 0, DocumentTree.Document);
         }
 
         public RadDocument setXaml(string sXaml, int documentId, DocumentTree tree)

@@ -431,7 +431,7 @@ namespace sfEditor_
 
             if (docxContainer == null)
             {
-                ModuleHandling moduleHandling = tree == DocumentTree.Modules ?
+                ModuleHandling moduleHandling = tree == DocumentTree.Module ?
                     ModuleHandling.ModulesInsteadOfPageNumbers : ModuleHandling.PageNumbers;
 
                 //First time edit a document

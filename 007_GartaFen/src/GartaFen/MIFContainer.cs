@@ -1603,7 +1603,7 @@ namespace SingleFeeder
         {
             var filePath = ModuleHelper.CreateModuleFilePath(DBManager.GetSharedDocumentDirectory(),
                                                              ExistingDocumentId, ExportLanguageShort,
-                                                             DocumentType.MasterDocumentModule);
+                                                             DocumentType.MIF);
             return filePath;
         }
 
@@ -1613,7 +1613,7 @@ namespace SingleFeeder
         public override string CreateChildModuleFilePath(int moduleId)
         {
             return ModuleHelper.CreateModuleFilePath(sharedDocumentDirectory,
-                                                     moduleId, ExportLanguageShort, DocumentType.MasterDocumentModule);
+                                                     moduleId, ExportLanguageShort, DocumentType.MIF);
         }
 
         private enum TempFileKey

@@ -1275,7 +1275,7 @@ namespace SingleFeeder
                         Console.WriteLine("SFDatabaseException: {0}\r\n\r\n{1}\r\n\r\nInner Exception\r\n{2}", ex.Type, ex, ex.InnerException);
                         switch (ex.Type)
                         {
-                            case SFDBExceptionType.MaxAllowedPacket:
+                            case SFDBExceptionType.MaxAllowedPacketExceeded:
                                 FGMessageBox.Show(SharedTextResources.EnterNameForNewImage_msgImageTooBigForDatabase);
                                 break;
                             default:

@@ -130,7 +130,7 @@ namespace SingleFeeder
             Dictionary<int, Dictionary<int, int>> dbTranslationsPosAndId;
             Dictionary<int, Dictionary<int, int>> dbModulesPosAndId;
             Dictionary<int, string> dbParagraphUniqueIds;
-            dbManager.GetPositionsAndIdsFromDocument(this.bookId, this.tree == DocumentTree.ChildDocument, out dbTranslationsPosAndId, out dbModulesPosAndId, out dbParagraphUniqueIds);
+            dbManager.GetPositionsAndIdsFromDocument(this.bookId, this.tree == DocumentTree.Document, out dbTranslationsPosAndId, out dbModulesPosAndId, out dbParagraphUniqueIds);
 
             Dictionary<string, int> dbParagraphUniqueIdsInverted;
             try
@@ -335,7 +335,7 @@ namespace SingleFeeder
 
             // third remove any modules and/ or paragraphs
             // all modules that remain in the database, but no longer exist in the new reference are removed here
-            if (this.tree == DocumentTree.ChildDocument)
+            if (this.tree == DocumentTree.Document)
             {
                 dbManager.RemoveChildDocuments(this.bookId, this.modulesPosAndId.Keys.ToArray());
             }

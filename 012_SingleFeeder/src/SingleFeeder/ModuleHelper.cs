@@ -31,11 +31,11 @@ namespace SingleFeeder
             // An unsupported type throws NotImplementedException before the directory is checked.
             switch (documentType)
             {
-                case DocumentType.Module:
+                case DocumentType.MIF:
                     fileExtension = ".mif";
                     break;
 
-                case DocumentType.Image:
+                case DocumentType.DOCX:
                     fileExtension = ".docx";
                     break;
 
@@ -67,8 +67,8 @@ namespace SingleFeeder
                 modulePrefix, 
                 moduleSeperator, 
                 groupModuleId,
-                DocumentType.Image,
-                DocumentType.Module
+                DocumentType.DOCX,
+                DocumentType.MIF
             ),
             RegexOptions.Compiled);
 
@@ -83,7 +83,7 @@ namespace SingleFeeder
                 // OverflowException instead of returning false.
                 moduleId = Int32.Parse(matches.Groups[groupModuleId].Value);
                 // Valid only for the current database id and a module whose tree is Base.
-                if (databaseId == getDatabaseId(false) && getDocumentTree(moduleId) == DocumentTree.Base)
+                if (databaseId == getDatabaseId(false) && getDocumentTree(moduleId) == DocumentTree.Module)
                 {
                     if (SharedExtensions.Groups(matches, documentType).Success)
                     {

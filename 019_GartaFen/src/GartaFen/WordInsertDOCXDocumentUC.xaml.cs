@@ -17,7 +17,7 @@ namespace SingleFeeder
             this.InitializeComponent();
             // Same tree chooser as the open control, but it uses the available language rather
             // than the ribbon language.
-            this.helper = new WordWPFOpenHelper(this.choose, DocumentTree.Translatable, WordAction.InsertDOCXDocument, WPFWordController.LanguageMode.Available);
+            this.helper = new WordWPFOpenHelper(this.choose, DocumentTree.Document, WordAction.InsertDOCXDocument, WPFWordController.LanguageMode.Available);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace SingleFeeder
             WordOpenDOCXDocumentWPFAction.ResetInstance();
             // Opening uses the ribbon language, whereas the insert control uses
             // LanguageMode.Available.
-            helper = new WordWPFOpenHelper(choose, DocumentTree.Translatable, WordAction.OpenDOCXDocument, WPFWordController.LanguageMode.Ribbon);
+            helper = new WordWPFOpenHelper(choose, DocumentTree.Document, WordAction.OpenDOCXDocument, WPFWordController.LanguageMode.Ribbon);
         }
 
         /// <summary>

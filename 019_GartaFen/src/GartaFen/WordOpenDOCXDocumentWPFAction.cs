@@ -77,7 +77,7 @@ namespace SingleFeeder
                     container.ExportFilePath = destinationTempPath;
 
                     // Create new instance of MainInterface
-                    mainInterface = new DOCXMainInterface(sffDocumentName, actionEventArgs.DocumentId, DocumentTree.Docx,
+                    mainInterface = new DOCXMainInterface(sffDocumentName, actionEventArgs.DocumentId, DocumentTree.Document,
                         actionEventArgs.Language, container, xamlValidator, bgwWrapper, true);
                 }
                 else

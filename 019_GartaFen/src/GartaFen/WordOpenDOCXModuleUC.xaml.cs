@@ -15,7 +15,7 @@ namespace SingleFeeder
         {
             InitializeComponent();
 
-            helper = new WordWPFOpenHelper(choose, DocumentTree.DOCXModule, WordAction.OpenDOCXModule,
+            helper = new WordWPFOpenHelper(choose, DocumentTree.Module, WordAction.OpenDOCXModule,
                                            WPFWordController.LanguageMode.Ribbon);
         }
 
