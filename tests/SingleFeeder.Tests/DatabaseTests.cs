@@ -201,5 +201,30 @@ namespace SingleFeeder.Tests
                 Assert.Equal(content, read.ToArray());
             }
         }
+
+        [Fact]
+        public void DocumentVariableSelectionIsKeptInTheDefaultValueSet()
+        {
+            using (var t = new TestDatabase("sf_test_value_set"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                int doc = db.CreateDocument("Katalog", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                var variable = new Variable("Farbe", string.Empty);
+                Assert.True(db.SaveNewVariable(variable));
+                Assert.True(db.AddValuesToVariable(variable, new List<VariableValue> { new VariableValue(variable, 0, "rot", "de"), new VariableValue(variable, 0, "blau", "de") }));
+                variable.Values = db.GetVariableValues(variable);
+                variable.SelectedValue = variable.Values.Single(v => v.Value == "blau");
+
+                DocumentVariableValueSet set = VariableHelper.BuildDocumentDefaultValueSet(doc, db.GetDocumentDefaultVariableValueSetId(doc));
+                VariableHelper.StoreVariableSelectionInSet(new List<Variable> { variable }, set);
+                Assert.True(VariableHelper.SynchronizeVariableValueSetWithDB(set));
+
+                var reread = new Variable("Farbe", null) { Values = db.GetVariableValues(variable) };
+                Assert.True(VariableHelper.SelectValueFromSet(reread, db.GetDocumentDefaultVariableValueSet(doc)));
+                Assert.Equal("blau", reread.SelectedValue.Value);
+            }
+        }
     }
 }
