@@ -226,5 +226,31 @@ namespace SingleFeeder.Tests
                 Assert.Equal("blau", reread.SelectedValue.Value);
             }
         }
+
+        [Fact]
+        public void ExistingDatabaseIsNotCreatedAgain()
+        {
+            using (var t = new TestDatabase("sf_test_exists"))
+            {
+                Assert.False(t.Db.CreateDatabase(t.Name, TestDatabase.User, TestDatabase.Password, TestDatabase.Server, TestDatabase.Port));
+                Assert.Equal(100088, t.Db.CheckDatabaseVersion());
+            }
+        }
+
+        [Fact]
+        public void LanguageWithTextIsInUseAndNamesAreUnique()
+        {
+            using (var t = new TestDatabase("sf_test_language_rules"))
+            {
+                IDatabaseCommands db = t.Db;
+                Assert.True(db.AddLanguage("English", "en"));
+                Assert.False(db.AddLanguage("English", "en-GB"));
+                int spanId, styleSetId, translationId = 0;
+                Assert.True(db.AddNewSpanAndStyle("Hello", "en", 5, 1, "0000BEEF", new Dictionary<StyleAttribute, object>(), out spanId, out styleSetId, ref translationId));
+
+                Assert.True(db.LanguageInUse("en"));
+                Assert.False(db.LanguageInUse("en-GB"));
+            }
+        }
     }
 }
