@@ -82,6 +82,7 @@ namespace SingleFeeder.Tests
 
                 Assert.True(db.UpdateCategoryParent(b, a));
                 Assert.Equal(b, db.GetCategoryParentId(a));
+                Assert.Contains(db.GetCategoriesFromTree(0), c => "Manuals".Equals(c[TblCategoryColumn.name]) && b.Equals(c[TblCategoryColumn.parent_id]));
 
                 Assert.True(db.DeleteCategory(a));
                 Assert.True(db.GetCategoryId("Manuals", b, 0) <= 0);
@@ -117,6 +118,12 @@ namespace SingleFeeder.Tests
                 Dictionary<int, List<int>> translationIds;
                 db.GetSpanTextsAndIds("de", out spans, out translationIds);
                 Assert.Equal("Grüß Gott", spans[spanId]);
+
+                // The readers find each column by the DocumentDetails name.
+                Dictionary<Enum, object> details = db.GetDocumentIdsNamesAndCategorys(null, DocumentTree.Document, null, null).Single();
+                Assert.Equal(doc, details[DocumentDetails.id_document]);
+                Assert.Equal("Handbuch", details[DocumentDetails.name]);
+                Assert.Equal(0L, Convert.ToInt64(details[DocumentDetails.pic_count]));
             }
         }
 
