@@ -19,12 +19,10 @@ namespace SingleFeeder
     public enum EditorType
     {
         None,
-        unknown = None,
         Text,
         Document,
         Word,
         MIF,
-        frameMaker = MIF,
         IDML,
         SfMainApp
     }

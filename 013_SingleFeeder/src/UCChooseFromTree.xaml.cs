@@ -45,19 +45,19 @@ namespace SingleFeeder
         {
             CategoryHelper<T> categoryHelper = null;
             DatabaseTreeViewBuilder<T> treeViewBuilder = null;
-            EditorType editorType = EditorType.unknown;
+            EditorType editorType = EditorType.None;
             if (documentType != null)
             {
                 if (documentType == DocumentType.MIF && null != documentType)
                 {
-                    editorType = EditorType.frameMaker;
+                    editorType = EditorType.MIF;
                 }
                 else if (documentType == DocumentType.IDML && null != documentType)
                 {
                     editorType = EditorType.IDML;
                 }
             }
-            if (documentTree != null && editorType != EditorType.unknown)
+            if (documentTree != null && editorType != EditorType.None)
             {
                 categoryHelper = new CategoryHelper<T>(((DocumentTree)documentTree).ToDatabaseItemType(), (CategoryTree)categoryTree, editorType);
                 treeViewBuilder = new DatabaseTreeViewBuilder<T>(this.treeView, categoryHelper, null, null, null, null, null, null, null, null, null, null, null, true);
