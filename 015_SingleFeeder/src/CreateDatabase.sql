@@ -270,6 +270,7 @@ CREATE TABLE `tbl_style` (
   `XRef` TEXT NULL,
   `XrefHash` TEXT NULL,
   `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_style`),
   KEY `ix_style_set` (`style_set_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -226,7 +226,7 @@ namespace SingleFeeder
 
         public bool HasConnectionStringChanged()
         {
-            if (cfgManager.GetIsRedirect())
+            if (cfgManager != null && cfgManager.GetIsRedirect())
             {
                 cfgManager.Reload();
             }
