@@ -94,7 +94,7 @@ namespace SingleFeeder
             if (!string.IsNullOrEmpty(modulePlaceholderSpan.ChildRefId) &&
                 int.TryParse(modulePlaceholderSpan.ChildRefId, out textInsetUnique))
             {
-                if (modulePlaceholderSpan.ChildTree == DocumentTree.Text)
+                if (modulePlaceholderSpan.ChildTree == DocumentTree.TextBlock)
                 {
                     MIFTextInset tiModuleObject = container.GetTextInset(textInsetUnique);
                     if (tiModuleObject != null)

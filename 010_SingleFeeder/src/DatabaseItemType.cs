@@ -13,7 +13,8 @@ namespace SingleFeeder
         MediaDatabase,
         Project,
         ProjectReview,
-        Textart
+        Textart,
+        Picture
     }
 
     public enum EditorType

@@ -10,7 +10,7 @@ namespace SingleFeeder
         FrontMatter = 0,
         Document = 1,
         Module = 2,
-        Text = 4,
+        TextBlock = 4,
         Satellite = 5,
         OnlySF = 6,
         WholeDocuments = 7,

@@ -65,7 +65,7 @@ namespace SingleFeeder
             documentTreeView.AllowMultiSelect = false;                                                                                  //only allow single selections
             // Restricts the tree to the picture category tree, so selected nodes can be read as
             // PictureNode.
-            categoryHelper = new CategoryHelper<PictureNode>(DatabaseItemType.Image, CategoryTree.Pictures, EditorType.SfMainApp);     //create category helper, that only shows the picture tree
+            categoryHelper = new CategoryHelper<PictureNode>(DatabaseItemType.Picture, CategoryTree.Pictures, EditorType.SfMainApp);     //create category helper, that only shows the picture tree
             // Needs both the tree view and the category helper, so it is created after them.
             treeViewBuilder = new DatabaseTreeViewBuilder<PictureNode>(documentTreeView, categoryHelper);                               //create treeview bulder
         }

@@ -582,13 +582,13 @@ namespace SingleFeeder
                 } else if (tree == DocumentTree.Module && next == SingleFeederDocumentListRequest.NextAction.Open)
                 {
                     caption = FMClient.FMChooseMIF_OpenModule_title;
-                } else if (tree == DocumentTree.Text && next == SingleFeederDocumentListRequest.NextAction.Open)
+                } else if (tree == DocumentTree.TextBlock && next == SingleFeederDocumentListRequest.NextAction.Open)
                 {
                     caption = FMClient.FMChooseMIF_OpenTextBlock_title;
                 } else if (tree == DocumentTree.Module && next == SingleFeederDocumentListRequest.NextAction.Import)
                 {
                     caption = FMClient.FMChooseMIF_ImportModule_title;
-                } else if (tree == DocumentTree.Text && next == SingleFeederDocumentListRequest.NextAction.Import)
+                } else if (tree == DocumentTree.TextBlock && next == SingleFeederDocumentListRequest.NextAction.Import)
                 {
                     caption = FMClient.FMChooseMIF_ImportTextBlock_title;
                 } else

@@ -518,7 +518,7 @@ namespace sfEditor_
                         mifXamlData = xamlFormatProvider.Export(doc);
                     }
                     
-                    var validator = new XamlValidator(mifXamlData, bookId, DocumentTree.Text);
+                    var validator = new XamlValidator(mifXamlData, bookId, DocumentTree.TextBlock);
 
                     //Update existing para
                     foreach (var tag in mif.TagsExisting)
@@ -542,7 +542,7 @@ namespace sfEditor_
                             Type = DocumentType.MIF
                         },
                         IntermediateXaml = mifXamlData,
-                        Tree = DocumentTree.Text,
+                        Tree = DocumentTree.TextBlock,
                         Langshort = getSelectedShortLang(),
                         TabManagement = new sfEditor_.Assist.tabManagement(this),
                         TabObject = tabObject,

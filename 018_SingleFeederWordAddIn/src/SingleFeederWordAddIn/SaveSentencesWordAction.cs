@@ -66,7 +66,7 @@ namespace SingleFeederWordAddIn
                     // Textblock for the error text; DetectModules runs only for those two trees.
                     if (
                         (moduleSave = (actionEventArgs.Tree == DocumentTree.Module)
-                        || actionEventArgs.Tree == DocumentTree.Text) &&
+                        || actionEventArgs.Tree == DocumentTree.TextBlock) &&
                         DetectModules()
                         )
                     {

@@ -540,7 +540,7 @@ namespace SingleFeederWordAddIn
                     case DocumentTree.Module:
                         Ribbon.SetEnabledNotForModule(false, SharedTextResources.SFWordAddinThisAddIn_FunctionNotAvailableForModules);
                         break;
-                    case DocumentTree.Text:
+                    case DocumentTree.TextBlock:
                         Ribbon.SetEnabledNotForTextBlock(false, SharedTextResources.SFWordAddinThisAddIn_FunctionNotAvailableForTextBlocks);
                         break;
                     default:

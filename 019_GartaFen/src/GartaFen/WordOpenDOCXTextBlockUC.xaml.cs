@@ -14,7 +14,7 @@ namespace SingleFeeder
         public WordOpenDOCXTextBlockUC()
         {
             InitializeComponent();
-            helper = new WordWPFOpenHelper(choose, DocumentTree.Text, WordAction.OpenDOCXTextBlock,
+            helper = new WordWPFOpenHelper(choose, DocumentTree.TextBlock, WordAction.OpenDOCXTextBlock,
                                            WPFWordController.LanguageMode.Ribbon);
         }
 
