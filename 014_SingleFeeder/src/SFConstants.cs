@@ -1,16 +1,64 @@
-// Stands in for the missing SFConstants: the constants that the code calls and that nothing
-// declares (here the members that SimpleHelper uses).
+using System.Configuration;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Threading;
+
 namespace SingleFeeder
 {
+    /// <summary>
+    /// Constants shared by the converters, the editor and the add-in.
+    /// </summary>
     public static class SFConstants
     {
-        #region font size
+        #region Text
 
-        /// <summary>Pixels per point (96 dpi / 72 points per inch).</summary>
+        /// <summary>
+        /// The non-breaking space (U+00A0) as the texts carry it.
+        /// </summary>
+        public const string NonBreakingSpace = "\u00A0";
+
+        /// <summary>
+        /// A token of digits only, as the move ids are written.
+        /// </summary>
+        public static readonly Regex regexDigits = new Regex(@"^\d+$");
+
+        #endregion
+
+        #region Font sizes
+
+        /// <summary>
+        /// Pixels (96 per inch) per point (72 per inch).
+        /// </summary>
         public const double FontSizeMultiplier = 96.0 / 72.0;
 
-        /// <summary>The font size in points where none is given.</summary>
+        /// <summary>
+        /// The standard font size in points.
+        /// </summary>
         public const double standardFontSizeD = 12.0;
+
+        #endregion
+
+        #region Culture
+
+        /// <summary>
+        /// Key of the application setting that names a culture to test the UI in.
+        /// </summary>
+        public const string TestCultureSetting = "TestCulture";
+
+        /// <summary>
+        /// Sets the culture named by the application setting "TestCulture" on the current thread;
+        /// without that setting the culture stays as it is.
+        /// </summary>
+        public static void SetTestCulture()
+        {
+            string name = ConfigurationManager.AppSettings[TestCultureSetting];
+            if (!string.IsNullOrEmpty(name))
+            {
+                CultureInfo culture = CultureInfo.GetCultureInfo(name);
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = culture;
+            }
+        }
 
         #endregion
     }

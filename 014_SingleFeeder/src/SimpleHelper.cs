@@ -18,9 +18,9 @@ using System.Globalization;
 using System.Collections;
 using System.Windows.Input;
 using System.Windows.Markup;
+using SingleFeeder.Properties;
 using System.Security.Cryptography;
 using System.IO.Packaging;
-using SingleFeeder.Properties;
 
 namespace SingleFeeder
 {

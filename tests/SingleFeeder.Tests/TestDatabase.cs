@@ -39,15 +39,32 @@ namespace SingleFeeder.Tests
         }
 
         /// <summary>
-        /// Saves the connection in the program's settings file (AppSettings.ini beside the
-        /// assembly, where SF_Resolver makes the working folder) and lets the database layer
-        /// reconnect.
+        /// Saves the connection in the program's settings (ConfigManager; where no IConfigManager
+        /// loads, the file it keeps, AppSettings.ini beside the assembly, where SF_Resolver makes
+        /// the working folder) and lets the database layer reconnect.
         /// </summary>
         public static void PointSettingsAt(string name, string password)
         {
             Init();
-            File.WriteAllText(Path.Combine(SF_Resolver.AssemblyDirectory, "AppSettings.ini"), string.Format(
-                "[Database]\nName = {0}\nPassword = {1}\nUser = {2}\nPort = {3}\nServer = {4}\n", name, password, User, Port, Server));
+            IConfigManager config = null;
+            try
+            {
+                config = SF_Resolver.ResolveAll<IConfigManager>().FirstOrDefault();
+            }
+            catch (Exception ex)
+            {
+                // Mono without the WPF stand-ins: no class that implements IConfigManager loads.
+                Console.Error.WriteLine("No IConfigManager: " + ex.Message);
+            }
+            if (config != null)
+            {
+                config.SaveDatabaseConnection(Server, name, password, Port, User);
+            }
+            else
+            {
+                File.WriteAllText(Path.Combine(SF_Resolver.AssemblyDirectory, "AppSettings.ini"), string.Format(
+                    "[Database]\nName = {0}\nPassword = {1}\nUser = {2}\nPort = {3}\nServer = {4}\n", name, password, User, Port, Server));
+            }
             commands.ResetConnection();
         }
 

@@ -1,0 +1,4 @@
+// The tests reach the internal classes of the parts (017: CommandIO, TcpListenerWrapper, the C++ code generator);
+// the database module reads the core's internal Properties.Resources (014 CategoryCommands, OtherSharedCommands).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("SingleFeeder.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("SingleFeederDB")]
