@@ -6,27 +6,24 @@ namespace SingleFeeder
     {
         Unknow,
         Document,
-        Book = Document,
         Category,
         Image,
-        Picture = Image,
         ImageForEditor,
         Story,
         MediaDatabase,
         Project,
         ProjectReview,
-        Textart
+        Textart,
+        Picture
     }
 
     public enum EditorType
     {
         None,
-        unknown = None,
         Text,
         Document,
         Word,
         MIF,
-        frameMaker = MIF,
         IDML,
         SfMainApp
     }
@@ -35,7 +32,6 @@ namespace SingleFeeder
     {
         Saved = 0,
         MODIFIED = 1,
-        Edited = MODIFIED,
         ChangeInSpans = 2,
         SegmentsSaved = 3,
         DocumentGenerated = 4,

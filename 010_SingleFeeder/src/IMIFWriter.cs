@@ -159,7 +159,6 @@ namespace SingleFeeder
         TextPosition,
         Typeface,
         VariableHash,
-        VariableName,
         XRef,
         XrefHash
     }

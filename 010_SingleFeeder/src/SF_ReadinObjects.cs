@@ -42,7 +42,9 @@ namespace SingleFeeder
         OriginalSpansNotFound,
         StyleMismatch,
         OriginalSpansNotFoundTranslationIsFieldCode,
-        OriginalSpansNotFoundTranslationLinkedElsewhere
+        OriginalSpansNotFoundTranslationLinkedElsewhere,
+        FORMAT_VARIANTS_DISCREPANT,
+        SOURCE_OCCURRENCE_USED_MULTIPLE_TIMES
     }
 
     //reporting

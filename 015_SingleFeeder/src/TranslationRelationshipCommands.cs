@@ -43,7 +43,7 @@ UNION
 SELECT 'module', pos, child_document_id, paranum, 'module'
 FROM tbl_document_has_tbl_document
 WHERE document_id = {0}
-AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1});", documentId, (int)DocumentTree.Module_Db);
+AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1});", documentId, (int)DocumentTree.Module);
             }
 
             using (var reader = dbCommands.ExecuteReader(sqlBuilder.ToString()))
@@ -100,28 +100,28 @@ AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1})
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_document_has_tbl_paragraph",
                                         "paraunique", paraUnique,
-                                        "document_id", documentId, "paranum", paraNum, PrepareUpdateFilterOption.Two);
+                                        "document_id", documentId, "paranum", paraNum, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal void PrepareUpdateTranslationInParagraph(PrepareCommandOption option, string paraUnique, int pos, int translationId)
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_paragraph_has_tbl_translation_set",
                                         "translation_id", translationId,
-                                        "paraunique", paraUnique, "pos", pos, PrepareUpdateFilterOption.Three);
+                                        "paraunique", paraUnique, "pos", pos, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal void PrepareUpdateChildDocumentId(PrepareCommandOption option, int parentDocumentId, int posInDoc, int newChildDocumentId)
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_document_has_tbl_document",
                                         "child_document_id", newChildDocumentId,
-                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.Three);
+                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal void PrepareUpdateChildDocumentParanum(PrepareCommandOption option, int parentDocumentId, int posInDoc, int newParaNum)
         {
             dbCommands.PrepareBulkUpdate(option, "tbl_document_has_tbl_document",
                                         "paranum", newParaNum,
-                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.Three);
+                                        "document_id", parentDocumentId, "pos", posInDoc, PrepareUpdateFilterOption.InnerOuter);
         }
 
         internal bool RemoveChildDocuments(int documentId)
@@ -562,7 +562,7 @@ ON spTrans.id_span = stsTrans.span_id
 AND spTrans.languages_short_id = '{2}'
 )
 ON sts.translation_id = stsTrans.translation_id
-WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTranslations(includeModules ? DocumentTree.Module_Db : (DocumentTree?)null,
+WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTranslations(includeModules ? DocumentTree.Module : (DocumentTree?)null,
                                                                                          true, documentId, modulesOnly),
                                 dbCommands.GetBaseLanguageShort(),
                                 langShort);
@@ -594,7 +594,7 @@ WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTran
 
             Dictionary<string, Dictionary<int, int>> newParaUniquesAndPosIds = new Dictionary<string, Dictionary<int, int>>();
 
-            GetPositionsAndIdsFromDocument(fromBookId, fromTree == DocumentTree.Translation_Db, out translationsPosIds, out modulesPosIds, out paraUniquesAndPosIds);
+            GetPositionsAndIdsFromDocument(fromBookId, fromTree == DocumentTree.Document, out translationsPosIds, out modulesPosIds, out paraUniquesAndPosIds);
 
             foreach (int posId in paraUniquesAndPosIds.Keys)
             {
@@ -639,7 +639,7 @@ WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTran
                 PrepareAddParagraphToDocument(option, toBookId, posId, paraUniquesAndPosIdsWithCorrectPair[posId]);
             }
 
-            if (fromTree == DocumentTree.Translation_Db && toTree == fromTree)
+            if (fromTree == DocumentTree.Document && toTree == fromTree)
             {
                 // move all the child documents
                 rowsAffected = modulesPosIds.Count;

@@ -576,7 +576,7 @@ namespace SingleFeeder
                 // rejection branch, and so never reaches the casts below.
                 DocumentTree? tree = req.Tree;
                 SingleFeederDocumentListRequest.NextAction? next = req.Next;
-                if (tree == DocumentTree.Documents && next == SingleFeederDocumentListRequest.NextAction.Open)
+                if (tree == DocumentTree.Document && next == SingleFeederDocumentListRequest.NextAction.Open)
                 {
                     caption = FMClient.FMChooseMIF_OpenDocument_title;
                 } else if (tree == DocumentTree.Module && next == SingleFeederDocumentListRequest.NextAction.Open)
