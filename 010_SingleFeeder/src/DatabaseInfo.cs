@@ -62,8 +62,8 @@ namespace SingleFeeder
     public class ParameterWithWarnlevel
     {
         public TblDatabaseSettingsColumn ParameterName { get; set; }
-        public object CurrentValue { get; set; }
-        public object Limit { get; set; }
+        public double CurrentValue { get; set; }
+        public double Limit { get; set; }
     }
 
     public class DocumentTypeInfo

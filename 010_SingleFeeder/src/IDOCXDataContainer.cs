@@ -27,19 +27,6 @@ namespace SingleFeeder
         string GetCurrentParagraphId();
 
         /// <summary>
-        /// Prueft ob es sich bei dem übergebenen String um einen SettingsIdMark handelt
-        /// </summary>
-        /// <remarks>
-        /// Funktion wird verwendet um das einlesen der Felder zu steuern.
-        /// </remarks>
-        /// <param name="inValue">Eingabetext</param>
-        /// <param name="outValue">Wenn es ein Label feld ist, wird das Value zurückgegeben</param>
-        /// <param name="type">Art des Labels</param>
-        /// <param name="removeField">Flag ob das Feld ersetzt werden soll. Kann nur von Labelfeldern sein, da die anderen importiert werden.</param>
-        /// <returns>Wurde ein Tag gefunden</returns>
-        bool CheckSFIdField_OLD(string inValue, out object outValue, out SFDocVariableType? type, out bool removeField);
-
-        /// <summary>
         /// Generates the next ng-modul SettingsID zurück 
         /// </summary>
         /// <remarks>

@@ -15,6 +15,7 @@ namespace SingleFeeder
             Values = new List<VariableValue>();
             ParentDocumentIds = new List<int>();
             ParentStyleSetIds = new List<int>();
+            ParentTranslationSetIds = new List<int>();
         }
 
         public string Name { get; set; }
@@ -23,6 +24,7 @@ namespace SingleFeeder
         public VariableValue SelectedValue { get; set; }
         public List<int> ParentDocumentIds { get; private set; }
         public List<int> ParentStyleSetIds { get; private set; }
+        public List<int> ParentTranslationSetIds { get; private set; }
         public bool IsInUse { get; set; }
         public bool Exclude { get; set; }
         public bool IsDirty { get; set; }

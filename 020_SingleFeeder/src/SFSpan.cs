@@ -1052,7 +1052,8 @@ namespace SingleFeeder
 			Tag,
 			Text,
 			StyleName,
-			TranslationSetID
+			TranslationSetID,
+			PlaceholderId
 		}
 
         /// <summary>

@@ -85,7 +85,7 @@ namespace SingleFeeder {
         private static IDatabaseCommands _dbmanager;
         private static IDatabaseCommands DbManager {
             get {
-                SF_Resolver.SF_Resolver.ResolveOnce<IDatabaseCommands>(ref _dbmanager);
+                SF_Resolver.ResolveOnce<IDatabaseCommands>(ref _dbmanager);
                 return _dbmanager;
             }
         }
