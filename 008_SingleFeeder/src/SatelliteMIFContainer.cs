@@ -37,7 +37,7 @@ namespace SingleFeeder
         public SatelliteMIFContainer(
             DocumentSearchResult documentSearchResult,
             params HtmlElement[] htmlElements)
-            : base(documentSearchResult != null ? documentSearchResult.FrameMakerDocumentId : -1)
+            : base(documentSearchResult != null ? documentSearchResult.FrameMakerDocumentId : -1, false)
         {
             this.htmlElements = htmlElements;
         }
@@ -114,7 +114,7 @@ namespace SingleFeeder
                     if (!string.IsNullOrEmpty(satteliteParagraph.ClassName))
                     {
                         mifParaFormat.SetTag(
-                            this, MIFContainerBase.MIFEncode(satteliteParagraph.ClassName));
+                            this, this.MIFEncode(satteliteParagraph.ClassName));
                     }
                 }
 

@@ -88,7 +88,11 @@ namespace SingleFeeder
             /// <summary>
             /// Em Space from Word
             /// </summary>
-            EmSpace
+            EmSpace,
+            /// <summary>
+            /// Space character of another kind (MIF import)
+            /// </summary>
+            Character
         }
 
         private SpaceType _spacing;
