@@ -90,6 +90,27 @@ namespace SingleFeeder
 
         #endregion
 
+        #region TryGetKey
+
+        /// <summary>
+        /// The first key whose list holds the value.
+        /// </summary>
+        public static bool TryGetKey<TKey, TValue>(this Dictionary<TKey, List<TValue>> dictionary, TValue value, out TKey key)
+        {
+            foreach (var pair in dictionary)
+            {
+                if (pair.Value != null && pair.Value.Contains(value))
+                {
+                    key = pair.Key;
+                    return true;
+                }
+            }
+            key = default(TKey);
+            return false;
+        }
+
+        #endregion
+
         #region ContainsKey
 
         public static bool ContainsKey<TKey, TValue>(this List<KeyValuePair<TKey, TValue>> pairs, TKey key)
