@@ -18,14 +18,12 @@ namespace SingleFeeder
         /// </summary>
         private const string importLanguageShort = "uni";
 
-        protected DocumentType documentType;
-        protected IDocumentContainer documentContainer;
-        protected SFImageManagerBase imageManager;
-        protected IEnterNameForNewImage enterNameForImage;
+        private IDocumentContainer documentContainer;
+        private IEnterNameForNewImage enterNameForImage;
         /// <summary>
         /// Picture ids of the database per CRC; stored images are added.
         /// </summary>
-        protected Dictionary<string, int> allPictureIdsByCRC;
+        private Dictionary<string, int> allPictureIdsByCRC;
         /// <summary>
         /// Picture ids and their languages per picture set id; stored images are added.
         /// </summary>
@@ -63,9 +61,7 @@ namespace SingleFeeder
         public BasicPictureConverter(DocumentType documentType, IDocumentContainer container, SFImageManagerBase imageManager, IEnterNameForNewImage enterNameForImage,
             Dictionary<string, int> allPictureIdsByCRC, Dictionary<int, Dictionary<int, string>> allPictureIdsBySetIds)
         {
-            this.documentType = documentType;
             this.documentContainer = container;
-            this.imageManager = imageManager;
             this.enterNameForImage = enterNameForImage;
             this.allPictureIdsByCRC = allPictureIdsByCRC ?? new Dictionary<string, int>();
             this.allPictureIdsBySetIds = allPictureIdsBySetIds ?? new Dictionary<int, Dictionary<int, string>>();
