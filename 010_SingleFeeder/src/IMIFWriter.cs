@@ -199,7 +199,15 @@ namespace SingleFeeder
         BasedOn,
         LinkedStyle,
         StyleId,
-        StyleType
+        StyleType,
+        BasedOnStyleUniqueName,
+        LinkToUniqueName,
+        ParagraphStyleDef,
+        SpanStyleDef,
+        TableCellStyleDef,
+        TableRowStyleDef,
+        TableStyleDef,
+        UniqueName
 
     }
 
@@ -293,7 +301,9 @@ namespace SingleFeeder
         ThemeUnderlineColorShade,
         ThemeUnderlineColorTint,
         UnderlineColor,
-        UnderlineDecoration
+        UnderlineDecoration,
+        Decorations,
+        Foreground
     }
 
     /// <summary>

@@ -40,6 +40,25 @@ namespace SingleFeeder
         SFParaIdEmpty = 7,
 
         //database connection management
-        SFDatabaseId = 8
+        SFDatabaseId = 8,
+        DSDatabaseId = 12,
+        DSID = 13,
+        DSSFID = 14,
+        DSTreeGroup = 15,
+        FileId = 16,
+        IndexEntryId = 17,
+        Language = 18,
+        MainRevision = 19,
+        Paragraph = 20,
+        ParagraphId = 21,
+        TransUnitId = 22,
+        TransUnitIdOrigin = 23,
+        TranslationSet = 24,
+        TranslationSetClose = 25,
+        TranslationSetId = 26,
+        TranslationSetId_Done = 27,
+        SFParaID = 28,
+        SF_IMG_CRC = 29,
+        SF_IMG_ID = 30
     }
 }

@@ -31,7 +31,8 @@ namespace SingleFeeder
             Empty,
             AllowCreatingTranslations,
             Strict,
-            NotApplicable
+            NotApplicable,
+            ErrorOnCorrectionMismatch
         }
 
         /// <summary>

@@ -202,6 +202,12 @@ namespace SingleFeeder
 
         /// <summary> Indicational flag whether we try to find bookmark elements, override all others except comments</summary>
         FindBookmarkElements = 8,
+        Next = 0x10,
+        NextSibling = 0x20,
+        Prev = 0x40,
+        PreviousSibling = 0x80,
+        SkipCommentRanges = 0x100,
+        SkipProofingElements = 0x200
     };
 
     /// <summary>
