@@ -30,7 +30,9 @@ namespace SingleFeeder
         private int parentId;
         private int treeId;
         private CategoryNode parentCategory;
-        private TreeViewItemMultiSelect realItem;
+        // Kept as object, so that the class loads (and its database members run) where the WPF
+        // assemblies are not at hand; only RealItem and SortChildItems name the WPF type.
+        private object realItem;
 
         #endregion
 
@@ -80,7 +82,7 @@ namespace SingleFeeder
 
         public TreeViewItemMultiSelect RealItem
         {
-            get => realItem;
+            get => (TreeViewItemMultiSelect)realItem;
             set => realItem = value;
         }
 

@@ -186,20 +186,20 @@ namespace SingleFeeder
         {
             // A missing key or a null value gives -1 for the ids and an empty string for the text
             // fields. A value of another type, such as DBNull, fails the cast.
-            Id = pic.ContainsKey(TblPictureColumn.F_PictureId) && pic[TblPictureColumn.F_PictureId] != null ? 
-                (int)pic[TblPictureColumn.F_PictureId] : -1;
-            Name = pic.ContainsKey(TblPictureColumn.F_PictureName) && pic[TblPictureColumn.F_PictureName] != null ?
-                (string)pic[TblPictureColumn.F_PictureName] : string.Empty;
-            CategoryId = pic.ContainsKey(TblPictureColumn.F_CategoryId) && pic[TblPictureColumn.F_CategoryId] != null ? 
-                (int)pic[TblPictureColumn.F_CategoryId] : -1;
-            PictureSetId = pic.ContainsKey(TblPictureColumn.F_PictureSetId) && pic[TblPictureColumn.F_PictureSetId] != null ? 
-                (int)pic[TblPictureColumn.F_PictureSetId] : -1;
-            LangShort = pic.ContainsKey(TblPictureColumn.F_LanguageShort) && pic[TblPictureColumn.F_LanguageShort] != null ? 
-                (string)pic[TblPictureColumn.F_LanguageShort] : string.Empty;
-            Crc32 = pic.ContainsKey(TblPictureColumn.F_CRC32) && pic[TblPictureColumn.F_CRC32] != null ?
-                (string)pic[TblPictureColumn.F_CRC32] : string.Empty;
-            DataType = pic.ContainsKey(TblPictureColumn.F_DataType) && pic[TblPictureColumn.F_DataType] != null ?
-                (string)pic[TblPictureColumn.F_DataType] : string.Empty;
+            Id = pic.ContainsKey(TblPictureColumn.id_picture) && pic[TblPictureColumn.id_picture] != null ? 
+                (int)pic[TblPictureColumn.id_picture] : -1;
+            Name = pic.ContainsKey(TblPictureColumn.name) && pic[TblPictureColumn.name] != null ?
+                (string)pic[TblPictureColumn.name] : string.Empty;
+            CategoryId = pic.ContainsKey(TblPictureColumn.category_id) && pic[TblPictureColumn.category_id] != null ? 
+                (int)pic[TblPictureColumn.category_id] : -1;
+            PictureSetId = pic.ContainsKey(TblPictureColumn.id_picture_set) && pic[TblPictureColumn.id_picture_set] != null ? 
+                (int)pic[TblPictureColumn.id_picture_set] : -1;
+            LangShort = pic.ContainsKey(TblPictureColumn.languages_short_id) && pic[TblPictureColumn.languages_short_id] != null ? 
+                (string)pic[TblPictureColumn.languages_short_id] : string.Empty;
+            Crc32 = pic.ContainsKey(TblPictureColumn.crc32) && pic[TblPictureColumn.crc32] != null ?
+                (string)pic[TblPictureColumn.crc32] : string.Empty;
+            DataType = pic.ContainsKey(TblPictureColumn.datatyp) && pic[TblPictureColumn.datatyp] != null ?
+                (string)pic[TblPictureColumn.datatyp] : string.Empty;
         }
 
         /// <summary>
