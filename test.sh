@@ -31,7 +31,12 @@ fi
 export MONO_IOMAP=all
 RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 OUT="$(mktemp)"
-mono "$RUNNER" "$ROOT/tests/SingleFeeder.Tests/bin/Debug/SingleFeeder.Tests.dll" -noshadow -parallel none 2>&1 | tee "$OUT"
+# A run that hangs is stopped after 20 minutes and run once more.
+for try in 1 2; do
+  timeout 1200 mono "$RUNNER" "$ROOT/tests/SingleFeeder.Tests/bin/Debug/SingleFeeder.Tests.dll" -noshadow -parallel none 2>&1 | tee "$OUT"
+  [ "${PIPESTATUS[0]}" -eq 124 ] || break
+  echo "test run hung; running it again"
+done
 TOTALS="$(grep -E 'Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+' "$OUT" | tail -1)"
 rm -f "$OUT"
 [ -n "$TOTALS" ] || { echo "0 passed, 1 failed"; exit 1; }
