@@ -44,7 +44,9 @@ namespace SingleFeeder
         OriginalSpansNotFoundTranslationIsFieldCode,
         OriginalSpansNotFoundTranslationLinkedElsewhere,
         FORMAT_VARIANTS_DISCREPANT,
-        SOURCE_OCCURRENCE_USED_MULTIPLE_TIMES
+        SOURCE_OCCURRENCE_USED_MULTIPLE_TIMES,
+        FormatOrTerminologyChange,
+        SpanChangeStarted
     }
 
     //reporting
@@ -73,7 +75,10 @@ namespace SingleFeeder
 
         NotMovedToFinishedFolder,
         Errors = 10,
-        Warnings = 11
+        Warnings = 11,
+        ColumnHeaderLanguageMismatch = 12,
+        Measures = 13,
+        Misc = 14
 
     }
 

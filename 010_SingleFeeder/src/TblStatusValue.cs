@@ -11,6 +11,7 @@ namespace SingleFeeder
         /// </summary>
         Terminology = 2,
         ShowInSatellite = 3,
-        Edited = 4
+        Edited = 4,
+        Translationterm = 5
     }
 }

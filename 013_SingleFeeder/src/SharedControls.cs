@@ -220,7 +220,7 @@ namespace SingleFeeder
         {
             this.sourceSpanIds = sourceSpanIds;
             this.targetSpanIds = targetSpanIds;
-            dbCommands = SF_Resolver.Resolver.Resolve<IDatabaseCommands>();
+            dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             // The thresholds are read once, here, so later changes to the stored values are not
             // seen by this instance.
             dbCommands.GetTextLengthVarianceCheckValues(out maxPercentage, out maxWords, out minCharacters);

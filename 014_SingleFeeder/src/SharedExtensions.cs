@@ -249,5 +249,18 @@ namespace SingleFeeder
         }
 
         #endregion
+
+        #region ToDatabaseItemType
+
+        /// <summary>
+        /// The item type of the same name as the tree (Document, ...); Unknow where there is none.
+        /// </summary>
+        public static DatabaseItemType ToDatabaseItemType(this DocumentTree tree)
+        {
+            DatabaseItemType itemType;
+            return Enum.TryParse(tree.ToString(), out itemType) ? itemType : DatabaseItemType.Unknow;
+        }
+
+        #endregion
     }
 }

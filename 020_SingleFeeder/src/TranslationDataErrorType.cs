@@ -11,6 +11,8 @@ namespace SingleFeeder
         AutoTranslation,
         Exception,
         RowError,
-        Unknown
+        Unknown,
+        DependentSetInAnotherBook,
+        NoDependentSetInBook
     }
 }

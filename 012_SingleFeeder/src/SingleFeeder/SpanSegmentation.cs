@@ -1045,6 +1045,7 @@ namespace SingleFeeder
         HasQuotationMarksInText = 0x0020,
         PrimaryExceeded = 0x0002,
         SecondaryExceeded = 0x0004,
-        Replaced = 0x8
+        Replaced = 0x8,
+        ConversionPerformed = 0x10
     }
 }
