@@ -264,7 +264,7 @@ namespace sfEditor_
                     enterImageName.ShowErrorTooBig = showErrorTooBig;
                     enterImageName.ShowDialog();
 
-                    if (enterImageName.MyDialogResult == EnterImageNameResult.ActionCancel)
+                    if (enterImageName.MyDialogResult == EnterImageNameResult.Cancelled)
                     {
                         // On cancel during copy and paste, the raw data is replaced with a
                         // placeholder before the whole insertion is rejected.
@@ -286,7 +286,7 @@ namespace sfEditor_
                         ReleaseImageDlg();
                         return false; //Do not accept the insertion of image
                     }
-                    else if (enterImageName.MyDialogResult == EnterImageNameResult.ActionAccepted)
+                    else if (enterImageName.MyDialogResult == EnterImageNameResult.Ok)
                     {
                         if (img.PictureSetId > 0)
                         {

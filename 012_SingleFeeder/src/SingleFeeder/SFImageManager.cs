@@ -104,7 +104,7 @@ namespace SingleFeeder
                     enterNameDialog.ShowErrorTooBig = showErrorTooBig;
 
                     enterNameDialog.ShowDialog();
-                    if (enterNameDialog.MyDialogResult == EnterImageNameResult.CANCEL)
+                    if (enterNameDialog.MyDialogResult == EnterImageNameResult.Cancelled)
                     {
                         if (showErrorTooBig)
                         {
@@ -119,7 +119,7 @@ namespace SingleFeeder
                         // are linked to the document.
                         return false;
                     }
-                    if (enterNameDialog.MyDialogResult == EnterImageNameResult.CORRECT)
+                    if (enterNameDialog.MyDialogResult == EnterImageNameResult.Ok)
                     {
                         if (imageInformation.PictureSetId > 0)
                         {
