@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+
 namespace SingleFeeder
 {
     /// <summary>
@@ -7,5 +10,15 @@ namespace SingleFeeder
     public abstract class SFImageManagerBase
     {
         protected abstract IDatabaseCommands GetDbManager();
+
+        /// <summary>
+        /// Links the picture sets to the document; sets already linked are left as they are.
+        /// </summary>
+        public void AddPictureSetsToBook(int documentId, IEnumerable<int> pictureSetIds)
+        {
+            IDatabaseCommands dbManager = GetDbManager();
+            dbManager.PrepareAddPictureSetsToADocument(documentId, pictureSetIds.ToList());
+            dbManager.RunPreparedCommandScript();
+        }
     }
 }
