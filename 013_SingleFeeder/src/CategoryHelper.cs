@@ -20,17 +20,16 @@ namespace SingleFeeder
         {
         }
 
+        /// <param name="editorType">the editor that asks; every editor sees the same categories</param>
         public CategoryHelper(DatabaseItemType itemType, CategoryTree categoryTree, EditorType editorType)
         {
             ItemType = itemType;
             CategoryTree = categoryTree;
-            EditorType = editorType;
         }
         #endregion
 
         public DatabaseItemType ItemType { get; private set; }
         public CategoryTree CategoryTree { get; private set; }
-        public EditorType EditorType { get; private set; }
 
         /// <summary>
         /// The categories of the last UpdateCategoryTree, parents before their children.
