@@ -5,8 +5,7 @@ using Xunit;
 namespace SingleFeeder.Tests
 {
     /// <summary>
-    /// Waits (left out of the test build, see the project) until SFSpan compiles in the core:
-    /// it needs SFImageInline, SimpleImageHelper (CRC32) and SimpleHelper of the shared helpers.
+    /// The span side of the translation memory: tags in text and back, fragmented tags, auto-translation.
     /// </summary>
     public class SpanTranslationTests
     {
