@@ -49,5 +49,25 @@ namespace SingleFeeder.Tests
             Assert.False(modified);
             Assert.False(translator.AutoTranslate(13, source, 99, out missing, out modified));
         }
+
+        [Fact]
+        public void UserTranslationThatLostASourceStyleIsFlaggedAsFormatsMissing()
+        {
+            SFSpan.SetDatabaseDelegates(null, () => "de", () => "Deutsch");
+            var book = new BookTranslationWrapper("de", "en", true, false);
+            var group = new TranslationGroupEqSpan(10, "Press Start", "de") { Parent = book };
+            book.AddTranslationGroup(10, group);
+            group.AddSourceSentence(new List<SFSpan> { new SFSpan { Text = "Press " }, new SFSpan { Text = "Start", StyleName = "Bold" } }, 100, 5);
+            group.AddTargetInfo(20, "Press Start", "en", false);
+
+            TranslationGroupEqBounds extractedGroup = null;
+            Assert.True(group.AddFirstTargetSentence(new List<SFSpan> { new SFSpan { Text = "Press Start" } },
+                TranslationGroupEqBounds.AddingMode.FirstBounds | TranslationGroupEqBounds.AddingMode.ComplexAdding, 100, 6, ref extractedGroup));
+            book.Validate(false, new List<int>());
+
+            Assert.True(group.SentenceGroups.Single().TargetSentences[100].TargetStylesMissing);
+            Assert.True(group.Warning);
+            Assert.Equal(TranslationReadInStatus.FormatsMissing, group.Status);
+        }
     }
 }
