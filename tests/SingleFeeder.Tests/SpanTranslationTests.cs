@@ -50,8 +50,10 @@ namespace SingleFeeder.Tests
             Assert.False(translator.AutoTranslate(13, source, 99, out missing, out modified));
         }
 
-        [Fact]
-        public void UserTranslationThatLostASourceStyleIsFlaggedAsFormatsMissing()
+        [Theory]
+        [InlineData(TranslationGroupEqBounds.AddingMode.ComplexAdding)]
+        [InlineData(TranslationGroupEqBounds.AddingMode.RestoreStyle)]
+        public void UserTranslationThatLostASourceStyleIsFlaggedAsFormatsMissing(TranslationGroupEqBounds.AddingMode targetMode)
         {
             SFSpan.SetDatabaseDelegates(null, () => "de", () => "Deutsch");
             var book = new BookTranslationWrapper("de", "en", true, false);
@@ -62,7 +64,7 @@ namespace SingleFeeder.Tests
 
             TranslationGroupEqBounds extractedGroup = null;
             Assert.True(group.AddFirstTargetSentence(new List<SFSpan> { new SFSpan { Text = "Press Start" } },
-                TranslationGroupEqBounds.AddingMode.FirstBounds | TranslationGroupEqBounds.AddingMode.ComplexAdding, 100, 6, ref extractedGroup));
+                TranslationGroupEqBounds.AddingMode.FirstBounds | targetMode, 100, 6, ref extractedGroup));
             book.Validate(false, new List<int>());
 
             Assert.True(group.SentenceGroups.Single().TargetSentences[100].TargetStylesMissing);
