@@ -34,7 +34,7 @@ namespace SingleFeeder
 
         #endregion
 
-        public FMClientGUIWorker(FrameMakerMainWindow mainWindow)
+        public FMClientGUIWorker(object mainWindow)
         {
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
@@ -44,8 +44,10 @@ namespace SingleFeeder
             }
         }
 
-        private void JoinWindow(FrameMakerMainWindow mainWindow)
+        // the window's type only here: Mono compiles this only where a window is passed
+        private void JoinWindow(object window)
         {
+            var mainWindow = (FrameMakerMainWindow)window;
             requestDialog = mainWindow.RequestDialog;
             showNumbersTri = mainWindow.ShowNumbersTri;
             mainWindow.DialogFinished += mainWindow_DialogFinished;

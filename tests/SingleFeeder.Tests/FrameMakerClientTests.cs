@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -45,6 +46,88 @@ namespace SingleFeeder.Tests
             }
             Assert.True(thread.Join(5000));
             Assert.Equal(TcpListenerEventArgs.State.DisconnectedGoodbye, states[states.Count - 1]);
+        }
+
+        /// <summary>
+        /// Mono cannot load WPF types: MIFContainer's constructor sets EnterNameForNewImage.GetDummy()
+        /// (a WPF window), so the part of the worker that builds a MIFContainer runs on Windows only.
+        /// </summary>
+        public sealed class WindowsFactAttribute : FactAttribute
+        {
+            public WindowsFactAttribute()
+            {
+                if (Type.GetType("Mono.Runtime") != null)
+                    Skip = "FMClientGUIWorker.ProcessLoadMIFRequest builds a MIFContainer, whose constructor names the WPF window EnterNameForNewImage";
+            }
+        }
+
+        [WindowsFact]
+        public void LoadMIFWritesTheStoredDocumentAsMIFIntoTheRequestsTempFolder()
+        {
+            using (var t = new TestDatabase("sf_test_loadmif"))
+            {
+                int doc;
+                int fm = MIFDatabaseTests.Store(t.Db, out doc);
+                string folder = Path.Combine(Path.GetTempPath(), "sf_test_loadmif");
+                Directory.CreateDirectory(folder);
+                LoggedIn((stream, clientId) =>
+                {
+                    var loaded = Assert.IsType<SingleFeederLoadMIFResponse>(Send(stream, new SingleFeederLoadMIFRequest(clientId, doc, DocumentTree.Document, 0, "de", null, folder)));
+                    Assert.Equal(fm, loaded.FrameMakerDocumentId);
+                    Assert.Equal("Handbuch", loaded.DocumentName);
+                    Assert.Equal(Path.Combine(folder, "Handbuch.mif"), loaded.FilePath);
+                    Assert.Equal(MIFDatabaseTests.Normal(MIFDatabaseTests.Mif), MIFDatabaseTests.Normal(File.ReadAllText(loaded.FilePath)));
+                });
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void LoadMIFWithoutAStoredFrameMakerDocumentOrClientIdIsRejected()
+        {
+            using (var t = new TestDatabase("sf_test_loadmif_missing"))
+            {
+                int doc;
+                int fm = MIFDatabaseTests.Store(t.Db, out doc);
+                int other = t.Db.CreateDocument("Entwurf", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                LoggedIn((stream, clientId) =>
+                {
+                    var noMif = Assert.IsType<SingleFeederRejectedResponse>(Send(stream, new SingleFeederLoadMIFRequest(clientId, other, DocumentTree.Document, 0, "de", null, Path.GetTempPath())));
+                    Assert.Equal(SingleFeederRejectedResponse.RejectionCause.MissingDocument, noMif.Cause);
+                    var noDocument = Assert.IsType<SingleFeederRejectedResponse>(Send(stream, new SingleFeederLoadMIFRequest(clientId, other + 1, DocumentTree.Document, fm, "de", null, Path.GetTempPath())));
+                    Assert.Equal(SingleFeederRejectedResponse.RejectionCause.MissingDocument, noDocument.Cause);
+                    var stranger = Assert.IsType<SingleFeederRejectedResponse>(Send(stream, new SingleFeederLoadMIFRequest(clientId + "x", doc, DocumentTree.Document, 0, "de", null, Path.GetTempPath())));
+                    Assert.Equal(SingleFeederRejectedResponse.RejectionCause.LoginFailed, stranger.Cause);
+                });
+            }
+        }
+
+        /// <summary>
+        /// Joins CommandIO and the worker as the window does, without the window (its dialogs are
+        /// not reached), logs in as the plug-in does, checks the database and runs the requests.
+        /// </summary>
+        private static void LoggedIn(Action<NetworkStream, string> requests)
+        {
+            var commandIO = new CommandIO(new FMClientGUIWorker(null));
+            int port = FreePort();
+            var listener = new TcpListenerWrapper(commandIO, port);
+            var listening = new ManualResetEvent(false);
+            listener.StateChanged += (sender, e) => { if (e.ListenerState == TcpListenerEventArgs.State.Listening) listening.Set(); };
+            var thread = new Thread(listener.Listen) { IsBackground = true };
+            thread.Start();
+            Assert.True(listening.WaitOne(5000));
+            using (var client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, port);
+                NetworkStream stream = client.GetStream();
+                var first = Assert.IsType<SingleFeederHelloResponse>(Send(stream, new SingleFeederHelloRequest(null, null, null)));
+                string loginWord = SingleFeederIOCommand.children[first.LoginId / 42];
+                string clientId = Assert.IsType<SingleFeederHelloResponse>(Send(stream, new SingleFeederHelloRequest(null, loginWord, null))).ClientId;
+                Assert.IsType<SingleFeederDatabaseResponse>(Send(stream, new SingleFeederDatabaseRequest(clientId)));
+                requests(stream, clientId);
+                Send(stream, new SingleFeederGoodbyeRequest(clientId));
+            }
+            Assert.True(thread.Join(5000));
         }
 
         private static int FreePort()
