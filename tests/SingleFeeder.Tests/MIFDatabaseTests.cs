@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using FrameMakerFilter;
@@ -116,6 +118,42 @@ namespace SingleFeeder.Tests
                 Assert.Contains("<String `Grüß '>", mif);
                 Assert.Contains("\n=PNG\n&%v\n&\\x\n&89504E47\n&0D0A\n&\\x\n=EndInset\n", mif.Replace("\r\n", "\n"));
                 Assert.Equal(Normal(Mif), Normal(mif));
+            }
+        }
+        static byte[] InsetData(IDatabaseCommands db, string insetId)
+        {
+            var stream = new MemoryStream();
+            Assert.True(db.GetFramemakerInsetData(insetId, stream));
+            return stream.ToArray();
+        }
+
+        [Fact]
+        public void AStoredMIFCopiedToAnotherDocumentKeepsItsInsetsUnderNewIds()
+        {
+            // the database steps of MIFContainer.CreateInDB for a container that has a record
+            using (var t = new TestDatabase("sf_test_mif_copy"))
+            {
+                IDatabaseCommands db = t.Db;
+                int doc;
+                int fm = Store(db, out doc);
+                string insetId = db.GetFramemakerInsetIds(fm)[0];
+                byte[] data = InsetData(db, insetId);
+                Assert.Contains("89504E47", Encoding.UTF8.GetString(data));
+
+                int other = db.CreateDocument("Kopie", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                int copy = db.CopyFramemakerDocumentExceptXml(fm, other, "de");
+                Assert.True(copy > fm);
+                string filename, language;
+                db.GetFramemakerDocument(copy, out filename, out language);
+                Assert.Equal("handbuch.mif", filename);
+                Dictionary<string, string> insetIdsSourceTarget;
+                Assert.True(db.CopyFramemakerInsets(fm, copy, out insetIdsSourceTarget));
+                Assert.Equal(new[] { insetId }, insetIdsSourceTarget.Keys.ToArray());
+                Assert.Equal(new List<string> { insetIdsSourceTarget[insetId] }, db.GetFramemakerInsetIds(copy));
+
+                Assert.True(db.DeleteFramemakerInsets(fm));
+                Assert.Empty(db.GetFramemakerInsetIds(fm));
+                Assert.Equal(data, InsetData(db, insetIdsSourceTarget[insetId]));
             }
         }
     }
