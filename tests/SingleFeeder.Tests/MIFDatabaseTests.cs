@@ -156,5 +156,28 @@ namespace SingleFeeder.Tests
                 Assert.Equal(data, InsetData(db, insetIdsSourceTarget[insetId]));
             }
         }
+        [Fact]
+        public void AStoredMIFStoredAgainKeepsOnlyItsNewInsets()
+        {
+            // the database steps of MIFContainer.UpdateMIFXmlInDB (partial update): the converter's
+            // new insets are added, the stored ones it does not name are deleted
+            using (var t = new TestDatabase("sf_test_mif_update"))
+            {
+                IDatabaseCommands db = t.Db;
+                int doc;
+                int fm = Store(db, out doc);
+                List<string> stored = db.GetFramemakerInsetIds(fm);
+
+                new StoredMIF().Import(Mif, fm);
+                List<string> insetIds = db.GetFramemakerInsetIds(fm).Except(stored).ToList();
+                Assert.Single(insetIds);
+                Assert.True(db.DeleteFramemakerInsets(stored));
+                Assert.Equal(insetIds, db.GetFramemakerInsetIds(fm));
+
+                string mif = new StoredMIF().Load(fm);
+                Assert.Contains("\n=PNG\n&%v\n&\\x\n&89504E47\n&0D0A\n&\\x\n=EndInset\n", mif.Replace("\r\n", "\n"));
+                Assert.Equal(Normal(Mif), Normal(mif));
+            }
+        }
     }
 }
