@@ -48,20 +48,12 @@ namespace SingleFeeder.Tests
             Assert.Equal(TcpListenerEventArgs.State.DisconnectedGoodbye, states[states.Count - 1]);
         }
 
-        /// <summary>
-        /// Mono cannot load WPF types: MIFContainer's constructor sets EnterNameForNewImage.GetDummy()
-        /// (a WPF window), so the part of the worker that builds a MIFContainer runs on Windows only.
-        /// </summary>
-        public sealed class WindowsFactAttribute : FactAttribute
-        {
-            public WindowsFactAttribute()
-            {
-                if (Type.GetType("Mono.Runtime") != null)
-                    Skip = "FMClientGUIWorker.ProcessLoadMIFRequest builds a MIFContainer, whose constructor names the WPF window EnterNameForNewImage";
-            }
-        }
+        // FMClientGUIWorker.ProcessLoadMIFRequest builds a MIFContainer, whose constructor sets
+        // EnterNameForImage = EnterNameForNewImage.GetDummy(): a WPF window, which Mono cannot load,
+        // made on Application.Current.Dispatcher, which needs the running WPF application.
+        const string NeedsWpf = "MIFContainer's constructor makes the WPF window EnterNameForNewImage on the running WPF application";
 
-        [WindowsFact]
+        [Fact(Skip = NeedsWpf)]
         public void LoadMIFWritesTheStoredDocumentAsMIFIntoTheRequestsTempFolder()
         {
             using (var t = new TestDatabase("sf_test_loadmif"))
