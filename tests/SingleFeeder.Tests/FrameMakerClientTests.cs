@@ -48,32 +48,6 @@ namespace SingleFeeder.Tests
             Assert.Equal(TcpListenerEventArgs.State.DisconnectedGoodbye, states[states.Count - 1]);
         }
 
-        // FMClientGUIWorker.ProcessLoadMIFRequest builds a MIFContainer, whose constructor sets
-        // EnterNameForImage = EnterNameForNewImage.GetDummy(): a WPF window, which Mono cannot load,
-        // made on Application.Current.Dispatcher, which needs the running WPF application.
-        const string NeedsWpf = "MIFContainer's constructor makes the WPF window EnterNameForNewImage on the running WPF application";
-
-        [Fact(Skip = NeedsWpf)]
-        public void LoadMIFWritesTheStoredDocumentAsMIFIntoTheRequestsTempFolder()
-        {
-            using (var t = new TestDatabase("sf_test_loadmif"))
-            {
-                int doc;
-                int fm = MIFDatabaseTests.Store(t.Db, out doc);
-                string folder = Path.Combine(Path.GetTempPath(), "sf_test_loadmif");
-                Directory.CreateDirectory(folder);
-                LoggedIn((stream, clientId) =>
-                {
-                    var loaded = Assert.IsType<SingleFeederLoadMIFResponse>(Send(stream, new SingleFeederLoadMIFRequest(clientId, doc, DocumentTree.Document, 0, "de", null, folder)));
-                    Assert.Equal(fm, loaded.FrameMakerDocumentId);
-                    Assert.Equal("Handbuch", loaded.DocumentName);
-                    Assert.Equal(Path.Combine(folder, "Handbuch.mif"), loaded.FilePath);
-                    Assert.Equal(MIFDatabaseTests.Normal(MIFDatabaseTests.Mif), MIFDatabaseTests.Normal(File.ReadAllText(loaded.FilePath)));
-                });
-                Directory.Delete(folder, true);
-            }
-        }
-
         [Fact]
         public void LoadMIFWithoutAStoredFrameMakerDocumentOrClientIdIsRejected()
         {
