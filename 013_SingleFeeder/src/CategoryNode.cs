@@ -125,21 +125,10 @@ namespace SingleFeeder
                 return;
             List<TreeViewItemMultiSelect> children = RealItem.Items.OfType<TreeViewItemMultiSelect>().ToList();
             children.Sort((x, y) => (x.Tag is CategoryNode) != (y.Tag is CategoryNode) ?
-                ((x.Tag is CategoryNode) ? -1 : 1) : string.Compare(NameOf(x.Tag), NameOf(y.Tag), StringComparison.CurrentCulture));
+                ((x.Tag is CategoryNode) ? -1 : 1) : string.Compare(GetName(x.Tag), GetName(y.Tag), StringComparison.CurrentCulture));
             RealItem.Items.Clear();
             foreach (TreeViewItemMultiSelect child in children)
                 RealItem.Items.Add(child);
-        }
-
-        private static string NameOf(object node)
-        {
-            if (node is CategoryNode)
-                return ((CategoryNode)node).Name;
-            if (node is DocumentNode)
-                return ((DocumentNode)node).Name;
-            if (node is PictureNode)
-                return ((PictureNode)node).Name;
-            return string.Empty;
         }
 
         /// <summary>

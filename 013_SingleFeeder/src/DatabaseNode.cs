@@ -20,6 +20,20 @@ namespace SingleFeeder
             return -1;
         }
 
+        /// <summary>
+        /// The Name of a category, document or picture node; empty for any other object.
+        /// </summary>
+        public static string GetName(object node)
+        {
+            if (node is CategoryNode)
+                return ((CategoryNode)node).Name;
+            if (node is DocumentNode)
+                return ((DocumentNode)node).Name;
+            if (node is PictureNode)
+                return ((PictureNode)node).Name;
+            return string.Empty;
+        }
+
         public int GetId()
         {
             return GetId(this);

@@ -177,7 +177,7 @@ namespace SingleFeeder
         /// </summary>
         public void ItemRenamed(DatabaseNode node, TreeViewItemMultiSelect item)
         {
-            item.HeaderText = NameOf(node);
+            item.HeaderText = DatabaseNode.GetName(node);
             CategoryNode parent = node.GetParentCategory();
             if (parent != null)
                 parent.SortChildItems();
@@ -247,7 +247,7 @@ namespace SingleFeeder
         {
             TreeViewItemMultiSelect item = new TreeViewItemMultiSelect(treeView, type);
             item.Tag = node;
-            item.HeaderText = NameOf(node);
+            item.HeaderText = DatabaseNode.GetName(node);
             if (icon != null)
                 item.Icon = icon;
             if (menu != null)
@@ -297,17 +297,6 @@ namespace SingleFeeder
             if (node is PictureNode)
                 return ((PictureNode)node).CategoryId;
             return -1;
-        }
-
-        private static string NameOf(DatabaseNode node)
-        {
-            if (node is CategoryNode)
-                return ((CategoryNode)node).Name;
-            if (node is DocumentNode)
-                return ((DocumentNode)node).Name;
-            if (node is PictureNode)
-                return ((PictureNode)node).Name;
-            return string.Empty;
         }
 
         private static void SetParent(DatabaseNode node, CategoryNode parent)

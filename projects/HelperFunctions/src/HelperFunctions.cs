@@ -45,23 +45,7 @@ namespace SingleFeeder
         /// </summary>
         public BitmapImage LoadImage(byte[] imageData, int decodePixelWidth = -1, int decodedPixelHeight = -1)
         {
-            if (imageData == null || imageData.Length == 0)
-                return null;
-            var bitmapImage = new BitmapImage();
-            using (var stream = new MemoryStream(imageData))
-            {
-                bitmapImage.BeginInit();
-                bitmapImage.CreateOptions = BitmapCreateOptions.PreservePixelFormat;
-                bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
-                bitmapImage.StreamSource = stream;
-                if (decodedPixelHeight != -1)
-                    bitmapImage.DecodePixelHeight = decodedPixelHeight;
-                if (decodePixelWidth != -1)
-                    bitmapImage.DecodePixelWidth = decodePixelWidth;
-                bitmapImage.EndInit();
-            }
-            bitmapImage.Freeze();
-            return bitmapImage;
+            return new SimpleImageHelper().LoadImage(imageData, decodePixelWidth, decodedPixelHeight);
         }
 
         #endregion

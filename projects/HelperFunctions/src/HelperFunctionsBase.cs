@@ -32,13 +32,11 @@ namespace SingleFeeder
         #region Helper
 
         /// <summary>
-        /// The CRC-32 of the text's bytes in the system encoding, as eight lower-case hex digits
-        /// (the same as SimpleImageHelper.CRC32OfString).
+        /// The CRC-32 of the text's bytes in the system encoding, as eight lower-case hex digits.
         /// </summary>
         public string CRC32OfString(string s)
         {
-            byte[] hash = new CRC32().ComputeHash(Encoding.Default.GetBytes(s));
-            return string.Concat(hash.Select(b => b.ToString("x2")));
+            return new SimpleImageHelper().CRC32OfString(s);
         }
 
         public bool ParseHexWord(string word, out byte[] bytes)
