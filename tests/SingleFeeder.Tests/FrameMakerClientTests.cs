@@ -16,20 +16,9 @@ namespace SingleFeeder.Tests
         {
             // The login steps stay in CommandIO; they do not reach the worker behind the window.
             var commandIO = new CommandIO(null);
-            int port = FreePort();
-            var listener = new TcpListenerWrapper(commandIO, port);
             var states = new List<TcpListenerEventArgs.State>();
-            var listening = new ManualResetEvent(false);
-            listener.StateChanged += (sender, e) => { lock (states) states.Add(e.ListenerState); if (e.ListenerState == TcpListenerEventArgs.State.Listening) listening.Set(); };
-            var thread = new Thread(listener.Listen) { IsBackground = true };
-            thread.Start();
-            Assert.True(listening.WaitOne(5000));
-
-            using (var client = new TcpClient())
+            Connected(commandIO, states, stream =>
             {
-                client.Connect(IPAddress.Loopback, port);
-                NetworkStream stream = client.GetStream();
-
                 var first = Assert.IsType<SingleFeederHelloResponse>(Send(stream, new SingleFeederHelloRequest(null, null, null)));
                 Assert.True(first.LoginId >= 1);
 
@@ -43,8 +32,7 @@ namespace SingleFeeder.Tests
 
                 var bye = Assert.IsType<SingleFeederGoodbyeResponse>(Send(stream, new SingleFeederGoodbyeRequest(second.ClientId)));
                 Assert.Equal(second.ClientId, bye.ClientId);
-            }
-            Assert.True(thread.Join(5000));
+            });
             Assert.Equal(TcpListenerEventArgs.State.DisconnectedGoodbye, states[states.Count - 1]);
         }
 
@@ -74,24 +62,34 @@ namespace SingleFeeder.Tests
         /// </summary>
         private static void LoggedIn(Action<NetworkStream, string> requests)
         {
-            var commandIO = new CommandIO(new FMClientGUIWorker(null));
-            int port = FreePort();
-            var listener = new TcpListenerWrapper(commandIO, port);
-            var listening = new ManualResetEvent(false);
-            listener.StateChanged += (sender, e) => { if (e.ListenerState == TcpListenerEventArgs.State.Listening) listening.Set(); };
-            var thread = new Thread(listener.Listen) { IsBackground = true };
-            thread.Start();
-            Assert.True(listening.WaitOne(5000));
-            using (var client = new TcpClient())
+            Connected(new CommandIO(new FMClientGUIWorker(null)), new List<TcpListenerEventArgs.State>(), stream =>
             {
-                client.Connect(IPAddress.Loopback, port);
-                NetworkStream stream = client.GetStream();
                 var first = Assert.IsType<SingleFeederHelloResponse>(Send(stream, new SingleFeederHelloRequest(null, null, null)));
                 string loginWord = SingleFeederIOCommand.children[first.LoginId / 42];
                 string clientId = Assert.IsType<SingleFeederHelloResponse>(Send(stream, new SingleFeederHelloRequest(null, loginWord, null))).ClientId;
                 Assert.IsType<SingleFeederDatabaseResponse>(Send(stream, new SingleFeederDatabaseRequest(clientId)));
                 requests(stream, clientId);
                 Send(stream, new SingleFeederGoodbyeRequest(clientId));
+            });
+        }
+
+        /// <summary>
+        /// Listens on a free loopback port as the window does, talks to it as the plug-in does
+        /// and waits until the listener has ended; the states it went through are collected.
+        /// </summary>
+        private static void Connected(CommandIO commandIO, List<TcpListenerEventArgs.State> states, Action<NetworkStream> talk)
+        {
+            int port = FreePort();
+            var listener = new TcpListenerWrapper(commandIO, port);
+            var listening = new ManualResetEvent(false);
+            listener.StateChanged += (sender, e) => { lock (states) states.Add(e.ListenerState); if (e.ListenerState == TcpListenerEventArgs.State.Listening) listening.Set(); };
+            var thread = new Thread(listener.Listen) { IsBackground = true };
+            thread.Start();
+            Assert.True(listening.WaitOne(5000));
+            using (var client = new TcpClient())
+            {
+                client.Connect(IPAddress.Loopback, port);
+                talk(client.GetStream());
             }
             Assert.True(thread.Join(5000));
         }
