@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace SingleFeeder
@@ -233,7 +232,7 @@ namespace SingleFeeder
         /// </summary>
         public static byte[] EncodeString(this string text)
         {
-            return Encoding.UTF8.GetBytes(text);
+            return DatabaseHelper.EncodeString(text);
         }
 
         #endregion
