@@ -79,9 +79,9 @@ namespace SingleFeeder
             for (Exception e = ex; e != null; e = e.InnerException)
             {
                 var mySqlEx = e as MySqlException;
-                if (mySqlEx != null)
+                if (mySqlEx != null && (mySqlEx.Number != 0 || mySqlEx.InnerException == null))
                 {
-                    return mySqlEx.Number != 0 || mySqlEx.InnerException == null ? mySqlEx.Number : GetExceptionNumber(mySqlEx.InnerException);
+                    return mySqlEx.Number;
                 }
             }
             return -1;
