@@ -16,9 +16,10 @@ CREATE TABLE `tbl_segmentation` (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `tbl_database_settings` (
-  `id_database` CHAR(36) NOT NULL,
+  `id_database` VARCHAR(36) NOT NULL,
   `base_languages_short_id` VARCHAR(16) NULL,
   `sharedPictureDirectory` VARCHAR(1024) NULL,
+  `sharedDocumentDirectory` VARCHAR(1024) NULL,
   `large_file_chunk_size` INT NULL,
   `maxNumberOfTargetlanguages` INT NULL,
   `maxNumberOfNewDocumentsDuringLastYear` INT NULL,

@@ -56,6 +56,21 @@ namespace SingleFeeder.Tests
             }
         }
 
+        [Fact]
+        public void TheDatabaseResponseNamesTheDatabaseAndAHelloNamingAnotherIsRefused()
+        {
+            using (var t = new TestDatabase("sf_test_dbchanged"))
+            {
+                LoggedIn((stream, clientId) =>
+                {
+                    var database = Assert.IsType<SingleFeederDatabaseResponse>(Send(stream, new SingleFeederDatabaseRequest(clientId)));
+                    Assert.Equal(((IDatabaseConnector)t.Db).ExecuteScalar("SELECT id_database FROM tbl_database_settings"), database.DatabaseId);
+                    var changed = Assert.IsType<SingleFeederRejectedResponse>(Send(stream, new SingleFeederHelloRequest(clientId, null, Guid.NewGuid().ToString())));
+                    Assert.Equal(SingleFeederRejectedResponse.RejectionCause.DatabaseChanged, changed.Cause);
+                });
+            }
+        }
+
         /// <summary>
         /// Joins CommandIO and the worker as the window does, without the window (its dialogs are
         /// not reached), logs in as the plug-in does, checks the database and runs the requests.
