@@ -71,6 +71,19 @@ namespace SingleFeeder.Tests
             }
         }
 
+        [Fact]
+        public void TheWorkerHandsTheDatabaseOnToTheMIFCode()
+        {
+            using (var t = new TestDatabase("sf_test_mifdelegates"))
+            {
+                int doc;
+                int fm = MIFDatabaseTests.Store(t.Db, out doc);
+                MIFContainerBase.SetDatabaseDelegates(null, null, null, null, null, null, null, null, null);
+                new FMClientGUIWorker(null);
+                Assert.Contains("<String `Grüß '>", new MIFDatabaseTests.StoredMIF().Load(fm));
+            }
+        }
+
         /// <summary>
         /// Joins CommandIO and the worker as the window does, without the window (its dialogs are
         /// not reached), logs in as the plug-in does, checks the database and runs the requests.
