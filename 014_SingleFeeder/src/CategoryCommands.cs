@@ -295,8 +295,8 @@ namespace SingleFeeder
                         (1, {0}, NULL, 0),
                         ({1}, {2}, 1, {3});", rootParamName, -10000, excelParamName, 1),
                     new DbParameter[] { 
-                    MySqlWrapper.CreateParameter(rootParamName, DatabaseHelper.EncodeString(Resources.RootCategoryName)),
-                    MySqlWrapper.CreateParameter(excelParamName, DatabaseHelper.EncodeString(Resources.ExcelCategoryName))}, 
+                    MySqlWrapper.CreateParameter(rootParamName, DatabaseHelper.EncodeString(Properties.Resources.RootCategoryName)),
+                    MySqlWrapper.CreateParameter(excelParamName, DatabaseHelper.EncodeString(Properties.Resources.ExcelCategoryName))}, 
                     ref result42);
         }
 

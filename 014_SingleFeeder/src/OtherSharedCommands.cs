@@ -92,7 +92,7 @@ namespace SingleFeeder
                 if (showMessage)
                 {
                     bool dummy;
-                    MessageBox.Show(DatabaseHelper. GetMessageForDbException(e, dbServer, String.Empty, out dummy), Resources.ErrorHeader, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
+                    MessageBox.Show(DatabaseHelper. GetMessageForDbException(e, dbServer, String.Empty, out dummy), Properties.Resources.ErrorHeader, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK, MessageBoxOptions.DefaultDesktopOnly);
                 }
                 else
                 {
@@ -193,7 +193,7 @@ namespace SingleFeeder
                     if (showErrorMessage)
                     {
                         const MessageBoxImage error = MessageBoxImage.Error;
-                        FGMessageBox.Show(String.Format(Resources.MySqlError1049Format, dbName), null, MessageBoxButton.OK, error, MessageBoxResult.OK);
+                        FGMessageBox.Show(String.Format(Properties.Resources.MySqlError1049Format, dbName), null, MessageBoxButton.OK, error, MessageBoxResult.OK);
                     }
                 }
             }

@@ -999,7 +999,7 @@ namespace SingleFeeder
             Dictionary<int, List<int>> mapping = DbManager.GetSpanStatusIds(bookTranslation.GetAllTargetSpanIds());
             // Spans in a frozen, final or skip status are passed on as blocked, so Validate can
             // treat them apart.
-            List<int> blockedStatuses = DbManager.GetStatusIdsWithFlag(TblStatusFlag.Frozen | TblStatusFlag.Final | TblStatusFlag.Skip, null);
+            List<int> blockedStatuses = new[] { TblStatusFlag.Frozen, TblStatusFlag.Final, TblStatusFlag.Skip }.SelectMany(flag => DbManager.GetStatusIdsWithFlag(flag, null)).ToList();
             List<int> blockedSpanIds = mapping.Where(pair => blockedStatuses.Contains(pair.Key)).SelectMany(pair => pair.Value).ToList();
             bookTranslation.Validate(isFullImport, blockedSpanIds);
         }
