@@ -515,6 +515,16 @@ CREATE TABLE `tbl_variable_value_set_entry` (
   KEY `ix_vvse_set` (`document_variable_value_set_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+CREATE TABLE `tbl_user` (
+  `id_user` INT NOT NULL AUTO_INCREMENT,
+  `name` VARCHAR(255) NOT NULL,
+  `password` VARCHAR(64) NOT NULL,
+  `active` TINYINT NOT NULL DEFAULT 1,
+  `privilege_id` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`id_user`),
+  UNIQUE KEY `uq_user_name` (`name`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE `tbl_stylesheet` (
   `id_stylesheet` INT NOT NULL AUTO_INCREMENT,
   `stylesheetName` VARCHAR(255) NULL,
