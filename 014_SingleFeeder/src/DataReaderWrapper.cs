@@ -28,6 +28,7 @@ namespace SingleFeeder
         public int GetInt32(int ordinal) { return reader.GetInt32(ordinal); }
         public long GetInt64(int ordinal) { return reader.GetInt64(ordinal); }
         public int GetOrdinal(string name) { return reader.GetOrdinal(name); }
+        public string GetName(int ordinal) { return reader.GetName(ordinal); }
         public DataTable GetSchemaTable() { return reader.GetSchemaTable(); }
 
         public void Dispose()

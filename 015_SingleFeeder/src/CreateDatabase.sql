@@ -97,6 +97,7 @@ CREATE TABLE `tbl_document` (
   `save_state` INT NULL,
   `dbversionnumber` INT NULL,
   `user_id` INT NULL,
+  `stylesheet_id` INT NULL,
   `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_document`),
@@ -530,6 +531,265 @@ CREATE TABLE `tbl_stylesheet` (
   `stylesheetName` VARCHAR(255) NULL,
   `xaml` LONGTEXT NULL,
   PRIMARY KEY (`id_stylesheet`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Stylesheets: style definitions, list styles and list settings of tbl_stylesheet (stylesheet_id);
+-- a style definition or a list level refers to its property rows by style_*_id. One column a
+-- member of the *StyleAttribute enum, the values as text.
+
+CREATE TABLE `tbl_style_definition` (
+  `id_style_definition` INT NOT NULL AUTO_INCREMENT,
+  `stylesheet_id` INT NULL,
+  `BasedOn_id` INT NULL,
+  `LinkedStyle_id` INT NULL,
+  `style_section_id` INT NULL,
+  `style_span_id` INT NULL,
+  `style_paragraph_id` INT NULL,
+  `style_table_id` INT NULL,
+  `style_tabelook_id` INT NULL,
+  `style_tablecell_id` INT NULL,
+  `style_tablerow_id` INT NULL,
+  `style_definition_name` TEXT NULL,
+  `BasedOnName` TEXT NULL,
+  `ConditionalTableStylesCollection` TEXT NULL,
+  `ConditionalTableStylesList` TEXT NULL,
+  `Description` TEXT NULL,
+  `DisplayName` TEXT NULL,
+  `Document` TEXT NULL,
+  `IsCustom` TEXT NULL,
+  `IsDefault` TEXT NULL,
+  `IsPrimary` TEXT NULL,
+  `LinkedStyleName` TEXT NULL,
+  `Name` TEXT NULL,
+  `NextStyleName` TEXT NULL,
+  `ParagraphStyle` TEXT NULL,
+  `SpanStyle` TEXT NULL,
+  `TableCellStyle` TEXT NULL,
+  `TableRowStyle` TEXT NULL,
+  `TableStyle` TEXT NULL,
+  `Type` TEXT NULL,
+  `UIPriority` TEXT NULL,
+  `BasedOn` TEXT NULL,
+  `LinkedStyle` TEXT NULL,
+  `StyleId` TEXT NULL,
+  `StyleType` TEXT NULL,
+  `BasedOnStyleUniqueName` TEXT NULL,
+  `LinkToUniqueName` TEXT NULL,
+  `ParagraphStyleDef` TEXT NULL,
+  `SpanStyleDef` TEXT NULL,
+  `TableCellStyleDef` TEXT NULL,
+  `TableRowStyleDef` TEXT NULL,
+  `TableStyleDef` TEXT NULL,
+  `UniqueName` TEXT NULL,
+  PRIMARY KEY (`id_style_definition`),
+  KEY `ix_style_definition_stylesheet` (`stylesheet_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_section` (
+  `id_style_section` INT NOT NULL AUTO_INCREMENT,
+  `ActualPageMargin` TEXT NULL,
+  `EndnotesFirstNumber` TEXT NULL,
+  `EndnotesNumberingFormat` TEXT NULL,
+  `EndnotesNumberingRestartType` TEXT NULL,
+  `FooterBottomMargin` TEXT NULL,
+  `FootnotesFirstNumber` TEXT NULL,
+  `FootnotesNumberingFormat` TEXT NULL,
+  `FootnotesNumberingRestartType` TEXT NULL,
+  `HasDifferentFirstPageHeaderFooter` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `HeaderTopMargin` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `PageMargin` TEXT NULL,
+  `PageOrientation` TEXT NULL,
+  `PageSize` TEXT NULL,
+  `PreviousSectionBreakType` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  PRIMARY KEY (`id_style_section`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_span` (
+  `id_style_span` INT NOT NULL AUTO_INCREMENT,
+  `BaselineAlignment` TEXT NULL,
+  `FlowDirection` TEXT NULL,
+  `FontFamily` TEXT NULL,
+  `FontSize` TEXT NULL,
+  `FontStyle` TEXT NULL,
+  `FontWeight` TEXT NULL,
+  `ForeColor` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `HighlightColor` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `ParagraphSymbolStyleName` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Strikethrough` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `ThemeFontFamily` TEXT NULL,
+  `ThemeForeColor` TEXT NULL,
+  `ThemeForeColorShade` TEXT NULL,
+  `ThemeForeColorTint` TEXT NULL,
+  `ThemeUnderlineColor` TEXT NULL,
+  `ThemeUnderlineColorShade` TEXT NULL,
+  `ThemeUnderlineColorTint` TEXT NULL,
+  `UnderlineColor` TEXT NULL,
+  `UnderlineDecoration` TEXT NULL,
+  `Decorations` TEXT NULL,
+  `Foreground` TEXT NULL,
+  PRIMARY KEY (`id_style_span`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_paragraph` (
+  `id_style_paragraph` INT NOT NULL AUTO_INCREMENT,
+  `AutomaticSpacingAfter` TEXT NULL,
+  `AutomaticSpacingBefore` TEXT NULL,
+  `Background` TEXT NULL,
+  `FirstLineIndent` TEXT NULL,
+  `FlowDirection` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `IsLineBreakingRuleEnabled` TEXT NULL,
+  `KeepLines` TEXT NULL,
+  `LeftIndent` TEXT NULL,
+  `LineSpacing` TEXT NULL,
+  `LineSpacingType` TEXT NULL,
+  `ListId` TEXT NULL,
+  `ListLevel` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `OutlineLevel` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `RightIndent` TEXT NULL,
+  `SpacingAfter` TEXT NULL,
+  `SpacingBefore` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `TextAlignment` TEXT NULL,
+  `ThemeBackground` TEXT NULL,
+  `ThemeFillShade` TEXT NULL,
+  `ThemeFillTint` TEXT NULL,
+  PRIMARY KEY (`id_style_paragraph`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_table` (
+  `id_style_table` INT NOT NULL AUTO_INCREMENT,
+  `Background` TEXT NULL,
+  `Borders` TEXT NULL,
+  `CellPadding` TEXT NULL,
+  `CellSpacing` TEXT NULL,
+  `ColumnBandSize` TEXT NULL,
+  `FlowDirection` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `HorizontalAlignment` TEXT NULL,
+  `LayoutMode` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `PreferredWidth` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `RowBandSize` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `TableIndent` TEXT NULL,
+  `TableLook` TEXT NULL,
+  `ThemeBackground` TEXT NULL,
+  `ThemeFillShade` TEXT NULL,
+  `ThemeFillTint` TEXT NULL,
+  PRIMARY KEY (`id_style_table`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_tabelook` (
+  `id_style_tabelook` INT NOT NULL AUTO_INCREMENT,
+  `ApplyColumnBanding` TEXT NULL,
+  `ApplyFirstColumn` TEXT NULL,
+  `ApplyFirstRow` TEXT NULL,
+  `ApplyLastColumn` TEXT NULL,
+  `ApplyLastRow` TEXT NULL,
+  `ApplyRowBanding` TEXT NULL,
+  PRIMARY KEY (`id_style_tabelook`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_tablecell` (
+  `id_style_tablecell` INT NOT NULL AUTO_INCREMENT,
+  `Background` TEXT NULL,
+  `Borders` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `Padding` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `ThemeBackground` TEXT NULL,
+  `ThemeFillShade` TEXT NULL,
+  `ThemeFillTint` TEXT NULL,
+  `VerticalAlignment` TEXT NULL,
+  PRIMARY KEY (`id_style_tablecell`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_tablerow` (
+  `id_style_tablerow` INT NOT NULL AUTO_INCREMENT,
+  `HasRevisions` TEXT NULL,
+  `Height` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  PRIMARY KEY (`id_style_tablerow`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_Liststyle` (
+  `id_style_Liststyle` INT NOT NULL AUTO_INCREMENT,
+  `stylesheet_id` INT NULL,
+  `ID` TEXT NULL,
+  `IsDefault` TEXT NULL,
+  `NumStyleLink` TEXT NULL,
+  `StyleLink` TEXT NULL,
+  PRIMARY KEY (`id_style_Liststyle`),
+  KEY `ix_style_Liststyle_stylesheet` (`stylesheet_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_listlevel` (
+  `id_style_listlevel` INT NOT NULL AUTO_INCREMENT,
+  `style_Liststyle_id` INT NULL,
+  `style_span_id` INT NULL,
+  `FontFamily` TEXT NULL,
+  `FontWeight` TEXT NULL,
+  `ForeColor` TEXT NULL,
+  `HangingIndent` TEXT NULL,
+  `Indent` TEXT NULL,
+  `LevelText` TEXT NULL,
+  `NumberingFormat` TEXT NULL,
+  `StartingIndex` TEXT NULL,
+  `StyleName` TEXT NULL,
+  PRIMARY KEY (`id_style_listlevel`),
+  KEY `ix_style_listlevel_style_Liststyle` (`style_Liststyle_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_listserializationdata` (
+  `id_style_listserializationdata` INT NOT NULL AUTO_INCREMENT,
+  `stylesheet_id` INT NULL,
+  `ID` TEXT NULL,
+  `NewListOnInsert` TEXT NULL,
+  `StyleID` TEXT NULL,
+  PRIMARY KEY (`id_style_listserializationdata`),
+  KEY `ix_style_listserializationdata_stylesheet` (`stylesheet_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_design` (
+  `id_design` VARCHAR(255) NOT NULL,
+  `xaml` LONGTEXT NULL,
+  `notes` TEXT NULL,
+  PRIMARY KEY (`id_design`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_document_has_tbl_design` (
+  `document_id` INT NOT NULL,
+  `design_id` VARCHAR(255) NOT NULL,
+  PRIMARY KEY (`document_id`, `design_id`),
+  KEY `ix_dhdesign_design` (`design_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `tbl_externesdocument` (
