@@ -499,6 +499,13 @@ namespace SingleFeeder
             get { return _xliffTextId; }
             set { _xliffTextId = value; }
         }
+
+        // The attributes that XamlValidator filters paragraphs by; DictPropInfo needs a property
+        // for each SFParagraphTagAttribute.
+        public string FileId { get; set; }
+        public string GlossaryName { get; set; }
+        public string TocEntryId { get; set; }
+        public string XrefType { get; set; }
         #endregion Element Properties
 
         #region Overrides
