@@ -67,9 +67,14 @@ namespace SingleFeeder
             return new[] { name }.Concat(names).ToArray().GetMultiElementNameStatement();
         }
 
+        /// <summary>
+        /// For attributes (T is XmlAttribute) the last name of the path is the attribute's.
+        /// </summary>
         public static IEnumerable<T> SelectNodes<T>(this XmlNode node, params object[] namesPath)
         {
             XmlNamespaceManager manager = GetNamespaceManager(node);
+            if (typeof(T) == typeof(XmlAttribute))
+                namesPath = namesPath.Take(namesPath.Length - 1).Concat(new object[] { "@" + namesPath.Last() }).ToArray();
             string path = GetPath(namesPath);
             XmlNodeList nodes = manager != null ? node.SelectNodes(path, manager) : node.SelectNodes(path);
             return nodes.OfType<T>();
@@ -106,8 +111,7 @@ namespace SingleFeeder
         /// </summary>
         public static string GetAttributeValue(this XmlNode node, params object[] namesPath)
         {
-            object[] path = namesPath.Take(namesPath.Length - 1).Concat(new object[] { "@" + namesPath.Last() }).ToArray();
-            XmlNode attribute = node.SelectNodes<XmlNode>(path).FirstOrDefault();
+            XmlAttribute attribute = node.SelectNodes<XmlAttribute>(namesPath).FirstOrDefault();
             return attribute != null ? attribute.Value : null;
         }
 
