@@ -97,6 +97,7 @@ CREATE TABLE `tbl_document` (
   `save_state` INT NULL,
   `dbversionnumber` INT NULL,
   `user_id` INT NULL,
+  `xml` LONGTEXT NULL,
   `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_document`),
@@ -360,7 +361,7 @@ CREATE TABLE `tbl_docx_document` (
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
   `ClipboardHTML` LONGBLOB NULL,
-  `CommentTimestamps` LONGBLOB NULL,
+  `CommentTimestamps` LONGTEXT NULL,
   `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_docx_document`),
   KEY `ix_docx_document_document` (`document_id`)
@@ -526,6 +527,23 @@ CREATE TABLE `tbl_externesdocument` (
   `language_short_id` VARCHAR(16) NULL,
   `statistic_id` INT NULL,
   PRIMARY KEY (`id_externesdocument`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_pdf_document` (
+  `id_pdf_document` INT NOT NULL AUTO_INCREMENT,
+  `document_id` INT NOT NULL,
+  `name` VARCHAR(255) NULL,
+  `data` LONGBLOB NULL,
+  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (`id_pdf_document`),
+  KEY `ix_pdf_document_document` (`document_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_variant` (
+  `id_variant` INT NOT NULL AUTO_INCREMENT,
+  `name` VARCHAR(255) NOT NULL,
+  PRIMARY KEY (`id_variant`),
+  UNIQUE KEY `uq_variant_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Views

@@ -267,6 +267,41 @@ ON docx_document_id = id_docx_document;
             return dbCommands.ExecuteNonQuery(string.Format("DELETE FROM tbl_docx_document_has_tbl_variant WHERE docx_document_id = {0}", docxDocumentId), ref affected);
         }
 
+        /// <summary>
+        /// The variants (tbl_variant) that the comments of DOCX documents are assigned to, by id.
+        /// </summary>
+        internal Dictionary<int, string> GetVariants()
+        {
+            var variants = new Dictionary<int, string>();
+            using (DataReaderWrapper reader = dbCommands.ExecuteReader("SELECT id_variant, name FROM tbl_variant"))
+            {
+                while (reader != null && reader.Read())
+                {
+                    variants.Add(reader.GetInt32(0), reader.GetString(1));
+                }
+            }
+            return variants;
+        }
+
+        /// <summary>
+        /// The id of the variant of that name; with add a missing one is added. -1 when there is
+        /// none and none was added.
+        /// </summary>
+        internal int FindOrAddVariant(string name, bool add)
+        {
+            object variantId = dbCommands.ExecuteScalar("SELECT id_variant FROM tbl_variant WHERE name = @name", MySqlWrapper.CreateParameter("@name", name).GetArray());
+            if (variantId != null)
+            {
+                return Convert.ToInt32(variantId);
+            }
+            long insertedId = -1;
+            if (add && dbCommands.ExecuteNonQueryWithParam("INSERT INTO tbl_variant (name) VALUES (@name)", MySqlWrapper.CreateParameter("@name", name), ref insertedId))
+            {
+                return (int)insertedId;
+            }
+            return -1;
+        }
+
         internal string GetDOCXDocumentCommentTimestamps(int docxDocumentId)
         {
             return dbCommands.ExecuteScalar("SELECT CommentTimestamps FROM tbl_docx_document WHERE id_docx_document = {0}", new object[] { docxDocumentId }) as string;

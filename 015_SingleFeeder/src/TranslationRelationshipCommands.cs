@@ -654,7 +654,7 @@ WHERE spTrans.id_span is null;", TransRelCommandsShared.GetJoinOfDocumentAndTran
                 }
             }
 
-            return !dbCommands.RunPreparedCommandScript();
+            return dbCommands.RunPreparedCommandScript();
         }
 
         internal void AddBooksForSearchResults(Dictionary<int, List<int>> resultingTranslationIds, Dictionary<DocumentTree, Dictionary<int, List<int>>> resultingBookIds, Dictionary<int, string> resultingBookNames, Dictionary<int, KeyValuePair<DocumentType, int>> externalDocumentIds)
