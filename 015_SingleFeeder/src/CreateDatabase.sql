@@ -1,13 +1,14 @@
 -- SingleFeeder database schema: the tables, views and stored procedures that the code of
 -- SingleFeederDB uses. DatabaseCommands.CreateDatabase runs it through MySqlScriptWrapper in the
 -- new, empty database. tbl_version_database holds the version that CheckDatabaseVersion reads.
+-- created_on is NOT NULL: the code inserts NULL into it, which the server turns into the current time.
 SET NAMES utf8mb4;
 
 -- Tables
 CREATE TABLE `tbl_version_database` (
   `id_version_database` INT NOT NULL AUTO_INCREMENT,
   `versionnumber` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_version_database`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -36,6 +37,8 @@ CREATE TABLE `tbl_database_settings` (
   `LicenseLastUpdatedTime` DATETIME NULL,
   `NumberOfLanguagesWarn` INT NULL,
   `NumberOfNodesWarn` INT NULL,
+  `number` TEXT NULL,
+  `inumber` TEXT NULL,
   PRIMARY KEY (`id_database`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -98,7 +101,7 @@ CREATE TABLE `tbl_document` (
   `dbversionnumber` INT NULL,
   `user_id` INT NULL,
   `xml` LONGTEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_document`),
   KEY `ix_document_category` (`category_id`)
@@ -186,7 +189,7 @@ CREATE TABLE `tbl_translation_set` (
   `id_translation` INT NOT NULL AUTO_INCREMENT,
   `category_id` INT NULL,
   `span_set_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_translation`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -198,7 +201,7 @@ CREATE TABLE `tbl_span` (
   `characters` INT NULL,
   `words` INT NULL,
   `crc32` VARCHAR(16) NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_span`),
   KEY `ix_span_crc` (`languages_short_id`, `crc32`)
@@ -208,7 +211,7 @@ CREATE TABLE `tbl_style_set` (
   `id_style_set` INT NOT NULL AUTO_INCREMENT,
   `span_id` INT NOT NULL,
   `translation_id` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_style_set`),
   KEY `ix_sts_span` (`span_id`),
@@ -275,7 +278,7 @@ CREATE TABLE `tbl_style` (
   `VariableHash` TEXT NULL,
   `XRef` TEXT NULL,
   `XrefHash` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_style`),
   KEY `ix_style_set` (`style_set_id`)
@@ -324,7 +327,7 @@ CREATE TABLE `tbl_picture` (
   `statistic_id` INT NULL,
   `version` INT NULL,
   `unsupported` TINYINT NOT NULL DEFAULT 0,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_picture`),
   KEY `ix_picture_crc` (`crc32`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -333,7 +336,7 @@ CREATE TABLE `tbl_picture_set` (
   `id_picture_set` INT NOT NULL AUTO_INCREMENT,
   `picture_id` INT NOT NULL,
   `languages_short_id` VARCHAR(16) NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_picture_set`, `languages_short_id`),
   KEY `ix_picture_set_picture` (`picture_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -347,7 +350,7 @@ CREATE TABLE `tbl_picture_file` (
 CREATE TABLE `tbl_document_has_picture_set` (
   `document_id` INT NOT NULL,
   `picture_set_id` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`document_id`, `picture_set_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -362,7 +365,7 @@ CREATE TABLE `tbl_docx_document` (
   `content_large_file_id` INT NULL,
   `ClipboardHTML` LONGBLOB NULL,
   `CommentTimestamps` LONGTEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_docx_document`),
   KEY `ix_docx_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -376,7 +379,7 @@ CREATE TABLE `tbl_pptx_document` (
   `originalcontent_large_file_id` INT NULL,
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_pptx_document`),
   KEY `ix_pptx_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -390,7 +393,7 @@ CREATE TABLE `tbl_idml_document` (
   `originalcontent_large_file_id` INT NULL,
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_idml_document`),
   KEY `ix_idml_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -404,7 +407,7 @@ CREATE TABLE `tbl_xliff_document` (
   `originalcontent_large_file_id` INT NULL,
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_xliff_document`),
   KEY `ix_xliff_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -436,7 +439,7 @@ CREATE TABLE `tbl_framemaker_document` (
   `mif_xml` LONGBLOB NULL,
   `mif_xml_large_file_id` INT NULL,
   `mif_clipboard_xml` LONGBLOB NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_framemaker_document`),
   KEY `ix_framemaker_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -453,7 +456,7 @@ CREATE TABLE `tbl_framemaker_inset` (
 
 CREATE TABLE `tbl_large_file` (
   `id_large_file` INT NOT NULL AUTO_INCREMENT,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_large_file`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -461,7 +464,7 @@ CREATE TABLE `tbl_large_file_chunk` (
   `large_file_id` INT NOT NULL,
   `chunk_no` INT NOT NULL,
   `content` LONGBLOB NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`large_file_id`, `chunk_no`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -469,7 +472,7 @@ CREATE TABLE `tbl_variable` (
   `id_variables` INT NOT NULL AUTO_INCREMENT,
   `name` VARCHAR(255) NOT NULL,
   `description` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variables`),
   UNIQUE KEY `uq_variable_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -477,7 +480,7 @@ CREATE TABLE `tbl_variable` (
 CREATE TABLE `tbl_variable_value` (
   `id_variable_value` INT NOT NULL AUTO_INCREMENT,
   `name` VARCHAR(255) NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variable_value`),
   KEY `ix_variable_value_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -486,7 +489,7 @@ CREATE TABLE `tbl_variable_value_translation` (
   `variable_value_id` INT NOT NULL,
   `languages_short_id` VARCHAR(16) NOT NULL,
   `value` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`variable_value_id`, `languages_short_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -496,7 +499,7 @@ CREATE TABLE `tbl_document_variable_value_set` (
   `isdefault` TINYINT NOT NULL DEFAULT 0,
   `name` VARCHAR(255) NULL,
   `description` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_document_variable_value_set`),
   KEY `ix_dvvs_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -505,7 +508,7 @@ CREATE TABLE `tbl_variable_value_set_entry` (
   `id_variable_value_set_entry` INT NOT NULL AUTO_INCREMENT,
   `variable_value_id` INT NOT NULL,
   `document_variable_value_set_id` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variable_value_set_entry`),
   KEY `ix_vvse_set` (`document_variable_value_set_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -534,7 +537,7 @@ CREATE TABLE `tbl_pdf_document` (
   `document_id` INT NOT NULL,
   `name` VARCHAR(255) NULL,
   `data` LONGBLOB NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_pdf_document`),
   KEY `ix_pdf_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -544,6 +547,35 @@ CREATE TABLE `tbl_variant` (
   `name` VARCHAR(255) NOT NULL,
   PRIMARY KEY (`id_variant`),
   UNIQUE KEY `uq_variant_name` (`name`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_statistic` (
+  `id_statistic` INT NOT NULL AUTO_INCREMENT,
+  `lastchangeuser_id` INT NULL,
+  `creationdate` DATETIME NULL DEFAULT CURRENT_TIMESTAMP,
+  `lastchange` DATETIME NULL,
+  PRIMARY KEY (`id_statistic`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_database_statistics` (
+  `id_database_statistics` INT NOT NULL,
+  `numberOfCurrentTargetlanguages` INT NULL,
+  `numberOfNewDocuments_DuringLastYear` INT NULL,
+  `characterSumOfNewMainLanguageSpans_DuringLastYear` BIGINT NULL,
+  `numberOfNewMainLanguageSpans_DuringLastYear` INT NULL,
+  `numberOfMainLanguageSpans_Overall` INT NULL,
+  `numberOfNewPages_DuringLastYear` DOUBLE NULL,
+  `pagesMainLanguage_Overall` DOUBLE NULL,
+  `pagesMainLanguage_Translated_Overall` DOUBLE NULL,
+  `translationPercentage` DOUBLE NULL,
+  `publishedPages_DuringLastYear` DOUBLE NULL,
+  `reusageRate` DOUBLE NULL,
+  `pages_overall` DOUBLE NULL,
+  `spanCount_overall` INT NULL,
+  `documents_overall` INT NULL,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
+  PRIMARY KEY (`id_database_statistics`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Views
