@@ -64,6 +64,39 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
+        public void DocumentStatisticsNameTheMainSpansAndTheirForeignLanguages()
+        {
+            using (var t = new TestDatabase("sf_test_document_statistics"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                Assert.True(db.AddLanguage("English", "en"));
+                Assert.True(db.SetAsBaseLanguage("de"));
+                int translationId, spanId, styleSetId;
+                int doc = DocumentDatabaseTests.StoreDocument(db, "Handbuch", "Grüß Gott", out translationId);
+                Assert.True(db.AddNewSpanAndStyle("Hello", "en", 5, 1, "0000BEEF", new Dictionary<StyleAttribute, object>(), out spanId, out styleSetId, ref translationId));
+
+                Dictionary<int, List<int>> byDocument;
+                Dictionary<int, HashSet<int>> bySpan;
+                Assert.True(db.GetDocumentSpanAndTranslationIdsMain(doc, DocumentTree.Document, true, out byDocument, out bySpan));
+                Assert.Equal(new List<int> { translationId }, byDocument[doc]);
+                int germanSpanId = bySpan.Keys.Single();
+                Dictionary<int, HashSet<string>> spanLanguages, translationLanguages;
+                Assert.True(db.GetTranslationUnitForeignLanguages(bySpan, out spanLanguages, out translationLanguages));
+                Assert.Equal(new[] { "en" }, spanLanguages[germanSpanId]);
+                Assert.Equal(new[] { "en" }, translationLanguages[translationId]);
+                Dictionary<int, int> characters, words;
+                Assert.True(db.GetSpanStatistics(new[] { germanSpanId, spanId }, out characters, out words));
+                Assert.Equal(9, characters[germanSpanId]);
+                Assert.Equal(1, words[spanId]);
+
+                Assert.True(db.UpdateDatabaseStatistics());
+                Assert.Equal(100.0, db.GetCurrentValuesFromTblDatabaseStatistics()[TblDatabaseStatisticsColumn.translationPercentage]);
+            }
+        }
+
+        [Fact]
         public void TrialAndLicenceNumbersAreStoredAndNoNumberPasses()
         {
             using (var t = new TestDatabase("sf_test_numbers"))
