@@ -39,6 +39,9 @@ CREATE TABLE `tbl_database_settings` (
   `NumberOfNodesWarn` INT NULL,
   `number` TEXT NULL,
   `inumber` TEXT NULL,
+  `textLengthVarianceMaxPercentage` TINYINT UNSIGNED NOT NULL DEFAULT 50,
+  `textLengthVarianceMaxWords` TINYINT UNSIGNED NOT NULL DEFAULT 3,
+  `textLengthVarianceMinCharacters` TINYINT UNSIGNED NOT NULL DEFAULT 3,
   PRIMARY KEY (`id_database`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

@@ -1434,5 +1434,202 @@ GROUP BY translation_id;
 			}
 			return spans.Count;
 		}
+
+		#region Search and terminology
+
+		/// <summary>
+		/// Finds the spans (of languageShort, or of any language where it is empty) that contain
+		/// every one of the search texts, a page (offset, count) at a time in the order of their
+		/// texts, with their translation units and the books that hold them. filterBookId, or the
+		/// translation units of that book where bookTranslationIds gives them, keeps to one book.
+		/// Returns the number of spans found, -1 on failure.
+		/// </summary>
+		internal int FindTranslations(string[] searchTexts, string languageShort, List<int> statusIdsYes, List<int> statusIdsNo, int offset, int count,
+			out Dictionary<int, string> resultingSpanTexts,
+			out Dictionary<string, List<int>> resultingLanguages,
+			out Dictionary<int, List<int>> resultingTranslationIds,
+			out Dictionary<DocumentTree, Dictionary<int, List<int>>> resultingBookIds,
+			out Dictionary<int, string> resultingBookNames,
+			out Dictionary<int, KeyValuePair<DocumentType, int>> externalDocumentIds,
+			int? filterBookId, List<int> bookTranslationIds)
+		{
+			resultingSpanTexts = new Dictionary<int, string>();
+			resultingLanguages = new Dictionary<string, List<int>>();
+			resultingTranslationIds = new Dictionary<int, List<int>>();
+			resultingBookIds = new Dictionary<DocumentTree, Dictionary<int, List<int>>>();
+			resultingBookNames = new Dictionary<int, string>();
+			externalDocumentIds = new Dictionary<int, KeyValuePair<DocumentType, int>>();
+
+			if (filterBookId.HasValue && bookTranslationIds == null)
+			{
+				bookTranslationIds = transRel.GetTranslationIdsForDocument(filterBookId.Value, dbCommands.GetDocumentTree(filterBookId.Value) ?? DocumentTree.Document, true);
+			}
+			var conditions = new List<string>();
+			var parameters = new List<DbParameter>();
+			foreach (string searchText in searchTexts.Where(text => !string.IsNullOrEmpty(text)))
+			{
+				conditions.Add("span LIKE @search" + parameters.Count);
+				parameters.Add(MySqlWrapper.CreateParameter("@search" + parameters.Count, "%" + searchText.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%"));
+			}
+			if (!string.IsNullOrEmpty(languageShort))
+			{
+				conditions.Add("languages_short_id = @langShort");
+				parameters.AddRange(GetLanguageParameters(languageShort));
+			}
+			string bookFilter = bookTranslationIds == null ? null : string.Format("translation_id IN ({0})", bookTranslationIds.Count > 0 ? bookTranslationIds.CommaSeperated() : "NULL");
+			if (bookFilter != null)
+			{
+				conditions.Add("id_span IN (SELECT span_id FROM tbl_style_set WHERE " + bookFilter + ")");
+			}
+
+			if (ReadSpans(string.Format("SELECT id_span, span, languages_short_id FROM tbl_span {0} {1} ORDER BY span LIMIT {2}, {3}",
+				StatusCommandsShared.GetStatusJoin(statusIdsYes, true, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
+				GetConditions(statusIdsNo, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span, conditions), offset, count),
+				parameters.ToArray(), resultingSpanTexts, resultingLanguages) < 0
+				|| !ReadTranslationIdsOfSpans(resultingSpanTexts.Keys, bookFilter, resultingTranslationIds))
+			{
+				return -1;
+			}
+			if (resultingSpanTexts.Count > 0)
+			{
+				transRel.AddBooksForSearchResults(resultingTranslationIds, resultingBookIds, resultingBookNames, externalDocumentIds);
+			}
+			return resultingSpanTexts.Count;
+		}
+
+		/// <summary>
+		/// The spans of the language whose translation units are terminology (a status with
+		/// isTerminology), a page at a time in the order of their texts, with those units.
+		/// Returns the number of spans, -1 on failure.
+		/// </summary>
+		internal int GetAllTerminology(string languageShort, List<int> statusIdsYes, List<int> statusIdsNo, int offset, int count,
+			out Dictionary<int, string> spans, out Dictionary<int, List<int>> translationIds)
+		{
+			spans = new Dictionary<int, string>();
+			translationIds = new Dictionary<int, List<int>>();
+			const string terminologyUnits = "translation_id IN (SELECT translation_id FROM tbl_translation_set_has_tbl_status INNER JOIN tbl_status ON id_status = status_id AND isTerminology = 1)";
+			var conditions = new List<string> { "languages_short_id = @langShort", "id_span IN (SELECT span_id FROM tbl_style_set WHERE " + terminologyUnits + ")" };
+			if (ReadSpans(string.Format("SELECT id_span, span, languages_short_id FROM tbl_span {0} {1} ORDER BY span LIMIT {2}, {3}",
+				StatusCommandsShared.GetStatusJoin(statusIdsYes, true, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
+				GetConditions(statusIdsNo, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span, conditions), offset, count),
+				GetLanguageParameters(languageShort), spans, null) < 0
+				|| !ReadTranslationIdsOfSpans(spans.Keys, terminologyUnits, translationIds))
+			{
+				return -1;
+			}
+			return spans.Count;
+		}
+
+		/// <summary>
+		/// The terminology in two languages: each source text of a terminology unit (of the
+		/// categories, where any are given) with its first target text.
+		/// </summary>
+		internal Dictionary<string, string> GetTerminologyPairs(string sourceLanguageShort, string targetLanguageShort, List<int> categoryIds)
+		{
+			var pairs = new Dictionary<string, string>();
+			using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParams(string.Format(@"SELECT DISTINCT src.span, tg.span FROM tbl_translation_set ts
+				INNER JOIN tbl_translation_set_has_tbl_status tssta ON tssta.translation_id = ts.id_translation
+				INNER JOIN tbl_status sta ON sta.id_status = tssta.status_id AND sta.isTerminology = 1
+				INNER JOIN tbl_style_set srcsts ON srcsts.translation_id = ts.id_translation
+				INNER JOIN tbl_span src ON src.id_span = srcsts.span_id AND src.languages_short_id = @source
+				INNER JOIN tbl_style_set tgsts ON tgsts.translation_id = ts.id_translation
+				INNER JOIN tbl_span tg ON tg.id_span = tgsts.span_id AND tg.languages_short_id = @target
+				{0}", categoryIds != null && categoryIds.Count > 0 ? "WHERE ts.category_id IN (" + categoryIds.CommaSeperated() + ")" : string.Empty),
+				new DbParameter[] { MySqlWrapper.CreateParameter("@source", sourceLanguageShort), MySqlWrapper.CreateParameter("@target", targetLanguageShort) }))
+			{
+				while (reader != null && reader.Read())
+				{
+					if (!pairs.ContainsKey(reader.GetString(0)))
+					{
+						pairs.Add(reader.GetString(0), reader.GetString(1));
+					}
+				}
+			}
+			return pairs;
+		}
+
+		/// <summary>The texts of the spans (of any language) that contain the search text, in their order.</summary>
+		internal List<string> GetSpanForSearchText(string searchText)
+		{
+			var texts = new List<string>();
+			using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParam("SELECT DISTINCT span FROM tbl_span WHERE span LIKE @search ORDER BY span",
+				MySqlWrapper.CreateParameter("@search", "%" + searchText.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%")))
+			{
+				while (reader != null && reader.Read())
+				{
+					texts.Add(reader.GetString(0));
+				}
+			}
+			return texts;
+		}
+
+		/// <summary>The translation units whose German span has a Wingdings font in its styles.</summary>
+		internal List<int> GetTranslationIdsWhereGermanHasWingdings()
+		{
+			var translationIds = new List<int>();
+			dbCommands.ExecuteSql(@"SELECT DISTINCT sts.translation_id FROM tbl_style_set sts
+				INNER JOIN tbl_span sp ON sp.id_span = sts.span_id AND sp.languages_short_id = 'de'
+				INNER JOIN tbl_style sty ON sty.style_set_id = sts.id_style_set AND sty.FontFamily LIKE 'Wingdings%'", 0, ref translationIds);
+			return translationIds;
+		}
+
+		/// <summary>
+		/// The status filter that excludes (its WHERE) followed by the conditions, joined to it with
+		/// AND, else with WHERE.
+		/// </summary>
+		private static string GetConditions(List<int> statusIdsNo, StatusCommandsShared.RelationshipTable table, StatusCommandsShared.KeyPart key, List<string> conditions)
+		{
+			string statusNotJoin = StatusCommandsShared.GetStatusJoin(statusIdsNo, false, table, key);
+			if (conditions.Count == 0)
+			{
+				return statusNotJoin;
+			}
+			return string.Format("{0} {1} {2}", statusNotJoin, statusNotJoin.Length > 0 ? "AND" : "WHERE", string.Join(" AND ", conditions));
+		}
+
+		/// <summary>Reads id, text and language of each span; -1 on failure, else the number read.</summary>
+		private int ReadSpans(string query, DbParameter[] parameters, Dictionary<int, string> spans, Dictionary<string, List<int>> languages)
+		{
+			using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParams(query, parameters))
+			{
+				if (reader == null)
+				{
+					return -1;
+				}
+				while (reader.Read())
+				{
+					spans[reader.GetInt32(0)] = reader.GetString(1);
+					if (languages != null)
+					{
+						languages.AddSingle(reader.GetString(2), reader.GetInt32(0));
+					}
+				}
+			}
+			return spans.Count;
+		}
+
+		/// <summary>The translation units of the spans (those the filter keeps, where one is given), by span.</summary>
+		private bool ReadTranslationIdsOfSpans(IEnumerable<int> spanIds, string translationFilter, Dictionary<int, List<int>> translationIds)
+		{
+			if (!spanIds.Any())
+			{
+				return true;
+			}
+			using (DataReaderWrapper reader = dbCommands.ExecuteReader(string.Format("SELECT span_id, translation_id FROM tbl_style_set WHERE span_id IN ({0}){1} ORDER BY translation_id",
+				spanIds.CommaSeperated(), translationFilter == null ? string.Empty : " AND " + translationFilter)))
+			{
+				if (reader == null)
+				{
+					return false;
+				}
+				while (reader.Read())
+				{
+					translationIds.AddSingle(reader.GetInt32(0), reader.GetInt32(1));
+				}
+			}
+			return true;
+		}
+
+		#endregion
 	}	
 }
