@@ -297,6 +297,12 @@ CREATE TABLE `tbl_status` (
   `forTranslations` TINYINT NOT NULL DEFAULT 0,
   `blocked` TINYINT NOT NULL DEFAULT 0,
   `translationInProgress` TINYINT NOT NULL DEFAULT 0,
+  `Final` TINYINT NOT NULL DEFAULT 0,
+  `Frozen` TINYINT NOT NULL DEFAULT 0,
+  `Skip` TINYINT NOT NULL DEFAULT 0,
+  `closed` TINYINT NOT NULL DEFAULT 0,
+  `isAREDBinUSE` TINYINT NOT NULL DEFAULT 0,
+  `isTranslatedInXAMLeditor` TINYINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`id_status`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -514,6 +520,16 @@ CREATE TABLE `tbl_variable_value_set_entry` (
   `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variable_value_set_entry`),
   KEY `ix_vvse_set` (`document_variable_value_set_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_user` (
+  `id_user` INT NOT NULL AUTO_INCREMENT,
+  `name` VARCHAR(255) NOT NULL,
+  `password` VARCHAR(64) NOT NULL,
+  `active` TINYINT NOT NULL DEFAULT 1,
+  `privilege_id` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`id_user`),
+  UNIQUE KEY `uq_user_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `tbl_stylesheet` (
