@@ -347,13 +347,13 @@ namespace SingleFeeder
         {
             var origCode = info.Value;
 
-            if (!DOCXVariables.StartsWithGartaFenPrefix(origCode))
+            if (!DOCXVariables.StartsWithSingleFeederPrefix(origCode))
             {
                 info.IsSFDbVariable = false;
             }
             else
             {
-                string variableName = DOCXVariables.RemoveGartaFenPrefix(origCode);
+                string variableName = DOCXVariables.RemoveSingleFeederPrefix(origCode);
                 var variables = data.Variables;
                 if (variables == null)
                 {
@@ -560,7 +560,7 @@ namespace SingleFeeder
                         else
                         {
                             // Problem: HyXComp-Feld. War nicht in gcc-Response und damit null. Deshalb kann nicht übersetzt werden.
-                            if (data.DOCXMode.HasFlag(OfficeMainInterface.Mode.CorrectionsOnly))
+                            if (data.DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
                             {
                                 SetModuleCorrectionError(info, data);
                             }
@@ -774,7 +774,7 @@ namespace SingleFeeder
                         IsSFDbVariable = true,
                         Code = DOCXFieldCodeNames.DOCPROPERTY
                     };
-                    info.ParseValue(DOCXVariables.AddGartaFenPrefix(span.VariableName));
+                    info.ParseValue(DOCXVariables.AddSingleFeederPrefix(span.VariableName));
                     complexField = true;
                 }
 

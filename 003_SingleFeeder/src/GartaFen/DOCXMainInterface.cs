@@ -116,16 +116,16 @@ namespace SingleFeeder
             List<Variable> existingVariables = dbManager.GetAllVariables();
 
             DocxContainer = new DOCXContainer(
-                interfaceInstance: this,
-                fileName: FileName,
-                languageShort: originalLanguageShort,
-                documentId: existingDocumentId,
+                parentInterface: this,
+                filePath: FileName,
+                originalLanguage: originalLanguageShort,
+                existingDocumentId: existingDocumentId,
                 overrideOriginalFilePath: overrideOriginalFilePath,
-                mode: interfaceMode,
-                correctionsBehavior: correctionsBehavior,
-                backgroundworker: bgwWrapper,
+                docxMode: interfaceMode,
+                correctionBehavior: correctionsBehavior,
+                bgwWrapper: bgwWrapper,
                 warnings: warnings,
-                existingVariables: existingVariables);
+                variables: existingVariables);
 
             DocxContainer.ApplyClipboardHTML();
 
@@ -171,7 +171,7 @@ namespace SingleFeeder
             {
                 return true;
             }
-            if (interfaceMode.HasFlag(Mode.TextEditing))
+            if (interfaceMode.HasFlag(Mode.AddIn))
             {
                 bgwWrapper.ReportProgress(true, false);
             }
@@ -409,7 +409,7 @@ namespace SingleFeeder
 
             // Segmentation and the post-processing below are skipped only in text-editing mode
             // with sentence segmentation.
-            bool doSegmentation = !interfaceMode.HasFlag(Mode.TextEditing) || !SegmentationBySentence;
+            bool doSegmentation = !interfaceMode.HasFlag(Mode.AddIn) || !SegmentationBySentence;
 
             RadDocument rdoc;
             string sbxml = sbXaml.ToString();
@@ -418,7 +418,7 @@ namespace SingleFeeder
 
             sbXaml.Clear();
 
-            if (!interfaceMode.HasFlag(Mode.TextEditing) || !SegmentationBySentence)
+            if (!interfaceMode.HasFlag(Mode.AddIn) || !SegmentationBySentence)
             {
                 // float images
                 var floatingImages = rdoc.EnumerateChildrenOfType<ImageInline>().Where(ii => (new SFImageInlineTag(ii.Tag)).Floating);
@@ -453,7 +453,7 @@ namespace SingleFeeder
 
             // Images are replaced by their versions in the original language only outside
             // text-editing mode.
-            if (!interfaceMode.HasFlag(Mode.TextEditing))
+            if (!interfaceMode.HasFlag(Mode.AddIn))
             {
                 new SFImageManager().ReplaceImagesInXamlWithImagesInLanguage(rdoc, originalLanguageShort);
             }
@@ -651,8 +651,8 @@ namespace SingleFeeder
             // mode, so child modules are exported with the same variants.
             DOCXContainer childModuleDocxContainer = new DOCXContainer(mountDOCXTransformRunsId, 
                 moduleMode: ModuleHandling.IsModule, 
-                editModusEnabled: false, 
-                childModuleVariantAssignment: DocxContainer.CompleteDocumentVariantAssignment)
+                embedImages: false, 
+                parentCompleteDocumentVariantAssignment: DocxContainer.CompleteDocumentVariantAssignment)
             {
                 ExportFilePath = childModuleFilePath
             };

@@ -109,7 +109,7 @@ namespace SingleFeeder
 
             // Only direct Style children of the styles root are converted; styles nested elsewhere
             // are not visited.
-            foreach (Style style in ((OpenXmlPart)styleDefPart).RootElement.ChildElements.OfType<Style>())
+            foreach (Style style in ((Packaging.OpenXmlPart)styleDefPart).RootElement.ChildElements.OfType<Style>())
             {
                 stylesheet.Styles.Add(ConvertStyle(style));
                 LinkToLatentStyle(style);

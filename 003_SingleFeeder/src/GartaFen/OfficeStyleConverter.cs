@@ -56,7 +56,7 @@ namespace SingleFeeder
       }
     }
 
-    protected string FontSizeHalfPointStringToPx(double size)
+    protected static string FontSizeHalfPointStringToPx(double size)
     {
         // The size is in half points, so 24 becomes 12 points before conversion to pixels.
         return helper.FormatPointsToPixels(size * 0.5);

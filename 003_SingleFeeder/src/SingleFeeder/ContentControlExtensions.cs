@@ -81,7 +81,7 @@ namespace SingleFeeder
         /// children include an embedded object or a picture; any other trailing element, such as a
         /// bookmark, gives false.
         /// </summary>
-        public static bool ParagraphIsCaption(Paragraph para)
+        public static bool ParagraphIsCaption(this Paragraph para)
         {
             Run content = para.LastChild as Run;
             if (content != null)

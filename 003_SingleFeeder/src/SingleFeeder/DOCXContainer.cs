@@ -94,7 +94,7 @@ namespace SingleFeeder
             get
             {
                 // Strict correction needs the correction flag and strict behavior.
-                return InterfaceMode.HasFlag(OfficeMainInterface.Mode.WithCorrection) && CorrectionBehavior == OfficeMainInterface.CorrectionsBehavior.Strict;
+                return InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections) && CorrectionBehavior == OfficeMainInterface.CorrectionsBehavior.Strict;
             }
         }
 
@@ -103,7 +103,7 @@ namespace SingleFeeder
             get
             {
                 // Foreign correction needs both the correction flag and the foreign flag.
-                return InterfaceMode.HasFlag(OfficeMainInterface.Mode.WithCorrection) && InterfaceMode.HasFlag(OfficeMainInterface.Mode.IsForeignCorrection);
+                return InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections) && InterfaceMode.HasFlag(OfficeMainInterface.Mode.ForeignLanguage);
             }
         }
 
@@ -447,7 +447,7 @@ namespace SingleFeeder
         /// </summary>
         private void CheckCommentsForCorrection()
         {
-            if (InterfaceMode.HasFlag(OfficeMainInterface.Mode.WithCorrection) && DOCXDocumentID > 0 && OriginalLanguage==dbmanager.GetBaseLanguageShort())
+            if (InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections) && DOCXDocumentID > 0 && OriginalLanguage==dbmanager.GetBaseLanguageShort())
             {
                 string commentTimestampsString = commentTimestamps.CommaSeperated();
                 string storedCommentTimestampsString = dbmanager.GetDOCXDocumentAllCommentTimestamps(DOCXDocumentID);
@@ -787,7 +787,7 @@ namespace SingleFeeder
 
             // The variant dialog is only shown for a plain import; on export and in correction
             // mode the assignments come from the document and database instead.
-            if (!isExport && !InterfaceMode.HasFlag(OfficeMainInterface.Mode.WithCorrection))
+            if (!isExport && !InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
             {
                 if (!RetrieveImportVariantAssignmentFromUser())
                 {
@@ -797,7 +797,7 @@ namespace SingleFeeder
 
             // In correction mode the run data container is moved past the last paragraph so the
             // data still pending for it is handled.
-            if (InterfaceMode.HasFlag(OfficeMainInterface.Mode.WithCorrection))
+            if (InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
             {
                 runDataContainer.NextParagraph(null, out _);
             }
@@ -973,7 +973,7 @@ namespace SingleFeeder
 
             // In correction mode the comment ids come from the database, so unknown variants are
             // turned off and the ids of known ones are kept.
-            if (InterfaceMode.HasFlag(OfficeMainInterface.Mode.WithCorrection))
+            if (InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
             {
                 // commentIds are only valid if the Document comes from the database (stream-based container)! Not from Windows-File (path-based container)
 

@@ -298,7 +298,7 @@ namespace SingleFeeder
 
         private void PrepareCorrectionData(DOCXRunDataContainer data)
         {
-            if (data.DOCXMode.HasFlag(OfficeMainInterface.Mode.Correction))
+            if (data.DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
             {
                 if (data.FieldTranslationSetId > 0)
                 {
@@ -449,7 +449,7 @@ namespace SingleFeeder
             // In correction mode, the spans made here are added to the shared paragraph error list
             // and to the correction list. Every span in the correction list is then stamped with
             // this run's set id, including spans added earlier.
-            if (_container.InterfaceMode.HasFlag(OfficeMainInterface.Mode.Correction))
+            if (_container.InterfaceMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
             {
                 HasCorrectionError |= _container.IsAffectedByError(this);
                 if (ParagraphErrorSpans != null && HasCorrectionError)

@@ -372,7 +372,7 @@ namespace SingleFeeder
 		/// <summary>
 		/// Strict means correction mode is on and a correction mismatch must raise an error.
 		/// </summary>
-		public bool StrictCorrection => DOCXMode.HasFlag(OfficeMainInterface.Mode.Corrections) &&
+		public bool StrictCorrection => DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections) &&
 			CorrectionBehavior == OfficeMainInterface.CorrectionsBehavior.ErrorOnCorrectionMismatch;
 
 		#endregion
@@ -459,7 +459,7 @@ namespace SingleFeeder
 							FieldPictureSetId = result;
 						}
 					}
-					else if(!IsExport && !IsModule && DOCXMode.HasFlag(OfficeMainInterface.Mode.Corrections) && 
+					else if(!IsExport && !IsModule && DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections) && 
 						(foundType == SFDocVariableType.TranslationSet || foundType == SFDocVariableType.TranslationSetClose))
 					{
 						if (CheckTranslationSetId(foundType == SFDocVariableType.TranslationSet, valueString, out error))
@@ -589,7 +589,7 @@ namespace SingleFeeder
 				else
 				{
 					this.FieldTranslationSetId = parsedValue;
-					if (this.DOCXMode.HasFlag(OfficeMainInterface.Mode.Corrections))
+					if (this.DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
 					{
 						// A fresh span list is started for each set opened in correction mode.
 						// Closing the set sets the list back to null.
@@ -618,7 +618,7 @@ namespace SingleFeeder
 				else
 				{
 					this.FieldTranslationSetId = 0;
-					if (this.DOCXMode.HasFlag(OfficeMainInterface.Mode.Corrections))
+					if (this.DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections))
 					{
 						this.CorrectionSpans = null;
 					}
@@ -755,7 +755,7 @@ namespace SingleFeeder
 				moduleInParagraph = false;
 
 			bool result = true;
-			bool applyCorrections = this.DOCXMode.HasFlag(OfficeMainInterface.Mode.Corrections);
+			bool applyCorrections = this.DOCXMode.HasFlag(OfficeMainInterface.Mode.SaveCorrections);
 			error = null;
 
 			// A set still open at a paragraph boundary is an error. It is recorded against the
@@ -846,7 +846,7 @@ namespace SingleFeeder
 
 		public string CreateModuleFilePath(int moduleDocumentId, string langShort)
 		{
-			return ModuleHelper.CreateModuleFilePath(DbManager.GetSharedDocumentDirectory(), moduleDocumentId, langShort, DocumentType.MIF);
+			return ModuleHelper.CreateModuleFilePath(DbManager.GetSharedDocumentDirectory(), moduleDocumentId, langShort, DocumentType.DOCX);
 		}
 
 		internal void UpdateModule(DOCXContainer container, DOCXFieldInfo ModuleInfo, int moduleId, string langShort)
@@ -877,6 +877,11 @@ namespace SingleFeeder
 			}
 			info.CausesSkip = false;
 			return false;
+		}
+
+		public bool IsValidModule(string path, out int moduleId)
+		{
+			return ModuleHelper.IsValidModule(DbManager.GetDocumentTree, DbManager.GetDatabaseId, path, DocumentType.DOCX, out moduleId);
 		}
 
 		public bool IsValidModule(string fieldCode)

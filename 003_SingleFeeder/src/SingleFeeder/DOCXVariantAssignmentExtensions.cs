@@ -181,7 +181,7 @@ namespace SingleFeeder
          }
       }
 
-      public static void LinkToDatabase(this List<DOCXVariantAssignment> assignments, bool addToDatabase)
+      public static void LinkToDatabase(this List<DOCXVariantAssignment> assignments, bool addToDatabase = false)
       {
          // Only enabled assignments that are not yet linked are looked up, once per distinct
          // variant text; that id is then set on every enabled assignment with the same text, even

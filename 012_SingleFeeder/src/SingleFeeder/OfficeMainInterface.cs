@@ -23,7 +23,8 @@ namespace SingleFeeder
             MainApp = 0,
             AddIn = 1,
             SaveCorrections = 2,
-            ForeignLanguage = 4
+            ForeignLanguage = 4,
+            StreamBased = 8
         }
 
         public enum CorrectionsBehavior
