@@ -499,6 +499,13 @@ namespace SingleFeeder
             get { return _xliffTextId; }
             set { _xliffTextId = value; }
         }
+
+        // The tag attributes that XamlValidator.SelectParagraphNodes filters by; each attribute
+        // needs its property (DictPropInfo).
+        public string FileId { get; set; }
+        public string GlossaryName { get; set; }
+        public string TocEntryId { get; set; }
+        public string XrefType { get; set; }
         #endregion Element Properties
 
         #region Overrides
