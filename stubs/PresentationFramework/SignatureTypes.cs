@@ -1,5 +1,6 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions, and the font size converter that SFSpan keeps in a static field.
+// IHelperFunctions and of FGMessageBox, and the font size converter that SFSpan keeps in a static
+// field.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace Microsoft.Win32
@@ -35,4 +36,11 @@ namespace System.Windows.Controls
     public class ItemsControl { }
     public class DataGrid : ItemsControl { }
     public class DataGridCell { }
+}
+
+namespace System.Windows
+{
+    public enum MessageBoxButton { }
+    public enum MessageBoxImage { }
+    public enum MessageBoxResult { }
 }
