@@ -1,0 +1,206 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using DocumentFormat.OpenXml.CustomProperties;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.VariantTypes;
+using DocumentFormat.OpenXml.Wordprocessing;
+using Telerik.Windows.Documents.FormatProviders.Xaml;
+using Xunit;
+using A = DocumentFormat.OpenXml.Drawing;
+using P = DocumentFormat.OpenXml.Presentation;
+
+namespace SingleFeeder.Tests
+{
+    /// <summary>
+    /// DOCX and PPTX through the program's Office classes. The steps that build the Telerik
+    /// stylesheet or document, and the dialogs, run on Windows only (README).
+    /// </summary>
+    public class OfficeDocumentTests
+    {
+        static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
+
+        /// <summary>
+        /// A heading, a paragraph whose bold run "red" two comments "Variant A" mark, and the
+        /// custom property sf_Product = Feeder.
+        /// </summary>
+        static string WriteDocx(bool trackRevisions = false)
+        {
+            string path = TempFile(".docx");
+            using (var doc = WordprocessingDocument.Create(path, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+            {
+                var main = doc.AddMainDocumentPart();
+                main.AddNewPart<DocumentSettingsPart>().Settings = trackRevisions ? new Settings(new TrackRevisions()) : new Settings();
+                main.AddNewPart<StyleDefinitionsPart>().Styles = new Styles(
+                    new Style(new StyleName { Val = "heading 1" }) { Type = StyleValues.Paragraph, StyleId = "Heading1" });
+                Comment NewComment(string id) => new Comment(new Paragraph(new Run(new Text("Variant A")))) { Id = id, Author = "Editor", Initials = "ED", Date = DateTime.Now };
+                main.AddNewPart<WordprocessingCommentsPart>().Comments = new Comments(NewComment("0"), NewComment("1"));
+                main.Document = new Document(new Body(
+                    new Paragraph(new ParagraphProperties(new ParagraphStyleId { Val = "Heading1" }), new Run(new Text("Introduction"))),
+                    new Paragraph(new Run(new Text("Press the ") { Space = DocumentFormat.OpenXml.SpaceProcessingModeValues.Preserve }),
+                        new CommentRangeStart { Id = "0" }, new CommentRangeStart { Id = "1" },
+                        new Run(new RunProperties(new Bold()), new Text("red")),
+                        new CommentRangeEnd { Id = "0" }, new CommentRangeEnd { Id = "1" },
+                        new Run(new CommentReference { Id = "0" }), new Run(new CommentReference { Id = "1" }))));
+                doc.AddCustomFilePropertiesPart().Properties = new DocumentFormat.OpenXml.CustomProperties.Properties(new CustomDocumentProperty(new VTLPWSTR("Feeder"))
+                {
+                    FormatId = "{D5CDD505-2E9C-101B-9397-08002B2CF9AE}", PropertyId = 2, Name = "sf_Product"
+                });
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// One slide (with its layout and master) whose paragraph has the bold run "red".
+        /// </summary>
+        static string WritePptx()
+        {
+            string path = TempFile(".pptx");
+            using (var doc = PresentationDocument.Create(path, DocumentFormat.OpenXml.PresentationDocumentType.Presentation))
+            {
+                var presentation = doc.AddPresentationPart();
+                var slide = presentation.AddNewPart<SlidePart>("rId2");
+                var layout = slide.AddNewPart<SlideLayoutPart>();
+                var master = layout.AddNewPart<SlideMasterPart>();
+                master.AddPart(layout, "rId1");
+                presentation.AddPart(master, "rId1");
+                master.AddNewPart<ThemePart>().Theme = new A.Theme { Name = "Office" };
+                master.SlideMaster = new P.SlideMaster(new P.CommonSlideData(new P.ShapeTree()),
+                    new P.SlideLayoutIdList(new P.SlideLayoutId { Id = 2147483649U, RelationshipId = "rId1" }));
+                layout.SlideLayout = new P.SlideLayout(new P.CommonSlideData(new P.ShapeTree()));
+                slide.Slide = new P.Slide(new P.CommonSlideData(new P.ShapeTree(new P.Shape(
+                    new P.NonVisualShapeProperties(new P.NonVisualDrawingProperties { Id = 2U, Name = "Title" }, new P.NonVisualShapeDrawingProperties(), new P.ApplicationNonVisualDrawingProperties()),
+                    new P.ShapeProperties(),
+                    new P.TextBody(new A.BodyProperties(), new A.Paragraph(
+                        new A.Run(new A.RunProperties { Language = "de-DE" }, new A.Text("Press the ")),
+                        new A.Run(new A.RunProperties { Language = "de-DE", Bold = true }, new A.Text("red")),
+                        new A.Run(new A.RunProperties { Language = "de-DE" }, new A.Text(" button."))))))));
+                presentation.Presentation = new P.Presentation(
+                    new P.SlideMasterIdList(new P.SlideMasterId { Id = 2147483648U, RelationshipId = "rId1" }),
+                    new P.SlideIdList(new P.SlideId { Id = 256U, RelationshipId = "rId2" }),
+                    new P.SlideSize { Cx = 9144000, Cy = 6858000 }, new P.NotesSize { Cx = 6858000, Cy = 9144000 });
+            }
+            return path;
+        }
+
+        static Variable NewVariable(string name, params string[] values)
+        {
+            var variable = new Variable(name, null);
+            variable.Values.AddRange(values.Select((value, i) => new VariableValue(variable, i + 1, value, "de")));
+            return variable;
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void DamagedOrTrackedDOCXIsRefusedWithADOCXException(bool tracked)
+        {
+            using (new TestDatabase("sf_test_docx_refused"))
+            {
+                string path = tracked ? WriteDocx(trackRevisions: true) : TempFile(".docx");
+                if (!tracked)
+                {
+                    File.WriteAllBytes(path, new byte[] { 0x50, 0x4B, 3, 4, 1, 2, 3 });
+                }
+                var docxInterface = new DOCXMainInterface(path, "de", new XamlFormatProvider(), BackgroundWorkerWrapper.Empty);
+
+                var ex = Assert.Throws<DOCXException>(() => docxInterface.ImportStep1InBackgroundThread(new DOCXWarnings()));
+                Assert.Equal(tracked ? SharedTextResources.DOCXContainer_msgTrackRevisions : SharedTextResources.DOCXContainer_msgFileCorrupted, ex.Message);
+            }
+        }
+
+        [Fact]
+        public void CustomPropertiesAreReadAsVariableValuesAndWrittenBackOnExport()
+        {
+            string path = WriteDocx();
+            Variable product = NewVariable("Product", "Feeder", "Loader"), edition = NewVariable("Edition", "Pro");
+            var variables = new List<Variable> { product, edition };
+
+            using (var doc = WordprocessingDocument.Open(path, false))
+            {
+                DOCXVariables.SelectVariableValues(variables, doc);
+            }
+            Assert.Equal("Feeder", product.SelectedValue.Value);
+            Assert.Null(edition.SelectedValue);
+
+            product.SelectedValue = product.Values[1];
+            edition.SelectedValue = edition.Values[0];
+            using (var doc = WordprocessingDocument.Open(path, true))
+            {
+                Assert.True(DOCXVariables.UpdateDOCXProperties(doc, variables));
+            }
+
+            using (var doc = WordprocessingDocument.Open(path, false))
+            {
+                var properties = doc.CustomFilePropertiesPart.Properties.Elements<CustomDocumentProperty>().ToList();
+                Assert.Equal(new[] { "sf_Product:Loader:2", "sf_Edition:Pro:3" }, properties.Select(p => p.Name + ":" + p.InnerText + ":" + p.PropertyId.Value));
+                DOCXVariables.SelectVariableValues(variables, doc);
+            }
+            Assert.Same(product.Values[1], product.SelectedValue);
+        }
+
+        [Fact]
+        public void VariantCommentsAreLinkedTaggedStoredAndLoadedForTheDOCXDocument()
+        {
+            using (var t = new TestDatabase("sf_test_docx_variants"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                int doc = db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                int docx = db.AddDOCXDocument(doc, "handbuch.docx", "de");
+
+                using (var word = WordprocessingDocument.Open(WriteDocx(), true))
+                {
+                    // as DOCXContainer on import (comments, dialog) and in CreateInDB
+                    List<DOCXVariantAssignment> assignments = DOCXVariantAssignment.BuildFromPart(word.MainDocumentPart.WordprocessingCommentsPart.Comments);
+                    assignments.LinkToDatabase(true);
+                    assignments.TagComments();
+                    assignments.AddToDatabaseDOCXDocument(docx);
+
+                    DOCXVariantAssignment variant = Assert.Single(assignments);
+                    Assert.True(variant.DatabaseVariantId > 0);
+                    Assert.Equal(new[] { "SF Variant " + variant.DatabaseVariantId + "/V0", "SF Variant " + variant.DatabaseVariantId + "/V1" },
+                        word.MainDocumentPart.WordprocessingCommentsPart.Comments.Elements<Comment>().Select(c => c.Author + "/" + c.Initials));
+                    Assert.Equal(variant.DatabaseVariantId, db.FindOrAddVariant("Variant A", false));
+
+                    // as the export container reads them (DOCXContainer.InitFromDb)
+                    Dictionary<int, List<DOCXVariantAssignment>> loaded = DOCXVariantAssignment.LoadListFromDB(docx, false);
+                    DOCXVariantAssignment stored = Assert.Single(Assert.Single(loaded).Value);
+                    Assert.Equal("Variant A", stored.VariantText);
+                    Assert.Equal(variant.DatabaseVariantId, stored.DatabaseVariantId);
+                    Assert.Equal(new[] { "0", "1" }, stored.SingleFeederCommentIds);
+                }
+            }
+        }
+        [Fact]
+        public void PPTXIsImportedWithItsFormattingAndStoredWithItsParagraphIds()
+        {
+            using (var t = new TestDatabase("sf_test_pptx"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.AddDefaultCategories();
+                Assert.True(db.AddLanguage("Deutsch", "de"));
+                db.GetDatabaseId(true); // as the program after connecting: the settings the large-file commands need
+                int doc = db.CreateDocument("Folien", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+
+                // as PPTXMainInterface.ImportStep1InBackgroundThread; the editor stores it with the document
+                var container = new PPTXContainer(WritePptx());
+                Assert.Equal("<t:Paragraph Tag=\" PPTXSlideId:rId2 PPTXParagraphId:1\"><t:Span Text=\"Press the \" />"
+                    + "<t:Span Text=\"red\" FontWeight=\"Bold\" /><t:Span Text=\" button.\" /></t:Paragraph>", container.GetXaml());
+                Assert.True(container.CreateInDB(doc, "de"));
+
+                var stored = new PPTXContainer(container.PPTXDocumentId);
+                Assert.Equal(new object[] { doc, "de" }, new object[] { stored.ExistingDocumentId, stored.OriginalLanguage });
+                var content = new MemoryStream();
+                Assert.True(db.GetOfficeDocumentContent(OfficeDocumentType.PPTX, container.PPTXDocumentId, content));
+                using (var pptx = PresentationDocument.Open(content, false))
+                {
+                    A.Paragraph paragraph = pptx.PresentationPart.SlideParts.Single().Slide.Descendants<A.Paragraph>().Single();
+                    Assert.Equal("1", paragraph.GetAttributes().Single(a => a.LocalName == "SFParaId").Value);
+                }
+            }
+        }
+    }
+}
