@@ -148,32 +148,39 @@ namespace SingleFeeder.Tests
                 IDatabaseCommands db = t.Db;
                 db.AddDefaultCategories();
                 Assert.True(db.AddLanguage("Deutsch", "de"));
+                db.GetDatabaseId(true); // as the program after connecting: the settings the large-file commands need
                 int doc = db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
                 int docx = db.AddDOCXDocument(doc, "handbuch.docx", "de");
+                string path = WriteDocx();
+                List<DOCXVariantAssignment> assignments;
 
-                using (var word = WordprocessingDocument.Open(WriteDocx(), true))
+                // as DOCXContainer on import (comments, dialog) and in CreateInDB
+                using (var word = WordprocessingDocument.Open(path, true))
                 {
-                    // as DOCXContainer on import (comments, dialog) and in CreateInDB
-                    List<DOCXVariantAssignment> assignments = DOCXVariantAssignment.BuildFromPart(word.MainDocumentPart.WordprocessingCommentsPart.Comments);
+                    assignments = DOCXVariantAssignment.BuildFromPart(word.MainDocumentPart.WordprocessingCommentsPart.Comments);
                     assignments.LinkToDatabase(true);
                     assignments.TagComments();
                     assignments.AddToDatabaseDOCXDocument(docx);
-
-                    DOCXVariantAssignment variant = Assert.Single(assignments);
-                    Assert.True(variant.DatabaseVariantId > 0);
-                    Assert.Equal(new[] { "SF Variant " + variant.DatabaseVariantId + "/V0", "SF Variant " + variant.DatabaseVariantId + "/V1" },
-                        word.MainDocumentPart.WordprocessingCommentsPart.Comments.Elements<Comment>().Select(c => c.Author + "/" + c.Initials));
-                    Assert.Equal(variant.DatabaseVariantId, db.FindOrAddVariant("Variant A", false));
-
-                    // as the export container reads them (DOCXContainer.InitFromDb)
-                    Dictionary<int, List<DOCXVariantAssignment>> loaded = DOCXVariantAssignment.LoadListFromDB(docx, false);
-                    DOCXVariantAssignment stored = Assert.Single(Assert.Single(loaded).Value);
-                    Assert.Equal("Variant A", stored.VariantText);
-                    Assert.Equal(variant.DatabaseVariantId, stored.DatabaseVariantId);
-                    Assert.Equal(new[] { "0", "1" }, stored.SingleFeederCommentIds);
                 }
+                using (var file = File.OpenRead(path))
+                {
+                    Assert.True(db.UpdateOfficeDocumentContent(OfficeDocumentType.DOCX, docx, file));
+                }
+                DOCXVariantAssignment variant = Assert.Single(assignments);
+                Assert.True(variant.DatabaseVariantId > 0);
+                Assert.Equal(variant.DatabaseVariantId, db.FindOrAddVariant("Variant A", false));
+
+                // the export container of the stored document
+                var container = new DOCXContainer(docx);
+                Assert.Equal(new[] { "SF Variant " + variant.DatabaseVariantId + "/V0", "SF Variant " + variant.DatabaseVariantId + "/V1" },
+                    container.DOCXDocument.MainDocumentPart.WordprocessingCommentsPart.Comments.Elements<Comment>().Select(c => c.Author + "/" + c.Initials));
+                DOCXVariantAssignment stored = Assert.Single(container.DocumentVariantAssignment);
+                Assert.Equal("Variant A", stored.VariantText);
+                Assert.Equal(variant.DatabaseVariantId, stored.DatabaseVariantId);
+                Assert.Equal(new[] { "0", "1" }, stored.SingleFeederCommentIds);
             }
         }
+
         [Fact]
         public void PPTXIsImportedWithItsFormattingAndStoredWithItsParagraphIds()
         {
