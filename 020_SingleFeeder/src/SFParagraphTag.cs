@@ -500,8 +500,8 @@ namespace SingleFeeder
             set { _xliffTextId = value; }
         }
 
-        // The tag attributes that XamlValidator.SelectParagraphNodes filters by; each attribute
-        // needs its property (DictPropInfo).
+        // The attributes that XamlValidator filters paragraphs by; DictPropInfo needs a property
+        // for each SFParagraphTagAttribute.
         public string FileId { get; set; }
         public string GlossaryName { get; set; }
         public string TocEntryId { get; set; }
