@@ -150,7 +150,8 @@ namespace SingleFeeder
 
         /// <summary>
         /// Without settings of an earlier installation the settings are redirected to those of the
-        /// main application (the first of its settings files that exists).
+        /// main application (the first of its settings files that exists): to names the file, as
+        /// ConfigManager reads it.
         /// </summary>
         public void RedirectSettingsToMainApp(string existingSettingsIniPath, string mainAppIniPath, string mainAppIniPathExt)
         {
@@ -160,7 +161,7 @@ namespace SingleFeeder
                 return;
             }
             string mainAppIni = new[] { mainAppIniPath, mainAppIniPathExt }.FirstOrDefault(path => !string.IsNullOrEmpty(path) && File.Exists(path));
-            if (mainAppIni == null || !iniWrapper.SetAppSettingsRedirect(Path.GetDirectoryName(mainAppIni)) || !iniWrapper.Save())
+            if (mainAppIni == null || !iniWrapper.SetAppSettingsRedirect(mainAppIni) || !iniWrapper.Save())
             {
                 Console.WriteLine("Settings not redirected to the main application");
             }
