@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Media.Imaging;
 using System.Collections.Specialized;
@@ -137,8 +138,10 @@ namespace SingleFeeder
             // from it stay valid because the real values are padded to the same width.
             string html = string.Format(htmlStub, idx, idx, idx, idx);
 
-            var startHtml = html.IndexOf("<html>");
-            var endHtml = html.Length;
+            // The offsets count bytes of UTF-8, in which the clipboard carries HTML. The document
+            // HTML of Word mode opens with "<html" and its attributes.
+            var startHtml = Encoding.UTF8.GetByteCount(html.Substring(0, html.IndexOf("<html")));
+            var endHtml = Encoding.UTF8.GetByteCount(html);
 
             if (WordClipboardHTMLMode)
             {
@@ -155,7 +158,7 @@ namespace SingleFeeder
 
             var innerHtml = string.Concat(elements);
 
-            var startFragment = html.Length + innerHtml.Length;
+            var startFragment = endHtml + Encoding.UTF8.GetByteCount(innerHtml);
             var endFragment = startFragment + htmlStubClose.Length;
 
             return string.Format(htmlStub, PadPosition(startHtml), PadPosition(endFragment), PadPosition(endHtml), PadPosition(startFragment)) + innerHtml + htmlStubClose;

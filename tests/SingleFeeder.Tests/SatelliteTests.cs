@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SingleFeeder.Tests
+{
+    /// <summary>The Satellite's pieces: the search in search results and a hit as HTML clipboard fragment.</summary>
+    public class SatelliteTests
+    {
+        [Theory]
+        [InlineData(SearchCombination.Phrase, "pumpe fördert", "fördert pumpe")]
+        [InlineData(SearchCombination.ContainsAll, "wasser  PUMPE", "wasser öl")]
+        [InlineData(SearchCombination.ContainsAny, "öl wasser", "öl benzin")]
+        public void ASearchResultIsFoundByItsWordsAsTheCombinationAsks(SearchCombination combination, string found, string notFound)
+        {
+            var result = new SearchResult { SearchText = SearchResult.NormalizeText("Die Pumpe\u00A0fördert Wasser") };
+            Assert.True(result.Search(found, combination));
+            Assert.False(result.Search(notFound, combination));
+        }
+
+        [Fact]
+        public void TheHtmlFragmentsHeaderNamesTheByteOffsetsOfItsHtmlAndFragment()
+        {
+            var result = new SearchResult
+            {
+                Text = "Drücke „Start“ & warte",
+                SpanStylesFlattened = new List<SearchResultSpanStyle> { new SearchResultSpanStyle { TranslationSetId = 7, SpanStyleName = "Strong", FormatStartIndex = 7, FormatLength = 7 } }
+            };
+            var paragraph = new SatelliteParagraph(new ParagraphSearchResult { LatentStyleName = "heading 2", Parts = ParagraphSearchResultPart.ListFromSpanStyle(result.SpanStyles[7], result) });
+
+            string html = new HtmlFragmentBuilder(null, paragraph).ToString();
+            var offsets = Regex.Matches(html, @"(\w+):(\d{8})").Cast<Match>().ToDictionary(match => match.Groups[1].Value, match => int.Parse(match.Groups[2].Value));
+            byte[] bytes = Encoding.UTF8.GetBytes(html);
+            Assert.Equal(bytes.Length, offsets["EndHTML"]);
+            Assert.StartsWith("<html>", Encoding.UTF8.GetString(bytes, offsets["StartHTML"], 6));
+            Assert.EndsWith("<!--StartFragment-->", Encoding.UTF8.GetString(bytes, 0, offsets["StartFragment"]));
+            Assert.Equal("<h2><span>Dr&#252;cke </span><span class=\"Strong\">„Start“</span><span> &amp; warte</span></h2>",
+                Encoding.UTF8.GetString(bytes, offsets["StartFragment"], offsets["EndFragment"] - offsets["StartFragment"]));
+            Assert.StartsWith("<!--EndFragment-->", Encoding.UTF8.GetString(bytes, offsets["EndFragment"], bytes.Length - offsets["EndFragment"]));
+        }
+    }
+}
