@@ -55,19 +55,20 @@ namespace SingleFeeder
         [XmlIgnore]
         public Dictionary<int, List<SearchResultSpanStyle>> SpanStyles { get; set; }
         /// <summary>
-        /// XmlSerializer cannot write a Dictionary, so SpanStyles is ignored and this flat list is
-        /// what gets serialized and read back. Each read builds a new list, so adding to the
-        /// returned list does not change SpanStyles.
+        /// XmlSerializer cannot write a Dictionary, so SpanStyles is ignored and this flat array is
+        /// what gets serialized and read back. Each read builds a new array. An array, since
+        /// XmlSerializer fills a List through its getter (here a copy, so the styles were lost)
+        /// but reads an array whole and passes it to the setter.
         /// </summary>
-        public List<SearchResultSpanStyle> SpanStylesFlattened
+        public SearchResultSpanStyle[] SpanStylesFlattened
         {
             get
             {
                 if (SpanStyles == null)
                 {
-                    return new List<SearchResultSpanStyle>();
+                    return new SearchResultSpanStyle[0];
                 }
-                return SpanStyles.SelectMany(pair => pair.Value).ToList();
+                return SpanStyles.SelectMany(pair => pair.Value).ToArray();
             }
             set
             {

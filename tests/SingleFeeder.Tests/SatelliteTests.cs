@@ -1,7 +1,9 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Xml.Serialization;
 using Xunit;
 
 namespace SingleFeeder.Tests
@@ -21,13 +23,17 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
-        public void TheHtmlFragmentsHeaderNamesTheByteOffsetsOfItsHtmlAndFragment()
+        public void AHitReadBackFromXmlBecomesAnHtmlFragmentWhoseHeaderNamesTheByteOffsetsOfItsParts()
         {
-            var result = new SearchResult
+            // a hit as the Satellite keeps search results: written and read back by XmlSerializer
+            var serializer = new XmlSerializer(typeof(List<SearchResult>));
+            var xml = new StringWriter();
+            serializer.Serialize(xml, new List<SearchResult> { new SearchResult
             {
                 Text = "Drücke „Start“ & warte",
-                SpanStylesFlattened = new List<SearchResultSpanStyle> { new SearchResultSpanStyle { TranslationSetId = 7, SpanStyleName = "Strong", FormatStartIndex = 7, FormatLength = 7 } }
-            };
+                SpanStyles = new Dictionary<int, List<SearchResultSpanStyle>> { { 7, new List<SearchResultSpanStyle> { new SearchResultSpanStyle { TranslationSetId = 7, SpanStyleName = "Strong", FormatStartIndex = 7, FormatLength = 7 } } } }
+            } });
+            SearchResult result = ((List<SearchResult>)serializer.Deserialize(new StringReader(xml.ToString()))).Single();
             var paragraph = new SatelliteParagraph(new ParagraphSearchResult { LatentStyleName = "heading 2", Parts = ParagraphSearchResultPart.ListFromSpanStyle(result.SpanStyles[7], result) });
 
             string html = new HtmlFragmentBuilder(null, paragraph).ToString();
