@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Windows;
+using System.Xml;
 using System.Xml.Serialization;
 using Xunit;
 
@@ -45,6 +47,34 @@ namespace SingleFeeder.Tests
             Assert.Equal("<h2><span>Dr&#252;cke </span><span class=\"Strong\">„Start“</span><span> &amp; warte</span></h2>",
                 Encoding.UTF8.GetString(bytes, offsets["StartFragment"], offsets["EndFragment"] - offsets["StartFragment"]));
             Assert.StartsWith("<!--EndFragment-->", Encoding.UTF8.GetString(bytes, offsets["EndFragment"], bytes.Length - offsets["EndFragment"]));
+        }
+
+        [Fact]
+        public void AHitOfAFrameMakerDocumentGoesOnTheClipboardAsMIFInTheDocumentsParagraphFormat()
+        {
+            using (var t = new TestDatabase("sf_test_satellite_mif"))
+            {
+                int doc;
+                int fm = MIFDatabaseTests.Store(t.Db, out doc);
+                // the catalogs that MIFContainer keeps for the clipboard when it stores a document
+                var stored = new MemoryStream();
+                Assert.True(t.Db.GetFramemakerXml(fm, stored));
+                stored.Position = 0;
+                var xml = new XmlDocument();
+                xml.Load(stored);
+                new ClipboardMIFContainer(xml, false).UpdateInDB(fm);
+
+                var paragraph = new SatelliteParagraph(new ParagraphSearchResult { ParagraphUnique = "1__200", StyleName = "Body", IsMIF = true,
+                    Parts = new List<ParagraphSearchResultPart> { new ParagraphSearchResultPart { Text = "Filter wechseln" } } });
+                var data = new DataObject();
+                new SatelliteMIFContainer(new DocumentSearchResult { FrameMakerDocumentId = fm }, paragraph).WriteToClipboard(data);
+
+                var mif = (MemoryStream)(data.GetData("FrameMaker UNICODE Interchange") ?? data.GetData("FrameMaker Interchange"));
+                string text = Encoding.UTF8.GetString(mif.ToArray());
+                Assert.Matches(@"<Para\s+<Unique 200>\s+<Pgf\s+<PgfTag `Body'>", text);
+                Assert.Contains("<String `Filter wechseln'>", text);
+                Assert.DoesNotContain("Grüß", text);
+            }
         }
     }
 }
