@@ -14,7 +14,10 @@ namespace SingleFeeder
         Project,
         ProjectReview,
         Textart,
-        Picture
+        Picture,
+        // the document trees of the same names (ToDatabaseItemType), whose books a tree view lists
+        Module,
+        TextBlock
     }
 
     public enum EditorType
