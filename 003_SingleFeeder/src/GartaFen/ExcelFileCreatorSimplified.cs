@@ -1442,7 +1442,7 @@ namespace SingleFeeder
 			}
 			else
 			{
-				return this.WithApostropheIfNecessary(line.SourceVariableValue.Value, forceApostrophe);
+				return WithApostropheIfNecessary(line.SourceVariableValue.Value, forceApostrophe);
 			}
 		}
 
@@ -1462,7 +1462,7 @@ namespace SingleFeeder
 			}
 			else if (line.TargetVariableValue != null)
 			{
-				return this.WithApostropheIfNecessary(line.TargetVariableValue.Value, forceApostrophe);
+				return WithApostropheIfNecessary(line.TargetVariableValue.Value, forceApostrophe);
 			}
 			else
 			{

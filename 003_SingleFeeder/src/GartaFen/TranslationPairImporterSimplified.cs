@@ -58,7 +58,7 @@ namespace SingleFeeder
         {
             dbManager = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
-            helperFunctions = SF_Resolver.Resolve<IHelperFunctions>();
+            pa = SF_Resolver.Resolve<IHelperFunctions>();
 
             ImportFileNames = importFileNames;
 
@@ -432,7 +432,7 @@ namespace SingleFeeder
         private void AddCRC32(ExcelSentencePair sentencePair)
         {
             string sourceSentenceText = sentencePair.SourceSentence.GetText();
-            sentencePair.SourceCRC32 = helperFunctions.CRC32OfString(sourceSentenceText);
+            sentencePair.SourceCRC32 = pa.CRC32OfString(sourceSentenceText);
         }
 
         private static string ReplaceLineBreaks(string text)
@@ -605,7 +605,7 @@ namespace SingleFeeder
         private void CreateDocumentsForCurrentFile()
         {
             HashSet<int> set = new HashSet<int>();
-            foreach (var translationId in bookTranslation.GetTranslationIdsToShow(blockSegmentsOnly: true, autoPropagatedOnly: false, includeNonTranslatables: false))
+            foreach (var translationId in bookTranslation.GetTranslationIdsToShow(true, false, false))
             {
                 set.Add(translationId);
             }

@@ -251,7 +251,7 @@ namespace SingleFeeder
                     if (dbErrorOccurred == false && filterByTranslationInProgressState)
                     {
                         MessageBoxImage icon = MessageBoxImage.Asterisk;
-                        FGMessageBox.Show( string.Format(Resources.SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format, text2.ToUpper()), Resources.SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format_Title, MessageBoxButton.OK, icon, MessageBoxResult.OK);
+                        FGMessageBox.Show( string.Format(SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format, text2.ToUpper()), SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format_Title, MessageBoxButton.OK, icon, MessageBoxResult.OK);
                     }
                     else if (dbErrorOccurred)
                     {
@@ -374,7 +374,7 @@ namespace SingleFeeder
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
             rangeTextHeader = _Sheet.get_Range((object)"C1", (object)"C1");
-            rangeTextHeader.Value2 = Resources.SharedTextResources.Status;
+            rangeTextHeader.Value2 = SharedTextResources.Status;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
             rangeTextHeader = _Sheet.get_Range((object)"D1", (object)"D1");

@@ -480,7 +480,7 @@ namespace SingleFeeder
 
                 // Progress is forced to the end, because the per-id reports may not have used up
                 // all the planned steps.
-                bgWrapper.ReportProgress(bgWrapper.CurrentNumberOfRuns, false);
+                bgWrapper.ReportProgress(true, false);
 
                 //Notify DB that the string has finished updating
                 StatusInfo.RemoveTranslationInProgressStatus(this.targetLangShort, updated);
@@ -1104,7 +1104,7 @@ namespace SingleFeeder
                     }
                     else if (isSource && !exactFormatting)
                     {
-                        Text = Text.RestoreReplacementsSimple();
+                        Text = FormatStringConverter.RestoreReplacementsSimple(null, Text);
                     }
                     else if (!isSource)
                     {
