@@ -1,6 +1,6 @@
 // Stands in for WPF's PresentationCore under Mono: only the types named in the signatures of
-// IConfigManager, IHelperFunctions and IDragAndDropHelper and of the classes that implement them;
-// nothing here runs.
+// IConfigManager, IHelperFunctions and IDragAndDropHelper and of the classes that implement them,
+// and the colour that the Telerik stand-in's Span keeps; nothing here runs.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows
@@ -17,6 +17,7 @@ namespace System.Windows.Input
 namespace System.Windows.Media
 {
     public class FontFamily { }
+    public struct Color { }
     public class Visual { }
 }
 

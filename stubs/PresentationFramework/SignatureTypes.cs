@@ -1,5 +1,6 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions, and the font size converter that SFSpan keeps in a static field.
+// IHelperFunctions, the font size converter that SFSpan keeps in a static field, and the message
+// box that the translation code shows its messages in.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace Microsoft.Win32
@@ -10,6 +11,26 @@ namespace Microsoft.Win32
 
 namespace System.Windows
 {
+    public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
+    public enum MessageBoxImage { None = 0, Hand = 16, Question = 32, Exclamation = 48, Asterisk = 64 }
+    public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
+    public enum MessageBoxOptions { None = 0, DefaultDesktopOnly = 0x20000 }
+
+    /// <summary>Nobody answers under Mono: the message goes to the console and the default result comes back.</summary>
+    public static class MessageBox
+    {
+        public static MessageBoxResult Show(string messageBoxText)
+        {
+            return Show(messageBoxText, null, MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.None, MessageBoxOptions.None);
+        }
+
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button, MessageBoxImage icon, MessageBoxResult defaultResult, MessageBoxOptions options)
+        {
+            Console.WriteLine("MessageBox: {0} {1}", caption, messageBoxText);
+            return defaultResult;
+        }
+    }
+
     /// <summary>Converts "12pt", "16px", "1in", "2.54cm" or a plain number (pixels) to pixels at 96 DPI.</summary>
     public class FontSizeConverter : System.ComponentModel.TypeConverter
     {

@@ -512,7 +512,7 @@ namespace SingleFeeder
 
                     if (!keepXlOpenForReporting || ShowXlAppForFundamentalErrors)
                     {
-                        System.Runtime.InteropServices.Marshal.ReleaseComObject(xlApp);
+                        ExcelHelper.ReleaseComObject(xlApp);
                         xlApp = null;
                     }
 
@@ -583,8 +583,8 @@ namespace SingleFeeder
             // the user.
             if (!keepXlOpen)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ws);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(wb);
+                ExcelHelper.ReleaseComObject(ws);
+                ExcelHelper.ReleaseComObject(wb);
             }
         }
 

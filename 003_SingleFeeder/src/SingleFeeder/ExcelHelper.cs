@@ -50,10 +50,8 @@ namespace SingleFeeder
 
             if (!reUseExcel || createNew)
             {
-                // Creating by class id rather than ProgID; the result is cast to the interop
-                // Application type.
-                Type XLAppType = Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"));
-                xlApp = (Excel.Application)Activator.CreateInstance(XLAppType);
+                // Excel.Application stands for Excel's class (CLSID 00024500-0000-0000-C000-000000000046).
+                xlApp = new Excel.Application();
             }
 
             //check if Excel could be started
@@ -168,10 +166,11 @@ namespace SingleFeeder
 
         public static void ReleaseComObject(object o)
         {
-            if (o != null)
+            if (o != null && Marshal.IsComObject(o))
             {
                 // Only one reference count is dropped; callers release every intermediate
-                // collection they fetched so Excel can exit.
+                // collection they fetched so Excel can exit. Objects that are not COM objects
+                // hold no reference to drop.
                 Marshal.ReleaseComObject(o);
             }
         }
