@@ -11,7 +11,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         public Application()
         {
-            Workbooks = new Workbooks();
+            Workbooks = new Workbooks(this);
         }
 
         public Workbooks Workbooks { get; }
@@ -45,13 +45,20 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly List<Workbook> workbooks = new List<Workbook>();
 
+        internal Workbooks(Application application)
+        {
+            Application = application;
+        }
+
+        internal Application Application { get; }
+
         internal List<Workbook> Items
         {
             get { return workbooks; }
         }
 
         /// <summary>
-        /// A new workbook with one empty worksheet.
+        /// A new workbook with one empty worksheet, in the application's standard font.
         /// </summary>
         public Workbook Add(object Template = null)
         {

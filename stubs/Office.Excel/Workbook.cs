@@ -22,6 +22,13 @@ namespace Microsoft.Office.Interop.Excel
             if (path == null)
             {
                 Package = new ExcelPackage();
+                // the default font, of the Normal style and of every cell without a font of its own
+                var font = Package.Workbook.Styles.Fonts[0];
+                font.Name = owner.Application.StandardFont;
+                font.Size = (float)owner.Application.StandardFontSize;
+                var normal = Package.Workbook.Styles.NamedStyles.First(style => style.Name == "Normal").Style.Font;
+                normal.Name = font.Name;
+                normal.Size = font.Size;
                 Package.Workbook.Worksheets.Add("Sheet1");
             }
             else

@@ -84,7 +84,7 @@ namespace SingleFeeder {
         #region Constructor
 
         private CharsFont(Dictionary<StyleAttribute, object> simpleStyleWithBounds) {
-            FormatStart = (int)simpleStyleWithBounds[StyleAttribute.FormatStart];
+            FormatStart = (int)simpleStyleWithBounds[StyleAttribute.FormatStartIndex];
             FormatLength = (int)simpleStyleWithBounds[StyleAttribute.FormatLength];
             // FormatStart and FormatLength are always read above and throw if absent, so more than
             // two keys means at least one style attribute is present.
