@@ -74,10 +74,7 @@ namespace SingleFeeder
         ReportingIssues,
 
         NotMovedToFinishedFolder,
-        Errors = 10,
-        Warnings = 11,
         ColumnHeaderLanguageMismatch = 12,
-        Measures = 13,
         Misc = 14
 
     }

@@ -330,7 +330,7 @@ namespace SingleFeeder
 
 				// If it is about measures
 
-				bool errorsOnly = translation.ReportMode.Value == TranslationImportReportCategory.Measures;
+				bool errorsOnly = translation.ReportMode.Value == TranslationImportReportCategory.ErrorsAndWarnings;
 
 				// The source language is taken from the first translation group, so all groups are
 				// expected to share it.
@@ -1567,7 +1567,7 @@ namespace SingleFeeder
 
 				// Errors also lists books with dependency or exception data errors, whatever their
 				// report mode, so a book can appear in this list twice.
-				if (category == TranslationImportReportCategory.Errors)
+				if (category == TranslationImportReportCategory.ErrorsAndWarnings)
 				{
 					foreach (BookTranslationWrapper book in allBookTranslations)
 					{

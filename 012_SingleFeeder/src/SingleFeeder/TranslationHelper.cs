@@ -1174,7 +1174,7 @@ namespace SingleFeeder
 
             bookTranslation.ReportPath = reportPath;
             bookTranslation.OriginalPath = originalPath;
-            bookTranslation.ReportMode = errorReportMode ? TranslationImportReportCategory.Errors : TranslationImportReportCategory.Warnings;
+            bookTranslation.ReportMode = errorReportMode ? TranslationImportReportCategory.ErrorsAndWarnings : TranslationImportReportCategory.ReportingIssues;
             bookTranslationsForReporting.Add(bookTranslation);
         }
     }
