@@ -39,6 +39,8 @@ namespace SingleFeeder.Tests
                 int doc = StoreDocument(db, "Handbuch", "Grüß Gott", out translationId);
                 Assert.True(db.SaveNewVariable(new Variable("Produkt", string.Empty)));
                 Assert.True(db.UpdateDocumentXml(doc, "<t:RadDocument />"));
+                Assert.Equal(1, db.AddDesign("d1", "<Design />", null));
+                Assert.Equal(1, db.AddDesignToDocument("d1", doc));
 
                 Dictionary<Enum, object> details = db.GetDocumentDetails().Single();
                 Assert.Equal("Handbuch", details[DocumentDetails.name]);
@@ -59,6 +61,7 @@ namespace SingleFeeder.Tests
 
                 Assert.True(db.DeleteDocument(doc));
                 Assert.False(db.GetDocumentIdExists(doc));
+                Assert.Null(db.GetDesignIdByDocument(doc));
                 Assert.Equal(new HashSet<string> { "M_" + module + "_p1" }, db.GetParagraphUniques());
                 Assert.Equal(new List<string> { "Manual" }, db.GetDocumentNames());
             }
