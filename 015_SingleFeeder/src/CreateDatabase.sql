@@ -1,13 +1,14 @@
 -- SingleFeeder database schema: the tables, views and stored procedures that the code of
 -- SingleFeederDB uses. DatabaseCommands.CreateDatabase runs it through MySqlScriptWrapper in the
 -- new, empty database. tbl_version_database holds the version that CheckDatabaseVersion reads.
+-- created_on is NOT NULL: the code inserts NULL into it, which the server turns into the current time.
 SET NAMES utf8mb4;
 
 -- Tables
 CREATE TABLE `tbl_version_database` (
   `id_version_database` INT NOT NULL AUTO_INCREMENT,
   `versionnumber` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_version_database`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -36,6 +37,11 @@ CREATE TABLE `tbl_database_settings` (
   `LicenseLastUpdatedTime` DATETIME NULL,
   `NumberOfLanguagesWarn` INT NULL,
   `NumberOfNodesWarn` INT NULL,
+  `number` TEXT NULL,
+  `inumber` TEXT NULL,
+  `textLengthVarianceMaxPercentage` TINYINT UNSIGNED NOT NULL DEFAULT 50,
+  `textLengthVarianceMaxWords` TINYINT UNSIGNED NOT NULL DEFAULT 3,
+  `textLengthVarianceMinCharacters` TINYINT UNSIGNED NOT NULL DEFAULT 3,
   PRIMARY KEY (`id_database`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -97,7 +103,9 @@ CREATE TABLE `tbl_document` (
   `save_state` INT NULL,
   `dbversionnumber` INT NULL,
   `user_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `stylesheet_id` INT NULL,
+  `xml` LONGTEXT NULL,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_document`),
   KEY `ix_document_category` (`category_id`)
@@ -185,7 +193,7 @@ CREATE TABLE `tbl_translation_set` (
   `id_translation` INT NOT NULL AUTO_INCREMENT,
   `category_id` INT NULL,
   `span_set_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_translation`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -197,7 +205,7 @@ CREATE TABLE `tbl_span` (
   `characters` INT NULL,
   `words` INT NULL,
   `crc32` VARCHAR(16) NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_span`),
   KEY `ix_span_crc` (`languages_short_id`, `crc32`)
@@ -207,7 +215,7 @@ CREATE TABLE `tbl_style_set` (
   `id_style_set` INT NOT NULL AUTO_INCREMENT,
   `span_id` INT NOT NULL,
   `translation_id` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_style_set`),
   KEY `ix_sts_span` (`span_id`),
@@ -274,7 +282,7 @@ CREATE TABLE `tbl_style` (
   `VariableHash` TEXT NULL,
   `XRef` TEXT NULL,
   `XrefHash` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_style`),
   KEY `ix_style_set` (`style_set_id`)
@@ -290,6 +298,12 @@ CREATE TABLE `tbl_status` (
   `forTranslations` TINYINT NOT NULL DEFAULT 0,
   `blocked` TINYINT NOT NULL DEFAULT 0,
   `translationInProgress` TINYINT NOT NULL DEFAULT 0,
+  `Final` TINYINT NOT NULL DEFAULT 0,
+  `Frozen` TINYINT NOT NULL DEFAULT 0,
+  `Skip` TINYINT NOT NULL DEFAULT 0,
+  `closed` TINYINT NOT NULL DEFAULT 0,
+  `isAREDBinUSE` TINYINT NOT NULL DEFAULT 0,
+  `isTranslatedInXAMLeditor` TINYINT NOT NULL DEFAULT 0,
   PRIMARY KEY (`id_status`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -323,7 +337,7 @@ CREATE TABLE `tbl_picture` (
   `statistic_id` INT NULL,
   `version` INT NULL,
   `unsupported` TINYINT NOT NULL DEFAULT 0,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_picture`),
   KEY `ix_picture_crc` (`crc32`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -332,7 +346,7 @@ CREATE TABLE `tbl_picture_set` (
   `id_picture_set` INT NOT NULL AUTO_INCREMENT,
   `picture_id` INT NOT NULL,
   `languages_short_id` VARCHAR(16) NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_picture_set`, `languages_short_id`),
   KEY `ix_picture_set_picture` (`picture_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -346,7 +360,7 @@ CREATE TABLE `tbl_picture_file` (
 CREATE TABLE `tbl_document_has_picture_set` (
   `document_id` INT NOT NULL,
   `picture_set_id` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`document_id`, `picture_set_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -360,8 +374,8 @@ CREATE TABLE `tbl_docx_document` (
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
   `ClipboardHTML` LONGBLOB NULL,
-  `CommentTimestamps` LONGBLOB NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `CommentTimestamps` LONGTEXT NULL,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_docx_document`),
   KEY `ix_docx_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -375,7 +389,7 @@ CREATE TABLE `tbl_pptx_document` (
   `originalcontent_large_file_id` INT NULL,
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_pptx_document`),
   KEY `ix_pptx_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -389,7 +403,7 @@ CREATE TABLE `tbl_idml_document` (
   `originalcontent_large_file_id` INT NULL,
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_idml_document`),
   KEY `ix_idml_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -403,7 +417,7 @@ CREATE TABLE `tbl_xliff_document` (
   `originalcontent_large_file_id` INT NULL,
   `content` LONGBLOB NULL,
   `content_large_file_id` INT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_xliff_document`),
   KEY `ix_xliff_document_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -435,7 +449,7 @@ CREATE TABLE `tbl_framemaker_document` (
   `mif_xml` LONGBLOB NULL,
   `mif_xml_large_file_id` INT NULL,
   `mif_clipboard_xml` LONGBLOB NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_framemaker_document`),
   KEY `ix_framemaker_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -452,7 +466,7 @@ CREATE TABLE `tbl_framemaker_inset` (
 
 CREATE TABLE `tbl_large_file` (
   `id_large_file` INT NOT NULL AUTO_INCREMENT,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_large_file`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -460,7 +474,7 @@ CREATE TABLE `tbl_large_file_chunk` (
   `large_file_id` INT NOT NULL,
   `chunk_no` INT NOT NULL,
   `content` LONGBLOB NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`large_file_id`, `chunk_no`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -468,7 +482,7 @@ CREATE TABLE `tbl_variable` (
   `id_variables` INT NOT NULL AUTO_INCREMENT,
   `name` VARCHAR(255) NOT NULL,
   `description` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variables`),
   UNIQUE KEY `uq_variable_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -476,7 +490,7 @@ CREATE TABLE `tbl_variable` (
 CREATE TABLE `tbl_variable_value` (
   `id_variable_value` INT NOT NULL AUTO_INCREMENT,
   `name` VARCHAR(255) NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variable_value`),
   KEY `ix_variable_value_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -485,7 +499,7 @@ CREATE TABLE `tbl_variable_value_translation` (
   `variable_value_id` INT NOT NULL,
   `languages_short_id` VARCHAR(16) NOT NULL,
   `value` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`variable_value_id`, `languages_short_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
@@ -495,7 +509,7 @@ CREATE TABLE `tbl_document_variable_value_set` (
   `isdefault` TINYINT NOT NULL DEFAULT 0,
   `name` VARCHAR(255) NULL,
   `description` TEXT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_document_variable_value_set`),
   KEY `ix_dvvs_document` (`document_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -504,9 +518,19 @@ CREATE TABLE `tbl_variable_value_set_entry` (
   `id_variable_value_set_entry` INT NOT NULL AUTO_INCREMENT,
   `variable_value_id` INT NOT NULL,
   `document_variable_value_set_id` INT NOT NULL,
-  `created_on` TIMESTAMP NULL DEFAULT CURRENT_TIMESTAMP,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   PRIMARY KEY (`id_variable_value_set_entry`),
   KEY `ix_vvse_set` (`document_variable_value_set_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_user` (
+  `id_user` INT NOT NULL AUTO_INCREMENT,
+  `name` VARCHAR(255) NOT NULL,
+  `password` VARCHAR(64) NOT NULL,
+  `active` TINYINT NOT NULL DEFAULT 1,
+  `privilege_id` INT NOT NULL DEFAULT 0,
+  PRIMARY KEY (`id_user`),
+  UNIQUE KEY `uq_user_name` (`name`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `tbl_stylesheet` (
@@ -514,6 +538,265 @@ CREATE TABLE `tbl_stylesheet` (
   `stylesheetName` VARCHAR(255) NULL,
   `xaml` LONGTEXT NULL,
   PRIMARY KEY (`id_stylesheet`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Stylesheets: style definitions, list styles and list settings of tbl_stylesheet (stylesheet_id);
+-- a style definition or a list level refers to its property rows by style_*_id. One column a
+-- member of the *StyleAttribute enum, the values as text.
+
+CREATE TABLE `tbl_style_definition` (
+  `id_style_definition` INT NOT NULL AUTO_INCREMENT,
+  `stylesheet_id` INT NULL,
+  `BasedOn_id` INT NULL,
+  `LinkedStyle_id` INT NULL,
+  `style_section_id` INT NULL,
+  `style_span_id` INT NULL,
+  `style_paragraph_id` INT NULL,
+  `style_table_id` INT NULL,
+  `style_tabelook_id` INT NULL,
+  `style_tablecell_id` INT NULL,
+  `style_tablerow_id` INT NULL,
+  `style_definition_name` TEXT NULL,
+  `BasedOnName` TEXT NULL,
+  `ConditionalTableStylesCollection` TEXT NULL,
+  `ConditionalTableStylesList` TEXT NULL,
+  `Description` TEXT NULL,
+  `DisplayName` TEXT NULL,
+  `Document` TEXT NULL,
+  `IsCustom` TEXT NULL,
+  `IsDefault` TEXT NULL,
+  `IsPrimary` TEXT NULL,
+  `LinkedStyleName` TEXT NULL,
+  `Name` TEXT NULL,
+  `NextStyleName` TEXT NULL,
+  `ParagraphStyle` TEXT NULL,
+  `SpanStyle` TEXT NULL,
+  `TableCellStyle` TEXT NULL,
+  `TableRowStyle` TEXT NULL,
+  `TableStyle` TEXT NULL,
+  `Type` TEXT NULL,
+  `UIPriority` TEXT NULL,
+  `BasedOn` TEXT NULL,
+  `LinkedStyle` TEXT NULL,
+  `StyleId` TEXT NULL,
+  `StyleType` TEXT NULL,
+  `BasedOnStyleUniqueName` TEXT NULL,
+  `LinkToUniqueName` TEXT NULL,
+  `ParagraphStyleDef` TEXT NULL,
+  `SpanStyleDef` TEXT NULL,
+  `TableCellStyleDef` TEXT NULL,
+  `TableRowStyleDef` TEXT NULL,
+  `TableStyleDef` TEXT NULL,
+  `UniqueName` TEXT NULL,
+  PRIMARY KEY (`id_style_definition`),
+  KEY `ix_style_definition_stylesheet` (`stylesheet_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_section` (
+  `id_style_section` INT NOT NULL AUTO_INCREMENT,
+  `ActualPageMargin` TEXT NULL,
+  `EndnotesFirstNumber` TEXT NULL,
+  `EndnotesNumberingFormat` TEXT NULL,
+  `EndnotesNumberingRestartType` TEXT NULL,
+  `FooterBottomMargin` TEXT NULL,
+  `FootnotesFirstNumber` TEXT NULL,
+  `FootnotesNumberingFormat` TEXT NULL,
+  `FootnotesNumberingRestartType` TEXT NULL,
+  `HasDifferentFirstPageHeaderFooter` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `HeaderTopMargin` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `PageMargin` TEXT NULL,
+  `PageOrientation` TEXT NULL,
+  `PageSize` TEXT NULL,
+  `PreviousSectionBreakType` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  PRIMARY KEY (`id_style_section`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_span` (
+  `id_style_span` INT NOT NULL AUTO_INCREMENT,
+  `BaselineAlignment` TEXT NULL,
+  `FlowDirection` TEXT NULL,
+  `FontFamily` TEXT NULL,
+  `FontSize` TEXT NULL,
+  `FontStyle` TEXT NULL,
+  `FontWeight` TEXT NULL,
+  `ForeColor` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `HighlightColor` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `ParagraphSymbolStyleName` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Strikethrough` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `ThemeFontFamily` TEXT NULL,
+  `ThemeForeColor` TEXT NULL,
+  `ThemeForeColorShade` TEXT NULL,
+  `ThemeForeColorTint` TEXT NULL,
+  `ThemeUnderlineColor` TEXT NULL,
+  `ThemeUnderlineColorShade` TEXT NULL,
+  `ThemeUnderlineColorTint` TEXT NULL,
+  `UnderlineColor` TEXT NULL,
+  `UnderlineDecoration` TEXT NULL,
+  `Decorations` TEXT NULL,
+  `Foreground` TEXT NULL,
+  PRIMARY KEY (`id_style_span`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_paragraph` (
+  `id_style_paragraph` INT NOT NULL AUTO_INCREMENT,
+  `AutomaticSpacingAfter` TEXT NULL,
+  `AutomaticSpacingBefore` TEXT NULL,
+  `Background` TEXT NULL,
+  `FirstLineIndent` TEXT NULL,
+  `FlowDirection` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `IsLineBreakingRuleEnabled` TEXT NULL,
+  `KeepLines` TEXT NULL,
+  `LeftIndent` TEXT NULL,
+  `LineSpacing` TEXT NULL,
+  `LineSpacingType` TEXT NULL,
+  `ListId` TEXT NULL,
+  `ListLevel` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `OutlineLevel` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `RightIndent` TEXT NULL,
+  `SpacingAfter` TEXT NULL,
+  `SpacingBefore` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `TextAlignment` TEXT NULL,
+  `ThemeBackground` TEXT NULL,
+  `ThemeFillShade` TEXT NULL,
+  `ThemeFillTint` TEXT NULL,
+  PRIMARY KEY (`id_style_paragraph`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_table` (
+  `id_style_table` INT NOT NULL AUTO_INCREMENT,
+  `Background` TEXT NULL,
+  `Borders` TEXT NULL,
+  `CellPadding` TEXT NULL,
+  `CellSpacing` TEXT NULL,
+  `ColumnBandSize` TEXT NULL,
+  `FlowDirection` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `HorizontalAlignment` TEXT NULL,
+  `LayoutMode` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `PreferredWidth` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `RowBandSize` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `TableIndent` TEXT NULL,
+  `TableLook` TEXT NULL,
+  `ThemeBackground` TEXT NULL,
+  `ThemeFillShade` TEXT NULL,
+  `ThemeFillTint` TEXT NULL,
+  PRIMARY KEY (`id_style_table`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_tabelook` (
+  `id_style_tabelook` INT NOT NULL AUTO_INCREMENT,
+  `ApplyColumnBanding` TEXT NULL,
+  `ApplyFirstColumn` TEXT NULL,
+  `ApplyFirstRow` TEXT NULL,
+  `ApplyLastColumn` TEXT NULL,
+  `ApplyLastRow` TEXT NULL,
+  `ApplyRowBanding` TEXT NULL,
+  PRIMARY KEY (`id_style_tabelook`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_tablecell` (
+  `id_style_tablecell` INT NOT NULL AUTO_INCREMENT,
+  `Background` TEXT NULL,
+  `Borders` TEXT NULL,
+  `HasRevisions` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `Padding` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  `ThemeBackground` TEXT NULL,
+  `ThemeFillShade` TEXT NULL,
+  `ThemeFillTint` TEXT NULL,
+  `VerticalAlignment` TEXT NULL,
+  PRIMARY KEY (`id_style_tablecell`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_tablerow` (
+  `id_style_tablerow` INT NOT NULL AUTO_INCREMENT,
+  `HasRevisions` TEXT NULL,
+  `Height` TEXT NULL,
+  `OriginalProperties` TEXT NULL,
+  `OriginalStyleName` TEXT NULL,
+  `RevisionInfo` TEXT NULL,
+  `Style` TEXT NULL,
+  `StyleName` TEXT NULL,
+  PRIMARY KEY (`id_style_tablerow`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_Liststyle` (
+  `id_style_Liststyle` INT NOT NULL AUTO_INCREMENT,
+  `stylesheet_id` INT NULL,
+  `ID` TEXT NULL,
+  `IsDefault` TEXT NULL,
+  `NumStyleLink` TEXT NULL,
+  `StyleLink` TEXT NULL,
+  PRIMARY KEY (`id_style_Liststyle`),
+  KEY `ix_style_Liststyle_stylesheet` (`stylesheet_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_listlevel` (
+  `id_style_listlevel` INT NOT NULL AUTO_INCREMENT,
+  `style_Liststyle_id` INT NULL,
+  `style_span_id` INT NULL,
+  `FontFamily` TEXT NULL,
+  `FontWeight` TEXT NULL,
+  `ForeColor` TEXT NULL,
+  `HangingIndent` TEXT NULL,
+  `Indent` TEXT NULL,
+  `LevelText` TEXT NULL,
+  `NumberingFormat` TEXT NULL,
+  `StartingIndex` TEXT NULL,
+  `StyleName` TEXT NULL,
+  PRIMARY KEY (`id_style_listlevel`),
+  KEY `ix_style_listlevel_style_Liststyle` (`style_Liststyle_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_style_listserializationdata` (
+  `id_style_listserializationdata` INT NOT NULL AUTO_INCREMENT,
+  `stylesheet_id` INT NULL,
+  `ID` TEXT NULL,
+  `NewListOnInsert` TEXT NULL,
+  `StyleID` TEXT NULL,
+  PRIMARY KEY (`id_style_listserializationdata`),
+  KEY `ix_style_listserializationdata_stylesheet` (`stylesheet_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_design` (
+  `id_design` VARCHAR(255) NOT NULL,
+  `xaml` LONGTEXT NULL,
+  `notes` TEXT NULL,
+  PRIMARY KEY (`id_design`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_document_has_tbl_design` (
+  `document_id` INT NOT NULL,
+  `design_id` VARCHAR(255) NOT NULL,
+  PRIMARY KEY (`document_id`, `design_id`),
+  KEY `ix_dhdesign_design` (`design_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE `tbl_externesdocument` (
@@ -526,6 +809,52 @@ CREATE TABLE `tbl_externesdocument` (
   `language_short_id` VARCHAR(16) NULL,
   `statistic_id` INT NULL,
   PRIMARY KEY (`id_externesdocument`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_pdf_document` (
+  `id_pdf_document` INT NOT NULL AUTO_INCREMENT,
+  `document_id` INT NOT NULL,
+  `name` VARCHAR(255) NULL,
+  `data` LONGBLOB NULL,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  PRIMARY KEY (`id_pdf_document`),
+  KEY `ix_pdf_document_document` (`document_id`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_variant` (
+  `id_variant` INT NOT NULL AUTO_INCREMENT,
+  `name` VARCHAR(255) NOT NULL,
+  PRIMARY KEY (`id_variant`),
+  UNIQUE KEY `uq_variant_name` (`name`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_statistic` (
+  `id_statistic` INT NOT NULL AUTO_INCREMENT,
+  `lastchangeuser_id` INT NULL,
+  `creationdate` DATETIME NULL DEFAULT CURRENT_TIMESTAMP,
+  `lastchange` DATETIME NULL,
+  PRIMARY KEY (`id_statistic`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE `tbl_database_statistics` (
+  `id_database_statistics` INT NOT NULL,
+  `numberOfCurrentTargetlanguages` INT NULL,
+  `numberOfNewDocuments_DuringLastYear` INT NULL,
+  `characterSumOfNewMainLanguageSpans_DuringLastYear` BIGINT NULL,
+  `numberOfNewMainLanguageSpans_DuringLastYear` INT NULL,
+  `numberOfMainLanguageSpans_Overall` INT NULL,
+  `numberOfNewPages_DuringLastYear` DOUBLE NULL,
+  `pagesMainLanguage_Overall` DOUBLE NULL,
+  `pagesMainLanguage_Translated_Overall` DOUBLE NULL,
+  `translationPercentage` DOUBLE NULL,
+  `publishedPages_DuringLastYear` DOUBLE NULL,
+  `reusageRate` DOUBLE NULL,
+  `pages_overall` DOUBLE NULL,
+  `spanCount_overall` INT NULL,
+  `documents_overall` INT NULL,
+  `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
+  `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
+  PRIMARY KEY (`id_database_statistics`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Views

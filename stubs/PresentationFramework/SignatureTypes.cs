@@ -1,6 +1,6 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions, the font size converter that SFSpan keeps in a static field, and the message
-// box that the translation code shows its messages in.
+// IHelperFunctions and of FGMessageBox, the font size converter that SFSpan keeps in a static
+// field, and the message box that the translation code shows its messages in.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace Microsoft.Win32
