@@ -418,7 +418,7 @@ namespace SingleFeeder
                 rangeTextHeader.ColumnWidth = 64;
             }
 
-            object obj = 0;
+            dynamic obj = 0;
             TranslationSFToExcelFormatConverter translationSFToExcelFormatConverter = new TranslationSFToExcelFormatConverter();
             int count = translationIdsToShow.Count;
             // 5% progress bar steps
