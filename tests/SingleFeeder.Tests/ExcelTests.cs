@@ -234,5 +234,32 @@ namespace SingleFeeder.Tests
                 Assert.Contains(styles, style => style.TryGetValue(StyleAttribute.FontWeight, out object weight) && "Bold".Equals(weight) && 6.Equals(style[StyleAttribute.FormatStartIndex]));
             }
         }
+    
+        [Fact]
+        public void CorrectionWorkbookShowsOldAndNewSegmentAndTheForbiddenChange()
+        {
+            using (var t = new TestDatabase("sf_test_excel_correction"))
+            {
+                PrepareLanguages(t.Db);
+                var current = new Dictionary<int, List<SFSpan>>
+                {
+                    { 1, new List<SFSpan> { new SFSpan { Text = "Alter " }, new SFSpan { Text = "Satz", FontWeight = "Bold" } } },
+                    { 2, new List<SFSpan> { new SFSpan { Text = "Gesperrt" } } },
+                };
+                var changed = new Dictionary<int, List<SFSpan>> { { 1, new List<SFSpan> { new SFSpan { Text = "Neuer " }, new SFSpan { Text = "Satz", FontWeight = "Bold" } } } };
+                var creator = new ExcelFileCreatorComplex("Deutsch", "de", t.Db, Path.Combine(NewFolder(), "Korrektur.xlsx"), current, changed,
+                    new Dictionary<int, List<int>>(), new Dictionary<int, Dictionary<int, List<SFSpan>>>(),
+                    new List<KeyValuePair<int, TranslationReadInStatus>> { new KeyValuePair<int, TranslationReadInStatus>(2, TranslationReadInStatus.TranslationUnitBlocked) },
+                    new BackgroundWorker { WorkerReportsProgress = true });
+                Assert.True(creator.CreateExcelFileForCorrection());
+
+                Assert.Equal(new[] { ExcelFileCreatorComplex.CorrectionSourceHeader, ExcelFileCreatorComplex.CorrectionTargetHeader },
+                    new[] { Cell(creator.SavedTo, 1, 2).Text, Cell(creator.SavedTo, 1, 4).Text });
+                Assert.Equal(new[] { "Alter ", "Satz*" }, Runs(Cell(creator.SavedTo, 2, 2)));
+                Assert.Equal(new[] { "Neuer ", "Satz*" }, Runs(Cell(creator.SavedTo, 2, 4)));
+                Assert.Equal("Fehler", Cell(creator.SavedTo, 3, 3).Text);
+                Assert.Equal(TranslationImportInfo.MsgTranslationUnitBlockedAddIn, Cell(creator.SavedTo, 3, 6).Text);
+            }
+        }
     }
 }
