@@ -107,8 +107,8 @@ CREATE TABLE `tbl_document` (
   `xml` LONGTEXT NULL,
   `created_on` TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP,
   `modified_on` TIMESTAMP NULL DEFAULT NULL ON UPDATE CURRENT_TIMESTAMP,
-  -- the id under the name that the module query of ReadTranslationCommands reads (ChildDocumentDetails)
-  `ChildDocumentId` INT AS (`id_document`) VIRTUAL,
+  -- the id under the name that the module query of ReadTranslationCommands reads (ChildDocumentDetails), set by CreateDocument
+  `ChildDocumentId` INT NULL,
   PRIMARY KEY (`id_document`),
   KEY `ix_document_category` (`category_id`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
