@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -26,6 +25,7 @@ namespace SingleFeeder
 
         private IDatabaseCommands dbCommands;
         private IConfigManager config;
+        private IHelperFunctions helper;
 
         private Dictionary<DocumentTree, DatabaseTreeViewBuilder<DocumentNode>> treeBuilders = new Dictionary<DocumentTree, DatabaseTreeViewBuilder<DocumentNode>>();
         private Dictionary<DocumentTree, TreeViewHelper<DocumentNode>> treeHelpers = new Dictionary<DocumentTree, TreeViewHelper<DocumentNode>>();
@@ -50,6 +50,10 @@ namespace SingleFeeder
 
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
+            helper = SF_Resolver.Resolve<IHelperFunctions>();
+            // the translation units' readers of the database, which the Excel jobs and the editor use
+            SFSpan.SetDatabaseDelegates(dbCommands.GetSpansAndStylesSingle, dbCommands.GetBaseLanguageShort, dbCommands.GetBaseLanguageLong);
+            BookTranslationWrapper.SetDatabaseDelegates(dbCommands.IsSpanChangeAllowed);
 
             List<LanguageWrapper> languages = dbCommands.GetAllLanguages();
             cbLanguage.ItemsSource = languages;
@@ -434,74 +438,6 @@ namespace SingleFeeder
             if (tipWindow != null)
             {
                 tipWindow.Close();
-            }
-        }
-
-        #endregion
-
-        #region Menu
-
-        /// <summary>
-        /// The statuses of the selected book.
-        /// </summary>
-        private void mItemAssignStatus_Click(object sender, RoutedEventArgs e)
-        {
-            DocumentNode node = GetSelectedBook();
-            if (node != null)
-            {
-                var window = new Window { Owner = this, Icon = Icon, SizeToContent = SizeToContent.WidthAndHeight, ResizeMode = ResizeMode.NoResize };
-                window.Content = new AssignStatusUC(node.Id, node.Name, node.Tree, window);
-                if (window.ShowDialog() == true)
-                {
-                    BuildTree(node.Tree);
-                }
-            }
-        }
-
-        /// <summary>
-        /// Removes what no book uses any more (terminology is kept), in the background.
-        /// </summary>
-        private void mItemCleanUp_Click(object sender, RoutedEventArgs e)
-        {
-            string question = string.Join(Environment.NewLine, SharedTextResources.UCConfigExtra_msgBtnCleanUp_Part01, SharedTextResources.UCConfigExtra_msgBtnCleanUp_Part02,
-                SharedTextResources.UCConfigExtra_msgBtnCleanUp_Part03, SharedTextResources.UCConfigExtra_msgBtnCleanUp_Part04,
-                SharedTextResources.UCConfigExtra_msgBtnCleanUp_Part05, SharedTextResources.UCConfigExtra_msgBtnCleanUp_Part06);
-            if (MessageBox.Show(question, SharedTextResources.UCConfigExtra_msgBtnCleanUp_Title, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
-            {
-                return;
-            }
-            var worker = new BackgroundWorker();
-            worker.DoWork += (s, args) => args.Result = new DatabaseCleanUp(true, false, BackgroundWorkerWrapper.Empty).CleanUp();
-            worker.RunWorkerCompleted += (s, args) =>
-            {
-                SetEnabled(true);
-                if (args.Error == null && (bool)args.Result)
-                {
-                    MessageBox.Show(SharedTextResources.UCConfigExtra_msgBtnCleanUpSuccess, SharedTextResources.UCConfigExtra_msgBtnCleanUpSuccess_Title);
-                }
-                else
-                {
-                    if (args.Error != null)
-                    {
-                        SimpleHelper.LogExceptionAndMethod(args.Error);
-                    }
-                    FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
-                }
-                RefreshTreeView();
-            };
-            SetEnabled(false, true, SharedTextResources.UCConfigExtra_btnCleanUp);
-            worker.RunWorkerAsync();
-        }
-
-        private void mItemGettingStarted_Click(object sender, RoutedEventArgs e)
-        {
-            try
-            {
-                new GettingStartedWindow { Owner = this }.ShowDialog();
-            }
-            catch (Exception ex)
-            {
-                SimpleHelper.LogExceptionAndMethod(ex);
             }
         }
 
