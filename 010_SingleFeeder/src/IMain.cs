@@ -15,8 +15,8 @@ namespace SingleFeeder
         /// <summary>
         /// The target and formatting values come from the log_target and log_formatting enums.
         /// </summary>
-        void setStatusLabelAndStatusProgress(string status, bool show_loading_animation, bool show_loading_cursor,
-                                           log_target target, log_formatting formatting);
+        void setStatusLabelAndStatusProgress(string status, bool show_loading_animation = false, bool show_loading_cursor = false,
+                                           log_target target = log_target.status_label, log_formatting formatting = log_formatting.NONE);
 
         //GUI
         void SetEnabled(bool enabled, bool showWait = false, string showWaitMessage = null, bool keepUCRootEnabled = false);

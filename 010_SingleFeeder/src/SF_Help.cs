@@ -21,7 +21,8 @@ namespace SingleFeeder
         formatted,
         status,
         status_label,
-        status_label_and_log
+        status_label_and_log,
+        log
     }
 
     /// <summary>
