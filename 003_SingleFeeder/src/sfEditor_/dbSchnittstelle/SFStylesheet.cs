@@ -233,7 +233,7 @@ namespace sfEditor_.dbSchnittstelle {
                         if (insertedListLevelStyle > 0) {
                             lvlStyle.DatabaseId = insertedListLevelStyle;
                             if(lvlStyle.SpanProperties != null) {
-                                dbmanager.AddStyleValues<SpanStyleAttribute>(lvlStyle.SpanProperties.Style, StyleValuesRelatedTo.ListLevel, insertedListLevelStyle);
+                                dbmanager.AddStyleValues<SpanStyleAttribute>(lvlStyle.SpanProperties.Style, StyleValuesRelatedTo.ListLevelStyle, insertedListLevelStyle);
                             }
                         }
                     }
@@ -254,47 +254,47 @@ namespace sfEditor_.dbSchnittstelle {
         private void UpsertStyleDefinitionProperties(SFStylesheetElement styleSheetElement, int styleDefID, Dictionary<string, int> foreignKeys) {
             // paragraph properties 
             if (styleSheetElement.ParagraphProperties != null) {
-                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.I_PARPROP.ToString()) || foreignKeys[StyleDefinitionForeignKeys.I_PARPROP.ToString()] < 0) {
-                    dbmanager.AddStyleValues<ParagraphStyleAttribute>(styleSheetElement.ParagraphProperties.Style, StyleValuesRelatedTo.Style, styleDefID);
+                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.style_paragraph_id.ToString()) || foreignKeys[StyleDefinitionForeignKeys.style_paragraph_id.ToString()] < 0) {
+                    dbmanager.AddStyleValues<ParagraphStyleAttribute>(styleSheetElement.ParagraphProperties.Style, StyleValuesRelatedTo.StyleDefinition, styleDefID);
                 }
                 else {
-                    dbmanager.UpdateStyleValues<ParagraphStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.I_PARPROP.ToString()], styleSheetElement.ParagraphProperties.Style);
+                    dbmanager.UpdateStyleValues<ParagraphStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.style_paragraph_id.ToString()], styleSheetElement.ParagraphProperties.Style);
                 }
             }
             // span properties
             if (styleSheetElement.SpanProperties != null) {
-                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.I_SPANPROP.ToString()) || foreignKeys[StyleDefinitionForeignKeys.I_SPANPROP.ToString()] < 0) {
-                    dbmanager.AddStyleValues<SpanStyleAttribute>(styleSheetElement.SpanProperties.Style, StyleValuesRelatedTo.Style, styleDefID);
+                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.style_span_id.ToString()) || foreignKeys[StyleDefinitionForeignKeys.style_span_id.ToString()] < 0) {
+                    dbmanager.AddStyleValues<SpanStyleAttribute>(styleSheetElement.SpanProperties.Style, StyleValuesRelatedTo.StyleDefinition, styleDefID);
                 }
                 else {
-                    dbmanager.UpdateStyleValues<SpanStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.I_SPANPROP.ToString()], styleSheetElement.SpanProperties.Style);
+                    dbmanager.UpdateStyleValues<SpanStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.style_span_id.ToString()], styleSheetElement.SpanProperties.Style);
                 }
             }
             // table cell properties
             if (styleSheetElement.TableCellProperties != null) {
-                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.I_TABLECELLPROP.ToString()) || foreignKeys[StyleDefinitionForeignKeys.I_TABLECELLPROP.ToString()] < 0) {
-                    dbmanager.AddStyleValues<TableCellStyleAttribute>(styleSheetElement.TableCellProperties.Style, StyleValuesRelatedTo.Style, styleDefID);
+                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.style_tablecell_id.ToString()) || foreignKeys[StyleDefinitionForeignKeys.style_tablecell_id.ToString()] < 0) {
+                    dbmanager.AddStyleValues<TableCellStyleAttribute>(styleSheetElement.TableCellProperties.Style, StyleValuesRelatedTo.StyleDefinition, styleDefID);
                 }
                 else {
-                    dbmanager.UpdateStyleValues<TableCellStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.I_TABLECELLPROP.ToString()], styleSheetElement.TableCellProperties.Style);
+                    dbmanager.UpdateStyleValues<TableCellStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.style_tablecell_id.ToString()], styleSheetElement.TableCellProperties.Style);
                 }
             }
             // table row properties
             if (styleSheetElement.TableRowProperties != null) {
-                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.I_TABLEROWPROP.ToString()) || foreignKeys[StyleDefinitionForeignKeys.I_TABLEROWPROP.ToString()] < 0) {
-                    dbmanager.AddStyleValues<TableRowStyleAttribute>(styleSheetElement.TableRowProperties.Style, StyleValuesRelatedTo.Style, styleDefID);
+                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.style_tablerow_id.ToString()) || foreignKeys[StyleDefinitionForeignKeys.style_tablerow_id.ToString()] < 0) {
+                    dbmanager.AddStyleValues<TableRowStyleAttribute>(styleSheetElement.TableRowProperties.Style, StyleValuesRelatedTo.StyleDefinition, styleDefID);
                 }
                 else {
-                    dbmanager.UpdateStyleValues<TableRowStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.I_TABLEROWPROP.ToString()], styleSheetElement.TableRowProperties.Style);
+                    dbmanager.UpdateStyleValues<TableRowStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.style_tablerow_id.ToString()], styleSheetElement.TableRowProperties.Style);
                 }
             }
             // table properties
             if (styleSheetElement.TableProperties != null) {
-                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.I_TABLEPROP.ToString()) || foreignKeys[StyleDefinitionForeignKeys.I_TABLEPROP.ToString()] < 0) {
-                    dbmanager.AddStyleValues<TableStyleAttribute>(styleSheetElement.TableProperties.Style, StyleValuesRelatedTo.Style, styleDefID);
+                if (!foreignKeys.ContainsKey(StyleDefinitionForeignKeys.style_table_id.ToString()) || foreignKeys[StyleDefinitionForeignKeys.style_table_id.ToString()] < 0) {
+                    dbmanager.AddStyleValues<TableStyleAttribute>(styleSheetElement.TableProperties.Style, StyleValuesRelatedTo.StyleDefinition, styleDefID);
                 }
                 else {
-                    dbmanager.UpdateStyleValues<TableStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.I_TABLEPROP.ToString()], styleSheetElement.TableProperties.Style);
+                    dbmanager.UpdateStyleValues<TableStyleAttribute>(foreignKeys[StyleDefinitionForeignKeys.style_table_id.ToString()], styleSheetElement.TableProperties.Style);
                 }
             }
 
