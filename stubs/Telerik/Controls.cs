@@ -25,7 +25,7 @@ namespace Telerik.Windows.Controls
     #region RadRichTextBox
 
     /// <summary>Holds a document and edits it through a RadDocumentEditor; no view, no dialogs, no printing.</summary>
-    public class RadRichTextBox : Control
+    public class RadRichTextBox : Control, IDocumentEditor
     {
         private RadDocument document = new RadDocument();
 
@@ -34,10 +34,11 @@ namespace Telerik.Windows.Controls
         public RadDocument Document
         {
             get => document;
-            set => document = value ?? new RadDocument();
+            set { document = value ?? new RadDocument(); DocumentChanged?.Invoke(this, EventArgs.Empty); }
         }
 
-        public IDocumentEditor ActiveDocumentEditor => new RadDocumentEditor(Document);
+        /// <summary>The box edits its own document; there is no header or footer editor.</summary>
+        public IDocumentEditor ActiveDocumentEditor => this;
         public IDocumentEditorPresenter ActiveEditorPresenter { get; set; }
         public CommandsCollection Commands { get; }
         public DocumentLayoutMode LayoutMode { get; set; }
@@ -54,6 +55,9 @@ namespace Telerik.Windows.Controls
         public event EventHandler<CommandExecutingEventArgs> CommandExecuting;
         public event EventHandler<CommandExecutedEventArgs> CommandExecuted;
         public event EventHandler<ActiveDocumentEditorChangedEventArgs> ActiveDocumentEditorChanged;
+        public event EventHandler DocumentChanged;
+        public event EventHandler DocumentContentChanged;
+        public event EventHandler SelectionChanged;
 
         internal bool RaiseExecuting(RichTextBoxCommandBase command, object parameter)
         {
@@ -73,6 +77,10 @@ namespace Telerik.Windows.Controls
         public void InsertAnnotationRange(AnnotationRangeStart start, AnnotationRangeEnd end) => Editor.InsertAnnotationRange(start, end);
         public void InsertTable(Table table) => Editor.InsertTable(table);
         public void InsertPageBreak() => Editor.Insert("\f");
+        public void InsertImage(Stream stream, string extension) => Editor.InsertImage(stream, extension);
+        public void DeleteTable(Table table) => Editor.DeleteTable(table);
+        public void Cut() => Editor.Cut();
+        public void Paste() => Editor.Paste();
         public void BeginUndoGroup() { }
         public void EndUndoGroup() { }
         public void Undo() { }
@@ -105,6 +113,14 @@ namespace Telerik.Windows.Controls
         public static LocalizationManager Manager { get; set; }
         public CultureInfo Culture { get; set; }
         public ResourceManager ResourceManager { get; set; }
+    }
+
+    public static class ItemCollectionExtensions
+    {
+        public static void AddRange(this ItemCollection items, System.Collections.IEnumerable values)
+        {
+            foreach (object value in values) items.Add(value);
+        }
     }
 
     public static class ChildrenOfTypeExtensions
@@ -149,7 +165,7 @@ namespace Telerik.Windows.Controls
         public ImageSource LargeImage { get; set; }
     }
 
-    public class RadRibbonToggleButton : ToggleButton
+    public class RadRibbonToggleButton : RadToggleButton
     {
         public string Text { get; set; }
         public ButtonSize Size { get; set; }
@@ -158,6 +174,12 @@ namespace Telerik.Windows.Controls
     }
 
     public class RadRibbonSplitButton : RadRibbonButton { }
+    public class RadRibbonDropDownButton : RadRibbonButton { public object DropDownContent { get; set; } }
+    public class RadRibbonContextualGroup : Control
+    {
+        public string Header { get; set; }
+        public bool IsActive { get; set; }
+    }
     public class RadToggleButton : ToggleButton { }
     public class RadRibbonComboBox : ComboBox { }
     public class RadRibbonComboBoxItem : ComboBoxItem { }
@@ -170,7 +192,19 @@ namespace Telerik.Windows.Controls
     public class PanelBarPanel : StackPanel { }
     public class Label : System.Windows.Controls.Label { }
     public class DocumentRuler : ContentControl { }
-    public class RadPdfViewer : Control { public double ScaleFactor { get; set; } }
+    public class RadPdfViewer : Control
+    {
+        private object documentSource;
+
+        public double ScaleFactor { get; set; }
+        public object DocumentSource
+        {
+            get => documentSource;
+            set { documentSource = value; DocumentChanged?.Invoke(this, EventArgs.Empty); }
+        }
+
+        public event EventHandler DocumentChanged;
+    }
 
     public static class ScreenTip
     {
@@ -237,12 +271,33 @@ namespace Telerik.Windows.Controls.GridView
 
 namespace Telerik.Windows.Controls.RichTextBoxUI
 {
-    public class ContextMenuContentBuilder { public RadRichTextBox RadRichTextBox { get; set; } }
+    /// <summary>Builds the menu's groups of items; the stand-in itself adds none.</summary>
+    public class ContextMenuContentBuilder
+    {
+        public ContextMenuContentBuilder(RadRichTextBox radRichTextBox) { RadRichTextBox = radRichTextBox; }
 
+        public RadRichTextBox RadRichTextBox { get; set; }
+
+        public virtual ContextMenuGroupCollection Construct() => new ContextMenuGroupCollection();
+    }
+
+    public class ContextMenuGroup : List<MenuItem> { }
+    public class ContextMenuGroupCollection : List<ContextMenuGroup> { }
+
+    /// <summary>On opening: Showing, then the builder's items.</summary>
     public class ContextMenu : System.Windows.Controls.ContextMenu
     {
         public ContextMenuContentBuilder ContentBuilder { get; set; }
         public event EventHandler<Menus.ContextMenuEventArgs> Showing;
+
+        protected override void OnOpened(RoutedEventArgs e)
+        {
+            Showing?.Invoke(this, new Menus.ContextMenuEventArgs());
+            Items.Clear();
+            if (ContentBuilder != null)
+                foreach (MenuItem item in ContentBuilder.Construct().SelectMany(group => group)) Items.Add(item);
+            base.OnOpened(e);
+        }
     }
 
     public class HighlightColorPicker : Control

@@ -3,6 +3,46 @@ using System;
 using System.IO;
 using Telerik.Windows.Documents.Model;
 
+namespace Telerik.Windows.Documents.FormatProviders
+{
+    public interface IDocumentFormatProvider
+    {
+        RadDocument Import(Stream input);
+    }
+}
+
+namespace Telerik.Windows.Documents.FormatProviders.Html
+{
+    public class HtmlFormatProvider : IDocumentFormatProvider
+    {
+        public RadDocument Import(Stream input) => throw new NotSupportedException("The Telerik stand-in does not read HTML.");
+    }
+}
+
+namespace Telerik.Windows.Documents.FormatProviders.Txt
+{
+    public class TxtFormatProvider : IDocumentFormatProvider
+    {
+        public RadDocument Import(Stream input) => throw new NotSupportedException("The Telerik stand-in does not read text files.");
+    }
+}
+
+namespace Telerik.Windows.Documents.FormatProviders.Rtf
+{
+    public class RtfFormatProvider : IDocumentFormatProvider
+    {
+        public RadDocument Import(Stream input) => throw new NotSupportedException("The Telerik stand-in does not read RTF.");
+    }
+}
+
+namespace Telerik.Windows.Documents.FormatProviders.OpenXml.Docx
+{
+    public class DocxFormatProvider : IDocumentFormatProvider
+    {
+        public RadDocument Import(Stream input) => throw new NotSupportedException("The Telerik stand-in does not read DOCX.");
+    }
+}
+
 namespace Telerik.Windows.Documents.FormatProviders.Xaml
 {
     public enum ImageExportMode { None, ImageExportingEvent }
@@ -19,7 +59,7 @@ namespace Telerik.Windows.Documents.FormatProviders.Xaml
         public event EventHandler<ImageExportingEventArgs> ImageExporting;
     }
 
-    public class XamlFormatProvider
+    public class XamlFormatProvider : IDocumentFormatProvider
     {
         private const string Message = "The Telerik stand-in does not read or write XAML documents.";
 

@@ -164,6 +164,11 @@ namespace Telerik.Windows.Documents.Model
         }
 
         public void InsertFragment(DocumentFragment fragment) => new RadDocumentEditor(this).InsertFragment(fragment);
+        public void InsertFragment(DocumentFragment fragment, DocumentPosition position)
+        {
+            CaretPosition.MoveToPosition(position);
+            InsertFragment(fragment);
+        }
         public void DeleteRange(DocumentPosition start, DocumentPosition end) => new RadDocumentEditor(this).DeleteRange(start, end);
         public void UpdateSelectedParagraphsStyle(Func<Paragraph, Paragraph> update) { foreach (Paragraph p in Selection.GetSelectedParagraphs().ToList()) update(p); }
     }

@@ -317,7 +317,7 @@ namespace SingleFeeder
 			// The lookup starts from this span and this translation set; each other set found is
 			// gathered into allSpans under its own key.
 			var idMapper = new Dictionary<int, int>() { { spanId, translationSetId } };
-			var textMapper = new Dictionary<string, int>() { { text, spanId } };
+			var textMapper = new Dictionary<int, string>() { { spanId, text } };
 			var xrns = new List<int>();
 
 			Dictionary<int, int> spanIdOut, styleSetIdsOut;

@@ -432,7 +432,7 @@ namespace sfEditor_
             if (docxContainer == null)
             {
                 ModuleHandling moduleHandling = tree == DocumentTree.Module ?
-                    ModuleHandling.ModulesInsteadOfPageNumbers : ModuleHandling.PageNumbers;
+                    ModuleHandling.LoadModules : ModuleHandling.NoModulesAllowed;
 
                 //First time edit a document
                 docxContainer = new DOCXContainer(docxDocumentId, moduleHandling
@@ -485,7 +485,6 @@ namespace sfEditor_
                 try
                 {
                     if (docxMainInterface.Export(addInMode || docxMainInterface.IsChildModule,
-                        includeSubDocumentInfo: docxMainInterface.IsChildModule, includeRichConvertInfo: docxMainInterface.IsChildModule,
                         canCancelDueToNotFounds: canCancelDueToNotFounds))
                     {
                         e.Result = docxMainInterface;
@@ -543,9 +542,9 @@ namespace sfEditor_
                         System.Diagnostics.Process.Start(filePath);
                     }
 
-                    if (aht != null)
+                    if (officeDocumentExported != null)
                     {
-                        aht(this, new OfficeExportFinishedEventArgs
+                        officeDocumentExported(this, new OfficeExportFinishedEventArgs
                         {
                             DocumentType = OfficeDocumentType.DOCX,
                             FilePath = filePath,
@@ -767,7 +766,7 @@ namespace sfEditor_
             if (toggleBtn != null && toggleBtn.Tag is string)
             {
                 int index = isChecked ? 0 : 1;
-                string[] strToken = ((string)toggleBtn.Tag).Split("***");//a flag as "***"
+                string[] strToken = ((string)toggleBtn.Tag).Split(new[] { "***" }, StringSplitOptions.None);//a flag as "***"
 
                 if (strToken.Length == 4 && Uri.IsWellFormedUriString(strToken[index], UriKind.Absolute))//find a matched icon
                 {

@@ -402,14 +402,14 @@ namespace sfEditor_
             progress.Visibility = Visibility.Visible;
             // The main window is disabled for the whole load. ProgressBarFinish must run on every
             // path, or the window stays disabled.
-            this.main.Invoke().SetEnabled(false);
+            if (null != this.main) this.main.Invoke().SetEnabled(false);
         }
 
         public void ProgressBarFinish()
         {
             Mouse.OverrideCursor = null;
             progress.Visibility = Visibility.Hidden;
-            this.main.Invoke().SetEnabled(true);
+            if (null != this.main) this.main.Invoke().SetEnabled(true);
         }
 
         public void ProgressBarSetMaxValue(int maxValue)
