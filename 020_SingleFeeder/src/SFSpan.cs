@@ -1052,8 +1052,7 @@ namespace SingleFeeder
 			Tag,
 			Text,
 			StyleName,
-			TranslationSetID,
-			PlaceholderId
+			TranslationSetID
 		}
 
         /// <summary>

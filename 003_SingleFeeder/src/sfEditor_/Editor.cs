@@ -206,6 +206,8 @@
                 Console.WriteLine("Editor(): 1");
 
                 dbmanager = SingleFeeder.SF_Resolver.Resolve<IDatabaseCommands>();
+                // XamlValidator puts the stored sentences back into a document through SFSpan.
+                SFSpan.SetDatabaseDelegates(dbmanager.GetSpansAndStylesSingle, dbmanager.GetBaseLanguageShort, dbmanager.GetBaseLanguageLong);
                 Console.WriteLine("Editor(): 2");
                 helperFunc = SingleFeeder.SF_Resolver.Resolve<IHelperFunctions>();
                 Console.WriteLine("Editor(): 3");

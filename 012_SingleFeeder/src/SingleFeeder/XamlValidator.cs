@@ -446,7 +446,7 @@ namespace SingleFeeder
             }
             foreach (XmlElement v in placeholderSpans)
             {
-                string rawID = v.GetAttribute(SFSpan.Attribute.PlaceholderId.ToString());
+                string rawID = v.GetAttribute(SFSpan.Attribute.TranslationSetID.ToString());
                 int parsedID;
                 string insertXml;
 
@@ -492,7 +492,7 @@ namespace SingleFeeder
 
         internal List<XmlElement> GetAllPlaceholderSpans()
         {
-            List<XmlElement> placeholderSpans = SelectNodes(string.Format("//t:Span[@{0}]", SFSpan.Attribute.PlaceholderId)).OfType<XmlElement>().ToList();
+            List<XmlElement> placeholderSpans = SelectNodes(string.Format("//t:Span[@{0}]", SFSpan.Attribute.TranslationSetID)).OfType<XmlElement>().ToList();
             return placeholderSpans;
         }
         private void GetLinkedStyleNamesParagraphToCharacter()
@@ -1647,7 +1647,7 @@ namespace SingleFeeder
                 // document order.
                 foreach (var child in paragraphNode.GetElementsByTagName("Span", namespaceT[1]).OfType<XmlElement>())
                 {
-                    var textAttribute = child.GetAttribute(SFSpan.Attribute.PlaceholderId.ToString());
+                    var textAttribute = child.GetAttribute(SFSpan.Attribute.TranslationSetID.ToString());
                     bool wasSentence = false;
 
                     int id;
@@ -2108,9 +2108,9 @@ namespace SingleFeeder
             for (int i = 0; i < placeholderSpans.Count; i++)
             {
                 var outerXmlFromPlaceholder = placeholderSpans[i];
-                if (outerXmlFromPlaceholder.HasAttribute(SFSpan.Attribute.PlaceholderId.ToString()))
+                if (outerXmlFromPlaceholder.HasAttribute(SFSpan.Attribute.TranslationSetID.ToString()))
                 {
-                    var id = outerXmlFromPlaceholder.GetAttribute(SFSpan.Attribute.PlaceholderId.ToString());
+                    var id = outerXmlFromPlaceholder.GetAttribute(SFSpan.Attribute.TranslationSetID.ToString());
 
                     if (delIDs.Contains(id))
                     {
