@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.IO;
+using Telerik.Windows.Documents.Model;
 using Xunit;
 
 namespace SingleFeeder.Tests
@@ -36,6 +37,25 @@ namespace SingleFeeder.Tests
                 Assert.Contains("Tag=\"NotFoundId:", Open(stored, doc, "en", out bool errorEn));
                 Assert.False(errorDe || errorEn);
             }
+        }
+
+        /// <summary>
+        /// A document shown in a language that lacks one of its translation units (a not-found span)
+        /// is read-only in the editor (IsReadOnlyDocumentUpdate), which then refuses to save it.
+        /// </summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DocumentWithANotFoundSpanIsReadOnly(bool notFound)
+        {
+            var paragraph = new Paragraph();
+            paragraph.Inlines.Add(new Span("Der Motor läuft.") { Tag = (notFound ? new SFSpanTag(1) : new SFSpanTag(1, 1, 1, 1)).ToString() });
+            var section = new Section();
+            section.Blocks.Add(paragraph);
+            var document = new RadDocument();
+            document.Sections.Add(section);
+
+            Assert.Equal(notFound, XamlValidator.doesDocumentContainNotFounds(document));
         }
 
         private static string Open(string stored, int doc, string language, out bool error)
