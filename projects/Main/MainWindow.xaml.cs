@@ -66,6 +66,8 @@ namespace SingleFeeder
             sfSearch.LoadTranslationSetStatuses();
             ucSearchResults.ShowDocuments = true;
 
+            InitEditor();
+
 
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStartSuccess, false, false, log_target.status_label, log_formatting.NONE);
         }
@@ -154,7 +156,7 @@ namespace SingleFeeder
             statusFilterYes[tree] = new List<int>();
             statusFilterNo[tree] = new List<int>();
             var categoryHelper = new CategoryHelper<DocumentNode>(tree.ToDatabaseItemType(), CategoryTree.Documents, EditorType.SfMainApp);
-            var builder = new DatabaseTreeViewBuilder<DocumentNode>(treeView, categoryHelper, sortItems: true);
+            var builder = new DatabaseTreeViewBuilder<DocumentNode>(treeView, categoryHelper, itemDoubleClick: treeItem_MouseDoubleClick, sortItems: true);
             treeBuilders[tree] = builder;
             treeHelpers[tree] = new TreeViewHelper<DocumentNode>(builder, treeView, this, tree);
             statusFilter.Tag = tree;
@@ -375,7 +377,7 @@ namespace SingleFeeder
         }
 
         /// <summary>
-        /// The book found is selected in its tree.
+        /// The book found is selected in its tree and opened.
         /// </summary>
         private void ucSearchResults_DocumentButtonClick(object sender, RoutedEventArgs e)
         {
@@ -385,6 +387,8 @@ namespace SingleFeeder
             {
                 tabTrees.SelectedItem = tabTrees.Items.Cast<TabItem>().First(tab => node.Tree.Equals(tab.Tag));
                 helper.SelectItem(node.Id);
+                // the tree's node knows the format the book was imported from
+                OpenInEditor(treeBuilders[node.Tree].Items.FirstOrDefault(item => item.Id == node.Id) ?? node);
             }
         }
 
@@ -427,6 +431,7 @@ namespace SingleFeeder
                 {
                     tipWindow = null;
                     btnEnableDisableTips.IsChecked = false;
+                    editor.uncheck_btn_tips();
                 };
                 refreshTipWindow(tipTarget);
                 tipWindow.Show();
