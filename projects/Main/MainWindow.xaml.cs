@@ -51,8 +51,7 @@ namespace SingleFeeder
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
             helper = SF_Resolver.Resolve<IHelperFunctions>();
-            // the translation units' readers of the database, which the Excel jobs and the editor use
-            SFSpan.SetDatabaseDelegates(dbCommands.GetSpansAndStylesSingle, dbCommands.GetBaseLanguageShort, dbCommands.GetBaseLanguageLong);
+            // the Excel read-in asks the database through it (SFSpan gets its readers from the editor)
             BookTranslationWrapper.SetDatabaseDelegates(dbCommands.IsSpanChangeAllowed);
 
             List<LanguageWrapper> languages = dbCommands.GetAllLanguages();
@@ -67,7 +66,6 @@ namespace SingleFeeder
             ucSearchResults.ShowDocuments = true;
 
             InitEditor();
-
 
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStartSuccess, false, false, log_target.status_label, log_formatting.NONE);
         }
