@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
-# Builds the solution, starts MariaDB on 127.0.0.1 (own data folder) unless it runs,
-# runs the xunit tests under Mono and prints "N passed, N failed".
+# Builds the solution, starts MariaDB on 127.0.0.1 (own data folder) unless it runs, and Xvfb
+# unless a display is set, runs the xunit tests under Mono and prints "N passed, N failed".
 set -uo pipefail
 cd "$(dirname "$0")"
 ROOT="$(pwd)"
@@ -29,6 +29,15 @@ if ! mariadb-admin --protocol=tcp -h 127.0.0.1 -P "$SF_DB_PORT" -u "$SF_DB_USER"
 fi
 
 export MONO_IOMAP=all
+# Windows Forms under Mono needs an X display (the Word add-in's start calls it): a virtual one,
+# numbered after the database port, unless a display is set.
+if [ -z "${DISPLAY:-}" ] && command -v Xvfb >/dev/null 2>&1; then
+  Xvfb ":$SF_DB_PORT" -nolisten tcp >/dev/null 2>&1 &
+  XVFB_PID=$!
+  trap 'kill "$XVFB_PID" 2>/dev/null' EXIT
+  export DISPLAY=":$SF_DB_PORT"
+  sleep 1
+fi
 RUNNER="$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 OUT="$(mktemp)"
 # A run that hangs is stopped after 20 minutes and run once more.

@@ -173,6 +173,21 @@ namespace Microsoft.Office.Tools.Ribbon
 
         internal List<IRibbonExtension> Ribbons { get; } = new List<IRibbonExtension>();
 
+        public RibbonTab CreateRibbonTab()
+        {
+            return new RibbonTab();
+        }
+
+        public RibbonGroup CreateRibbonGroup()
+        {
+            return new RibbonGroup();
+        }
+
+        public RibbonButton CreateRibbonButton()
+        {
+            return new RibbonButton();
+        }
+
         public IRibbonExtensibility CreateRibbonManager(IRibbonExtension[] ribbons)
         {
             Ribbons.AddRange(ribbons);
@@ -181,6 +196,70 @@ namespace Microsoft.Office.Tools.Ribbon
 
         private class RibbonManager : IRibbonExtensibility
         {
+        }
+    }
+
+    /// <summary>
+    /// A ribbon of the add-in (its designer class derives from this); Word shows its tabs.
+    /// </summary>
+    public abstract class RibbonBase : IRibbonExtension
+    {
+        protected RibbonBase(RibbonFactory factory)
+        {
+            Factory = factory;
+        }
+
+        public RibbonFactory Factory { get; }
+
+        public IList<RibbonTab> Tabs { get; } = new List<RibbonTab>();
+    }
+
+    public class RibbonTab
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public IList<RibbonGroup> Groups { get; } = new List<RibbonGroup>();
+    }
+
+    public class RibbonGroup
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public IList<RibbonControl> Items { get; } = new List<RibbonControl>();
+    }
+
+    public class RibbonControl
+    {
+        public string Name { get; set; }
+        public string Label { get; set; }
+        public object Tag { get; set; }
+        public bool Enabled { get; set; } = true;
+        public string ScreenTip { get; set; }
+    }
+
+    public delegate void RibbonControlEventHandler(object sender, RibbonControlEventArgs e);
+
+    public class RibbonControlEventArgs : EventArgs
+    {
+        internal RibbonControlEventArgs(RibbonControl control)
+        {
+            Control = control;
+        }
+
+        public RibbonControl Control { get; }
+    }
+
+    public class RibbonButton : RibbonControl
+    {
+        public event RibbonControlEventHandler Click;
+
+        /// <summary>
+        /// The user's click, as Word passes it on: a disabled button does nothing.
+        /// </summary>
+        public void PerformClick()
+        {
+            if (Enabled)
+                Click?.Invoke(this, new RibbonControlEventArgs(this));
         }
     }
 

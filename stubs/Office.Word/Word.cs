@@ -20,6 +20,10 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdSaveOptions { wdDoNotSaveChanges, wdSaveChanges }
 
+    public delegate void ApplicationEvents4_DocumentBeforeCloseEventHandler(Document Doc, ref bool Cancel);
+
+    public delegate void ApplicationEvents4_WindowActivateEventHandler(Document Doc, Window Wn);
+
     /// <summary>
     /// The Word the add-in runs in: the host adds documents (Documents.Add); the last one added or
     /// selected is active.
@@ -39,6 +43,28 @@ namespace Microsoft.Office.Interop.Word
         public Document ActiveDocument
         {
             get { return Documents.Items.LastOrDefault(); }
+        }
+
+        /// <summary>
+        /// Raised by Document.Close; a handler that sets Cancel keeps the document open.
+        /// </summary>
+        public event ApplicationEvents4_DocumentBeforeCloseEventHandler DocumentBeforeClose;
+
+        /// <summary>
+        /// Raised when Documents.Add makes a document active.
+        /// </summary>
+        public event ApplicationEvents4_WindowActivateEventHandler WindowActivate;
+
+        internal bool OnDocumentBeforeClose(Document document)
+        {
+            bool cancel = false;
+            DocumentBeforeClose?.Invoke(document, ref cancel);
+            return cancel;
+        }
+
+        internal void OnWindowActivate(Document document)
+        {
+            WindowActivate?.Invoke(document, new Window());
         }
     }
 
@@ -77,6 +103,7 @@ namespace Microsoft.Office.Interop.Word
             Items.Remove(document);
             Items.Add(document);
             application.Selection = new Selection(new Range(document, 0, 0));
+            application.OnWindowActivate(document);
             return document;
         }
 
@@ -169,6 +196,8 @@ namespace Microsoft.Office.Interop.Word
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
+            if (Application.OnDocumentBeforeClose(this))
+                return;
             if (SaveChanges is WdSaveOptions save && save == WdSaveOptions.wdSaveChanges)
                 Save();
             Application.Documents.Items.Remove(this);

@@ -1,5 +1,6 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions, and the font size converter that SFSpan keeps in a static field.
+// IHelperFunctions, the bases of the Word add-in's controls and window (empty), and the font size
+// converter that SFSpan keeps in a static field.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace Microsoft.Win32
@@ -10,6 +11,9 @@ namespace Microsoft.Win32
 
 namespace System.Windows
 {
+    /// <summary>The base of the Word add-in's window, so that its action lookup can list the assembly's types.</summary>
+    public class Window { }
+
     /// <summary>Converts "12pt", "16px", "1in", "2.54cm" or a plain number (pixels) to pixels at 96 DPI.</summary>
     public class FontSizeConverter : System.ComponentModel.TypeConverter
     {
@@ -35,4 +39,7 @@ namespace System.Windows.Controls
     public class ItemsControl { }
     public class DataGrid : ItemsControl { }
     public class DataGridCell { }
+
+    /// <summary>The base of the Word add-in's controls, so that its action lookup can list the assembly's types.</summary>
+    public class UserControl { }
 }

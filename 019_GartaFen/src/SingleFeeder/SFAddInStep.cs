@@ -24,14 +24,17 @@ namespace SingleFeeder
         FifthWPFStep,
         FifthAddInStep,
         Finished,
-        ActionBody,
-        ApplyingSymbols,
-        BeginSave,
-        DoAction,
-        ExportOriginalFilenames,
-        NoCurrentSentence,
-        NotAuthorized,
-        Start,
-        VariableInserted
+        /// <summary>
+        /// The names the add-in's actions (018) give to the add-in steps they act in.
+        /// </summary>
+        ActionBody = FirstAddInStep,
+        BeginSave = FirstAddInStep,
+        DoAction = FirstAddInStep,
+        Start = FirstAddInStep,
+        NoCurrentSentence = SecondAddInStep,
+        NotAuthorized = SecondAddInStep,
+        VariableInserted = SecondAddInStep,
+        ExportOriginalFilenames = ThirdAddInStep,
+        ApplyingSymbols = FourthAddInStep
     }
 }

@@ -18,12 +18,15 @@ namespace SingleFeeder
         SaveCorrections,
         InsertVariable,
         Settings,
-        ApplyCorrections,
         Create,
         CreateSaved,
         InsertVariableFromDb,
         InsertVariableToDb,
-        RunX,
-        Save
+        /// <summary>
+        /// The names the add-in's actions (018) claim the WPF side's actions under.
+        /// </summary>
+        ApplyCorrections = SaveCorrections,
+        RunX = InsertDOCXTextBlock,
+        Save = SaveSentences
     }
 }
