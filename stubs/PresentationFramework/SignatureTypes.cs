@@ -1,6 +1,6 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions, the bases of the Word add-in's controls and window (empty), and the font size
-// converter that SFSpan keeps in a static field.
+// IHelperFunctions and of FGMessageBox, the bases of the Word add-in's controls and window
+// (empty), and the font size converter that SFSpan keeps in a static field.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace Microsoft.Win32
@@ -42,4 +42,11 @@ namespace System.Windows.Controls
 
     /// <summary>The base of the Word add-in's controls, so that its action lookup can list the assembly's types.</summary>
     public class UserControl { }
+}
+
+namespace System.Windows
+{
+    public enum MessageBoxButton { }
+    public enum MessageBoxImage { }
+    public enum MessageBoxResult { }
 }
