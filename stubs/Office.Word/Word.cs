@@ -107,6 +107,17 @@ namespace Microsoft.Office.Interop.Word
             return document;
         }
 
+        /// <summary>
+        /// Opens a .docx file as the active document; a missing file throws, as in Word.
+        /// </summary>
+        public Document Open(object FileName)
+        {
+            string path = System.IO.Path.GetFullPath((string)FileName);
+            if (!File.Exists(path))
+                throw new FileNotFoundException("No such document.", path);
+            return Add(new Document(path));
+        }
+
         public IEnumerator GetEnumerator()
         {
             return Items.GetEnumerator();
@@ -115,8 +126,8 @@ namespace Microsoft.Office.Interop.Word
 
     /// <summary>
     /// The text of the document, paragraphs ending in '\r', with fields at character positions;
-    /// Save and SaveAs2 write it as a plain .docx. The members with ref parameters are those of the
-    /// add-in's own _Document, so that a host's subclass can implement it.
+    /// Save and SaveAs2 write it, with its variables, as a plain .docx, and a .docx opened brings its
+    /// variables. The members with ref parameters are those of the add-in's own _Document.
     /// </summary>
     public class Document
     {
@@ -127,6 +138,14 @@ namespace Microsoft.Office.Interop.Word
             fullName = FullName;
             Text = FullName != null && File.Exists(FullName) ? Docx.ReadText(FullName) : "\r";
             Fields = new Fields(this);
+            if (FullName != null && File.Exists(FullName))
+            {
+                foreach (KeyValuePair<string, string> variable in Docx.ReadVariables(FullName))
+                {
+                    object value = variable.Value;
+                    Variables.Add(variable.Key, ref value);
+                }
+            }
         }
 
         internal Application Application { get; set; }
@@ -180,7 +199,7 @@ namespace Microsoft.Office.Interop.Word
         {
             if (fullName == null)
                 throw new IOException("The document has no file yet.");
-            Docx.Write(fullName, Text);
+            Docx.Write(fullName, Text, Variables.Items);
         }
 
         public void SaveAs2(ref object FileName, params object[] options)

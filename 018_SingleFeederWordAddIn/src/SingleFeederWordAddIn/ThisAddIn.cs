@@ -16,6 +16,7 @@ using Console = System.Console;
 using Document = Microsoft.Office.Interop.Word.Document;
 using Process = System.Diagnostics.Process;
 using Thread = System.Threading.Thread;
+using Variable = Microsoft.Office.Interop.Word.Variable;
 
 namespace SingleFeederWordAddIn
 {
@@ -334,17 +335,17 @@ namespace SingleFeederWordAddIn
                 if (variableExists && variableEquals)
                 {
                     int id;
-                    if (BindVariable(SFDocVariableType.Original, out variable) && int.TryParse(variable.Value, out id))
+                    if (BindVariable(SFDocVariableType.DSID, out variable) && int.TryParse(variable.Value, out id))
                     {
                         Controller.CurrentDocumentId = id;
                     }
-                    else if (BindVariable(SFDocVariableType.Saved, out variable) && int.TryParse(variable.Value, out id))
+                    else if (BindVariable(SFDocVariableType.DSSFID, out variable) && int.TryParse(variable.Value, out id))
                     {
                         Controller.CurrentDocumentId = id;
                     }
 
                     int type;
-                    if (BindVariable(SFDocVariableType.DocumentTree, out variable) && int.TryParse(variable.Value, out type))
+                    if (BindVariable(SFDocVariableType.DSTreeGroup, out variable) && int.TryParse(variable.Value, out type))
                     {
                         Controller.CurrentDocumentTree = (DocumentTree)type;
                     }
@@ -483,16 +484,16 @@ namespace SingleFeederWordAddIn
                 if (IsEnabled)
                 {
                     Variable variable;
-                    if (BindVariable(SFDocVariableType.OriginalDatabaseId, out variable))
+                    if (BindVariable(SFDocVariableType.DSDatabaseId, out variable))
                     {
                         var databaseId = dbCommands.GetDatabaseId(false).ToString();
                         if (variable.Value == databaseId)
                         {
-                            if (BindVariable(SFDocVariableType.Saved, out variable))
+                            if (BindVariable(SFDocVariableType.DSSFID, out variable))
                             {
                                 enablesSaveDocument = true;
                             }
-                            if (enablesSaveDocument && !BindVariable(SFDocVariableType.Original, out variable))
+                            if (enablesSaveDocument && !BindVariable(SFDocVariableType.DSID, out variable))
                             {
                                 enableBaseLanguageOnly = false;
                             }
@@ -503,7 +504,7 @@ namespace SingleFeederWordAddIn
                         Ribbon.SetSelectedLanguage(variable.Value);
                     }
                     int dcumentTreedInt;
-                    if (BindVariable(SFDocVariableType.DocumentTree, out variable)
+                    if (BindVariable(SFDocVariableType.DSTreeGroup, out variable)
                         && int.TryParse(variable.Value, out dcumentTreedInt))
                     {
                         documentTree = (DocumentTree)dcumentTreedInt;
@@ -558,7 +559,7 @@ namespace SingleFeederWordAddIn
         {
             SimpleHelper.DebugMethodName(MethodBase.GetCurrentMethod());
             Guid guid;
-            if (variableExists = BindVariable(SFDocVariableType.OriginalDatabaseId, out variable))
+            if (variableExists = BindVariable(SFDocVariableType.DSDatabaseId, out variable))
             {
                 if (Guid.TryParse(variable.Value, out guid))
                 {
@@ -586,7 +587,7 @@ namespace SingleFeederWordAddIn
             }
             else
             {
-                AddVariable(SFDocVariableType.OriginalDatabaseId, databaseId);
+                AddVariable(SFDocVariableType.DSDatabaseId, databaseId);
             }
         }
 
@@ -594,7 +595,7 @@ namespace SingleFeederWordAddIn
         {
             SimpleHelper.DebugMethodName(MethodBase.GetCurrentMethod());
             Variable variable;
-            if (BindVariable(SFDocVariableType.Original, out variable))
+            if (BindVariable(SFDocVariableType.DSID, out variable))
             {
                 if (documentId > 0)
                 {
@@ -611,7 +612,7 @@ namespace SingleFeederWordAddIn
             }
             else if (documentId > 0)
             {
-                AddVariable(SFDocVariableType.Original, documentId);
+                AddVariable(SFDocVariableType.DSID, documentId);
             }
         }
 

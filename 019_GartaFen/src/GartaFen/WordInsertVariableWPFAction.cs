@@ -24,7 +24,7 @@ namespace SingleFeeder
                         {
                             Variable variable = new Variable() { Name = actionEventArgs.VariableName };
                             UCVariableEditor varEditor = new UCVariableEditor(variable);
-                            varEditor.Mode = UCVariableOverview.WorkMode.Edit;
+                            varEditor.Mode = UCVariableOverview.WorkMode.SfWordAddIn;
                             // A property without a name means the document has no such variable
                             // yet, so the dialog inserts. Otherwise it modifies the current value.
                             if (actionEventArgs.WordDocProperty.Name == null)

@@ -69,7 +69,7 @@ namespace SingleFeeder
 
                     XamlValidator xamlValidator = new XamlValidator(actionEventArgs.DocumentId, actionEventArgs.Tree);
 
-                    ModuleHandling mergeType = ModuleHandling.NormalModule;
+                    ModuleHandling mergeType = ModuleHandling.LoadModules;
 
                     // No variant assignments are passed for a normal module.
                     Dictionary<int, List<DOCXVariantAssignment>> dummy = null;

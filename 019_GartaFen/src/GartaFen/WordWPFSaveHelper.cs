@@ -77,7 +77,7 @@ namespace SingleFeeder
             // instead of 2.
             bgwWrapper.TotalNumberOfOperations = segmentationBySentence ? 2 : 3;
 
-            InitDOCXInterface(OfficeMainInterface.Mode.None);
+            InitDOCXInterface(OfficeMainInterface.Mode.AddIn);
 
             // A failed conversion finishes with an error and removes the book if no DOCX was
             // stored for it.
@@ -136,13 +136,13 @@ namespace SingleFeeder
 
             bgwWrapper.TotalNumberOfOperations = 2;
 
-            OfficeMainInterface.Mode mode = OfficeMainInterface.Mode.PrepareForCorrections;
+            OfficeMainInterface.Mode mode = OfficeMainInterface.Mode.SaveCorrections;
 
             // When the target language differs from the original, the mode also bypasses the
             // original language.
             if (actionEventArgs.Language != actionEventArgs.OriginalLanguage)
             {
-                mode |= OfficeMainInterface.Mode.BypassOriginalLanguage;
+                mode |= OfficeMainInterface.Mode.ForeignLanguage;
             }
 
             InitDOCXInterface(mode);

@@ -134,6 +134,11 @@ namespace SingleFeeder
         /// The issue comes from another part of the system
         /// </summary>
         OTHER = 2,
+
+        /// <summary>
+        /// The issue happened while the Word add-in saved the document into the database
+        /// </summary>
+        WordWPFSaveHandler = 3,
     };
 
     /// <summary>
