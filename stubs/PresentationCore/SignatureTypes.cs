@@ -1,7 +1,7 @@
 // Stands in for WPF's PresentationCore under Mono: only the types named in the signatures of
 // IConfigManager, IHelperFunctions and IDragAndDropHelper and of the classes that implement them
-// (nothing of these runs), and the font weights and styles whose names the Office converters
-// read (FontWeights.Bold.ToString() gives "Bold").
+// (nothing of these runs), the font weights and styles whose names the Office converters read
+// (FontWeights.Bold.ToString() gives "Bold"), and the colour that the Telerik stand-in's Span keeps.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows
@@ -44,6 +44,7 @@ namespace System.Windows.Input
 namespace System.Windows.Media
 {
     public class FontFamily { }
+    public struct Color { }
     public class Visual { }
 }
 
