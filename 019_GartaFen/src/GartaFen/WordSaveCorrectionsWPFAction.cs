@@ -371,7 +371,7 @@ namespace SingleFeeder
 
             bookTranslation.ReportPath = excelFilePath;
             bookTranslation.OriginalPath = excelFilePath;
-            bookTranslation.ReportMode = TranslationImportReportCategory.Info | TranslationImportReportCategory.Changes | TranslationImportReportCategory.Conflicts;
+            bookTranslation.ReportMode = TranslationImportReportCategory.ReportingIssues;
 
             excelFileCreator = new ExcelFileCreatorSimplified(bookTranslation, DbCommands);
             excelFileCreator.CreateExcelFilesForReporting();
