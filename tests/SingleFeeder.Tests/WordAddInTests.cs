@@ -131,6 +131,26 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
+        public void SavingCorrectionsKeepsCopiesOfTheDocumentForTheComparisonWithTheDatabase()
+        {
+            word.Documents.Add(new Document(WriteDocx("Dear reader,")));
+            var args = Perform(AtFirstAddInStep(WordAction.SaveCorrections, Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".docx")));
+            Assert.Equal(SFAddInStep.SecondWPFStep, args.Step);
+            Assert.Equal("Dear reader,\r", new Document(args.DOCXCopyPathXAML).Range().Text);
+            Assert.True(File.Exists(args.DOCXCopyPathOriginal));
+        }
+
+        [Fact]
+        public void APictureFromTheFileSystemIsAddedToTheDocument()
+        {
+            Document document = word.Documents.Add(new Document());
+            var args = AtFirstAddInStep(WordAction.InsertFileSystemImage, null);
+            args.ImageFileName = Path.Combine(Path.GetTempPath(), "logo.png");
+            Assert.True(Perform(args).IsFinished);
+            Assert.Equal(1, document.InlineShapes.Count);
+        }
+
+        [Fact]
         public void AVariableIsInsertedAsADocPropertyFieldWithItsValueAndChangedOnTheNextInsert()
         {
             Document document = word.Documents.Add(new Document());
