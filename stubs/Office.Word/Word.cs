@@ -20,6 +20,10 @@ namespace Microsoft.Office.Interop.Word
 
     public enum WdSaveOptions { wdDoNotSaveChanges, wdSaveChanges }
 
+    public delegate void ApplicationEvents4_DocumentBeforeCloseEventHandler(Document Doc, ref bool Cancel);
+
+    public delegate void ApplicationEvents4_WindowActivateEventHandler(Document Doc, Window Wn);
+
     /// <summary>
     /// The Word the add-in runs in: the host adds documents (Documents.Add); the last one added or
     /// selected is active.
@@ -39,6 +43,28 @@ namespace Microsoft.Office.Interop.Word
         public Document ActiveDocument
         {
             get { return Documents.Items.LastOrDefault(); }
+        }
+
+        /// <summary>
+        /// Raised by Document.Close; a handler that sets Cancel keeps the document open.
+        /// </summary>
+        public event ApplicationEvents4_DocumentBeforeCloseEventHandler DocumentBeforeClose;
+
+        /// <summary>
+        /// Raised when Documents.Add makes a document active.
+        /// </summary>
+        public event ApplicationEvents4_WindowActivateEventHandler WindowActivate;
+
+        internal bool OnDocumentBeforeClose(Document document)
+        {
+            bool cancel = false;
+            DocumentBeforeClose?.Invoke(document, ref cancel);
+            return cancel;
+        }
+
+        internal void OnWindowActivate(Document document)
+        {
+            WindowActivate?.Invoke(document, new Window());
         }
     }
 
@@ -77,7 +103,19 @@ namespace Microsoft.Office.Interop.Word
             Items.Remove(document);
             Items.Add(document);
             application.Selection = new Selection(new Range(document, 0, 0));
+            application.OnWindowActivate(document);
             return document;
+        }
+
+        /// <summary>
+        /// Opens a .docx file as the active document; a missing file throws, as in Word.
+        /// </summary>
+        public Document Open(object FileName)
+        {
+            string path = System.IO.Path.GetFullPath((string)FileName);
+            if (!File.Exists(path))
+                throw new FileNotFoundException("No such document.", path);
+            return Add(new Document(path));
         }
 
         public IEnumerator GetEnumerator()
@@ -88,8 +126,8 @@ namespace Microsoft.Office.Interop.Word
 
     /// <summary>
     /// The text of the document, paragraphs ending in '\r', with fields at character positions;
-    /// Save and SaveAs2 write it as a plain .docx. The members with ref parameters are those of the
-    /// add-in's own _Document, so that a host's subclass can implement it.
+    /// Save and SaveAs2 write it, with its variables, as a plain .docx, and a .docx opened brings its
+    /// variables. The members with ref parameters are those of the add-in's own _Document.
     /// </summary>
     public class Document
     {
@@ -100,6 +138,14 @@ namespace Microsoft.Office.Interop.Word
             fullName = FullName;
             Text = FullName != null && File.Exists(FullName) ? Docx.ReadText(FullName) : "\r";
             Fields = new Fields(this);
+            if (FullName != null && File.Exists(FullName))
+            {
+                foreach (KeyValuePair<string, string> variable in Docx.ReadVariables(FullName))
+                {
+                    object value = variable.Value;
+                    Variables.Add(variable.Key, ref value);
+                }
+            }
         }
 
         internal Application Application { get; set; }
@@ -153,7 +199,7 @@ namespace Microsoft.Office.Interop.Word
         {
             if (fullName == null)
                 throw new IOException("The document has no file yet.");
-            Docx.Write(fullName, Text);
+            Docx.Write(fullName, Text, Variables.Items);
         }
 
         public void SaveAs2(ref object FileName, params object[] options)
@@ -169,6 +215,8 @@ namespace Microsoft.Office.Interop.Word
 
         public void Close(ref object SaveChanges, ref object OriginalFormat, ref object RouteDocument)
         {
+            if (Application.OnDocumentBeforeClose(this))
+                return;
             if (SaveChanges is WdSaveOptions save && save == WdSaveOptions.wdSaveChanges)
                 Save();
             Application.Documents.Items.Remove(this);

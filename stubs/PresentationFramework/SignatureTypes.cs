@@ -1,6 +1,7 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions and of FGMessageBox, the font size converter that SFSpan keeps in a static
-// field, and the message box that the translation code shows its messages in.
+// IHelperFunctions and of FGMessageBox, the bases of the Word add-in's controls and window
+// (empty), the font size converter that SFSpan keeps in a static field, and the message box that
+// the translation code shows its messages in.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace Microsoft.Win32
@@ -11,6 +12,9 @@ namespace Microsoft.Win32
 
 namespace System.Windows
 {
+    /// <summary>The base of the Word add-in's window, so that its action lookup can list the assembly's types.</summary>
+    public class Window { }
+
     public enum MessageBoxButton { OK = 0, OKCancel = 1, YesNoCancel = 3, YesNo = 4 }
     public enum MessageBoxImage { None = 0, Hand = 16, Question = 32, Exclamation = 48, Asterisk = 64 }
     public enum MessageBoxResult { None = 0, OK = 1, Cancel = 2, Yes = 6, No = 7 }
@@ -56,4 +60,7 @@ namespace System.Windows.Controls
     public class ItemsControl { }
     public class DataGrid : ItemsControl { }
     public class DataGridCell { }
+
+    /// <summary>The base of the Word add-in's controls, so that its action lookup can list the assembly's types.</summary>
+    public class UserControl { }
 }
