@@ -20,7 +20,7 @@ namespace SingleFeeder.Tests
         /// <summary>
         /// German (the base language) and English, set up as the program sets up after connecting.
         /// </summary>
-        static void PrepareLanguages(IDatabaseCommands db)
+        internal static void PrepareLanguages(IDatabaseCommands db)
         {
             db.AddDefaultCategories();
             Assert.True(db.AddLanguage("Deutsch", "de"));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.CustomProperties;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.VariantTypes;
@@ -15,15 +16,16 @@ namespace SingleFeeder.Tests
 {
     /// <summary>
     /// DOCX and PPTX through the program's Office classes. The steps that build the Telerik
-    /// stylesheet or document, and the dialogs, run on Windows only (README).
+    /// document, the DOCX picture handler (a WPF window) and the dialogs run on Windows only (README).
     /// </summary>
     public class OfficeDocumentTests
     {
         static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + extension);
 
         /// <summary>
-        /// A heading, a paragraph whose bold run "red" two comments "Variant A" mark, and the
-        /// custom property sf_Product = Feeder.
+        /// The styles Normal (the default) and "heading 1" (bold, dark red, underlined, linked to its
+        /// character style), a heading, a paragraph whose bold run "red" two comments "Variant A"
+        /// mark, and the custom property sf_Product = Feeder.
         /// </summary>
         static string WriteDocx(bool trackRevisions = false)
         {
@@ -33,7 +35,13 @@ namespace SingleFeeder.Tests
                 var main = doc.AddMainDocumentPart();
                 main.AddNewPart<DocumentSettingsPart>().Settings = trackRevisions ? new Settings(new TrackRevisions()) : new Settings();
                 main.AddNewPart<StyleDefinitionsPart>().Styles = new Styles(
-                    new Style(new StyleName { Val = "heading 1" }) { Type = StyleValues.Paragraph, StyleId = "Heading1" });
+                    new DocDefaults(new RunPropertiesDefault(new RunPropertiesBaseStyle(new FontSize { Val = "22" }))),
+                    new Style(new StyleName { Val = "Normal" }) { Type = StyleValues.Paragraph, StyleId = "Normal", Default = true },
+                    new Style(new StyleName { Val = "heading 1" }, new BasedOn { Val = "Normal" }, new LinkedStyle { Val = "Heading1Char" }, new StyleRunProperties(new Bold(), new Color { Val = "C00000" }, new Underline { Val = UnderlineValues.Single }))
+                    { Type = StyleValues.Paragraph, StyleId = "Heading1" },
+                    new Style(new StyleName { Val = "Heading 1 Char" }, new LinkedStyle { Val = "Heading1" }) { Type = StyleValues.Character, StyleId = "Heading1Char" });
+                OpenXmlElement[] Fonts() => new OpenXmlElement[] { new A.LatinFont { Typeface = "Calibri" }, new A.EastAsianFont { Typeface = "" }, new A.ComplexScriptFont { Typeface = "" } };
+                main.AddNewPart<ThemePart>().Theme = new A.Theme(new A.ThemeElements(new A.FontScheme(new A.MajorFont(Fonts()), new A.MinorFont(Fonts())) { Name = "Office" }));
                 Comment NewComment(string id) => new Comment(new Paragraph(new Run(new Text("Variant A")))) { Id = id, Author = "Editor", Initials = "ED", Date = DateTime.Now };
                 main.AddNewPart<WordprocessingCommentsPart>().Comments = new Comments(NewComment("0"), NewComment("1"));
                 main.Document = new Document(new Body(
@@ -52,7 +60,8 @@ namespace SingleFeeder.Tests
         }
 
         /// <summary>
-        /// One slide (with its layout and master) whose paragraph has the bold run "red".
+        /// One slide (with its layout and master) whose paragraph has the bold run "red" in the colour
+        /// Accent1, which the theme's extra colour scheme makes red.
         /// </summary>
         static string WritePptx()
         {
@@ -66,6 +75,8 @@ namespace SingleFeeder.Tests
                 master.AddPart(layout, "rId1");
                 presentation.AddPart(master, "rId1");
                 master.AddNewPart<ThemePart>().Theme = new A.Theme { Name = "Office" };
+                presentation.AddNewPart<ThemePart>().Theme = new A.Theme(new A.ThemeElements(), new A.ObjectDefaults(), new A.ExtraColorSchemeList(new A.ExtraColorScheme(
+                    new A.ColorScheme(new A.Accent1Color(new A.RgbColorModelHex { Val = "FF0000" })) { Name = "Rot" }, new A.ColorMap { Accent1 = A.ColorSchemeIndexValues.Accent1 })));
                 master.SlideMaster = new P.SlideMaster(new P.CommonSlideData(new P.ShapeTree()),
                     new P.SlideLayoutIdList(new P.SlideLayoutId { Id = 2147483649U, RelationshipId = "rId1" }));
                 layout.SlideLayout = new P.SlideLayout(new P.CommonSlideData(new P.ShapeTree()));
@@ -74,7 +85,7 @@ namespace SingleFeeder.Tests
                     new P.ShapeProperties(),
                     new P.TextBody(new A.BodyProperties(), new A.Paragraph(
                         new A.Run(new A.RunProperties { Language = "de-DE" }, new A.Text("Press the ")),
-                        new A.Run(new A.RunProperties { Language = "de-DE", Bold = true }, new A.Text("red")),
+                        new A.Run(new A.RunProperties(new A.SolidFill(new A.SchemeColor { Val = A.SchemeColorValues.Accent1 })) { Language = "de-DE", Bold = true }, new A.Text("red")),
                         new A.Run(new A.RunProperties { Language = "de-DE" }, new A.Text(" button."))))))));
                 presentation.Presentation = new P.Presentation(
                     new P.SlideMasterIdList(new P.SlideMasterId { Id = 2147483648U, RelationshipId = "rId1" }),
@@ -182,20 +193,40 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
-        public void PPTXIsImportedWithItsFormattingAndStoredWithItsParagraphIds()
+        public void DOCXStylesBecomeTheEditorsStylesheetUnderTheirIds()
+        {
+            // as DOCXContainer converts them on import, before its paragraphs (whose runs ask the
+            // picture handler, a WPF window: the import goes on on Windows only)
+            using (var word = WordprocessingDocument.Open(WriteDocx(), false))
+            {
+                Dictionary<string, string> paragraphToCharacter;
+                var styles = new DOCXStyleConverter(word, null).ConvertStyleDefinitions(out paragraphToCharacter).Styles;
+                var heading = styles.Single(style => style.Name == "Heading1");
+                Assert.Equal("heading 1", heading.DisplayName);
+                Assert.Same(styles.Single(style => style.Name == "Normal"), heading.BasedOn);
+                Assert.Same(styles.Single(style => style.Name == "Heading1Char"), heading.LinkedStyle);
+                Assert.Equal(new[] { "Bold", "#FFC00000" }, new[] { heading.SpanProperties.FontWeight.ToString(), heading.SpanProperties.ForeColor.ToString() });
+                Assert.NotNull(heading.SpanProperties.UnderlineDecoration);
+                Assert.Equal("Heading1Char", paragraphToCharacter["Heading1"]);
+                // the default style's font size (11 pt) goes to its new character style
+                Assert.Equal(14.67, Math.Round(styles.Single(style => style.Name == "NormalChar").SpanProperties.FontSize, 2));
+            }
+        }
+
+        [Fact]
+        public void PPTXIsImportedStoredWithItsTranslationUnitsAndItsTranslationGivenToTheExport()
         {
             using (var t = new TestDatabase("sf_test_pptx"))
             {
                 IDatabaseCommands db = t.Db;
-                db.AddDefaultCategories();
-                Assert.True(db.AddLanguage("Deutsch", "de"));
-                db.GetDatabaseId(true); // as the program after connecting: the settings the large-file commands need
+                ExcelTests.PrepareLanguages(db);
                 int doc = db.CreateDocument("Folien", 1, 1, DocumentTree.Document, BookSaveState.Saved);
 
-                // as PPTXMainInterface.ImportStep1InBackgroundThread; the editor stores it with the document
+                // as PPTXMainInterface.ImportStep1InBackgroundThread
                 var container = new PPTXContainer(WritePptx());
                 Assert.Equal("<t:Paragraph Tag=\" PPTXSlideId:rId2 PPTXParagraphId:1\"><t:Span Text=\"Press the \" />"
-                    + "<t:Span Text=\"red\" FontWeight=\"Bold\" /><t:Span Text=\" button.\" /></t:Paragraph>", container.GetXaml());
+                    + "<t:Span Text=\"red\" FontWeight=\"Bold\" StyleName=\"Accent1\" /><t:Span Text=\" button.\" /></t:Paragraph>", container.GetXaml());
+                Assert.Equal("#FFFF0000", container.StylesheetTelerik.Styles.Single(style => style.Name == "Accent1").SpanProperties.ForeColor.ToString());
                 Assert.True(container.CreateInDB(doc, "de"));
 
                 var stored = new PPTXContainer(container.PPTXDocumentId);
@@ -207,6 +238,27 @@ namespace SingleFeeder.Tests
                     A.Paragraph paragraph = pptx.PresentationPart.SlideParts.Single().Slide.Descendants<A.Paragraph>().Single();
                     Assert.Equal("1", paragraph.GetAttributes().Single(a => a.LocalName == "SFParaId").Value);
                 }
+
+                // the editor's save of the document, whose XAML (ConvertXaml, Telerik: Windows only) the test gives
+                string xaml = "<t:RadDocument xmlns:t=\"clr-namespace:Telerik.Windows.Documents.Model;assembly=Telerik.Windows.Documents\"><t:Section>"
+                    + container.GetXaml() + "</t:Section></t:RadDocument>";
+                Assert.True(db.UpdateDocumentXml(doc, new XamlValidator(xaml, doc, DocumentTree.Document).WriteDocumentInDb("de", null, false)));
+
+                // the spans that PPTXMainInterface.Export hands GetBackPPTXDocument (whose file dialog runs on Windows only)
+                Func<string, KeyValuePair<int, List<SFSpan>>> exported = language =>
+                {
+                    var paragraphs = new XamlValidator(doc, DocumentTree.Document).ValidateXamlAndGetSpans(language, BackgroundWorkerWrapper.Empty, DocumentType.PPTX);
+                    Assert.Equal("rId2", paragraphs.Single().Key.PPTXSlideId);
+                    return paragraphs.Single().Value.Single();
+                };
+                Func<List<SFSpan>, string[]> runs = spans => spans.Select(span => span.Text + (span.FontWeight == "Bold" ? "*" + span.StyleName : "")).ToArray();
+                KeyValuePair<int, List<SFSpan>> german = exported("de");
+                Assert.Equal(new[] { "Press the ", "red*Accent1", " button." }, runs(german.Value));
+
+                int translationId = german.Key, styleSetId = 0, spanId = 0;
+                var english = new List<SFSpan> { new SFSpan { Text = "Click the " }, new SFSpan { Text = "red", FontWeight = "Bold", StyleName = "Accent1" }, new SFSpan { Text = " button." } };
+                Assert.True(new XamlValidator(string.Empty).SaveSpansInDatabase(english, "en", true, ref translationId, ref styleSetId, ref spanId));
+                Assert.Equal(new[] { "Click the ", "red*Accent1", " button." }, runs(exported("en").Value));
             }
         }
     }

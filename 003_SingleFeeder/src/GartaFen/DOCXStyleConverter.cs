@@ -212,12 +212,12 @@ namespace SingleFeeder
                     else if (element is Color)
                     {
                         var _color = GetFontColor(runProperties.ChildElements);
-                        newCharStyle.Add(SpanStyleAttribute.Foreground, _color);
+                        newCharStyle.Add(SpanStyleAttribute.ForeColor, _color);
                     }
                     else if (element is Underline)
                     {
                         var _underline = GetUnderline(runProperties.ChildElements);
-                        newCharStyle.Add(SpanStyleAttribute.Decorations, _underline);
+                        newCharStyle.Add(SpanStyleAttribute.UnderlineDecoration, _underline);
                     }
                 }
 
@@ -244,11 +244,11 @@ namespace SingleFeeder
 
             /*Paragraph properties*/
             StyleParagraphProperties paragraphProperties = docxStyle.GetFirstChild<StyleParagraphProperties>();
-            newStyleDefs.Add(StyleDefAttribute.SpanStyleDef, newCharStyle);
-            newStyleDefs.Add(StyleDefAttribute.ParagraphStyleDef, newParStyle);
-            newStyleDefs.Add(StyleDefAttribute.TableCellStyleDef, new Dictionary<TableCellStyleAttribute, object>());
-            newStyleDefs.Add(StyleDefAttribute.TableStyleDef, new Dictionary<TableStyleAttribute, object>());
-            newStyleDefs.Add(StyleDefAttribute.TableRowStyleDef, new Dictionary<TableRowStyleAttribute, object>());
+            newStyleDefs.Add(StyleDefAttribute.SpanProperties, newCharStyle);
+            newStyleDefs.Add(StyleDefAttribute.ParagraphProperties, newParStyle);
+            newStyleDefs.Add(StyleDefAttribute.TableCellProperties, new Dictionary<TableCellStyleAttribute, object>());
+            newStyleDefs.Add(StyleDefAttribute.TableProperties, new Dictionary<TableStyleAttribute, object>());
+            newStyleDefs.Add(StyleDefAttribute.TableRowProperties, new Dictionary<TableRowStyleAttribute, object>());
 
             #endregion
             #region Common attributes
@@ -258,13 +258,13 @@ namespace SingleFeeder
             {
                 // Type is read without a null check. A style element with no type attribute throws
                 // here.
-                newStyleDefs.Add(StyleDefAttribute.StyleType, ConvertStyleType(docxStyle.Type.Value));
-                if (docxStyle != null && docxStyle.StyleName != null && docxStyle.StyleName.Val != null && docxStyle.StyleName.Val.Value != null) newStyleDefs.Add(StyleDefAttribute.Name, docxStyle.StyleName.Val.Value); else { }
-                if (docxStyle != null && docxStyle.StyleId != null && docxStyle.StyleId.Value != null) newStyleDefs.Add(StyleDefAttribute.UniqueName, docxStyle.StyleId.Value); else { }
+                newStyleDefs.Add(StyleDefAttribute.Type, ConvertStyleType(docxStyle.Type.Value));
+                if (docxStyle != null && docxStyle.StyleName != null && docxStyle.StyleName.Val != null && docxStyle.StyleName.Val.Value != null) newStyleDefs.Add(StyleDefAttribute.DisplayName, docxStyle.StyleName.Val.Value); else { }
+                if (docxStyle != null && docxStyle.StyleId != null && docxStyle.StyleId.Value != null) newStyleDefs.Add(StyleDefAttribute.Name, docxStyle.StyleId.Value); else { }
                 // LinkedStyle and BasedOn are dereferenced through Val. An element that is present
                 // but has no val attribute throws.
-                if (docxStyle.LinkedStyle != null) { newStyleDefs.Add(StyleDefAttribute.LinkToUniqueName, docxStyle.LinkedStyle.Val.Value); }
-                if (docxStyle.BasedOn != null) { newStyleDefs.Add(StyleDefAttribute.BasedOnStyleUniqueName, docxStyle.BasedOn.Val.Value); }
+                if (docxStyle.LinkedStyle != null) { newStyleDefs.Add(StyleDefAttribute.LinkedStyleName, docxStyle.LinkedStyle.Val.Value); }
+                if (docxStyle.BasedOn != null) { newStyleDefs.Add(StyleDefAttribute.BasedOn, docxStyle.BasedOn.Val.Value); }
                 // IsDefault is stored as the string "True", not as a bool, to match the other
                 // string-typed style attributes.
                 if (isDefaultStyle) { newStyleDefs.Add(StyleDefAttribute.IsDefault, true.ToString()); }

@@ -647,7 +647,7 @@ namespace SingleFeeder
             
             dictionary.Add(StyleDefAttribute.Name, name);
             dictionary.Add(StyleDefAttribute.StyleId, name);
-            dictionary.Add(StyleDefAttribute.StyleType, Telerik.Windows.Documents.Model.Styles.StyleType.Character);
+            dictionary.Add(StyleDefAttribute.Type, Telerik.Windows.Documents.Model.Styles.StyleType.Character);
             dictionary.Add(StyleDefAttribute.SpanProperties, spanStyle);
             dictionary.Add(StyleDefAttribute.ParagraphProperties, new Dictionary<ParagraphStyleAttribute, object>());
             return StyleBuilder.BuildStyleObject<StyleDefinition, StyleDefAttribute>(dictionary);
