@@ -75,29 +75,16 @@ namespace SingleFeeder.Tests
         [Fact]
         public void TranslationSpansAreSavedWithTheirStylesAndReadBack()
         {
-            // XamlValidator.SaveSpansInDatabase (behind AutoTranslator.Save) holds Telerik spans and
-            // SFSpan.LoadFromDB reads through ReadTranslationCommands with the WPF MessageBox, so
-            // neither loads under Mono: the test makes their database calls in their order.
+            // as AutoTranslator.Save stores a sentence (XamlValidator.SaveSpansInDatabase) and the
+            // translation code reads it back (SFSpan.LoadFromDB)
             using (var t = new TestDatabase("sf_test_span_styles"))
             {
+                ExcelTests.PrepareLanguages(t.Db);
                 var spans = new List<SFSpan> { new SFSpan { Text = "Start " }, new SFSpan { Text = "drücken", StyleName = "Bold" } };
-                string text = SFSpan.TextFromList(spans);
-                List<Dictionary<StyleAttribute, object>> spanStyles = spans.GetStyles(true, false);
-                int spanId, styleSetId, translationId = -1;
+                int translationId = -1, styleSetId = 0, spanId = 0;
+                Assert.True(new XamlValidator(string.Empty).SaveSpansInDatabase(spans, "de", true, ref translationId, ref styleSetId, ref spanId));
 
-                Assert.True(t.Db.AddNewSpanAndStyle(text, "de", text.Length, 2, SF_Resolver.Resolve<IHelperFunctions>().CRC32OfString(text), spanStyles[0], out spanId, out styleSetId, ref translationId));
-                Assert.True(t.Db.AddStyleToSet(styleSetId, spanStyles[1]));
-
-                Dictionary<int, string> texts;
-                Dictionary<int, List<int>> translationIds;
-                Dictionary<int, int> byTranslationIds, styleSetIds;
-                Dictionary<int, List<int>> styleIds;
-                Dictionary<int, Dictionary<StyleAttribute, object>> styles;
-                Assert.Equal(1, t.Db.GetSpanTextsAndIds("de", out texts, out translationIds));
-                Assert.Equal(1, t.Db.GetStyles(new List<int> { spanId }, out byTranslationIds, out styleSetIds, out styleIds, out styles));
-                List<SFSpan> back = styleIds[styleSetIds[translationId]].Select(styleId => new SFSpan(spanId, styleId, styleSetId, translationId, texts[spanId], styles[styleId])).ToList();
-
-                Assert.Equal(new[] { translationId }, translationIds[spanId]);
+                List<SFSpan> back = SFSpan.LoadFromDB(translationId, "de");
                 Assert.Equal(new[] { "Start ", "drücken" }, back.Select(span => span.Text));
                 Assert.Equal("Bold", back[1].StyleName);
                 Assert.True(back.SpansEqual(spans, false));
