@@ -70,11 +70,21 @@ namespace SingleFeeder
         #region Translation read-out and read-in
 
         /// <summary>
-        /// The selected book as a workbook for the chosen target language; afterwards the report
-        /// of what could not be written, and the offer to send the workbook by e-mail.
+        /// The entries tagged "complex" use the complex layout.
+        /// </summary>
+        private static bool IsComplexLayout(object sender)
+        {
+            return "complex".Equals((sender as FrameworkElement)?.Tag);
+        }
+
+        /// <summary>
+        /// The selected book as a workbook for the chosen target language, in the simplified or
+        /// the complex layout; afterwards the report of what could not be written (simplified),
+        /// and the offer to send the workbook by e-mail.
         /// </summary>
         private void mItemTranslationReadout_Click(object sender, RoutedEventArgs e)
         {
+            bool complex = IsComplexLayout(sender);
             DocumentNode node = GetSelectedBook();
             LanguageWrapper target = node != null ? GetTargetLanguage() : null;
             SaveFileDialog dialog = target != null ? helper.SafeSaveFileDialog(SharedTextResources.SaveAs3Dots, SharedTextResources.excelFilter, true,
@@ -87,8 +97,15 @@ namespace SingleFeeder
             string sourceLong = dbCommands.GetBaseLanguageLong(), sourceShort = dbCommands.GetBaseLanguageShort();
             bool reUseExcel = config.GetAllowReUseExcel(), exactFormatting = config.GetExcelExactFormatting();
             ExcelFileCreatorSimplified creator = null;
+            ExcelFileCreatorComplex complexCreator = null;
             RunInBackground(SharedTextResources.UCTranslationOut_btnExport_LoadingExcelTranslation, worker =>
             {
+                if (complex)
+                {
+                    complexCreator = new ExcelFileCreatorComplex(node.Id, node.Tree == DocumentTree.Document, new List<string> { target.LanguageLong }, sourceLong,
+                        new List<string> { target.LanguageShort }, sourceShort, dbCommands, dialog.FileName, true, true, -1, false, null, reUseExcel, false, worker);
+                    return complexCreator.CreateExcelFilesWithInterop();
+                }
                 creator = new ExcelFileCreatorSimplified(node.Id, node.Tree == DocumentTree.Document, sourceLong, sourceShort,
                     new Dictionary<string, string> { { target.LanguageShort, target.LanguageLong } }, dbCommands, dialog.FileName,
                     true, true, -1, false, null, reUseExcel, false, exactFormatting, worker);
@@ -103,14 +120,14 @@ namespace SingleFeeder
                 }
                 if (done)
                 {
-                    OfferToSendEMail(new OfficeExportFinishedEventArgs { DocumentType = OfficeDocumentType.Sheet, DocumentName = node.Name, FilePath = creator.SavedTo });
+                    OfferToSendEMail(new OfficeExportFinishedEventArgs { DocumentType = OfficeDocumentType.Sheet, DocumentName = node.Name, FilePath = complex ? complexCreator.SavedTo : creator.SavedTo });
                 }
             });
         }
 
         /// <summary>
-        /// Translated workbooks of the selected book into the translation memory, with the
-        /// import report.
+        /// Translated workbooks of the selected book into the translation memory, in the
+        /// simplified layout with the import report, in the complex one with its own message.
         /// </summary>
         private void mItemTranslationReadIn_Click(object sender, RoutedEventArgs e)
         {
@@ -122,10 +139,20 @@ namespace SingleFeeder
                 return;
             }
             string sourceLong = dbCommands.GetBaseLanguageLong();
-            bool reUseExcel = config.GetAllowReUseExcel();
+            bool reUseExcel = config.GetAllowReUseExcel(), complex = IsComplexLayout(sender);
             ExcelFileImporterSimplified importer = null;
             RunInBackground(SharedTextResources.MainWindow_loadingTranslationReadIn, worker =>
             {
+                if (complex)
+                {
+                    bool allImported = true;
+                    foreach (string fileName in fileNames)
+                    {
+                        allImported &= new ExcelFileImporterComplex(fileName, node.Id, node.Tree, dbCommands, worker, true, sourceLong, target.LanguageLong,
+                            false, false, reUseExcel, false, false).importExcelFile();
+                    }
+                    return allImported;
+                }
                 importer = new ExcelFileImporterSimplified(fileNames, node.Id, node.Tree, dbCommands, worker, true, sourceLong, target.LanguageLong,
                     false, false, reUseExcel, false, false);
                 return importer.ImportExcelFile();
