@@ -233,7 +233,7 @@ namespace SingleFeeder
                 // always equals its name.
                 if (!string.IsNullOrEmpty(name_)) { attrs.Add(StyleDefAttribute.Name, Name); attrs.Add(StyleDefAttribute.StyleId, Name); }
                 if (!string.IsNullOrEmpty(nextStyleName_)) { attrs.Add(StyleDefAttribute.NextStyleName, NextStyleName); }
-                if (!string.IsNullOrEmpty(type_)) { attrs.Add(StyleDefAttribute.StyleType, Type); }
+                if (!string.IsNullOrEmpty(type_)) { attrs.Add(StyleDefAttribute.Type, Type); }
                 if (!string.IsNullOrEmpty(uiPriority_)) { attrs.Add(StyleDefAttribute.UIPriority, UIPriority); }
 
                 return attrs;
