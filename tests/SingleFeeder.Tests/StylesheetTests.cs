@@ -1,5 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows;
+using sfEditor_.dbSchnittstelle;
+using Telerik.Windows.Documents.Model;
+using Telerik.Windows.Documents.Model.Styles;
 using Xunit;
 
 namespace SingleFeeder.Tests
@@ -48,6 +52,39 @@ namespace SingleFeeder.Tests
                 db.GetStyleIds(sheet, out styleIds, out listIds, out listDataIds);
                 Assert.Empty(styleIds.Concat(listIds));
                 Assert.Empty(db.GetStyleValues<ParagraphStyleAttribute>(spacing));
+            }
+        }
+
+        [Fact]
+        public void EditorsStylesheetIsStoredForItsBookReadBackIntoEqualStylesAndReplacedOnUpdate()
+        {
+            using (var t = new TestDatabase("sf_test_editor_stylesheet"))
+            {
+                int book = t.Db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                var doc = new RadDocument();
+                var normal = new StyleDefinition(StyleType.Paragraph) { Name = "Normal", UIPriority = 1 };
+                normal.ParagraphProperties.SpacingAfter = 12.5;
+                var heading = new StyleDefinition(StyleType.Paragraph) { Name = "Heading1", BasedOnName = "Normal", LinkedStyleName = "Heading1Char" };
+                var headingChar = new StyleDefinition(StyleType.Character) { Name = "Heading1Char", LinkedStyleName = "Heading1" };
+                headingChar.SpanProperties.FontWeight = FontWeights.Bold;
+                headingChar.SpanProperties.FontSize = 16;
+                doc.StyleRepository.AddRange(new[] { normal, heading, headingChar });
+
+                // as the editor's save-stylesheet button does for a new name
+                var saved = new SFStylesheet(doc, "Hausstil", book);
+                saved.InsertStylesheetIntoDb();
+                Assert.Equal(saved.StylesheetId, t.Db.GetStylesheetIdFromDocument(book));
+                List<StyleDefinition> styles = new SFStylesheet(null).LoadStylesheetFromDb(book, true).Styles;
+                Assert.Equal(new[] { "Normal Paragraph", "Heading1 Paragraph", "Heading1Char Character" }, styles.Select(style => style.Name + " " + style.Type));
+                Assert.Same(styles[0], styles[1].BasedOn);
+                Assert.Same(styles[2], styles[1].LinkedStyle);
+                Assert.Same(styles[1], styles[2].LinkedStyle);
+                Assert.Equal(new object[] { 1, 12.5, "Bold", 16.0 }, new object[] { styles[0].UIPriority, styles[0].ParagraphProperties.SpacingAfter, styles[2].SpanProperties.FontWeight.ToString(), styles[2].SpanProperties.FontSize });
+
+                // for an existing stylesheet: its styles are replaced, not added to
+                doc.StyleRepository.Remove(headingChar);
+                Assert.True(new SFStylesheet(doc, saved.StylesheetId, book).UpdateStylesheetInDb());
+                Assert.Equal(new[] { "Normal", "Heading1" }, new SFStylesheet(null).LoadStylesheetFromDb(saved.StylesheetId).Styles.Select(style => style.Name));
             }
         }
 

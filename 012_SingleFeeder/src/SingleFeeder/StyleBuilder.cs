@@ -175,6 +175,8 @@ namespace SingleFeeder
                                         def.LinkedStyleName = value;
                                     }
                                     break;
+                                // A stored stylesheet holds the name as BasedOnName (SFStylesheetElement), an imported style as BasedOn.
+                                case StyleDefAttribute.BasedOnName:
                                 case StyleDefAttribute.BasedOn:
                                     if (def.BasedOnName != value)
                                     {
