@@ -2,6 +2,7 @@ using System.IO;
 using System.Windows;
 using Microsoft.Win32;
 using sfEditor_.Assist;
+using sfEditor_.dbSchnittstelle;
 using SingleFeeder;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents.FormatProviders;
@@ -141,6 +142,65 @@ namespace sfEditor_
             Stylesheet stylesheet = new Stylesheet();
             stylesheet.ExtractStylesheetFromDocument(richTextBox_editor.Document, false);
             return stylesheet;
+        }
+
+        /// <summary>
+        /// Stores the styles of the open document as a stylesheet (SaveStylesheetDlg): under a new
+        /// name as a new one, under the name of a stored one in its place. The book of the tab and
+        /// the document take it.
+        /// </summary>
+        private void btnStyleSave_Click(object sender, RoutedEventArgs e)
+        {
+            var dialog = new SaveStylesheetDlg { Title = SharedTextResources.SaveStylesheetDlg_Title, Owner = Window.GetWindow(this), ExistingStylesheetId = GetCurrentStylesheetId() };
+            if (dialog.ShowDialog() != true)
+            {
+                return;
+            }
+            try
+            {
+                SFStylesheet stylesheet;
+                if (dialog.ExistingStylesheetId > 0)
+                {
+                    stylesheet = new SFStylesheet(richTextBox_editor.Document, dialog.ExistingStylesheetId, bookId);
+                    stylesheet.UpdateStylesheetInDb();
+                }
+                else
+                {
+                    stylesheet = new SFStylesheet(richTextBox_editor.Document, dialog.StylesheetName, bookId);
+                    stylesheet.InsertStylesheetIntoDb();
+                }
+                richTextBox_editor.Document.Tag = new SFDocumentTag(stylesheet.StylesheetId).ToString();
+            }
+            catch (System.Exception ex)
+            {
+                SimpleHelper.LogExceptionAndMethod(ex);
+            }
+        }
+
+        /// <summary>
+        /// Gives the open document the styles of the stored stylesheet that is double-clicked in the
+        /// stylesheet list; the book of the tab takes it.
+        /// </summary>
+        private void btnStyleLoad_Click(object sender, RoutedEventArgs e)
+        {
+            var list = new StylesheetList();
+            list.LoadData();
+            var dialog = new Window { Title = SharedTextResources.LoadStylesheetDlg_Title, Content = list, Height = 360, Width = 400, Owner = Window.GetWindow(this), WindowStartupLocation = WindowStartupLocation.CenterOwner };
+            list.ItemDoubleClick += (s, args) => dialog.DialogResult = true;
+            if (dialog.ShowDialog() != true || list.SelectedId <= 0)
+            {
+                return;
+            }
+            try
+            {
+                var stylesheet = new SFStylesheet(richTextBox_editor.Document, list.SelectedId, bookId);
+                stylesheet.LoadStylesheetIntoDocument();
+                stylesheet.LinkToBook();
+            }
+            catch (System.Exception ex)
+            {
+                SimpleHelper.LogExceptionAndMethod(ex);
+            }
         }
 
         /// <summary>
