@@ -139,11 +139,7 @@ namespace SingleFeeder
         /// </summary>
         public void RequestDataContext()
         {
-            RunInVSTOThread(argument =>
-            {
-                RequestsDataContext?.Invoke(this, EventArgs.Empty);
-                return null;
-            }, null);
+            OnWindowEvent(() => RequestsDataContext?.Invoke(this, EventArgs.Empty));
         }
 
         public string GetLanguage(LanguageMode languageMode)
@@ -270,11 +266,7 @@ namespace SingleFeeder
         /// </summary>
         internal void OnWPFActionPerformed(WPFWordActionEventArgs actionEventArgs)
         {
-            RunInVSTOThread(argument =>
-            {
-                WPFActionPerformed?.Invoke(this, actionEventArgs);
-                return null;
-            }, null);
+            OnWindowEvent(() => WPFActionPerformed?.Invoke(this, actionEventArgs));
         }
 
         private void OnWindowEvent(Action raise)
