@@ -28,7 +28,6 @@ namespace SingleFeeder
         private DocumentTree tree;
         private WordAction action;
         private WPFWordController.LanguageMode languageMode;
-        private IWordWPFAction wpfAction;
         private BackgroundWorkerWrapper bgwWrapper;
 
         #endregion
@@ -51,10 +50,7 @@ namespace SingleFeeder
         /// </summary>
         public WordWPFOpenHelper(IWordWPFAction wpfAction, WPFWordActionEventArgs actionEventArgs, BackgroundWorkerWrapper bgwWrapper)
         {
-            this.wpfAction = wpfAction;
             this.bgwWrapper = bgwWrapper;
-            this.tree = actionEventArgs.Tree;
-            this.action = actionEventArgs.Action;
         }
 
         public WPFWordController Controller { get; set; }
