@@ -22,7 +22,7 @@ namespace SingleFeeder {
     /// A word action that inserts the text of a .DOCX file, at the current position
     /// (usually where the cursor is).
     /// </summary>
-    [WordAction(WordAction.RunX)]
+    [WordAction(WordAction.InsertDOCXTextBlock)]
     class InsertDOCXTextBlockWordAction : ActionBase, IAddInAction {
         /// <summary>
         /// Initializes a new instance of the <see cref="InsertDOCXTextBlockWordAction"/> class.
@@ -38,7 +38,7 @@ namespace SingleFeeder {
         /// </summary>
         /// <param name="actionArgs">The additional action arguments.</param>
         public void PerformAction(WPFWordActionEventArgs actionArgs) {
-            if (actionArgs.Step == SFAddInStep.ActionBody) {
+            if (actionArgs.Step == SFAddInStep.FirstAddInStep) {
                 //Inserts the .DOCX file into the document.
                 addIn.Application.ActiveDocument.EnforceStyle = false;
                 // Missing.Value leaves these optional COM arguments to Word's defaults, so the

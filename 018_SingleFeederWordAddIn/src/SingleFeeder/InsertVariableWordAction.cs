@@ -17,14 +17,14 @@ namespace SingleFeeder
         }
 
         /// <summary>
-        /// Runs in two passes: Start fetches the document property and advances the step, then
-        /// VariableInserted finishes the insert.
+        /// Runs in two passes: FirstAddInStep fetches the document property and advances the step,
+        /// then SecondAddInStep finishes the insert.
         /// </summary>
         public void PerformAction(WPFWordActionEventArgs actionArgs)
         {
             switch (actionArgs.Step)
             {
-                case SFAddInStep.Start:
+                case SFAddInStep.FirstAddInStep:
                     if (!varHelper.DoesActiveDocumentExist())
                     {
                         System.Console.WriteLine("Fehler in InsertVariableWordAction.PerformAction() - FirstAddInStep: Es gibt kein aktives Worddokument.");
@@ -38,7 +38,7 @@ namespace SingleFeeder
                     actionArgs.NextStep();
                     break;
 
-                case SFAddInStep.VariableInserted:
+                case SFAddInStep.SecondAddInStep:
                     controller.RunInVSTOThread(varHelper.ExecuteAddInStep02, actionArgs);
                     actionArgs.Finish();
                     break;

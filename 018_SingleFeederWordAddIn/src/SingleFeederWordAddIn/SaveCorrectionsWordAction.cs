@@ -6,7 +6,7 @@ using System.IO.Compression;
 
 namespace SingleFeederWordAddIn
 {
-    [WordAction(WordAction.ApplyCorrections)]
+    [WordAction(WordAction.SaveCorrections)]
     public class SaveCorrectionsWordAction : ActionBase, IAddInAction
     {
 
@@ -31,7 +31,7 @@ namespace SingleFeederWordAddIn
         {
             // The document is saved twice in sequence; either failure ends the action without
             // reaching NextStep.
-            if (actionEventArgs.Step == SFAddInStep.BeginSave && addIn.IsDocumentOpen)
+            if (actionEventArgs.Step == SFAddInStep.FirstAddInStep && addIn.IsDocumentOpen)
             {
                 helper.CopyDocumentToClipboard();
 
@@ -50,19 +50,18 @@ namespace SingleFeederWordAddIn
                 actionEventArgs.NextStep();
             }
             else
-                if (actionEventArgs.Step == SFAddInStep.NoCurrentSentence ||
-                    actionEventArgs.Step == SFAddInStep.NotAuthorized)
+                if (actionEventArgs.Step == SFAddInStep.SecondAddInStep)
                 {
                     actionEventArgs.NextStep();
                 }
                 else
-                    if (actionEventArgs.Step == SFAddInStep.ApplyingSymbols)
+                    if (actionEventArgs.Step == SFAddInStep.FourthAddInStep)
                     {
                             actionEventArgs.NextStep();
                             actionEventArgs.Pause();
                     }
                     else
-                                if (actionEventArgs.Step == SFAddInStep.ExportOriginalFilenames)
+                                if (actionEventArgs.Step == SFAddInStep.ThirdAddInStep)
                                     actionEventArgs.NextStep();
                                 else
                                         actionEventArgs.Finish();

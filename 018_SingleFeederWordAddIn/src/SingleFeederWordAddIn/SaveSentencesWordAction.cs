@@ -7,7 +7,7 @@ using Microsoft.Office.Core;
 
 namespace SingleFeederWordAddIn
 {
-    [WordAction(WordAction.Save)]
+    [WordAction(WordAction.SaveSentences)]
     public class SaveSentencesWordAction : ActionBase, IAddInAction
     {
         private WordVariableHelper varHelper;
@@ -35,7 +35,7 @@ namespace SingleFeederWordAddIn
 
         public void PerformAction(WPFWordActionEventArgs actionEventArgs)
         {
-            if (actionEventArgs.Step == SFAddInStep.BeginSave && addIn.IsDocumentOpen)
+            if (actionEventArgs.Step == SFAddInStep.FirstAddInStep && addIn.IsDocumentOpen)
             {         
                 try
                 {

@@ -732,7 +732,7 @@ namespace SingleFeederWordAddIn
         {
             switch (actionArgs.Step)
             {
-                case SFAddInStep.DoAction:
+                case SFAddInStep.FirstAddInStep:
                     Document doc = addIn.Application.ActiveDocument;
                     object linkToFile = true;
                     object saveWithDocument = false;

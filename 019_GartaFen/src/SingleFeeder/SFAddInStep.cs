@@ -23,18 +23,6 @@ namespace SingleFeeder
         FourthAddInStep,
         FifthWPFStep,
         FifthAddInStep,
-        Finished,
-        /// <summary>
-        /// The names the add-in's actions (018) give to the add-in steps they act in.
-        /// </summary>
-        ActionBody = FirstAddInStep,
-        BeginSave = FirstAddInStep,
-        DoAction = FirstAddInStep,
-        Start = FirstAddInStep,
-        NoCurrentSentence = SecondAddInStep,
-        NotAuthorized = SecondAddInStep,
-        VariableInserted = SecondAddInStep,
-        ExportOriginalFilenames = ThirdAddInStep,
-        ApplyingSymbols = FourthAddInStep
+        Finished
     }
 }

@@ -21,12 +21,6 @@ namespace SingleFeeder
         Create,
         CreateSaved,
         InsertVariableFromDb,
-        InsertVariableToDb,
-        /// <summary>
-        /// The names the add-in's actions (018) claim the WPF side's actions under.
-        /// </summary>
-        ApplyCorrections = SaveCorrections,
-        RunX = InsertDOCXTextBlock,
-        Save = SaveSentences
+        InsertVariableToDb
     }
 }
