@@ -16,39 +16,33 @@ namespace Microsoft.Office.Interop.Word
         private const string SettingsRelationship = "http://schemas.openxmlformats.org/officeDocument/2006/relationships/settings";
 
         /// <summary>
-        /// The paragraphs of the main document part, each ending in '\r'.
+        /// The paragraphs of the main document part, each ending in '\r'; the document variables
+        /// (of the settings part) go into variables where given.
         /// </summary>
-        public static string ReadText(string path)
-        {
-            using (Package package = Package.Open(path, FileMode.Open, FileAccess.Read))
-            {
-                PackageRelationship main = package.GetRelationshipsByType(MainRelationship).First();
-                PackagePart part = package.GetPart(PackUriHelper.ResolvePartUri(new Uri("/", UriKind.Relative), main.TargetUri));
-                using (Stream stream = part.GetStream())
-                {
-                    var paragraphs = XDocument.Load(stream).Descendants(W + "p")
-                        .Select(p => string.Concat(p.Descendants(W + "t").Select(t => t.Value)) + "\r");
-                    return string.Concat(paragraphs);
-                }
-            }
-        }
-
-        /// <summary>
-        /// The document variables (name, value) of the settings part.
-        /// </summary>
-        public static List<KeyValuePair<string, string>> ReadVariables(string path)
+        public static string Read(string path, Variables variables = null)
         {
             using (Package package = Package.Open(path, FileMode.Open, FileAccess.Read))
             {
                 PackageRelationship main = package.GetRelationshipsByType(MainRelationship).First();
                 Uri mainUri = PackUriHelper.ResolvePartUri(new Uri("/", UriKind.Relative), main.TargetUri);
-                PackageRelationship settings = package.GetPart(mainUri).GetRelationshipsByType(SettingsRelationship).FirstOrDefault();
-                if (settings == null)
-                    return new List<KeyValuePair<string, string>>();
-                using (Stream stream = package.GetPart(PackUriHelper.ResolvePartUri(mainUri, settings.TargetUri)).GetStream())
+                PackagePart part = package.GetPart(mainUri);
+                PackageRelationship settings = part.GetRelationshipsByType(SettingsRelationship).FirstOrDefault();
+                if (variables != null && settings != null)
                 {
-                    return XDocument.Load(stream).Descendants(W + "docVar")
-                        .Select(v => new KeyValuePair<string, string>((string)v.Attribute(W + "name"), (string)v.Attribute(W + "val"))).ToList();
+                    using (Stream stream = package.GetPart(PackUriHelper.ResolvePartUri(mainUri, settings.TargetUri)).GetStream())
+                    {
+                        foreach (XElement variable in XDocument.Load(stream).Descendants(W + "docVar"))
+                        {
+                            object value = (string)variable.Attribute(W + "val");
+                            variables.Add((string)variable.Attribute(W + "name"), ref value);
+                        }
+                    }
+                }
+                using (Stream stream = part.GetStream())
+                {
+                    var paragraphs = XDocument.Load(stream).Descendants(W + "p")
+                        .Select(p => string.Concat(p.Descendants(W + "t").Select(t => t.Value)) + "\r");
+                    return string.Concat(paragraphs);
                 }
             }
         }

@@ -136,16 +136,8 @@ namespace Microsoft.Office.Interop.Word
         public Document(string FullName = null)
         {
             fullName = FullName;
-            Text = FullName != null && File.Exists(FullName) ? Docx.ReadText(FullName) : "\r";
+            Text = FullName != null && File.Exists(FullName) ? Docx.Read(FullName, Variables) : "\r";
             Fields = new Fields(this);
-            if (FullName != null && File.Exists(FullName))
-            {
-                foreach (KeyValuePair<string, string> variable in Docx.ReadVariables(FullName))
-                {
-                    object value = variable.Value;
-                    Variables.Add(variable.Key, ref value);
-                }
-            }
         }
 
         internal Application Application { get; set; }
@@ -310,7 +302,7 @@ namespace Microsoft.Office.Interop.Word
         /// </summary>
         public void InsertFile(string FileName, ref object Range, ref object ConfirmConversions, ref object Link, ref object Attachment)
         {
-            string text = Docx.ReadText(FileName).TrimEnd('\r');
+            string text = Docx.Read(FileName).TrimEnd('\r');
             document.Text = document.Text.Insert(Start, text);
             document.Fields.Shift(Start, text.Length);
         }
