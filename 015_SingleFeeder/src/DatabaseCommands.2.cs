@@ -92,7 +92,7 @@ namespace SingleFeeder
                 // means a parent with several or zero style definitions makes noProblem false.
                 noProblem = noProblem && this.ExecuteSql(String.Format("UPDATE tbl_{0} set LinkedStyle_id = null, BasedOn_id = null WHERE {1}_id = {2}", styleTableName1, recordIdColumnName, parentId)) == 1;
                 additionalRelationTableDelete = true;
-                relatedTypes = new Type[] { typeof(SectionStyleAttribute), typeof(SpanStyleAttribute), typeof(ParagraphStyleAttribute), typeof(TableStyleAttribute), typeof(TabeLookStyleAttribute), typeof(TableCellStyleAttribute), typeof(TableRowStyleAttribute) };
+                relatedTypes = stylePropertyTypes;
                 enumValue = StyleValuesRelatedTo.StyleDefinition;
             }
             else if (typeof(T) == typeof(ListStyleAttribute))
