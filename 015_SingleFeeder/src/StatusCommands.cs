@@ -141,11 +141,9 @@ namespace SingleFeeder
         /// <summary>Sets every flag column: 1 for the flags given, 0 for the others.</summary>
         internal bool UpdateStatus(int statusId, string name, List<TblStatusFlag> flags)
         {
-            int rows = 0;
             return db.ExecuteNonQueryWithParams(String.Format("UPDATE tbl_status SET name = @name{0} WHERE id_status = @id",
                     String.Concat(((TblStatusFlag[])Enum.GetValues(typeof(TblStatusFlag))).Select(flag => String.Format(", {0} = {1}", flag, flags.Contains(flag) ? 1 : 0)))),
-                new DbParameter[] { MySqlWrapper.CreateParameter("@name", DatabaseHelper.EncodeString(name)), MySqlWrapper.CreateParameter("@id", statusId) },
-                ref rows);
+                MySqlWrapper.CreateParameter("@name", DatabaseHelper.EncodeString(name)), MySqlWrapper.CreateParameter("@id", statusId));
         }
 
         /// <summary>Removes the status with its links to documents, translation sets and spans.</summary>
@@ -263,7 +261,7 @@ namespace SingleFeeder
 
         internal bool AddStatusesToDocument(int bookId, List<int> statusIds)
         {
-            return statusIds.Count == 0 || Execute(String.Format("INSERT IGNORE INTO tbl_document_has_tbl_status (document_id, status_id) SELECT @id, id_status FROM tbl_status WHERE id_status IN ({0})", statusIds.CommaSeperated()), MySqlWrapper.CreateParameter("@id", bookId));
+            return statusIds.Count == 0 || db.ExecuteNonQueryWithParams(String.Format("INSERT IGNORE INTO tbl_document_has_tbl_status (document_id, status_id) SELECT @id, id_status FROM tbl_status WHERE id_status IN ({0})", statusIds.CommaSeperated()), MySqlWrapper.CreateParameter("@id", bookId));
         }
 
         /// <summary>Without status ids all statuses of the document are removed.</summary>
@@ -273,7 +271,7 @@ namespace SingleFeeder
             {
                 return true;
             }
-            return Execute("DELETE FROM tbl_document_has_tbl_status WHERE document_id = @id" + (statusIds == null ? String.Empty : String.Format(" AND status_id IN ({0})", statusIds.CommaSeperated())), MySqlWrapper.CreateParameter("@id", bookId));
+            return db.ExecuteNonQueryWithParams("DELETE FROM tbl_document_has_tbl_status WHERE document_id = @id" + (statusIds == null ? String.Empty : String.Format(" AND status_id IN ({0})", statusIds.CommaSeperated())), MySqlWrapper.CreateParameter("@id", bookId));
         }
 
         /// <summary>Gives the statuses to the translation sets and to the spans (existing statuses only).</summary>
@@ -286,7 +284,7 @@ namespace SingleFeeder
 
         private bool AddStatuses(StatusCommandsShared.RelationshipTable table, string keyColumn, string fromTable, string idColumn, List<int> ids, List<int> statusIds)
         {
-            return ids.Count == 0 || Execute(String.Format("INSERT IGNORE INTO {0} ({1}, status_id) SELECT {3}, id_status FROM {2}, tbl_status WHERE {3} IN ({4}) AND id_status IN ({5})",
+            return ids.Count == 0 || db.ExecuteNonQueryWithParams(String.Format("INSERT IGNORE INTO {0} ({1}, status_id) SELECT {3}, id_status FROM {2}, tbl_status WHERE {3} IN ({4}) AND id_status IN ({5})",
                 table, keyColumn, fromTable, idColumn, ids.CommaSeperated(), statusIds.CommaSeperated()));
         }
 
@@ -299,7 +297,7 @@ namespace SingleFeeder
 
         private bool RemoveStatuses(StatusCommandsShared.RelationshipTable table, string keyColumn, List<int> ids, List<int> statusIds)
         {
-            return ids.Count == 0 || Execute(String.Format("DELETE FROM {0} WHERE {1} IN ({2}) AND status_id IN ({3})", table, keyColumn, ids.CommaSeperated(), statusIds.CommaSeperated()));
+            return ids.Count == 0 || db.ExecuteNonQueryWithParams(String.Format("DELETE FROM {0} WHERE {1} IN ({2}) AND status_id IN ({3})", table, keyColumn, ids.CommaSeperated(), statusIds.CommaSeperated()));
         }
 
         /// <summary>Gives the status to the translation sets and spans that the maps of dependencies hold.</summary>
@@ -355,11 +353,11 @@ namespace SingleFeeder
                 TransRelCommandsShared.AppendJoinOfDocumentsByTranslations(add, false);
                 add.Append(@"INNER JOIN tbl_translation_set_has_tbl_status tssta ON tssta.translation_id = parats.translation_id
                     INNER JOIN tbl_status sta ON sta.id_status = tssta.status_id AND sta.translationInProgress = 1");
-                ok = Execute(filter == null ? add.ToString() : String.Format("{0} WHERE doc.id_document IN ({1})", add, documents));
+                ok = db.ExecuteNonQueryWithParams(filter == null ? add.ToString() : String.Format("{0} WHERE doc.id_document IN ({1})", add, documents));
             }
             if (removeUnnecessary)
             {
-                ok = Execute(String.Format(@"DELETE docsta FROM tbl_document_has_tbl_status docsta
+                ok = db.ExecuteNonQueryWithParams(String.Format(@"DELETE docsta FROM tbl_document_has_tbl_status docsta
                     INNER JOIN tbl_status sta ON sta.id_status = docsta.status_id AND sta.translationInProgress = 1
                     WHERE NOT EXISTS (SELECT 1 FROM view_tbl_document_has_tbl_translation_set docts
                         INNER JOIN tbl_translation_set_has_tbl_status tssta ON tssta.translation_id = docts.translation_id
@@ -372,7 +370,7 @@ namespace SingleFeeder
         /// <summary>Gives the spans of each translation set the statuses that the set has.</summary>
         internal bool AddMissingTranslationUnitStatuses()
         {
-            return Execute(@"INSERT IGNORE INTO tbl_span_has_tbl_status (span_id, status_id)
+            return db.ExecuteNonQueryWithParams(@"INSERT IGNORE INTO tbl_span_has_tbl_status (span_id, status_id)
                 SELECT DISTINCT sts.span_id, tssta.status_id FROM tbl_translation_set_has_tbl_status tssta
                 INNER JOIN tbl_style_set sts ON sts.translation_id = tssta.translation_id");
         }
@@ -380,12 +378,6 @@ namespace SingleFeeder
         #endregion
 
         #region reading and writing
-
-        private bool Execute(string command, params DbParameter[] @params)
-        {
-            int rows = 0;
-            return db.ExecuteNonQueryWithParams(command, @params, ref rows);
-        }
 
         private List<int> ReadIds(string query, params DbParameter[] @params)
         {
