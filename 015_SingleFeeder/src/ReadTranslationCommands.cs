@@ -1469,7 +1469,7 @@ GROUP BY translation_id;
 			foreach (string searchText in searchTexts.Where(text => !string.IsNullOrEmpty(text)))
 			{
 				conditions.Add("span LIKE @search" + parameters.Count);
-				parameters.Add(MySqlWrapper.CreateParameter("@search" + parameters.Count, "%" + searchText.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%"));
+				parameters.Add(MySqlWrapper.CreateParameter("@search" + parameters.Count, GetContainsPattern(searchText)));
 			}
 			if (!string.IsNullOrEmpty(languageShort))
 			{
@@ -1482,11 +1482,7 @@ GROUP BY translation_id;
 				conditions.Add("id_span IN (SELECT span_id FROM tbl_style_set WHERE " + bookFilter + ")");
 			}
 
-			if (ReadSpans(string.Format("SELECT id_span, span, languages_short_id FROM tbl_span {0} {1} ORDER BY span LIMIT {2}, {3}",
-				StatusCommandsShared.GetStatusJoin(statusIdsYes, true, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
-				GetConditions(statusIdsNo, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span, conditions), offset, count),
-				parameters.ToArray(), resultingSpanTexts, resultingLanguages) < 0
-				|| !ReadTranslationIdsOfSpans(resultingSpanTexts.Keys, bookFilter, resultingTranslationIds))
+			if (ReadSpanPage(statusIdsYes, statusIdsNo, conditions, parameters.ToArray(), offset, count, resultingSpanTexts, resultingLanguages, bookFilter, resultingTranslationIds) < 0)
 			{
 				return -1;
 			}
@@ -1509,15 +1505,7 @@ GROUP BY translation_id;
 			translationIds = new Dictionary<int, List<int>>();
 			const string terminologyUnits = "translation_id IN (SELECT translation_id FROM tbl_translation_set_has_tbl_status INNER JOIN tbl_status ON id_status = status_id AND isTerminology = 1)";
 			var conditions = new List<string> { "languages_short_id = @langShort", "id_span IN (SELECT span_id FROM tbl_style_set WHERE " + terminologyUnits + ")" };
-			if (ReadSpans(string.Format("SELECT id_span, span, languages_short_id FROM tbl_span {0} {1} ORDER BY span LIMIT {2}, {3}",
-				StatusCommandsShared.GetStatusJoin(statusIdsYes, true, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
-				GetConditions(statusIdsNo, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span, conditions), offset, count),
-				GetLanguageParameters(languageShort), spans, null) < 0
-				|| !ReadTranslationIdsOfSpans(spans.Keys, terminologyUnits, translationIds))
-			{
-				return -1;
-			}
-			return spans.Count;
+			return ReadSpanPage(statusIdsYes, statusIdsNo, conditions, GetLanguageParameters(languageShort), offset, count, spans, null, terminologyUnits, translationIds);
 		}
 
 		/// <summary>
@@ -1553,7 +1541,7 @@ GROUP BY translation_id;
 		{
 			var texts = new List<string>();
 			using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParam("SELECT DISTINCT span FROM tbl_span WHERE span LIKE @search ORDER BY span",
-				MySqlWrapper.CreateParameter("@search", "%" + searchText.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%")))
+				MySqlWrapper.CreateParameter("@search", GetContainsPattern(searchText))))
 			{
 				while (reader != null && reader.Read())
 				{
@@ -1587,10 +1575,24 @@ GROUP BY translation_id;
 			return string.Format("{0} {1} {2}", statusNotJoin, statusNotJoin.Length > 0 ? "AND" : "WHERE", string.Join(" AND ", conditions));
 		}
 
-		/// <summary>Reads id, text and language of each span; -1 on failure, else the number read.</summary>
-		private int ReadSpans(string query, DbParameter[] parameters, Dictionary<int, string> spans, Dictionary<string, List<int>> languages)
+		/// <summary>The LIKE pattern of the texts that contain the search text (its \, % and _ taken as they are).</summary>
+		private static string GetContainsPattern(string searchText)
 		{
-			using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParams(query, parameters))
+			return "%" + searchText.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+		}
+
+		/// <summary>
+		/// Reads id, text and language of each span of a page (offset, count) in the order of their
+		/// texts, of the spans with the statuses of statusIdsYes, none of statusIdsNo, that meet the
+		/// conditions; then their translation units (those the filter keeps, where one is given).
+		/// -1 on failure, else the number of spans read.
+		/// </summary>
+		private int ReadSpanPage(List<int> statusIdsYes, List<int> statusIdsNo, List<string> conditions, DbParameter[] parameters, int offset, int count,
+			Dictionary<int, string> spans, Dictionary<string, List<int>> languages, string translationFilter, Dictionary<int, List<int>> translationIds)
+		{
+			using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParams(string.Format("SELECT id_span, span, languages_short_id FROM tbl_span {0} {1} ORDER BY span LIMIT {2}, {3}",
+				StatusCommandsShared.GetStatusJoin(statusIdsYes, true, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span),
+				GetConditions(statusIdsNo, StatusCommandsShared.RelationshipTable.tbl_span_has_tbl_status, StatusCommandsShared.KeyPart.span, conditions), offset, count), parameters))
 			{
 				if (reader == null)
 				{
@@ -1605,7 +1607,7 @@ GROUP BY translation_id;
 					}
 				}
 			}
-			return spans.Count;
+			return ReadTranslationIdsOfSpans(spans.Keys, translationFilter, translationIds) ? spans.Count : -1;
 		}
 
 		/// <summary>The translation units of the spans (those the filter keeps, where one is given), by span.</summary>
