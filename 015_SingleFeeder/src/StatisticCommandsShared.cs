@@ -286,8 +286,8 @@ namespace SingleFeeder
             }
             int rows = 0;
             var columns = numbers.Keys.ToList();
-            return connector.ExecuteNonQueryWithParams(string.Format("UPDATE tbl_database_settings SET {0}", string.Join(", ", columns.Select(column => string.Format("`{0}` = @p{1}", column, columns.IndexOf(column))))),
-                columns.Select(column => MySqlWrapper.CreateParameter("@p" + columns.IndexOf(column), numbers[column])).ToArray(), ref rows);
+            return connector.ExecuteNonQueryWithParams(string.Format("UPDATE tbl_database_settings SET {0}", string.Join(", ", columns.Select((column, i) => string.Format("`{0}` = @p{1}", column, i)))),
+                columns.Select((column, i) => MySqlWrapper.CreateParameter("@p" + i, numbers[column])).ToArray(), ref rows);
         }
 
         internal string GetSetting(string column)
