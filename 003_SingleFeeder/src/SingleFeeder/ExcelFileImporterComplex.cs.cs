@@ -925,7 +925,8 @@ namespace SingleFeeder
         {
             // A segment counts as blocked if it is closed, in use elsewhere, or being translated
             // in the XAML editor.
-            this.blockedTranslationSetIds = new[] { TblStatusFlag.closed, TblStatusFlag.isAREDBinUSE, TblStatusFlag.isTranslatedInXAMLeditor }.SelectMany(flag => dbManager.GetTranslationSetIdsWithStatus(flag, allTranslationSetIds.Values.Distinct().ToArray())).Distinct().ToList();
+            int[] translationSetIds = allTranslationSetIds.Values.Distinct().ToArray();
+            this.blockedTranslationSetIds = new[] { TblStatusFlag.closed, TblStatusFlag.isAREDBinUSE, TblStatusFlag.isTranslatedInXAMLeditor }.SelectMany(flag => dbManager.GetTranslationSetIdsWithStatus(flag, translationSetIds)).Distinct().ToList();
 
             foreach (TranslationImportInfo blockedInfo in this.spansToWrite.Where(info => this.blockedTranslationSetIds.Contains(info.TranslationId)))
             {
