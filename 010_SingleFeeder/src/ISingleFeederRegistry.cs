@@ -1,4 +1,6 @@
 using Microsoft.Win32;
+using System;
+using System.Threading;
 
 namespace SingleFeeder
 {
@@ -21,5 +23,27 @@ namespace SingleFeeder
         string GetWordAddInPath();
         string GetSettingsPath();
         string GetMainSettingsPath();
+    }
+
+    public static class SingleFeederRegistryExtensions
+    {
+        /// <summary>
+        /// Check; if that was because registry settings could not be read/set, try again as admin.
+        /// </summary>
+        public static void CheckOrRetryAsAdmin(this ISingleFeederRegistry registry)
+        {
+            if (!registry.Check())
+            {
+                AppDomain.CurrentDomain.SetPrincipalPolicy(System.Security.Principal.PrincipalPolicy.WindowsPrincipal);
+                // SetPrincipalPolicy must run before Thread.CurrentPrincipal is read,
+                // otherwise the principal is not a WindowsPrincipal and this cast throws.
+                var principal = (System.Security.Principal.WindowsPrincipal)Thread.CurrentPrincipal;
+                if (principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator))
+                {
+                    // if this does not work, windows errors are shown
+                    registry.CheckAsAdmin();
+                }
+            }
+        }
     }
 }

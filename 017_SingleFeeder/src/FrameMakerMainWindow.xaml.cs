@@ -90,19 +90,7 @@ namespace SingleFeeder
             } else {
                 registry = SF_Resolver.Resolve<ISingleFeederRegistry> ();
                 // don't send any messages if registry is not complete
-                if (!registry.Check ())
-                {
-                    // if that was because registry settings could not be read/set try again as admin
-                    AppDomain.CurrentDomain.SetPrincipalPolicy(System.Security.Principal.PrincipalPolicy.WindowsPrincipal);
-                    // SetPrincipalPolicy must run before Thread.CurrentPrincipal is read,
-                    // otherwise the principal is not a WindowsPrincipal and this cast throws.
-                    var principal = (System.Security.Principal.WindowsPrincipal)Thread.CurrentPrincipal;
-                    if (principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator))
-                    {
-                        // if this does not work, windows errors are shown
-                        registry.CheckAsAdmin();
-                    }
-                }
+                registry.CheckOrRetryAsAdmin();
                 config = SF_Resolver.Resolve<IConfigManager>();
                 startListenerTimer = new Timer(timerInterval, DispatcherPriority.Normal, startListenerTimer_Tick, this.Dispatcher);
                 // Created disabled; it is armed by the shutdown menu item or by a

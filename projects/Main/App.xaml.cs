@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using System.Threading;
 using System.Windows;
 
 namespace SingleFeeder
@@ -24,17 +23,7 @@ namespace SingleFeeder
 
                 SF_Resolver.Mode = SF_Resolver.ResolverMode.Main;
 
-                var registry = SF_Resolver.Resolve<ISingleFeederRegistry>();
-                if (!registry.Check())
-                {
-                    // if that was because registry settings could not be read/set try again as admin
-                    AppDomain.CurrentDomain.SetPrincipalPolicy(System.Security.Principal.PrincipalPolicy.WindowsPrincipal);
-                    var principal = (System.Security.Principal.WindowsPrincipal)Thread.CurrentPrincipal;
-                    if (principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator))
-                    {
-                        registry.CheckAsAdmin();
-                    }
-                }
+                SF_Resolver.Resolve<ISingleFeederRegistry>().CheckOrRetryAsAdmin();
                 config = SF_Resolver.Resolve<IConfigManager>();
                 dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
 
