@@ -53,6 +53,16 @@ namespace SingleFeeder
             MIFContainerBase.getDatabaseId = getDatabaseId;
             MIFVariableHelper.SetDatabaseDelegates(getAllVariables, getVariablesAndValues);
         }
+
+        /// <summary>
+        /// The delegates as the database commands give them.
+        /// </summary>
+        public static void SetDatabaseDelegates(IDatabaseCommands db)
+        {
+            SetDatabaseDelegates(db.GetFramemakerXml, db.GetFramemakerDocumentClipboardXml,
+                db.UpdateFramemakerDocumentXml, db.UpdateFramemakerDocumentClipboardXml, db.GetAllPictureIdsAndCRCs,
+                db.GetAllPictureIdsAndLanguages, db.GetDatabaseId, db.GetAllVariables, db.GetVariablesAndValues);
+        }
         #endregion Database delegates
 
         #region Members

@@ -39,9 +39,7 @@ namespace SingleFeeder
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
             // the MIF containers of LoadMIF and SaveMIF read and write through these
-            MIFContainerBase.SetDatabaseDelegates(dbCommands.GetFramemakerXml, dbCommands.GetFramemakerDocumentClipboardXml,
-                dbCommands.UpdateFramemakerDocumentXml, dbCommands.UpdateFramemakerDocumentClipboardXml, dbCommands.GetAllPictureIdsAndCRCs,
-                dbCommands.GetAllPictureIdsAndLanguages, dbCommands.GetDatabaseId, dbCommands.GetAllVariables, dbCommands.GetVariablesAndValues);
+            MIFContainerBase.SetDatabaseDelegates(dbCommands);
             if (mainWindow != null)
             {
                 JoinWindow(mainWindow);

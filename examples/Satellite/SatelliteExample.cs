@@ -83,9 +83,7 @@ namespace SingleFeeder
                 Console.WriteLine("No database connection (AppSettings.ini beside Satellite.exe): no MIF");
                 return;
             }
-            MIFContainerBase.SetDatabaseDelegates(db.GetFramemakerXml, db.GetFramemakerDocumentClipboardXml,
-                db.UpdateFramemakerDocumentXml, db.UpdateFramemakerDocumentClipboardXml, db.GetAllPictureIdsAndCRCs,
-                db.GetAllPictureIdsAndLanguages, db.GetDatabaseId, db.GetAllVariables, db.GetVariablesAndValues);
+            MIFContainerBase.SetDatabaseDelegates(db);
             var data = new DataObject();
             new SatelliteMIFContainer(document, paragraph).WriteToClipboard(data);
             var mif = (data.GetData("FrameMaker UNICODE Interchange") ?? data.GetData("FrameMaker Interchange")) as MemoryStream;

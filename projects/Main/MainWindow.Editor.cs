@@ -21,9 +21,7 @@ namespace SingleFeeder
         {
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true, log_target.status_label, log_formatting.NONE);
             // the MIF documents that the editor opens read and write through these
-            MIFContainerBase.SetDatabaseDelegates(dbCommands.GetFramemakerXml, dbCommands.GetFramemakerDocumentClipboardXml,
-                dbCommands.UpdateFramemakerDocumentXml, dbCommands.UpdateFramemakerDocumentClipboardXml, dbCommands.GetAllPictureIdsAndCRCs,
-                dbCommands.GetAllPictureIdsAndLanguages, dbCommands.GetDatabaseId, dbCommands.GetAllVariables, dbCommands.GetVariablesAndValues);
+            MIFContainerBase.SetDatabaseDelegates(dbCommands);
             editor = new Editor();
             editor.setDelegateToGetMainWindow(() => this);
             editor.setDelegateForSaveUnder(SaveUnder);

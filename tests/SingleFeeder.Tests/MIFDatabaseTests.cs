@@ -91,9 +91,7 @@ namespace SingleFeeder.Tests
             doc = db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
             int fm = db.AddFramemakerDocument(doc, "handbuch.mif", "de");
             Assert.True(fm > 0);
-            MIFContainerBase.SetDatabaseDelegates(db.GetFramemakerXml, db.GetFramemakerDocumentClipboardXml,
-                db.UpdateFramemakerDocumentXml, db.UpdateFramemakerDocumentClipboardXml, db.GetAllPictureIdsAndCRCs,
-                db.GetAllPictureIdsAndLanguages, db.GetDatabaseId, db.GetAllVariables, db.GetVariablesAndValues);
+            MIFContainerBase.SetDatabaseDelegates(db);
             new StoredMIF().Import(Mif, fm);
             return fm;
         }
