@@ -177,18 +177,9 @@ namespace sfEditor_
 
         private void richTextBox_editor_DocumentChanged(object sender, EventArgs e)
         {
-            // Headers and footers are subscribed again for every section of a new document. The
-            // detach before each attach keeps one handler per collection when the same sections
-            // are seen more than once.
             if ((sender as RadRichTextBox).Document != null)
             {
-                foreach (Telerik.Windows.Documents.Model.Section section in (sender as RadRichTextBox).Document.Sections)
-                {
-                    section.Footers.Changed -= Footers_Changed;
-                    section.Headers.Changed -= Headers_Changed;
-                    section.Headers.Changed += Headers_Changed;
-                    section.Footers.Changed += Footers_Changed;
-                }
+                updateSections((sender as RadRichTextBox).Document);
                 IsReadOnlyDocumentUpdate();
             }
         }

@@ -204,12 +204,11 @@ namespace sfEditor_
         }
 
         /// <summary>
-        /// updateElements.updateSections: sections that come into the open document (a module
-        /// dropped into it) get the header and footer handlers that richTextBox_editor_DocumentChanged
-        /// gives the sections of a new document.
+        /// Headers and footers are subscribed for every section of the document: of a new document
+        /// (richTextBox_editor_DocumentChanged) and of one a module was dropped into. The detach
+        /// before each attach keeps one handler per collection when the same sections are seen
+        /// more than once.
         /// </summary>
-        private Editor updateElements { get { return this; } }
-
         private void updateSections(RadDocument document)
         {
             foreach (Section section in document.Sections)

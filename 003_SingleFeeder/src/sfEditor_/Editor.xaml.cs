@@ -310,7 +310,7 @@ namespace sfEditor_
                 // Layout is updated before sections are refreshed, so the section update sees the
                 // imported module's positions.
                 richTextBox_editor.Document.UpdateLayout();
-                updateElements.updateSections(richTextBox_editor.ActiveDocumentEditor.Document);
+                updateSections(richTextBox_editor.ActiveDocumentEditor.Document);
             }
 
             ProgressBarFinish();
