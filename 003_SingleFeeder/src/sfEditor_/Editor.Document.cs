@@ -61,31 +61,31 @@ namespace sfEditor_
 
         private void NotifyMIF(bool formatLost)
         {
-            NotifyExternalEditor("FrameMaker", formatLost);
+            NotifyExternalEditor(DocumentType.MIF, formatLost);
         }
 
         private void NotifyDOCX(bool formatLost)
         {
-            NotifyExternalEditor("Word", formatLost);
+            NotifyExternalEditor(DocumentType.DOCX, formatLost);
         }
 
         private void NotifyPPTX(bool formatLost)
         {
-            NotifyExternalEditor("PowerPoint", formatLost);
+            NotifyExternalEditor(DocumentType.PPTX, formatLost);
         }
 
         private void NotifyIDML(bool formatLost)
         {
-            NotifyExternalEditor("InDesign", formatLost);
+            NotifyExternalEditor(DocumentType.IDML, formatLost);
         }
 
         /// <summary>
-        /// The document belongs to the given program: either it is read-only here, or a change here
-        /// loses its formatting there.
+        /// The document belongs to the program of its type: either it is read-only here, or a change
+        /// here loses its formatting there.
         /// </summary>
-        private void NotifyExternalEditor(string program, bool formatLost)
+        private void NotifyExternalEditor(DocumentType type, bool formatLost)
         {
-            MessageBox.Show(string.Format(formatLost ? SharedTextResources.Editor_ExternalEditorFormatLost_Format : SharedTextResources.Editor_ExternalEditorReadOnly_Format, program));
+            MessageBox.Show(string.Format(formatLost ? SharedTextResources.Editor_ExternalEditorFormatLost_Format : SharedTextResources.Editor_ExternalEditorReadOnly_Format, type.GetExternalProgramName()));
         }
 
         /// <summary>
