@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -17,7 +18,7 @@ namespace SingleFeeder
     {
         private Editor editor;
 
-        private void InitEditor()
+        private void InitEditor(List<LanguageWrapper> languages)
         {
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true, log_target.status_label, log_formatting.NONE);
             // the MIF documents that the editor opens read and write through these
@@ -27,7 +28,7 @@ namespace SingleFeeder
             editor.setDelegateForSaveUnder(SaveUnder);
             editor.setDelegateForRecallForEmptyDocument(OpenEmptyDocument);
             editor.setDelegateForSavePdf(SavePdf);
-            editor.setAllUserLanguages(dbCommands.GetAllLanguages(), false);
+            editor.setAllUserLanguages(languages, false);
             editorHost.Content = editor;
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditorSuccess, false, false, log_target.status_label, log_formatting.NONE);
         }

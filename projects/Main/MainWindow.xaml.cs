@@ -65,7 +65,7 @@ namespace SingleFeeder
             sfSearch.LoadTranslationSetStatuses();
             ucSearchResults.ShowDocuments = true;
 
-            InitEditor();
+            InitEditor(languages);
 
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStartSuccess, false, false, log_target.status_label, log_formatting.NONE);
         }
