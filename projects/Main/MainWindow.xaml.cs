@@ -207,22 +207,19 @@ namespace SingleFeeder
         }
 
         /// <summary>
-        /// Selects the books in their tree; a book saved just now is read into it first.
+        /// Selects the books in their tree (a book saved just now is in it: refreshUCUsing read
+        /// every tree anew before).
         /// </summary>
         public void AddSelectedBooks(List<IDatabaseNode> nodes, DocumentTree tree)
         {
-            DatabaseTreeViewBuilder<DocumentNode> builder;
-            if (!treeBuilders.TryGetValue(tree, out builder))
+            TreeViewHelper<DocumentNode> treeHelper;
+            if (!treeHelpers.TryGetValue(tree, out treeHelper))
             {
                 return;
             }
-            if (nodes.Any(node => !builder.Items.Any(item => item.Id == node.GetId())))
-            {
-                BuildTree(tree);
-            }
             foreach (IDatabaseNode node in nodes)
             {
-                treeHelpers[tree].AddSelectedItem(node.GetId());
+                treeHelper.AddSelectedItem(node.GetId());
             }
         }
 
