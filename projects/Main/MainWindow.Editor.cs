@@ -20,7 +20,7 @@ namespace SingleFeeder
 
         private void InitEditor(List<LanguageWrapper> languages)
         {
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true);
             // the MIF documents that the editor opens read and write through these
             MIFContainerBase.SetDatabaseDelegates(dbCommands);
             editor = new Editor();
@@ -30,7 +30,7 @@ namespace SingleFeeder
             editor.setDelegateForSavePdf(SavePdf);
             editor.setAllUserLanguages(languages, false);
             editorHost.Content = editor;
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditorSuccess, false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditorSuccess);
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace SingleFeeder
             {
                 return;
             }
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentView, false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentView);
             var formats = new[]
             {
                 Tuple.Create(DocumentType.MIF, node.FramemakerDocumentId), Tuple.Create(DocumentType.DOCX, node.DOCXDocumentId),
@@ -195,8 +195,7 @@ namespace SingleFeeder
             {
                 setLastExportPath(System.IO.Path.GetDirectoryName(exportPath));
             }
-            setStatusLabelAndStatusProgress(done ? SharedTextResources.UCTranslationOut_btnExport_LoadingSuccessful : SharedTextResources.UCTranslationOut_btnExport_LoadingFailure,
-                false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(done ? SharedTextResources.UCTranslationOut_btnExport_LoadingSuccessful : SharedTextResources.UCTranslationOut_btnExport_LoadingFailure);
         }
 
         #endregion

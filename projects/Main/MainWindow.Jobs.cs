@@ -112,8 +112,7 @@ namespace SingleFeeder
                 return creator.CreateExcelFilesWithInterop();
             }, done =>
             {
-                setStatusLabelAndStatusProgress(done ? SharedTextResources.UCTranslationOut_btnExport_LoadingSuccessful : SharedTextResources.UCTranslationOut_btnExport_LoadingFailure,
-                    false, false, log_target.status_label, log_formatting.NONE);
+                setStatusLabelAndStatusProgress(done ? SharedTextResources.UCTranslationOut_btnExport_LoadingSuccessful : SharedTextResources.UCTranslationOut_btnExport_LoadingFailure);
                 if (creator != null)
                 {
                     TranslationImportReport.ShowDialog(creator, true);
@@ -183,8 +182,7 @@ namespace SingleFeeder
 
         private void ShowReadInResult(bool done, ITranslationImportReporter importer)
         {
-            setStatusLabelAndStatusProgress(done ? SharedTextResources.MainWindow_loadingTranslationReadInSuccess : SharedTextResources.MainWindow_loadingTranslationReadInFailure,
-                false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(done ? SharedTextResources.MainWindow_loadingTranslationReadInSuccess : SharedTextResources.MainWindow_loadingTranslationReadInFailure);
             if (importer != null)
             {
                 TranslationImportReport.ShowDialog(importer);
@@ -200,9 +198,8 @@ namespace SingleFeeder
             string question = string.Format(SharedTextResources.SendEMail_msgPart1, export.DocumentName) + Environment.NewLine + SharedTextResources.SendEMail_msgPart2;
             if (MessageBox.Show(question, Title, MessageBoxButton.OKCancel, MessageBoxImage.Question) == MessageBoxResult.OK)
             {
-                setStatusLabelAndStatusProgress(SharedTextResources.UCDocumentDatabase_startingEmailClient, false, false, log_target.status_label, log_formatting.NONE);
-                setStatusLabelAndStatusProgress(SendEMail.ShowDialog(export) == true ? SharedTextResources.UCDocumentDatabase_startingEmailClientSuccess : SharedTextResources.UCDocumentDatabase_startingEmailClientFailure,
-                    false, false, log_target.status_label, log_formatting.NONE);
+                setStatusLabelAndStatusProgress(SharedTextResources.UCDocumentDatabase_startingEmailClient);
+                setStatusLabelAndStatusProgress(SendEMail.ShowDialog(export) == true ? SharedTextResources.UCDocumentDatabase_startingEmailClientSuccess : SharedTextResources.UCDocumentDatabase_startingEmailClientFailure);
             }
         }
 

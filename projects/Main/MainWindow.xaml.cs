@@ -46,7 +46,7 @@ namespace SingleFeeder
         {
             InitializeComponent();
             Icon = BitmapFrame.Create(new Uri("pack://application:,,,/SharedControls;component/Images/logo.ico", UriKind.RelativeOrAbsolute));
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStart, true, true, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStart, true, true);
 
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
@@ -67,7 +67,7 @@ namespace SingleFeeder
 
             InitEditor(languages);
 
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStartSuccess, false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorSFStartSuccess);
         }
 
         #region Helpers
@@ -113,7 +113,8 @@ namespace SingleFeeder
         /// A status text goes to the log and, unless it is meant for the log only, to the status
         /// bar; null keeps the text shown. The animation and the wait cursor are shown while set.
         /// </summary>
-        public void setStatusLabelAndStatusProgress(string status, bool show_loading_animation, bool show_loading_cursor, log_target target, log_formatting formatting)
+        public void setStatusLabelAndStatusProgress(string status, bool show_loading_animation = false, bool show_loading_cursor = false,
+            log_target target = log_target.status_label, log_formatting formatting = log_formatting.NONE)
         {
             if (status != null)
             {
@@ -177,12 +178,12 @@ namespace SingleFeeder
 
         public void RefreshTreeView()
         {
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentList, false, true, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentList, false, true);
             foreach (DocumentTree tree in treeBuilders.Keys)
             {
                 BuildTree(tree);
             }
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentListSuccess, false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentListSuccess);
         }
 
         /// <summary>
@@ -254,7 +255,7 @@ namespace SingleFeeder
             {
                 return;
             }
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingTextSearch, true, true, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingTextSearch, true, true);
             List<int> yes, no;
             sfSearch.GetStatusFilter(out yes, out no);
             Dictionary<int, string> spanTexts, bookNames;
@@ -265,8 +266,7 @@ namespace SingleFeeder
             int found = dbCommands.FindTranslations(searchTexts, SelectedLanguageShort, yes, no, 0, searchResultCount, out spanTexts, out languages,
                 out translationIds, out bookIds, out bookNames, out externalDocumentIds);
             ShowSearchResults(spanTexts, translationIds, bookIds, bookNames);
-            setStatusLabelAndStatusProgress(found < 0 ? SharedTextResources.MainWindow_loadingTextSearchFailure : SharedTextResources.MainWindow_loadingTextSearchSuccess,
-                false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(found < 0 ? SharedTextResources.MainWindow_loadingTextSearchFailure : SharedTextResources.MainWindow_loadingTextSearchSuccess);
         }
 
         private void ShowSearchResults(Dictionary<int, string> spanTexts, Dictionary<int, List<int>> translationIds,
@@ -332,7 +332,7 @@ namespace SingleFeeder
         /// </summary>
         private void SearchFuzzy(string languageShort, List<int> spanIdsFiltered)
         {
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingTextSearch, true, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingTextSearch, true);
             Dictionary<int, string> spans;
             Dictionary<int, List<int>> translationIds;
             dbCommands.GetSpanTextsAndIds(languageShort, out spans, out translationIds);
@@ -345,7 +345,7 @@ namespace SingleFeeder
                 Dictionary<int, KeyValuePair<DocumentType, int>> externalDocumentIds;
                 dbCommands.GetBooksForSearchResults(found, out bookIds, out bookNames, out externalDocumentIds);
                 ShowSearchResults(comparison.Results, found, bookIds, bookNames);
-                setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingTextSearchSuccess, false, false, log_target.status_label, log_formatting.NONE);
+                setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingTextSearchSuccess);
             }));
             comparison.JoinFuzzyMatchesAsync(spans, spanIdsFiltered);
         }
