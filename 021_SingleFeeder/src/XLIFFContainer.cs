@@ -21,7 +21,7 @@ namespace SingleFeeder
 		IDatabaseCommands dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
 
 		public bool IsImport { get; private set; }
-		public bool IsExport { get; private set; }
+		public bool IsExport { get { return !IsImport; } }
 		/// <summary>
 		/// True when the document in memory is not the stored one ready for export: after an
 		/// import, an export or Close. LoadXml reloads it.
@@ -29,14 +29,12 @@ namespace SingleFeeder
 		public bool IsDirty { get; private set; }
 		public string Filename { get; private set; }
 		public string OriginalLanguageShort { get; private set; }
-		public string ExportLanguageShort { get; private set; }
 		/// <summary>
 		/// The locale written as target-language; the short language code when the LCID has no
 		/// locale.
 		/// </summary>
 		public string ExportLanguageCode { get; private set; }
 		public int XLIFFDocumentId { get; private set; }
-		public int ParentDocumentId { get; private set; }
 
 		/// <summary>
 		/// Import: reads the file; its source texts become SFText elements.
@@ -56,8 +54,6 @@ namespace SingleFeeder
 		public XLIFFContainer(int xliffDocumentId, int documentId)
 		{
 			XLIFFDocumentId = xliffDocumentId;
-			ParentDocumentId = documentId;
-
 			string filename, originalLanguageShort;
 			int parentDocumentId;
 			dbCommands.GetXLIFFDocument(xliffDocumentId, out filename, out originalLanguageShort, out parentDocumentId);
@@ -73,7 +69,6 @@ namespace SingleFeeder
 		public void LoadXml()
 		{
 			IsImport = false;
-			IsExport = true;
 			using (var stream = new MemoryStream())
 			{
 				dbCommands.GetXLIFFDocumentContent(XLIFFDocumentId, stream);
@@ -120,7 +115,6 @@ namespace SingleFeeder
 				XLIFFDocumentId = dbCommands.AddXLIFFDocument(parentDocumentId, Filename, currentLangShort);
 				if (XLIFFDocumentId <= 0)
 					return false;
-				ParentDocumentId = parentDocumentId;
 				OriginalLanguageShort = currentLangShort;
 
 				using (var original = File.OpenRead(Filename))
@@ -145,7 +139,6 @@ namespace SingleFeeder
 		/// </summary>
 		public void SetExportLanguage(string exportLanguageShort, int exportLCID)
 		{
-			ExportLanguageShort = exportLanguageShort;
 			ExportLanguageCode = exportLanguageShort;
 			if (exportLCID > 0)
 			{
