@@ -83,15 +83,8 @@ namespace SingleFeeder
 			document = new XmlDocument { PreserveWhitespace = true };
 			using (var reader = new XmlTextReader(stream) { Namespaces = false })
 				document.Load(reader);
-
-			// While the units read their markup (an export sets the target's InnerXml), the root
-			// declares no namespace, so that the markup stays without namespace like the rest.
-			var root = document.DocumentElement;
-			var rootAttributes = root.Attributes.OfType<XmlAttribute>().ToList();
-			root.Attributes.RemoveAll();
 			files = document.SelectNodes<XmlElement>("xliff", "file")
 				.Select((fileElement, index) => new XLIFFFile(this, fileElement, index + 1)).ToList();
-			rootAttributes.ForEach(attribute => root.Attributes.Append(attribute));
 		}
 
 		public string GetInnerXaml()

@@ -104,8 +104,12 @@ namespace SingleFeeder
 				GetTarget();
 
 				// The target is rebuilt from the source markup, so any earlier target content is
-				// replaced and the source's SFText elements are copied along with it.
-				targetElement.InnerXml = sourceElement.InnerXml;
+				// replaced and the source's SFText elements are copied along with it. The nodes are
+				// copied, not re-parsed, so they keep the document's names without namespace.
+				while (targetElement.HasChildNodes)
+					targetElement.RemoveChild(targetElement.FirstChild);
+				foreach (XmlNode child in sourceElement.ChildNodes)
+					targetElement.AppendChild(child.CloneNode(true));
 
 				var sfTextElements = targetElement.SelectNodes<XmlElement>(ElementName.SFText).ToList();
 				if (sfTextElements.Count > 0)
