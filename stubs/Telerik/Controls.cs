@@ -295,7 +295,7 @@ namespace Telerik.Windows.Controls.RichTextBoxUI
             Showing?.Invoke(this, new Menus.ContextMenuEventArgs());
             Items.Clear();
             if (ContentBuilder != null)
-                foreach (MenuItem item in ContentBuilder.Construct().SelectMany(group => group)) Items.Add(item);
+                Items.AddRange(ContentBuilder.Construct().SelectMany(group => group));
             base.OnOpened(e);
         }
     }
