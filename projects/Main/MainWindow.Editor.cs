@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
@@ -17,21 +18,19 @@ namespace SingleFeeder
     {
         private Editor editor;
 
-        private void InitEditor()
+        private void InitEditor(List<LanguageWrapper> languages)
         {
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true);
             // the MIF documents that the editor opens read and write through these
-            MIFContainerBase.SetDatabaseDelegates(dbCommands.GetFramemakerXml, dbCommands.GetFramemakerDocumentClipboardXml,
-                dbCommands.UpdateFramemakerDocumentXml, dbCommands.UpdateFramemakerDocumentClipboardXml, dbCommands.GetAllPictureIdsAndCRCs,
-                dbCommands.GetAllPictureIdsAndLanguages, dbCommands.GetDatabaseId, dbCommands.GetAllVariables, dbCommands.GetVariablesAndValues);
+            MIFContainerBase.SetDatabaseDelegates(dbCommands);
             editor = new Editor();
             editor.setDelegateToGetMainWindow(() => this);
             editor.setDelegateForSaveUnder(SaveUnder);
             editor.setDelegateForRecallForEmptyDocument(OpenEmptyDocument);
             editor.setDelegateForSavePdf(SavePdf);
-            editor.setAllUserLanguages(dbCommands.GetAllLanguages(), false);
+            editor.setAllUserLanguages(languages, false);
             editorHost.Content = editor;
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditorSuccess, false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditorSuccess);
         }
 
         /// <summary>
@@ -65,7 +64,7 @@ namespace SingleFeeder
             {
                 return;
             }
-            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentView, false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_loadingDocumentView);
             var formats = new[]
             {
                 Tuple.Create(DocumentType.MIF, node.FramemakerDocumentId), Tuple.Create(DocumentType.DOCX, node.DOCXDocumentId),
@@ -196,8 +195,7 @@ namespace SingleFeeder
             {
                 setLastExportPath(System.IO.Path.GetDirectoryName(exportPath));
             }
-            setStatusLabelAndStatusProgress(done ? SharedTextResources.UCTranslationOut_btnExport_LoadingSuccessful : SharedTextResources.UCTranslationOut_btnExport_LoadingFailure,
-                false, false, log_target.status_label, log_formatting.NONE);
+            setStatusLabelAndStatusProgress(done ? SharedTextResources.UCTranslationOut_btnExport_LoadingSuccessful : SharedTextResources.UCTranslationOut_btnExport_LoadingFailure);
         }
 
         #endregion
