@@ -35,8 +35,9 @@ namespace SingleFeeder
     {
         Saved = 0,
         MODIFIED = 1,
-        ChangeInSpans = 2,
-        SegmentsSaved = 3,
+        // the book's translation units are saved: the exports and DocumentIsFullyTranslated ask for 2
+        SegmentsSaved = 2,
+        ChangeInSpans = 3,
         DocumentGenerated = 4,
         isInEditMode = 5,
         isReadOnly = 6
