@@ -38,8 +38,11 @@ namespace SingleFeeder
         {
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
-            // the MIF containers of LoadMIF and SaveMIF read and write through these
+            // the MIF containers of LoadMIF and SaveMIF read and write through these, and the
+            // windows' pictures and base language through the span and picture delegates
             MIFContainerBase.SetDatabaseDelegates(dbCommands);
+            SFSpan.SetDatabaseDelegates(dbCommands.GetSpansAndStylesSingle, dbCommands.GetBaseLanguageShort, dbCommands.GetBaseLanguageLong);
+            SFImageInline.SetDatabaseDelegates(dbCommands);
             if (mainWindow != null)
             {
                 JoinWindow(mainWindow);

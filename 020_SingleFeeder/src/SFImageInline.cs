@@ -178,6 +178,21 @@ namespace SingleFeeder
             SFImageInline.getDatabaseId = getDatabaseId;
         }
 
+        /// <summary>
+        /// The delegates as the database commands give them, the preview reader among them.
+        /// </summary>
+        public static void SetDatabaseDelegates(IDatabaseCommands db)
+        {
+            SetDatabaseDelegates(db.GetPictureSetId, db.GetPictureId, db.GetPictureNameByPictureSet, db.GetPictureName,
+                db.GetSharedPictureDirectory, db.GetPictureFileCrc32, db.RegisterPictureFile, db.GetPictureFormatData,
+                db.GetOriginalPictureDataIntoStream, db.GetPictureIdByCRC, db.GetPictureSetIdByNameCat, db.GetPictureIdsByCRC,
+                db.GetPreviewPictureData, db.GetOriginalPictureData, db.GetPictureIdByName, db.GetPictureInfo,
+                db.GetPictureDataCombined, db.UpdatePictureOriginalData, db.UpdatePictureOriginalDataFromStream,
+                db.UpdatePicturePreviewData, db.UpdatePictureCRC, db.UpdatePictureData, db.UpdatePictureDataAndOriginal,
+                db.UpdatePictureDataAndOriginalFromStream, db.UpdatePictureDimensions, db.AddPictureAndPictureSetFromStream,
+                db.AddPictureAndPictureSet, db.AddPictureFromStream, db.AddPicture, db.AddPictureToSet, db.GetDatabaseId);
+        }
+
         public static void GetPictureFormatData(int pictureId, out string crc32, out int width, out int height, out string extension)
         {
             bool unsupported;

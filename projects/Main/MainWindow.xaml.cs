@@ -53,6 +53,9 @@ namespace SingleFeeder
             helper = SF_Resolver.Resolve<IHelperFunctions>();
             // the Excel read-in asks the database through it (SFSpan gets its readers from the editor)
             BookTranslationWrapper.SetDatabaseDelegates(dbCommands.IsSpanChangeAllowed);
+            // the pictures of the editor's documents and exports, and the picture tags of the Excel read-out
+            SFImageInline.SetDatabaseDelegates(dbCommands);
+            PictureTranslationHelper.SetDatabaseDelegates(dbCommands.GetAllPictureSetIdsAndNames);
 
             List<LanguageWrapper> languages = dbCommands.GetAllLanguages();
             cbLanguage.ItemsSource = languages;

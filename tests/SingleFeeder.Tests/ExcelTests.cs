@@ -34,11 +34,11 @@ namespace SingleFeeder.Tests
         /// <summary>
         /// Book "Handbuch" with the one sentence "Drücken Sie Start", "Start" bold (translation id 1).
         /// </summary>
-        static int StoreBook(IDatabaseCommands db)
+        static int StoreBook(IDatabaseCommands db, List<SFSpan> sentence = null)
         {
             PrepareLanguages(db);
             int doc = db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
-            var sentence = new List<SFSpan> { new SFSpan { Text = "Drücken Sie " }, new SFSpan { Text = "Start", FontWeight = "Bold" } };
+            sentence = sentence ?? new List<SFSpan> { new SFSpan { Text = "Drücken Sie " }, new SFSpan { Text = "Start", FontWeight = "Bold" } };
             int translationId = -1, styleSetId = 0, spanId = 0;
             Assert.True(new XamlValidator(string.Empty).SaveSpansInDatabase(sentence, "de", true, ref translationId, ref styleSetId, ref spanId));
             db.PrepareInsertParagraph("p-1", new Dictionary<Enum, object> { { SFParagraphAttribute.StyleName, "Body" } });
@@ -132,6 +132,26 @@ namespace SingleFeeder.Tests
                 string again = Export(t.Db, doc);
                 Assert.Equal(SharedTextResources.ExcelTranslationStatePreTranslated, Cell(again, 2, 3).Text);
                 Assert.Equal(new[] { "Press ", "Start*" }, Runs(Cell(again, 2, 4)));
+            }
+        }
+
+        [Fact]
+        public void SentenceWithAPictureIsReadOutInTheComplexLayoutWithThePictureTag()
+        {
+            using (var t = new TestDatabase("sf_test_excel_picture"))
+            {
+                IDatabaseCommands db = t.Db;
+                db.GetDatabaseId(true);
+                int pictureId, setId = db.AddPictureAndPictureSet(new byte[] { 1 }, "png", "Schalter oben", 1, "CAFE0002", "uni", false, 16, 8, out pictureId);
+                // as the main window sets them after connecting
+                SFImageInline.SetDatabaseDelegates(db);
+                PictureTranslationHelper.SetDatabaseDelegates(db.GetAllPictureSetIdsAndNames);
+                int doc = StoreBook(db, new List<SFSpan> { new SFSpan { Text = "Drücken Sie " }, new SFSpan { Text = SFSpan.ImagePlaceholderText, PictureSetId = setId } });
+
+                var creator = new ExcelFileCreatorComplex(doc, true, new List<string> { "English" }, "Deutsch", new List<string> { "en" }, "de", db,
+                    Path.Combine(NewFolder(), "Handbuch.xlsx"), false, true, -1, false, null, false, false, new BackgroundWorker { WorkerReportsProgress = true });
+                Assert.True(creator.CreateExcelFilesWithInterop());
+                Assert.Equal("Drücken Sie <image:" + setId + "%3BSchalter_oben/>", Cell(creator.SavedTo, 2, 2).Text);
             }
         }
 

@@ -52,13 +52,8 @@ namespace SingleFeederWordAddIn
             SimpleHelper.DebugMethodName(MethodBase.GetCurrentMethod());
             SFSpan.SetDatabaseDelegates(dbCommands.GetSpansAndStylesSingle, dbCommands.GetBaseLanguageShort, dbCommands.GetBaseLanguageLong);
             BookTranslationWrapper.SetDatabaseDelegates(dbCommands.IsSpanChangeAllowed);
-            SFImageInline.SetDatabaseDelegates(getPictureId: dbCommands.GetPictureId,
-                getPictureNameByPictureSet: dbCommands.GetPictureNameByPictureSet,
-                getSharedPictureDirectory: dbCommands.GetSharedPictureDirectory,
-                getPictureFileCrc32: dbCommands.GetPictureFileCrc32,
-                registerPictureFile: dbCommands.RegisterPictureFile,
-                getPictureFormatData: dbCommands.GetPictureFormatData,
-                getOriginalPictureDataIntoStream: dbCommands.GetOriginalPictureDataIntoStream);
+            SFImageInline.SetDatabaseDelegates(dbCommands);
+            PictureTranslationHelper.SetDatabaseDelegates(dbCommands.GetAllPictureSetIdsAndNames);
         }
 
         #endregion
