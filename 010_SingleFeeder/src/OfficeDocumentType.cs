@@ -7,7 +7,6 @@ namespace SingleFeeder
     {
         DOCX,
         PPTX,
-        Sheet,
-        Template
+        Sheet
     }
 }

@@ -45,7 +45,7 @@ namespace SingleFeeder
             var window = Parent as Window;
             window.Focus();
             StringBuilder b = new StringBuilder();
-            // MIF exports take precedence over DocumentType; for other exports only Template and
+            // MIF exports take precedence over DocumentType; for other exports only DOCX and
             // Sheet build a message.
             if (exportFinishedArgs.IsMIF)
             {
@@ -55,7 +55,7 @@ namespace SingleFeeder
             {
                 switch (exportFinishedArgs.DocumentType.Value)
                 {
-                    case OfficeDocumentType.Template:
+                    case OfficeDocumentType.DOCX:
                         b.Append(SharedTextResources.SendEMail_msgSendingEmail_Format_Part02);
                         break;
 

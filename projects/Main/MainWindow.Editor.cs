@@ -29,17 +29,32 @@ namespace SingleFeeder
             editor.setDelegateForRecallForEmptyDocument(OpenEmptyDocument);
             editor.setDelegateForSavePdf(SavePdf);
             editor.setAllUserLanguages(languages, false);
+            // an exported DOCX is offered by e-mail, as the Excel read-out is
+            editor.OfficeDocumentExported += (sender, e) => OfferToSendEMail(e);
             editorHost.Content = editor;
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditorSuccess);
         }
 
         /// <summary>
         /// The editor's unsaved tabs are offered for saving first; the window stays open where
-        /// that is cancelled or goes on in the background.
+        /// that is cancelled, and closes when a save in the background ends (as the editor's
+        /// language change goes on after it).
         /// </summary>
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            e.Cancel = editor.saveTabs(false, e) != Editor.SaveTabsResult.Saved;
+            editor.SavedTabAsync += Editor_SavedTabAsync;
+            Editor.SaveTabsResult result = editor.saveTabs(false, e);
+            if (result != Editor.SaveTabsResult.Async)
+            {
+                editor.SavedTabAsync -= Editor_SavedTabAsync;
+            }
+            e.Cancel = result != Editor.SaveTabsResult.Saved;
+        }
+
+        private void Editor_SavedTabAsync(object sender, EventArgs e)
+        {
+            editor.SavedTabAsync -= Editor_SavedTabAsync;
+            Close();
         }
 
         #region Open and save
@@ -111,7 +126,9 @@ namespace SingleFeeder
 
         /// <summary>
         /// The editor's Save As: name, kind and category of the book in SaveUnderUCShared, which
-        /// creates a new book where they are new.
+        /// creates a new book where they are new. The tab (the new one being saved, else the one
+        /// shown) takes the book; in a new book the file it was imported from is kept, then its
+        /// document (the editor's XAML where none is given) is stored.
         /// </summary>
         private SaveUnderResult SaveUnder(DocumentTree tree, int bookId, int stylesheetId, string languageShort, string xaml, string proposal)
         {
@@ -128,6 +145,13 @@ namespace SingleFeeder
                 {
                     dbCommands.UpdateDocumentStyleSheet(result.BookId, stylesheetId);
                 }
+                result.Xaml = string.IsNullOrEmpty(xaml) ? editor.getXamlforSaveUnder() : xaml;
+                result.TabObject = editor.changeNameFromSaveUnder(result.BookId, saveUnder.BookName, proposal, result.Tree);
+                if (result.BookId != bookId && !result.TabObject.StoreImportedFile(languageShort, dbCommands))
+                {
+                    FGMessageBox.ShowErrorDetailsInLog();
+                }
+                SaveDocumentXaml(result.Xaml, false, languageShort, result.BookId, result.Tree, true, result.TabObject);
                 window.Close();
             };
             saveUnder.CancelClick += (sender, e) => window.Close();

@@ -4,7 +4,8 @@
 // (FontWeights.Bold.ToString() gives "Bold"), and the colour that the Telerik stand-in's Span keeps;
 // for StyleBuilder, which fills the Telerik stand-in's style properties from the DOCX and PPTX styles:
 // the flow direction, the font family by name, and the converters of font weights, font styles and
-// colours ("#AARRGGBB" or "#RRGGBB") from their text.
+// colours ("#AARRGGBB" or "#RRGGBB") from their text; the image source that the editor's tab keeps
+// its icons as (so that the tab's container can be stored with its book).
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
 namespace System.Windows
@@ -114,6 +115,7 @@ namespace System.Windows.Media
         }
     }
     public class Visual { }
+    public class ImageSource { }
 }
 
 namespace System.Windows.Media.Imaging

@@ -66,10 +66,15 @@ namespace SingleFeeder.Tests
                 var paragraphs = Paragraphs(imported.GetInnerXaml());
                 Assert.Equal(new[] { "Welcome\u00A0home", "Press", "Start", "now" }, paragraphs.Values.Select(spans => spans.Single().Text));
                 Assert.Equal(new[] { "title", "button", "button", "button" }, paragraphs.Keys.Select(tag => tag.XLIFFUnitId));
-                Assert.True(imported.CreateInDB(7, "en"));
+                // the main window's Save As keeps the imported file with the tab's new book
+                db.AddDefaultCategories();
+                int book = db.CreateDocument("Start", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                Assert.True(new sfEditor_.Assist.tabObject(book, "Start", false, DocumentTree.Document) { SpecialTypeObject = imported }.StoreImportedFile("en", db));
 
-                // as the Editor opens the stored document
-                var stored = new XLIFFContainer(imported.XLIFFDocumentId, 7);
+                // the book's row as the main window's tree reads it (DocumentNode), then the stored
+                // document as the Editor opens it
+                var row = db.GetDocumentIdsNamesAndCategorys(null, DocumentTree.Document, null, null).Single();
+                var stored = new XLIFFContainer((int)row[DocumentDetails.id_xliff_document], book);
                 Assert.Equal(path, stored.Filename);
                 Assert.Equal("en", stored.OriginalLanguageShort);
                 stored.SetExportLanguage("de", db.GetLanguageLCID("de"));

@@ -179,6 +179,24 @@ namespace sfEditor_.Assist
             return this.shortLang;
         }
 
+        /// <summary>
+        /// Stores the file the tab was imported from (its container) with the tab's book, before
+        /// the editor's save writes the book's translation units; false where the container
+        /// could not be stored. A tab without one stores nothing.
+        /// </summary>
+        public bool StoreImportedFile(String languageShort, SingleFeeder.IDatabaseCommands dbCommands)
+        {
+            if (specialTypeObject_ is SingleFeeder.OfficeContainer office)
+                return office.CreateInDB(BookId, languageShort);
+            if (specialTypeObject_ is SingleFeeder.XLIFFContainer xliff)
+                return xliff.CreateInDB(BookId, languageShort);
+            if (specialTypeObject_ is SingleFeeder.IDMLContainer idml)
+                idml.CreateInDB(BookId, languageShort, dbCommands);
+            else if (specialTypeObject_ is SingleFeeder.MIFContainer mif)
+                mif.CreateInDB(BookId, Tree, languageShort);
+            return true;
+        }
+
         public String ProposeDocumentName()
         {
             String propsedDocName = this.getDocumentName();
