@@ -21,8 +21,6 @@ namespace SingleFeeder
         private void InitEditor(List<LanguageWrapper> languages)
         {
             setStatusLabelAndStatusProgress(SharedTextResources.MainWindow_ctorLoadingEditor, true, true);
-            // the MIF documents that the editor opens read and write through these
-            MIFContainerBase.SetDatabaseDelegates(dbCommands);
             editor = new Editor();
             editor.setDelegateToGetMainWindow(() => this);
             editor.setDelegateForSaveUnder(SaveUnder);

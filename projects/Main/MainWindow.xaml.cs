@@ -51,11 +51,9 @@ namespace SingleFeeder
             dbCommands = SF_Resolver.Resolve<IDatabaseCommands>();
             config = SF_Resolver.Resolve<IConfigManager>();
             helper = SF_Resolver.Resolve<IHelperFunctions>();
-            // the Excel read-in asks the database through it (SFSpan gets its readers from the editor)
+            // the Excel read-in asks the database through it (SFSpan, SFImageInline, PictureTranslationHelper
+            // and the MIF containers get theirs from the editor)
             BookTranslationWrapper.SetDatabaseDelegates(dbCommands.IsSpanChangeAllowed);
-            // the pictures of the editor's documents and exports, and the picture tags of the Excel read-out
-            SFImageInline.SetDatabaseDelegates(dbCommands);
-            PictureTranslationHelper.SetDatabaseDelegates(dbCommands.GetAllPictureSetIdsAndNames);
 
             List<LanguageWrapper> languages = dbCommands.GetAllLanguages();
             cbLanguage.ItemsSource = languages;

@@ -143,7 +143,7 @@ namespace SingleFeeder.Tests
                 IDatabaseCommands db = t.Db;
                 db.GetDatabaseId(true);
                 int pictureId, setId = db.AddPictureAndPictureSet(new byte[] { 1 }, "png", "Schalter oben", 1, "CAFE0002", "uni", false, 16, 8, out pictureId);
-                // as the main window sets them after connecting
+                // as the editor sets them (in the main program and the editor program)
                 SFImageInline.SetDatabaseDelegates(db);
                 PictureTranslationHelper.SetDatabaseDelegates(db.GetAllPictureSetIdsAndNames);
                 int doc = StoreBook(db, new List<SFSpan> { new SFSpan { Text = "Drücken Sie " }, new SFSpan { Text = SFSpan.ImagePlaceholderText, PictureSetId = setId } });

@@ -206,8 +206,12 @@
                 Console.WriteLine("Editor(): 1");
 
                 dbmanager = SingleFeeder.SF_Resolver.Resolve<IDatabaseCommands>();
-                // XamlValidator puts the stored sentences back into a document through SFSpan.
+                // XamlValidator puts the stored sentences back into a document through SFSpan; the
+                // pictures, their tags and the MIF documents read and write through these.
                 SFSpan.SetDatabaseDelegates(dbmanager.GetSpansAndStylesSingle, dbmanager.GetBaseLanguageShort, dbmanager.GetBaseLanguageLong);
+                SFImageInline.SetDatabaseDelegates(dbmanager);
+                PictureTranslationHelper.SetDatabaseDelegates(dbmanager.GetAllPictureSetIdsAndNames);
+                MIFContainerBase.SetDatabaseDelegates(dbmanager);
                 Console.WriteLine("Editor(): 2");
                 helperFunc = SingleFeeder.SF_Resolver.Resolve<IHelperFunctions>();
                 Console.WriteLine("Editor(): 3");
