@@ -53,6 +53,8 @@ namespace SingleFeeder
             helper = SF_Resolver.Resolve<IHelperFunctions>();
             // the Excel read-in asks the database through it (SFSpan gets its readers from the editor)
             BookTranslationWrapper.SetDatabaseDelegates(dbCommands.IsSpanChangeAllowed);
+            // the trees' books are renamed, moved and deleted through these
+            DocumentNode.SetDatabaseDelegates(dbCommands.GetDocumentId, dbCommands.CreateDocument, dbCommands.UpdateDocumentName, dbCommands.UpdateDocumentCategory, dbCommands.DeleteDocument);
 
             List<LanguageWrapper> languages = dbCommands.GetAllLanguages();
             cbLanguage.ItemsSource = languages;

@@ -1,6 +1,6 @@
 // Stands in for WPF's PresentationFramework under Mono: only the types named in the signatures of
-// IHelperFunctions and of FGMessageBox, the bases of the Word add-in's controls and window
-// (empty), the font size converter that SFSpan keeps in a static field, and the message box that
+// IHelperFunctions and of FGMessageBox, the bases of the Word add-in's controls and window and of
+// the trees' items (empty), the font size converter that SFSpan keeps in a static field, and the message box that
 // the translation code shows its messages in.
 [assembly: System.Reflection.AssemblyVersion("4.0.0.0")]
 
@@ -60,6 +60,9 @@ namespace System.Windows.Controls
     public class ItemsControl { }
     public class DataGrid : ItemsControl { }
     public class DataGridCell { }
+
+    /// <summary>The base of the trees' items, so that DocumentNode, which keeps its item, loads.</summary>
+    public class TreeViewItem : ItemsControl { }
 
     /// <summary>The base of the Word add-in's controls, so that its action lookup can list the assembly's types.</summary>
     public class UserControl { }

@@ -48,7 +48,7 @@ namespace SingleFeeder.Tests
                 Assert.Equal("<t:RadDocument />", db.GetDocumentXml(doc));
                 Assert.Single(db.GetVariableIdsByDocument(doc));
 
-                // DocumentNode (a WPF tree item, not loaded under Mono) renames where GetDocumentId finds no document of that name
+                // DocumentNode renames where GetDocumentId finds no document of that name (DocumentNodeTests)
                 Assert.True(db.UpdateDocumentName(doc, "Manual"));
                 Assert.Equal(doc, db.GetDocumentId("Manual", 1, DocumentTree.Document));
                 Assert.Equal(-1, db.GetDocumentId("Manual", 1, DocumentTree.Module));
