@@ -5,7 +5,8 @@ namespace SingleFeeder
 {
     #region EnterNameDialog Class
     /// <summary>
-    /// A small modal window that asks for a new name (renaming a category or a stylesheet).
+    /// A small modal window that asks for a new name (a new category, or renaming a category, a
+    /// book or a stylesheet).
     /// DialogResult is true and NewName is set when a name that differs from the old one was
     /// accepted.
     /// </summary>
@@ -14,15 +15,20 @@ namespace SingleFeeder
         public enum EnterNameUsage
         {
             CategoryRename,
-            RenameStylesheet
+            RenameStylesheet,
+            CategoryNew,
+            BookRename
         }
 
         #region _constructor_
-        public EnterNameDialog(string name, EnterNameUsage usage)
+        /// <param name="tree">BookRename: the tree of the book, which names it in the title</param>
+        public EnterNameDialog(string name, EnterNameUsage usage, DocumentTree tree = DocumentTree.Document)
         {
             oldName = name;
-            string what = usage == EnterNameUsage.CategoryRename ? DatabaseItemType.Category.GetLabel() : SharedTextResources.Stylesheet;
-            Title = string.Format(SharedTextResources.EnterNameDialog_TitleRename_Format, what);
+            string what = usage == EnterNameUsage.RenameStylesheet ? SharedTextResources.Stylesheet
+                : usage == EnterNameUsage.BookRename ? tree.GetBookLabel() : DatabaseItemType.Category.GetLabel();
+            bool isNew = usage == EnterNameUsage.CategoryNew;
+            Title = string.Format(isNew ? SharedTextResources.EnterNameDialog_TitleNew_Format : SharedTextResources.EnterNameDialog_TitleRename_Format, what);
             SizeToContent = SizeToContent.WidthAndHeight;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             ResizeMode = ResizeMode.NoResize;
@@ -31,7 +37,7 @@ namespace SingleFeeder
             panel.Children.Add(new Label() { Content = SharedTextResources.EnterNameDialog_lblName });
             txtName = new TextBox() { Text = name, MinWidth = 250 };
             panel.Children.Add(txtName);
-            Button btnOk = new Button() { Content = SharedTextResources.EnterNameDialog_btn_addRename, IsDefault = true, Margin = new Thickness(0, 8, 0, 0) };
+            Button btnOk = new Button() { Content = isNew ? SharedTextResources.EnterNameDialog_btn_addNew : SharedTextResources.EnterNameDialog_btn_addRename, IsDefault = true, Margin = new Thickness(0, 8, 0, 0) };
             btnOk.Click += btnOk_Click;
             panel.Children.Add(btnOk);
             Content = panel;

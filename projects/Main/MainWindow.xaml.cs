@@ -160,6 +160,20 @@ namespace SingleFeeder
             var builder = new DatabaseTreeViewBuilder<DocumentNode>(treeView, categoryHelper, itemDoubleClick: treeItem_MouseDoubleClick, sortItems: true);
             treeBuilders[tree] = builder;
             treeHelpers[tree] = new TreeViewHelper<DocumentNode>(builder, treeView, this, tree);
+            // one context menu per item (a menu can't be shared)
+            var categoryMenu = new TreeViewContextMenuFactory(new TreeViewContextMenuItemFactory[]
+                {
+                    new TreeViewContextMenuItemFactory(SharedTextResources.UCDocumentDatabase_conCategoryAdd, new RoutedEventHandler(conCategoryAdd_Click)),
+                    new TreeViewContextMenuItemFactory(SharedTextResources.UCDocumentDatabase_conCategoryRename, new RoutedEventHandler(conCategoryRename_Click)),
+                    new TreeViewContextMenuItemFactory(SharedTextResources.UCDocumentDatabase_conCategoryDelete, new RoutedEventHandler(conCategoryDelete_Click))
+                });
+            var itemMenu = new TreeViewContextMenuFactory(new TreeViewContextMenuItemFactory[]
+                {
+                    new TreeViewContextMenuItemFactory(SharedTextResources.ResourceManager.GetStringAdvanced("UCDocumentDatabase_Con", tree, "DoRename"), new RoutedEventHandler(conBookRename_Click)),
+                    new TreeViewContextMenuItemFactory(SharedTextResources.ResourceManager.GetStringAdvanced("UCDocumentDatabase_Con", tree, "DoDelete"), new RoutedEventHandler(conBookDelete_Click))
+                });
+            builder.CategoryItemAdded += (sender, e) => e.TreeViewItem.ContextMenu = categoryMenu.Build();
+            builder.ItemAdded += (sender, e) => e.TreeViewItem.ContextMenu = itemMenu.Build();
             statusFilter.Tag = tree;
             statusFilter.LoadDocumentStatuses(this, tree);
         }
@@ -244,6 +258,117 @@ namespace SingleFeeder
             statusFilterYes[tree] = yes;
             statusFilterNo[tree] = no;
             BuildTree(tree);
+        }
+
+        #endregion
+
+        #region Trees: context menus
+
+        /// <summary>
+        /// The item whose context menu was clicked is selected: the tree's operations act on the
+        /// selection.
+        /// </summary>
+        private TreeViewItemMultiSelect SelectMenuTarget(object sender)
+        {
+            var item = (TreeViewItemMultiSelect)((ContextMenu)((MenuItem)sender).Parent).PlacementTarget;
+            treeHelpers[SelectedTree].SelectTreeViewItem(item);
+            return item;
+        }
+
+        /// <summary>
+        /// The three trees show the same categories: after a change in the tree shown the others
+        /// are read anew.
+        /// </summary>
+        private void BuildOtherTrees()
+        {
+            foreach (DocumentTree tree in treeBuilders.Keys.Where(tree => tree != SelectedTree).ToList())
+            {
+                BuildTree(tree);
+            }
+        }
+
+        /// <summary>
+        /// Shows how a change of the categories ended, and after a change the other trees.
+        /// </summary>
+        private void CategoriesChanged(bool success, bool cancel, string successText, string cancelText, string failureText)
+        {
+            setStatusLabelAndStatusProgress(success ? successText : cancel ? cancelText : failureText);
+            if (success)
+            {
+                BuildOtherTrees();
+            }
+        }
+
+        private void conCategoryAdd_Click(object sender, RoutedEventArgs e)
+        {
+            SelectMenuTarget(sender);
+            var dialog = new EnterNameDialog(string.Empty, EnterNameDialog.EnterNameUsage.CategoryNew) { Owner = this };
+            bool added = false, cancel = dialog.ShowDialog() != true;
+            if (!cancel)
+            {
+                int count = treeBuilders[SelectedTree].Categories.Count;
+                treeHelpers[SelectedTree].AddCategory(dialog.NewName);
+                added = treeBuilders[SelectedTree].Categories.Count > count;
+            }
+            CategoriesChanged(added, cancel, SharedTextResources.UCDocumentDatabase_conCategoryAddSuccess,
+                SharedTextResources.UCDocumentDatabase_conCategoryAddCancel, SharedTextResources.UCDocumentDatabase_conCategoryAddFailure);
+        }
+
+        private void conCategoryRename_Click(object sender, RoutedEventArgs e)
+        {
+            SelectMenuTarget(sender);
+            bool success, cancel;
+            treeHelpers[SelectedTree].RenameCategory(out success, out cancel);
+            CategoriesChanged(success, cancel, SharedTextResources.UCDocumentDatabase_conCategoryRenameSuccess,
+                SharedTextResources.UCDocumentDatabase_conCategoryRenameCancel, SharedTextResources.UCDocumentDatabase_conCategoryRenameFailure);
+        }
+
+        /// <summary>
+        /// DeleteCategory asks first.
+        /// </summary>
+        private void conCategoryDelete_Click(object sender, RoutedEventArgs e)
+        {
+            SelectMenuTarget(sender);
+            bool success, cancel, failure;
+            treeHelpers[SelectedTree].DeleteCategory(out success, out cancel, out failure);
+            CategoriesChanged(success, cancel, SharedTextResources.UCDocumentDatabase_conCategoryDeleteSuccess,
+                SharedTextResources.UCDocumentDatabase_conCategoryDeleteCancel, SharedTextResources.UCDocumentDatabase_conCategoryDeleteFailure);
+        }
+
+        private void conBookRename_Click(object sender, RoutedEventArgs e)
+        {
+            TreeViewItemMultiSelect item = SelectMenuTarget(sender);
+            var node = (DocumentNode)item.Tag;
+            var dialog = new EnterNameDialog(node.Name, EnterNameDialog.EnterNameUsage.BookRename, node.Tree) { Owner = this };
+            if (dialog.ShowDialog() != true)
+            {
+                setStatusLabelAndStatusProgress(SharedTextResources.UCDocumentDatabase_conDocumentRenameCancel);
+            }
+            else if (node.Rename(dialog.NewName, node.Tree))
+            {
+                treeBuilders[node.Tree].ItemRenamed(node, item);
+                setStatusLabelAndStatusProgress(SharedTextResources.UCDocumentDatabase_conDocumentRenameSuccess);
+            }
+            else
+            {
+                MessageBox.Show(SharedTextResources.UCDocumentDatabase_msgNameAlreadyExistsInCategory);
+                setStatusLabelAndStatusProgress(SharedTextResources.UCDocumentDatabase_conDocumentRenameFailure);
+            }
+        }
+
+        private void conBookDelete_Click(object sender, RoutedEventArgs e)
+        {
+            SelectMenuTarget(sender);
+            DocumentNode node;
+            if (MessageBox.Show(SharedTextResources.UCDocumentDatabase_msgConfirmDeletion, SharedTextResources.Warning, MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes)
+            {
+                setStatusLabelAndStatusProgress(SharedTextResources.UCDocumentDatabase_conDocumentDeleteCancel);
+            }
+            else
+            {
+                setStatusLabelAndStatusProgress(treeHelpers[SelectedTree].DeleteSelectedItem(out node)
+                    ? SharedTextResources.UCDocumentDatabase_conDocumentDeleteSuccess : SharedTextResources.UCDocumentDatabase_conDocumentDeleteFailure);
+            }
         }
 
         #endregion
