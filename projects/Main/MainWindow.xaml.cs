@@ -160,7 +160,7 @@ namespace SingleFeeder
             var builder = new DatabaseTreeViewBuilder<DocumentNode>(treeView, categoryHelper, itemDoubleClick: treeItem_MouseDoubleClick, sortItems: true);
             treeBuilders[tree] = builder;
             treeHelpers[tree] = new TreeViewHelper<DocumentNode>(builder, treeView, this, tree);
-            // one context menu per item (a menu can't be shared)
+            // one context menu per item (a menu can't be shared), and dragging to categories and the editor
             var categoryMenu = new TreeViewContextMenuFactory(new TreeViewContextMenuItemFactory[]
                 {
                     new TreeViewContextMenuItemFactory(SharedTextResources.UCDocumentDatabase_conCategoryAdd, new RoutedEventHandler(conCategoryAdd_Click)),
@@ -172,8 +172,31 @@ namespace SingleFeeder
                     new TreeViewContextMenuItemFactory(SharedTextResources.ResourceManager.GetStringAdvanced("UCDocumentDatabase_Con", tree, "DoRename"), new RoutedEventHandler(conBookRename_Click)),
                     new TreeViewContextMenuItemFactory(SharedTextResources.ResourceManager.GetStringAdvanced("UCDocumentDatabase_Con", tree, "DoDelete"), new RoutedEventHandler(conBookDelete_Click))
                 });
-            builder.CategoryItemAdded += (sender, e) => e.TreeViewItem.ContextMenu = categoryMenu.Build();
-            builder.ItemAdded += (sender, e) => e.TreeViewItem.ContextMenu = itemMenu.Build();
+            var dragAndDrop = new TreeDragAndDropHelper();
+            dragAndDrop.DragAndDropFinished += treeHelpers[tree].DragAndDropFinished;
+            dragAndDrop.DragAndDropFinished += (sender, e) =>
+            {
+                if (e.DropNode is CategoryNode)
+                {
+                    BuildOtherTrees();
+                }
+            };
+            builder.CategoryItemAdded += (sender, e) =>
+            {
+                e.TreeViewItem.ContextMenu = categoryMenu.Build();
+                e.TreeViewItem.AllowDrop = true;
+                e.TreeViewItem.PreviewMouseDown += dragAndDrop.anyItem_PreviewMouseDown;
+                e.TreeViewItem.MouseMove += dragAndDrop.anyItem_MouseMove;
+                e.TreeViewItem.DragOver += dragAndDrop.categoryItem_DragOver;
+                e.TreeViewItem.Drop += dragAndDrop.categoryItem_Drop;
+            };
+            builder.ItemAdded += (sender, e) =>
+            {
+                e.TreeViewItem.ContextMenu = itemMenu.Build();
+                e.TreeViewItem.PreviewMouseDown += dragAndDrop.anyItem_PreviewMouseDown;
+                e.TreeViewItem.MouseMove += dragAndDrop.anyItem_MouseMove;
+                e.TreeViewItem.DragOver += dragAndDrop.documentItem_DragOver;
+            };
             statusFilter.Tag = tree;
             statusFilter.LoadDocumentStatuses(this, tree);
         }
