@@ -105,7 +105,7 @@ namespace SingleFeeder
             {
                 search = NormalizeText(search);
 
-                if (combinaton == SearchCombination.Phrase)
+                if (combinaton == SearchCombination.Exact)
                 {
                     // Substring match on the whole normalized phrase. Word boundaries are not
                     // checked.
@@ -116,20 +116,20 @@ namespace SingleFeeder
                     foreach (string word in words)
                     {
                         var isMatching = SearchText.Contains(word);
-                        if (isMatching && combinaton == SearchCombination.ContainsAny)
+                        if (isMatching && combinaton == SearchCombination.Or)
                         {
                             return true;
                         }
-                        if (!isMatching && combinaton == SearchCombination.ContainsAll)
+                        if (!isMatching && combinaton == SearchCombination.And)
                         {
                             return false;
                         }
                     }
 
-                // Getting here with ContainsAll means no word was missing. ContainsAny falls
+                // Getting here with And means no word was missing. Or falls
                 // through to false because no word matched, and so does a search made only of
                 // spaces.
-                if (combinaton == SearchCombination.ContainsAll)
+                if (combinaton == SearchCombination.And)
                 {
                     return true;
                 }

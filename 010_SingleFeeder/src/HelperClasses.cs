@@ -7,10 +7,7 @@ namespace SingleFeeder
     {
         Exact,
         And,
-        Or,
-        ContainsAll,
-        ContainsAny,
-        Phrase
+        Or
     }
 
     public enum SizeUnit

@@ -15,7 +15,7 @@ namespace SingleFeeder
     /// </summary>
     public static class SatelliteExample
     {
-        private const string usage = "Satellite.exe <search results .xml> <phrase> <Phrase|ContainsAll|ContainsAny> [output folder]";
+        private const string usage = "Satellite.exe <search results .xml> <phrase> <Exact|And|Or> [output folder]";
 
         public static int Main(string[] args)
         {

@@ -14,9 +14,9 @@ namespace SingleFeeder.Tests
     public class SatelliteTests
     {
         [Theory]
-        [InlineData(SearchCombination.Phrase, "pumpe fördert", "fördert pumpe")]
-        [InlineData(SearchCombination.ContainsAll, "wasser  PUMPE", "wasser öl")]
-        [InlineData(SearchCombination.ContainsAny, "öl wasser", "öl benzin")]
+        [InlineData(SearchCombination.Exact, "pumpe fördert", "fördert pumpe")]
+        [InlineData(SearchCombination.And, "wasser  PUMPE", "wasser öl")]
+        [InlineData(SearchCombination.Or, "öl wasser", "öl benzin")]
         public void ASearchResultIsFoundByItsWordsAsTheCombinationAsks(SearchCombination combination, string found, string notFound)
         {
             var result = new SearchResult { SearchText = SearchResult.NormalizeText("Die Pumpe\u00A0fördert Wasser") };
