@@ -1030,6 +1030,10 @@ BEGIN
       VALUES (span, langShort, characters, words, crc32, NULL);
     SET spanId = LAST_INSERT_ID();
   ELSE
+    IF NOT IFNULL(overrideBlock, 0) AND EXISTS (SELECT 1 FROM tbl_span_has_tbl_status spsta
+        INNER JOIN tbl_status sta ON sta.id_status = spsta.status_id AND sta.blocked = 1 WHERE spsta.span_id = spanId) THEN
+      SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'The span is blocked: it is changed only with overrideBlock';
+    END IF;
     UPDATE tbl_span SET tbl_span.span = span, languages_short_id = langShort, tbl_span.characters = characters,
       tbl_span.words = words, tbl_span.crc32 = crc32 WHERE id_span = spanId;
   END IF;

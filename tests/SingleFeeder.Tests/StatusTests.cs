@@ -54,6 +54,33 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
+        public void ABlockedSpanIsChangedOnlyWithTheOverride()
+        {
+            using (var t = new TestDatabase("sf_test_blocked_span"))
+            {
+                IDatabaseCommands db = t.Db;
+                int doc, spanId, translationId;
+                StoreDocumentWithOneUnit(db, out doc, out spanId, out translationId);
+                int frozen = db.AddStatus("Eingefroren", new List<TblStatusFlag> { TblStatusFlag.forTranslations, TblStatusFlag.blocked });
+                Assert.True(db.AddStatusesToTranslationUnits(translationId.GetList(), spanId.GetList(), frozen.GetList()));
+
+                // as changeSentences_UC saves an edited sentence
+                var edited = new List<SFSpan> { new SFSpan { Text = "Grüß dich" } };
+                int styleSetId = db.GetStyleSetId(translationId, spanId);
+                var validator = new XamlValidator(string.Empty);
+                Dictionary<int, string> texts;
+                Dictionary<int, List<int>> translationIds;
+                Assert.False(validator.SaveSpansInDatabase(edited, "de", true, ref translationId, ref styleSetId, ref spanId));
+                db.GetSpanTextsAndIds("de", out texts, out translationIds);
+                Assert.Equal("Grüß Gott", texts[spanId]);
+
+                Assert.True(validator.SaveSpansInDatabase(edited, "de", true, ref translationId, ref styleSetId, ref spanId, true));
+                db.GetSpanTextsAndIds("de", out texts, out translationIds);
+                Assert.Equal("Grüß dich", texts[spanId]);
+            }
+        }
+
+        [Fact]
         public void DocumentFollowsTheTranslationInProgressStatusOfItsUnits()
         {
             using (var t = new TestDatabase("sf_test_in_progress"))
