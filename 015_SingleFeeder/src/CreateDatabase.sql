@@ -253,10 +253,8 @@ CREATE TABLE `tbl_style` (
   `CommentIds` TEXT NULL,
   `variable_name` TEXT NULL,
   `CaptionStyle` TEXT NULL,
-  `Fixed` TEXT NULL,
   `PictureFormatXPosType` TEXT NULL,
   `PictureStyle` TEXT NULL,
-  `Position` TEXT NULL,
   `BackgroundColor` TEXT NULL,
   `CharacterSpacing` TEXT NULL,
   `Comment` TEXT NULL,
@@ -265,7 +263,6 @@ CREATE TABLE `tbl_style` (
   `FieldHash` TEXT NULL,
   `FontColor` TEXT NULL,
   `FootNote` TEXT NULL,
-  `FormatStart` TEXT NULL,
   `Hyperlink` TEXT NULL,
   `ImageHash` TEXT NULL,
   `IsOblique` TEXT NULL,
@@ -275,8 +272,6 @@ CREATE TABLE `tbl_style` (
   `OwnCommentId` TEXT NULL,
   `Picture` TEXT NULL,
   `SpaceType` TEXT NULL,
-  `SpanLength` TEXT NULL,
-  `SpanStart` TEXT NULL,
   `TextColor` TEXT NULL,
   `TextDecorations` TEXT NULL,
   `TextPosition` TEXT NULL,
@@ -895,10 +890,8 @@ CREATE PROCEDURE `AddStyleToSet`(
   IN `CommentIds` TEXT,
   IN `variable_name` TEXT,
   IN `CaptionStyle` TEXT,
-  IN `Fixed` TEXT,
   IN `PictureFormatXPosType` TEXT,
   IN `PictureStyle` TEXT,
-  IN `Position` TEXT,
   IN `BackgroundColor` TEXT,
   IN `CharacterSpacing` TEXT,
   IN `Comment` TEXT,
@@ -907,7 +900,6 @@ CREATE PROCEDURE `AddStyleToSet`(
   IN `FieldHash` TEXT,
   IN `FontColor` TEXT,
   IN `FootNote` TEXT,
-  IN `FormatStart` TEXT,
   IN `Hyperlink` TEXT,
   IN `ImageHash` TEXT,
   IN `IsOblique` TEXT,
@@ -917,8 +909,6 @@ CREATE PROCEDURE `AddStyleToSet`(
   IN `OwnCommentId` TEXT,
   IN `Picture` TEXT,
   IN `SpaceType` TEXT,
-  IN `SpanLength` TEXT,
-  IN `SpanStart` TEXT,
   IN `TextColor` TEXT,
   IN `TextDecorations` TEXT,
   IN `TextPosition` TEXT,
@@ -927,7 +917,7 @@ CREATE PROCEDURE `AddStyleToSet`(
   IN `XRef` TEXT,
   IN `XrefHash` TEXT)
 BEGIN
-  INSERT INTO tbl_style (style_set_id, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `Fixed`, `PictureFormatXPosType`, `PictureStyle`, `Position`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `FormatStart`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `SpanLength`, `SpanStart`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`) VALUES (styleSetId, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `Fixed`, `PictureFormatXPosType`, `PictureStyle`, `Position`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `FormatStart`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `SpanLength`, `SpanStart`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`);
+  INSERT INTO tbl_style (style_set_id, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `PictureFormatXPosType`, `PictureStyle`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`) VALUES (styleSetId, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `PictureFormatXPosType`, `PictureStyle`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`);
 END$$
 
 CREATE PROCEDURE `AddNewTranslation`(
@@ -971,10 +961,8 @@ CREATE PROCEDURE `AddNewTranslationStyle`(
   IN `CommentIds` TEXT,
   IN `variable_name` TEXT,
   IN `CaptionStyle` TEXT,
-  IN `Fixed` TEXT,
   IN `PictureFormatXPosType` TEXT,
   IN `PictureStyle` TEXT,
-  IN `Position` TEXT,
   IN `BackgroundColor` TEXT,
   IN `CharacterSpacing` TEXT,
   IN `Comment` TEXT,
@@ -983,7 +971,6 @@ CREATE PROCEDURE `AddNewTranslationStyle`(
   IN `FieldHash` TEXT,
   IN `FontColor` TEXT,
   IN `FootNote` TEXT,
-  IN `FormatStart` TEXT,
   IN `Hyperlink` TEXT,
   IN `ImageHash` TEXT,
   IN `IsOblique` TEXT,
@@ -993,8 +980,6 @@ CREATE PROCEDURE `AddNewTranslationStyle`(
   IN `OwnCommentId` TEXT,
   IN `Picture` TEXT,
   IN `SpaceType` TEXT,
-  IN `SpanLength` TEXT,
-  IN `SpanStart` TEXT,
   IN `TextColor` TEXT,
   IN `TextDecorations` TEXT,
   IN `TextPosition` TEXT,
@@ -1011,7 +996,7 @@ BEGIN
   END IF;
   INSERT INTO tbl_style_set (span_id, translation_id, created_on) VALUES (spanId, translationId, NULL);
   SET styleSetId = LAST_INSERT_ID();
-  INSERT INTO tbl_style (style_set_id, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `Fixed`, `PictureFormatXPosType`, `PictureStyle`, `Position`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `FormatStart`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `SpanLength`, `SpanStart`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`) VALUES (styleSetId, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `Fixed`, `PictureFormatXPosType`, `PictureStyle`, `Position`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `FormatStart`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `SpanLength`, `SpanStart`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`);
+  INSERT INTO tbl_style (style_set_id, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `PictureFormatXPosType`, `PictureStyle`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`) VALUES (styleSetId, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `PictureFormatXPosType`, `PictureStyle`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`);
 END$$
 
 CREATE PROCEDURE `AddOrChangeSpan`(
@@ -1082,10 +1067,8 @@ CREATE PROCEDURE `AddNewSpanAndStyle`(
   IN `CommentIds` TEXT,
   IN `variable_name` TEXT,
   IN `CaptionStyle` TEXT,
-  IN `Fixed` TEXT,
   IN `PictureFormatXPosType` TEXT,
   IN `PictureStyle` TEXT,
-  IN `Position` TEXT,
   IN `BackgroundColor` TEXT,
   IN `CharacterSpacing` TEXT,
   IN `Comment` TEXT,
@@ -1094,7 +1077,6 @@ CREATE PROCEDURE `AddNewSpanAndStyle`(
   IN `FieldHash` TEXT,
   IN `FontColor` TEXT,
   IN `FootNote` TEXT,
-  IN `FormatStart` TEXT,
   IN `Hyperlink` TEXT,
   IN `ImageHash` TEXT,
   IN `IsOblique` TEXT,
@@ -1104,8 +1086,6 @@ CREATE PROCEDURE `AddNewSpanAndStyle`(
   IN `OwnCommentId` TEXT,
   IN `Picture` TEXT,
   IN `SpaceType` TEXT,
-  IN `SpanLength` TEXT,
-  IN `SpanStart` TEXT,
   IN `TextColor` TEXT,
   IN `TextDecorations` TEXT,
   IN `TextPosition` TEXT,
@@ -1126,7 +1106,7 @@ BEGIN
   END IF;
   INSERT INTO tbl_style_set (span_id, translation_id, created_on) VALUES (spanId, translationId, NULL);
   SET styleSetId = LAST_INSERT_ID();
-  INSERT INTO tbl_style (style_set_id, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `Fixed`, `PictureFormatXPosType`, `PictureStyle`, `Position`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `FormatStart`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `SpanLength`, `SpanStart`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`) VALUES (styleSetId, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `Fixed`, `PictureFormatXPosType`, `PictureStyle`, `Position`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `FormatStart`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `SpanLength`, `SpanStart`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`);
+  INSERT INTO tbl_style (style_set_id, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `PictureFormatXPosType`, `PictureStyle`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`) VALUES (styleSetId, `FormatStartIndex`, `FormatLength`, `StyleName`, `FontWeight`, `BaselineAlignment`, `FontFamily`, `FontSize`, `FontStyle`, `ForeColor`, `HighlightColor`, `Strikethrough`, `UnderlineDecoration`, `MarkerIds`, `XRefId`, `HyperlinkUrl`, `picture_set_id`, `PictureWidth`, `PictureHeight`, `FieldCode`, `FieldValue`, `HLTextOnly`, `Spacing`, `FootNoteId`, `CommentIds`, `variable_name`, `CaptionStyle`, `PictureFormatXPosType`, `PictureStyle`, `BackgroundColor`, `CharacterSpacing`, `Comment`, `CommentId`, `DisplayType`, `FieldHash`, `FontColor`, `FootNote`, `Hyperlink`, `ImageHash`, `IsOblique`, `MD_Status`, `Marker`, `MoveIds`, `OwnCommentId`, `Picture`, `SpaceType`, `TextColor`, `TextDecorations`, `TextPosition`, `Typeface`, `VariableHash`, `XRef`, `XrefHash`);
 END$$
 
 DELIMITER ;

@@ -375,7 +375,7 @@ namespace SingleFeeder
 
         public static IEnumerable<StyleAttribute> KeysExceptPosition(this Dictionary<StyleAttribute, object> style)
         {
-            return style.Keys.Where(key => key != StyleAttribute.SpanStart && key != StyleAttribute.SpanLength);
+            return style.Keys.Where(key => key != StyleAttribute.FormatStartIndex && key != StyleAttribute.FormatLength);
         }
 
         public static int CountExceptPosition(this Dictionary<StyleAttribute, object> style)
@@ -435,7 +435,7 @@ namespace SingleFeeder
         public static int GetLength(this Dictionary<StyleAttribute, object> style)
         {
             object lengthObj;
-            if (style.TryGetValue(StyleAttribute.SpanLength, out lengthObj) && lengthObj is int)
+            if (style.TryGetValue(StyleAttribute.FormatLength, out lengthObj) && lengthObj is int)
                 return (int)lengthObj;
             else
                 return -1;

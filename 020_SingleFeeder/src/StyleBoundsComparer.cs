@@ -22,20 +22,20 @@ namespace SingleFeeder
             if (thisStyleCollection.Count != otherStyleCollection.Count) return false;
             for (int i = 0; i < thisStyleCollection.Count; i++)
             {
-                // A missing Position or Fixed becomes -1, so a run without the key equals another
+                // A missing FormatStartIndex or FormatLength becomes -1, so a run without the key equals another
                 // run without it; the values are cast to int and must be ints.
-                int thisStylePosition = thisStyleCollection[i].ContainsKey(StyleAttribute.Position)
-                            ? (int)thisStyleCollection[i][StyleAttribute.Position]
+                int thisStylePosition = thisStyleCollection[i].ContainsKey(StyleAttribute.FormatStartIndex)
+                            ? (int)thisStyleCollection[i][StyleAttribute.FormatStartIndex]
                             : -1;
-                int thisStyleFixed = thisStyleCollection[i].ContainsKey(StyleAttribute.Fixed)
-                            ? (int)thisStyleCollection[i][StyleAttribute.Fixed]
+                int thisStyleFixed = thisStyleCollection[i].ContainsKey(StyleAttribute.FormatLength)
+                            ? (int)thisStyleCollection[i][StyleAttribute.FormatLength]
                             : -1;
 
-                int otherStylePosition = otherStyleCollection[i].ContainsKey(StyleAttribute.Position)
-                    ? (int)otherStyleCollection[i][StyleAttribute.Position]
+                int otherStylePosition = otherStyleCollection[i].ContainsKey(StyleAttribute.FormatStartIndex)
+                    ? (int)otherStyleCollection[i][StyleAttribute.FormatStartIndex]
                     : -1;
-                int otherStyleFixed = otherStyleCollection[i].ContainsKey(StyleAttribute.Fixed)
-                    ? (int)otherStyleCollection[i][StyleAttribute.Fixed]
+                int otherStyleFixed = otherStyleCollection[i].ContainsKey(StyleAttribute.FormatLength)
+                    ? (int)otherStyleCollection[i][StyleAttribute.FormatLength]
                     : -1;
                 
                 // Only placement is compared; all other attributes are ignored.
@@ -60,7 +60,7 @@ namespace SingleFeeder
                 // does not hash like one run.
                 byteCollection.Append('|');
                 foreach (var styleItem in
-                    styleDict.Where(p => p.Key == StyleAttribute.Position || p.Key == StyleAttribute.Fixed))
+                    styleDict.Where(p => p.Key == StyleAttribute.FormatStartIndex || p.Key == StyleAttribute.FormatLength))
                 {
                     byteCollection.AppendFormat("<{0},{1}>", styleItem.Key, styleItem.Value);
                 }

@@ -38,7 +38,7 @@ namespace SingleFeeder
                 return false;
             }
 
-            // Sizes are compared without Position and Fixed, so two dictionaries that differ only
+            // Sizes are compared without FormatStartIndex and FormatLength, so two dictionaries that differ only
             // in placement can still match.
             if (x.CountExceptPosition() != y.CountExceptPosition())
             {
@@ -88,9 +88,9 @@ namespace SingleFeeder
         {
             foreach (KeyValuePair<StyleAttribute, object> pair in x)
             {
-                // Position and Fixed are placement, not style, and are ignored; a key listed in
+                // FormatStartIndex and FormatLength are placement, not style, and are ignored; a key listed in
                 // stylesToSkip is ignored too, for all values or only for the listed ones.
-                if (pair.Key == StyleAttribute.Position || pair.Key == StyleAttribute.Fixed || Skip(stylesToSkip, pair))
+                if (pair.Key == StyleAttribute.FormatStartIndex || pair.Key == StyleAttribute.FormatLength || Skip(stylesToSkip, pair))
                 {
                     continue;
                 }
@@ -158,7 +158,7 @@ namespace SingleFeeder
             var s = new StringBuilder();
             foreach (KeyValuePair<StyleAttribute, object> pair in obj)
             {
-                if (pair.Key == StyleAttribute.Position || pair.Key == StyleAttribute.Fixed)
+                if (pair.Key == StyleAttribute.FormatStartIndex || pair.Key == StyleAttribute.FormatLength)
                 {
                     continue;
                 }
@@ -195,7 +195,7 @@ namespace SingleFeeder
         /// </returns>
         public override bool Equals(Dictionary<StyleAttribute, object> x, Dictionary<StyleAttribute, object> y)
         {
-            // An empty skip map means only Position and Fixed are ignored.
+            // An empty skip map means only FormatStartIndex and FormatLength are ignored.
             return Equals(x, y, new Dictionary<StyleAttribute, List<object>>());
         }
 

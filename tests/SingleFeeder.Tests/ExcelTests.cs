@@ -32,13 +32,13 @@ namespace SingleFeeder.Tests
         }
 
         /// <summary>
-        /// Book "Handbuch" with the one sentence "Drücken Sie Start", "Start" bold (translation id 1).
+        /// Book "Handbuch" with the one sentence "Drücken Sie Start jetzt", "Start" bold (translation id 1).
         /// </summary>
         static int StoreBook(IDatabaseCommands db)
         {
             PrepareLanguages(db);
             int doc = db.CreateDocument("Handbuch", 1, 1, DocumentTree.Document, BookSaveState.Saved);
-            var sentence = new List<SFSpan> { new SFSpan { Text = "Drücken Sie " }, new SFSpan { Text = "Start", FontWeight = "Bold" } };
+            var sentence = new List<SFSpan> { new SFSpan { Text = "Drücken Sie " }, new SFSpan { Text = "Start", FontWeight = "Bold" }, new SFSpan { Text = " jetzt" } };
             int translationId = -1, styleSetId = 0, spanId = 0;
             Assert.True(new XamlValidator(string.Empty).SaveSpansInDatabase(sentence, "de", true, ref translationId, ref styleSetId, ref spanId));
             db.PrepareInsertParagraph("p-1", new Dictionary<Enum, object> { { SFParagraphAttribute.StyleName, "Body" } });
@@ -87,7 +87,7 @@ namespace SingleFeeder.Tests
         }
 
         /// <summary>
-        /// The target cell as the translator leaves it: "Press Start", "Start" bold or not.
+        /// The target cell as the translator leaves it: "Press Start now", "Start" bold or not.
         /// </summary>
         static void Translate(ExcelRange cell, bool bold)
         {
@@ -95,6 +95,7 @@ namespace SingleFeeder.Tests
             cell.RichText.Clear();
             cell.RichText.Add("Press ");
             cell.RichText.Add("Start").Bold = bold;
+            cell.RichText.Add(" now").Bold = false;
         }
 
         static string[] Runs(ExcelRange cell)
@@ -116,22 +117,24 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
-        public void BookIsExportedTranslatedInTheWorkbookAndImportedWithItsBoldPart()
+        public void BookIsExportedTranslatedInTheWorkbookAndImportedWithItsBoldPartInTheMiddle()
         {
             using (var t = new TestDatabase("sf_test_excel_round_trip"))
             {
                 int doc = StoreBook(t.Db);
                 string path = Export(t.Db, doc);
-                Assert.Equal(new[] { "Drücken Sie ", "Start*" }, Runs(Cell(path, 2, 2)));
+                Assert.Equal(new[] { "Drücken Sie ", "Start*", " jetzt" }, Runs(Cell(path, 2, 2)));
                 Assert.Equal(SharedTextResources.ExcelTranslationStateNewWithFormats, Cell(path, 2, 3).Text);
-                Assert.Equal(new[] { "Drücken Sie ", "Start*" }, Runs(Cell(path, 2, 4)));
+                Assert.Equal(new[] { "Drücken Sie ", "Start*", " jetzt" }, Runs(Cell(path, 2, 4)));
 
                 Edit(path, sheet => Translate(sheet.Cells[2, 4], true));
-                Assert.True(Import(t.Db, doc, path).Result);
+                ExcelFileImporterSimplified importer = Import(t.Db, doc, path);
+                Assert.True(importer.Result);
+                Assert.Null(importer.GetReportEntryForCategory(TranslationImportReportCategory.ErrorsAndWarnings));
 
                 string again = Export(t.Db, doc);
                 Assert.Equal(SharedTextResources.ExcelTranslationStatePreTranslated, Cell(again, 2, 3).Text);
-                Assert.Equal(new[] { "Press ", "Start*" }, Runs(Cell(again, 2, 4)));
+                Assert.Equal(new[] { "Press ", "Start*", " now" }, Runs(Cell(again, 2, 4)));
             }
         }
 
@@ -152,7 +155,7 @@ namespace SingleFeeder.Tests
                     Enumerable.Range(5, 3).Select(column => Cell(report, 2, column).Text));
                 Assert.Null(importer.GetReportEntryForCategory(TranslationImportReportCategory.FundamentalErrorsInData));
                 List<Dictionary<StyleAttribute, object>> styles;
-                Assert.Equal("Press Start", English1(t.Db, out styles));
+                Assert.Equal("Press Start now", English1(t.Db, out styles));
                 Assert.Equal(SharedTextResources.ExcelTranslationStatePreTranslatedMissingFormat, Cell(Export(t.Db, doc), 2, 3).Text);
             }
         }
@@ -174,7 +177,7 @@ namespace SingleFeeder.Tests
                 Assert.False(importer.Result);
                 TranslationReportFileEntry file = importer.GetReportEntryForCategory(TranslationImportReportCategory.FundamentalErrorsInData).Files.Single();
                 Assert.Equal(path, file.OriginalFileName);
-                Assert.Equal(string.Format(SharedTextResources.TranslationReadInError_SourceTextsNotEqual_Format, "B", 2, "Drücken Sie Start"),
+                Assert.Equal(string.Format(SharedTextResources.TranslationReadInError_SourceTextsNotEqual_Format, "B", 2, "Drücken Sie Start jetzt"),
                     Cell(file.ReportFileName, 2, 6).Text);
                 List<Dictionary<StyleAttribute, object>> styles;
                 Assert.Null(English1(t.Db, out styles));
@@ -223,14 +226,14 @@ namespace SingleFeeder.Tests
                 var creator = new ExcelFileCreatorComplex(doc, true, new List<string> { "English" }, "Deutsch", new List<string> { "en" }, "de", t.Db,
                     Path.Combine(NewFolder(), "Handbuch.xlsx"), false, true, -1, false, null, false, false, worker);
                 Assert.True(creator.CreateExcelFilesWithInterop());
-                Assert.Equal(new[] { "Drücken Sie ", "Start*" }, Runs(Cell(creator.SavedTo, 2, 4)));
+                Assert.Equal(new[] { "Drücken Sie ", "Start*", " jetzt" }, Runs(Cell(creator.SavedTo, 2, 4)));
 
                 Edit(creator.SavedTo, sheet => Translate(sheet.Cells[2, 4], true));
                 Assert.True(new ExcelFileImporterComplex(creator.SavedTo, doc, DocumentTree.Document, t.Db, worker, true, "Deutsch", "English",
                     false, false, false, false, false).importExcelFile());
 
                 List<Dictionary<StyleAttribute, object>> styles;
-                Assert.Equal("Press Start", English1(t.Db, out styles));
+                Assert.Equal("Press Start now", English1(t.Db, out styles));
                 Assert.Contains(styles, style => style.TryGetValue(StyleAttribute.FontWeight, out object weight) && "Bold".Equals(weight) && 6.Equals(style[StyleAttribute.FormatStartIndex]));
             }
         }
