@@ -176,7 +176,9 @@ namespace SingleFeeder
             {
                 importer = new TranslationPairImporterSimplified(fileNames, sourceLong, target.LanguageLong, sourceShort, target.LanguageShort, false, null, false, worker);
                 importer.Import();
-                return importer.Result;
+                // the importer sets no Result; it reports the files it could not read in
+                return importer.GetReportEntryForCategory(TranslationImportReportCategory.ColumnHeaderLanguageMismatch) == null
+                    && importer.GetReportEntryForCategory(TranslationImportReportCategory.UnknownError) == null;
             }, done => ShowReadInResult(done, importer));
         }
 
