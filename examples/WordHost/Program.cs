@@ -21,15 +21,17 @@ namespace WordHost
         {
             // The add-in sends the console to its log files; Word's own output stays here.
             TextWriter console = Console.Out;
+            // SF_Resolver moves the current directory to the program's folder
+            string documentPath = args.Length > 0 ? Path.GetFullPath(args[0]) : null;
             var word = new Application();
             var services = new ServiceContainer();
             services.AddService(typeof(Application), word);
             var addIn = new ThisAddIn(new Microsoft.Office.Tools.Word.ApplicationFactory(), services);
             addIn.Load();
             addIn.RequestRibbon();
-            if (args.Length > 0)
+            if (documentPath != null)
             {
-                Document document = word.Documents.Add(new Document(Path.GetFullPath(args[0])));
+                Document document = word.Documents.Add(new Document(documentPath));
                 console.WriteLine("Opened {0}", document.Name);
             }
             RibbonGroup group = addIn.Ribbon.Tabs[0].Groups[0];
