@@ -32,7 +32,7 @@ namespace SingleFeeder.Tests
         }
 
         /// <summary>
-        /// Book "Handbuch" with the one sentence "Drücken Sie Start jetzt", "Start" bold (translation id 1).
+        /// Book "Handbuch" with the one sentence "Drücken Sie Start jetzt", "Start" bold, or the sentence given (translation id 1).
         /// </summary>
         static int StoreBook(IDatabaseCommands db, List<SFSpan> sentence = null)
         {
