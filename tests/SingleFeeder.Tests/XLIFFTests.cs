@@ -71,10 +71,9 @@ namespace SingleFeeder.Tests
                 int book = db.CreateDocument("Start", 1, 1, DocumentTree.Document, BookSaveState.Saved);
                 Assert.True(new sfEditor_.Assist.tabObject(book, "Start", false, DocumentTree.Document) { SpecialTypeObject = imported }.StoreImportedFile("en", db));
 
-                // the book's row as the main window's tree reads it (DocumentNode), then the stored
-                // document as the Editor opens it
-                var row = db.GetDocumentIdsNamesAndCategorys(null, DocumentTree.Document, null, null).Single();
-                var stored = new XLIFFContainer((int)row[DocumentDetails.id_xliff_document], book);
+                // the book's node as the main window's tree reads it, then the stored document as the Editor opens it
+                DocumentNode node = DocumentNode.NewList(db.GetDocumentIdsNamesAndCategorys(null, DocumentTree.Document, null, null), DocumentTree.Document).Single();
+                var stored = new XLIFFContainer(node.XLIFFDocumentId, book);
                 Assert.Equal(path, stored.Filename);
                 Assert.Equal("en", stored.OriginalLanguageShort);
                 stored.SetExportLanguage("de", db.GetLanguageLCID("de"));
