@@ -104,6 +104,7 @@ namespace SingleFeeder {
                     Name = val as string;
                 }
                 Superscript = simpleStyleWithBounds.TryGetValue(StyleAttribute.BaselineAlignment, out val) && "Superscript".Equals(val);
+                Subscript = simpleStyleWithBounds.TryGetValue(StyleAttribute.BaselineAlignment, out val) && "Subscript".Equals(val);
             }
         }
 
