@@ -19,7 +19,7 @@ namespace SingleFeeder
         const string valuePlaceholder = "/*VALUE*/";
 
         const string patternMergeNoValue = "{0}   \\* MERGEFORMAT";
-        const string patternMergeWithValue = " {0}  \\* {1}  \\* MERGEFORMAT ";
+        const string patternMergeWithValue = " {0} {1}  \\* MERGEFORMAT ";
         const string patternWithQuotedValue = " {0} \\@ \"{1}\" ";
         const string patternHWithValue = " {0} {1} \\h ";
         const string patternHMergeWithValue = " {0} {1} \\h  \\* MERGEFORMAT ";
@@ -168,7 +168,7 @@ namespace SingleFeeder
         {
             get
             {
-                return Range.ToString();
+                return Range != null ? Range.ToString() : ParentSimpleField?.Instruction?.ToString();
             }
         }
 
@@ -941,9 +941,8 @@ namespace SingleFeeder
 
             if (pattern != null)
             {
-                // Example: PAGEREF with value "_Ref1" gives " PAGEREF  _Ref1  \* MERGEFORMAT  \*
-                // MERGEFORMAT "? No: patternMergeWithValue puts the code in {0} and the joined
-                // values in {1}, so it gives " PAGEREF  \* _Ref1  \* MERGEFORMAT ".
+                // Example: patternMergeWithValue puts the code in {0} and the joined values in
+                // {1}, so PAGEREF with value "_Ref1" gives " PAGEREF _Ref1  \* MERGEFORMAT ".
                 text = string.Format(pattern, Code, Value);
             }
             else if (valueAndFormatTokens != null && valueAndFormatTokens.Count > 0 && values.Count == valueAndFormatTokens.Count(v => v != null && v.Contains(valuePlaceholder)))
