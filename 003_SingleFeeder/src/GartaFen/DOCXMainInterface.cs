@@ -238,6 +238,7 @@ namespace SingleFeeder
 
                     if (run.IsTOC)
                     {
+                        i++;
                         continue;
                     }
 
@@ -334,7 +335,7 @@ namespace SingleFeeder
                                 // A false result means segmentation conflicts were recorded. They
                                 // are reported against this paragraph together with the text
                                 // captured above.
-                                CollectSegmentationValidationErrors(para, text);
+                                CollectSegmentationValidationErrors(para, tag, text);
                             }
                         }
                         else
@@ -365,19 +366,16 @@ namespace SingleFeeder
            Validator.SpanSegmentation.CollectAllowedCorrectionTranslationIds(existingDocumentId, originalLanguageShort);
         }
 
-        void CollectSegmentationValidationErrors(DOCXParagraph para, string paraText)
+        void CollectSegmentationValidationErrors(DOCXParagraph para, SFParagraphTag tag, string paraText)
         {
-            // This walks every entry in correctionSegmentationConflicts, not only those for this
-            // paragraph's tags, and records each one against para.
-            foreach (KeyValuePair<SFParagraphTag, Dictionary<int, SpanSegmentationConflict>> kvp in correctionSegmentationConflicts)
+            // Records against para only the conflicts of tag, the piece whose validation just
+            // failed.
+            foreach (KeyValuePair<int, SpanSegmentationConflict> innerKvp in correctionSegmentationConflicts[tag])
             {
-                foreach (KeyValuePair<int, SpanSegmentationConflict> innerKvp in kvp.Value)
+                foreach (var error in SpanSegmentation.GetConflictDescriptions(innerKvp.Value))
                 {
-                    foreach (var error in SpanSegmentation.GetConflictDescriptions(innerKvp.Value))
-                    {
-                        DocxContainer.RunDataContainer.SetSegmentationValidationError(para, error, innerKvp.Value, innerKvp.Key);
-                        DocxContainer.RunDataContainer.SetCorrectionValidationErrorParagraphText(para, paraText);                        
-                    }
+                    DocxContainer.RunDataContainer.SetSegmentationValidationError(para, error, innerKvp.Value, innerKvp.Key);
+                    DocxContainer.RunDataContainer.SetCorrectionValidationErrorParagraphText(para, paraText);                        
                 }
             }
         }        
