@@ -57,14 +57,14 @@ namespace SingleFeeder
         {
             styleDefPart = document.MainDocumentPart.StyleDefinitionsPart;
 
-            // The styles part, its doc defaults, run property defaults and theme part are all
-            // dereferenced without checks, so a document missing any of them fails to construct.
+            // The styles part is dereferenced without checks, so a document missing it fails to
+            // construct.
             DocDefaults docDefaults = ((Styles)styleDefPart.Styles).Descendants<DocDefaults>().FirstOrDefault();
 
 
             latentStyles = ((Styles)styleDefPart.Styles).Descendants<LatentStyles>().FirstOrDefault();
 
-            if (docDefaults.RunPropertiesDefault.RunPropertiesBaseStyle.FontSize != null)
+            if (docDefaults?.RunPropertiesDefault?.RunPropertiesBaseStyle?.FontSize != null)
             {
                 defaultFontSize = docDefaults.RunPropertiesDefault.RunPropertiesBaseStyle.FontSize.Val;
 
@@ -79,15 +79,15 @@ namespace SingleFeeder
             }
             // This value is read but not stored; document default fonts come from the theme
             // instead.
-            RunFonts defRunFonts = docDefaults.RunPropertiesDefault.RunPropertiesBaseStyle.RunFonts;
+            RunFonts defRunFonts = docDefaults?.RunPropertiesDefault?.RunPropertiesBaseStyle?.RunFonts;
 
-            FontScheme fontScheme = document.MainDocumentPart.ThemePart.Theme.ThemeElements.FontScheme;
+            FontScheme fontScheme = document.MainDocumentPart.ThemePart?.Theme.ThemeElements.FontScheme;
 
-            this.latinMajorFont = fontScheme.MajorFont.LatinFont;
-            this.latinMinorFont = fontScheme.MinorFont.LatinFont;
+            this.latinMajorFont = fontScheme?.MajorFont.LatinFont;
+            this.latinMinorFont = fontScheme?.MinorFont.LatinFont;
 
-            this.complexMajorFont = fontScheme.MajorFont.ComplexScriptFont;
-            this.complextMinorFont = fontScheme.MinorFont.ComplexScriptFont;
+            this.complexMajorFont = fontScheme?.MajorFont.ComplexScriptFont;
+            this.complextMinorFont = fontScheme?.MinorFont.ComplexScriptFont;
 
             this.container = container;
         }
@@ -233,7 +233,7 @@ namespace SingleFeeder
                     newCharStyle.Add(SpanStyleAttribute.FontSize, defaultFontSize);
                 }
 
-                if (!newCharStyle.ContainsKey(SpanStyleAttribute.FontFamily))
+                if (!newCharStyle.ContainsKey(SpanStyleAttribute.FontFamily) && latinMinorFont != null)
                 {
                     // The minor Latin theme font is the body text font, so it stands in when the
                     // default style names no font.
@@ -444,13 +444,13 @@ namespace SingleFeeder
                     switch (font.AsciiTheme.Value)
                     {
                         case ThemeFontValues.MajorAscii:
-                            return this.latinMajorFont.Typeface.Value;
+                            return this.latinMajorFont?.Typeface.Value;
                         case ThemeFontValues.MajorHighAnsi:
-                            return this.latinMajorFont.Typeface.Value;
+                            return this.latinMajorFont?.Typeface.Value;
                         case ThemeFontValues.MinorAscii:
-                            return this.latinMinorFont.Typeface.Value;
+                            return this.latinMinorFont?.Typeface.Value;
                         case ThemeFontValues.MinorHighAnsi:
-                            return this.latinMinorFont.Typeface.Value;
+                            return this.latinMinorFont?.Typeface.Value;
                     }
                 }
             }
@@ -606,13 +606,13 @@ namespace SingleFeeder
                     switch (font.AsciiTheme.Value)
                     {
                         case Wordprocessing.ThemeFontValues.MajorAscii:
-                            return this.latinMajorFont.Typeface.Value;
+                            return this.latinMajorFont?.Typeface.Value;
                         case Wordprocessing.ThemeFontValues.MajorHighAnsi:
-                            return this.latinMajorFont.Typeface.Value;
+                            return this.latinMajorFont?.Typeface.Value;
                         case Wordprocessing.ThemeFontValues.MinorAscii:
-                            return this.latinMinorFont.Typeface.Value;
+                            return this.latinMinorFont?.Typeface.Value;
                         case Wordprocessing.ThemeFontValues.MinorHighAnsi:
-                            return this.latinMinorFont.Typeface.Value;
+                            return this.latinMinorFont?.Typeface.Value;
                     }
                 }
             }
