@@ -608,6 +608,23 @@ namespace SingleFeeder
 				{
 					BookTranslation.UnknownErrorOutput = true;
 					Console.WriteLine("FillUnformattedCellData() failed:\r\n{0}\r\n", e);
+					ExcelHelper.CloseWorkbook(wb);
+					if (isLastFile)
+					{
+						ExcelHelper.ApplyStandardSwitches(xlApp);
+						if (openExcel)
+							xlApp.Visible = true;
+						else
+							xlApp.Quit();
+					}
+					ReleaseComObjects();
+					ExcelHelper.ReleaseComObject(ws);
+					ExcelHelper.ReleaseComObject(wb);
+					if (isLastFile)
+					{
+						ExcelHelper.ReleaseComObject(xlApp);
+						xlApp = null;
+					}
 					return true;
 				}
 
