@@ -194,11 +194,11 @@ namespace SingleFeeder
     {
       try
       {
-        // Only NotSupportedException is caught; Color.Empty is returned for unknown names, not
+        // Any conversion exception is caught; Color.Empty is returned for unknown names, not
         // Transparent.
         return (System.Drawing.Color)ColorConverter.ConvertFromInvariantString(color);
       }
-      catch (NotSupportedException)
+      catch (Exception)
       {
         Console.WriteLine("Warning: Unkown color string '{0}'", color);
 
