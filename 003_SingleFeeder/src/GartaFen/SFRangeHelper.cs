@@ -101,6 +101,7 @@ namespace SingleFeeder
                                 pItemEnd.MoveToEndOfDocumentElement(end);
                                 // The range is inserted around the current selection, so the
                                 // selection must span first to last span before the call.
+                                document.Selection.Clear();
                                 document.Selection.AddSelectionStart(pItemStart);
                                 document.Selection.AddSelectionEnd(pItemEnd);
                                 editor.InsertAnnotationRange(exStart, exEnd);
@@ -194,6 +195,11 @@ namespace SingleFeeder
                     if (!IsHeadingParagraph(paragraph))  //Controllo anche se il le intestazioni abbiano outlineLevel messo a non testo. 
                     {
                         paragraph.Tag = null;
+                        if (outModule)
+                        {
+                            outModule = false;
+                            inModule = false;
+                        }
                         continue;
                     }
 
