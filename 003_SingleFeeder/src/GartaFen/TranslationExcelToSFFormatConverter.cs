@@ -288,7 +288,7 @@ namespace SingleFeeder
                     }
 
                     // apply colors...
-                    formatSpans.ForEach(span => { span.ForeColor = (int)chars.Font.Color; });
+                    formatSpans.ForEach(span => { span.ForeColor = (int)font.Color; });
 
                     success = true;
                 }
