@@ -8,10 +8,10 @@ namespace SFEditorBase
         public sfElement element;
         public static List<sfElement> allowedChildren;
         public XMLSFElement parent;
-        public List<XMLSFElement> children = null;
+        public List<XMLSFElement> children = new List<XMLSFElement>();
         /// <summary>
-        /// The parent must be non-null and have a non-null children list, or the constructor
-        /// throws. allowedChildren is static, so each new element overwrites it for all instances.
+        /// The parent must be non-null, or the constructor throws. allowedChildren is static, so
+        /// each new element overwrites it for all instances.
         /// </summary>
         public XMLSFElement(sfElement element, XMLSFElement parent)
         {
