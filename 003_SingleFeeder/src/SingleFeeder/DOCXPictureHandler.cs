@@ -1018,8 +1018,8 @@ namespace SingleFeeder
 				}
 				else
 				{
-					pictureInfo.IsLinked = true;
-					link = oleObject.Id;
+					pictureInfo.IsEmbedded = true;
+					relationshipId = imageData.RelationshipId;
 				}
 			}
 
@@ -1077,8 +1077,17 @@ namespace SingleFeeder
 
 			string rId = GetBufferedImageRelationshipId(parentPart, image);
 			ExternalRelationship imageRelationship = null;
+			ImagePart imagePart = null;
+			bool embedImages = container.EmbedImages || string.IsNullOrEmpty(image.FilePathOriginal);
 
-			PerformExternalImageRelationship(parentPart, image, ref imageRelationship, ref rId);
+			if (embedImages)
+			{
+				PerformEmbeddedImage(parentPart, image, ref imagePart, ref rId);
+			}
+			else
+			{
+				PerformExternalImageRelationship(parentPart, image, ref imageRelationship, ref rId);
+			}
 
 			DocumentFormat.OpenXml.Drawing.GraphicFrameLocks graphicFrameLocks = new DocumentFormat.OpenXml.Drawing.GraphicFrameLocks()
 			{
@@ -1105,7 +1114,8 @@ namespace SingleFeeder
 						new BlipExtensionList(new BlipExtension(useLocalDpi) { Uri = Guid.NewGuid().ToString("B") })
 					)
 					{
-						Link = rId
+						Embed = embedImages ? rId : null,
+						Link = embedImages ? null : rId
 					},
 					//this sets the size of what's to show up -- NOT ACTUAL SIZE OF IMAGE
 					new Stretch(new FillRectangle())
