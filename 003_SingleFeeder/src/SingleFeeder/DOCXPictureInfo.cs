@@ -155,6 +155,8 @@ namespace SingleFeeder
                 value = (TValue)Convert.ChangeType((object)GetNonVisualDrawingProperties(), tType);
             else if (tType == typeof(DocProperties))
                 value = (TValue)Convert.ChangeType((object)docProperties, tType);
+            else if (tType == typeof(ImageData))
+                value = (TValue)Convert.ChangeType((object)imageData, tType);
             else
             {
                 throw new ArgumentException($"DOCXPictureInfo.Get(): Wrong Type: {tType}");
