@@ -190,10 +190,9 @@ namespace SingleFeeder
                     if (element is CommentRangeEnd)
                     {
                         this.overlappingEnd = element as CommentRangeEnd;
-                        // Compares the two Id attribute objects by reference, not by their string
-                        // values, so the stage only advances when the end tag's Id is a different
-                        // object from the start tag's Id.
-                        if ((object)overlappingEnd.Id != (object)overlappingStart.Id)
+                        // Compares the two Id attributes by their string values, so the stage only
+                        // advances when the end tag's Id differs from the start tag's Id.
+                        if (overlappingEnd.Id.Value != overlappingStart.Id.Value)
                         {
                             return NextStage();
                         }
@@ -221,7 +220,7 @@ namespace SingleFeeder
         {
 
             this.OverlappingCommentRange = container.DocumentVariantAssignment.GetRangeByWordCommentId(this.overlappingStart.Id.Value);
-            if (data.IsModule)
+            if (data.IsModule && this.OverlappingCommentRange != null)
             {
                 this.OverlappingCommentRange.VariantAssignment.WordCommentIdsIncludedByModule.Add(this.overlappingStart.Id.Value);
             }
@@ -312,11 +311,11 @@ namespace SingleFeeder
                     }
                 }
             }
-            else if (areCommentMarkupRangesOverlapping)
+            else if (areCommentMarkupRangesOverlapping && this.OverlappingCommentRange != null)
             {
                 // Reached only when the element is neither a range start nor a range end, so the
-                // range found by the overlap matcher becomes current. OverlappingCommentRange may
-                // be null if the lookup found no range.
+                // range found by the overlap matcher becomes current; if the lookup found no range,
+                // the current range is left as it is.
                 this.data.CommentRange = this.OverlappingCommentRange;
                 this.data.CommentRange.IsValid = true;
             }
