@@ -182,7 +182,7 @@ namespace SingleFeeder
             string curValue = prop.InnerText;
             // Skips rewriting the property when the value is unchanged, which leaves an existing
             // non-string variant as it is.
-            if (curValue.Equals(newValue))
+            if (curValue.Equals(newValue) && prop.HasChildren)
             {
                 Console.WriteLine(string.Format("CustomDocumentProperty '{0}' - behaelt Wert '{1}'", propName, curValue));
                 return true;
