@@ -28,7 +28,7 @@ namespace SingleFeeder
         string unsupportedElements = SharedTextResources.DOCXWarnings_msgUnsupportedElements;
         string unsupportedFormatting = SharedTextResources.DOCXWarnings_msgUnsupportedFormatting;
         string unsupportedImportObject = SharedTextResources.DOCXWarnings_msgUnsupportedImportObject;
-        string unsupportedField = SharedTextResources.Value;
+        string unsupportedField = SharedTextResources.DOCXWarnings_msgUnsupportedField;
 
         string willBeMoved = SharedTextResources.DOCXWarnings_msgWillBeMoved;
         string informUs = SharedTextResources.DOCXWarnings_msgInformUs;
