@@ -241,7 +241,7 @@ namespace SingleFeeder
    // The height runs from the highest top to the lowest bottom among the boxes, so all boxes on
    // the line are covered.
    newRect.Y = innerBoxesList.Min(s => s.ControlBoundingRectangle.Top);
-   newRect.Height = innerBoxesList.Min(s => s.ControlBoundingRectangle.Bottom) - newRect.Y;
+   newRect.Height = innerBoxesList.Max(s => s.ControlBoundingRectangle.Bottom) - newRect.Y;
    this.AddRectangle(newRect);
   }
 
