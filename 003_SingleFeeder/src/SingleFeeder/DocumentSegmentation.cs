@@ -147,9 +147,9 @@ namespace SingleFeeder
             var tmpList = new List<DocumentElement>(paragraph.EnumerateChildrenOfType<FloatingImageBlock>());
             tmpList.AddRange(paragraph.EnumerateChildrenOfType<ImageInline>().Where(ii => new SFImageInlineTag(ii.Tag).Floating));
 
-            // Images are put before the first non-floating-block child; that child is also where
-            // segmentation starts, so the moved images are never part of a sentence.
-            DocumentElement imgInsertTarget = paragraph.Children.FirstOrDefault(c => !(c is FloatingImageBlock));
+            // Images are put before the first child that is not a floating image; that child is
+            // also where segmentation starts, so the moved images are never part of a sentence.
+            DocumentElement imgInsertTarget = paragraph.Children.FirstOrDefault(c => !(c is FloatingImageBlock) && !tmpList.Contains(c));
             startSegmentationAt = imgInsertTarget;
 
             if (imgInsertTarget != null)
@@ -418,9 +418,8 @@ namespace SingleFeeder
                     nextInline = nextPosition.GetCurrentInline())
                 {
                     RegisterModuleAndMove(nextPosition, nextInline);
-                    // The loop stops only when the move fails inside the paragraph; if the move
-                    // fails at or past the paragraph end, the loop keeps going.
-                    if (!nextPosition.MoveToNext() && !(nextPosition >= endOfPara))
+                    // The loop stops whenever the move fails, also at or past the paragraph end.
+                    if (!nextPosition.MoveToNext())
                         break;
 
                 }
@@ -523,16 +522,21 @@ namespace SingleFeeder
                 // read again each time until nothing is left to trim.
                 while (selectedText.Trim() != selectedText)
                 {
+                    bool moved = false;
                     // The start only moves when the current word there is blank; otherwise a
                     // leading space that belongs to the text is kept.
                     if (selectedText.TrimStart() != selectedText && string.IsNullOrWhiteSpace(start.GetCurrentWord()))
                     {
                         start.MoveToNext();
+                        moved = true;
                     }
                     if (selectedText.TrimEnd() != selectedText)
                     {
                         end.MoveToPrevious();
+                        moved = true;
                     }
+                    if (!moved)
+                        break;
                     selectedText = this.UpdateSelection(start, end);
                 }
             }
@@ -902,9 +906,9 @@ namespace SingleFeeder
 
                     string tmpCurrentWord = subSentence;
                     var nextText = subSentence;
-                    // A copy looks one word ahead without changing subSentence; index does move,
-                    // and is reset only when a segment is cut.
-                    GetNextWord(wholeText, ref nextText, ref index);
+                    // A copy looks one word ahead without changing subSentence or index.
+                    int lookAheadIndex = index;
+                    GetNextWord(wholeText, ref nextText, ref lookAheadIndex);
                     string checkString = ".";
                     // The sentence is cut unless the next word also ends in a separator, or in a
                     // separator followed by a comma, and the look-ahead text contains a blacklist
