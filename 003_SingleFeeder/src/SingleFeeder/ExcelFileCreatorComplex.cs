@@ -472,7 +472,7 @@ namespace SingleFeeder
                 // An exact-format proposal keyed by the segment's own id is preferred. Otherwise
                 // the first unformatted proposal is used, possibly the one found through the
                 // duplicate group.
-                if (!flag && flag2)
+                if (!flag && (flag2 || flag3))
                 {
                     if (flag3)
                     {
