@@ -165,7 +165,7 @@ namespace SingleFeeder
 
         protected bool IsLastFile()
         {
-            return fileIndex == ImportFileNames.Length - 1;
+            return ImportFileNames == null || fileIndex == ImportFileNames.Length - 1;
         }
 
         protected void DetectUserCommentColumn()
@@ -403,14 +403,15 @@ namespace SingleFeeder
             dynamic transIDCell = null;
             while (lastCellMax >= 2)
             {
-                // The array is one-based with row 2 at index 1, so the index lastCellMax - 2 is
-                // one row below lastCellMax; the post-decrement means the row of the non-null cell
-                // is returned.
-                transIDCell = testRangeValues[lastCellMax-- - 2, 1];
+                // The array is one-based with row 2 at index 1, so the index lastCellMax - 1 is
+                // row lastCellMax; the row of the non-null cell is returned, or 1 when none is
+                // filled.
+                transIDCell = testRangeValues[lastCellMax - 1, 1];
                 if (transIDCell != null)
                 {
                     break;
                 }
+                lastCellMax--;
             }
             return lastCellMax;
         }
