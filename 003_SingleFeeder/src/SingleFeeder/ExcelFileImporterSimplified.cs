@@ -696,7 +696,7 @@ namespace SingleFeeder
             {
                 // Comments are keyed by sheet row, so a comment is attached to the group of the
                 // line read from that row.
-                if (userComments.ContainsKey(line.ExcelRow))
+                if (userComments.ContainsKey(line.ExcelRow) && line.Group != null)
                 {
                     line.Group.CauseOfReport |= ReportingIssuesCategory.UserComments;
                     line.Group.UserComment = userComments[line.ExcelRow];
@@ -881,6 +881,7 @@ namespace SingleFeeder
 
         private void GetExistingVariableTranslations(List<InputLine> lines)
         {
+            this.variableTranslation = null;
             var existingVariableNames = lines.Where(line => line.IsVariableValue).Select(line => line.VariableName).Distinct().ToArray();
             if (existingVariableNames.Length > 0)
             {
