@@ -16,6 +16,9 @@ namespace SingleFeeder
 {
     public class ExcelHelper
     {
+        [ThreadStatic]
+        private static bool _saveFailed;
+
         private static IHelperFunctions _helper;
         private static IHelperFunctions Helper
         {
@@ -301,6 +304,7 @@ namespace SingleFeeder
         private static void killExcel(Excel.Application xlApp, Excel.Workbook wb, Excel.Worksheet ws, string path)
         {
             //save and close the worksheet
+            _saveFailed = true;
             try
             {
                 wb.SaveAs(path, Excel.XlFileFormat.xlOpenXMLWorkbook, System.Type.Missing, System.Type.Missing,
@@ -309,6 +313,7 @@ namespace SingleFeeder
                 // Inside the try so any COM failure during saving or closing still reaches the
                 // releases below.
                 wb.Save();
+                _saveFailed = false;
                 wb.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
 
                 //quit and release
@@ -340,9 +345,11 @@ namespace SingleFeeder
             Excel.Application xlApp = null;
             Excel.Workbook wb = null;
             Excel.Worksheet ws = null;
-            // The result of initExcel is not checked here, so a failed start leads to a null
-            // reference below.
-            initExcel(false, ref xlApp, ref wb, ref ws);
+            // A failed start of Excel or of the worksheet ends here with false.
+            if (!initExcel(false, ref xlApp, ref wb, ref ws))
+            {
+                return false;
+            }
 
             int fileCounter = 0;
             // One column per file starting at 'A'; the char increment passes 'Z' without wrapping
@@ -394,7 +401,7 @@ namespace SingleFeeder
             ReleaseComObject(range);
 
             killExcel(xlApp, wb, ws, path);
-            return true;
+            return !_saveFailed;
         }
 
         /// <summary>
@@ -406,7 +413,10 @@ namespace SingleFeeder
             Excel.Application xlApp = null;
             Excel.Workbook wb = null;
             Excel.Worksheet ws = null;
-            initExcel(false, ref xlApp, ref wb, ref ws);
+            if (!initExcel(false, ref xlApp, ref wb, ref ws))
+            {
+                return false;
+            }
 
             char columnIndex = 'A';
             foreach (List<string> aline in entrys)
@@ -427,7 +437,7 @@ namespace SingleFeeder
             }
 
             killExcel(xlApp, wb, ws, path);
-            return true;
+            return !_saveFailed;
         }
 
         public static string MoveFileToFinishedFolderReturnMessage(string fileName)
