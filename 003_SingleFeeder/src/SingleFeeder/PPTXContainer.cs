@@ -93,13 +93,20 @@ namespace SingleFeeder
 
         private void ReadTheme()
         {
-            // Only the first extra color scheme is used; if the theme has none, colorMap stays
-            // null and ConvertStyleDefinitions builds no stylesheet.
+            // The first extra color scheme is used; if the theme has none, the main color scheme
+            // and the first master's color map are used instead.
             if (presentationPart.ThemePart?.Theme?.ExtraColorSchemeList is DocumentFormat.OpenXml.Drawing.ExtraColorSchemeList extraColorSchemes &&
                 extraColorSchemes.GetFirstChild<DocumentFormat.OpenXml.Drawing.ExtraColorScheme>() is DocumentFormat.OpenXml.Drawing.ExtraColorScheme firstColorScheme)
             {
                 colorMap = firstColorScheme.ColorMap;
                 colorScheme = firstColorScheme.ColorScheme;
+            }
+            else if (presentationPart.ThemePart?.Theme?.ThemeElements?.ColorScheme is DocumentFormat.OpenXml.Drawing.ColorScheme mainColorScheme &&
+                presentationPart.SlideMasterParts.FirstOrDefault()?.SlideMaster?.ColorMap is DocumentFormat.OpenXml.Presentation.ColorMap masterColorMap)
+            {
+                colorMap = new DocumentFormat.OpenXml.Drawing.ColorMap();
+                colorMap.SetAttributes(masterColorMap.GetAttributes());
+                colorScheme = mainColorScheme;
             }
         }
 
