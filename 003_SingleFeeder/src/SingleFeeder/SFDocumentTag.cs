@@ -35,7 +35,7 @@ namespace SingleFeeder {
     private SFDocumentTag() {
       if( dictAttributeRegex.Count == 0 ) {
         foreach( Attribute attr in Enum.GetValues(typeof(Attribute)) ) {
-          dictAttributeRegex.Add(attr, new Regex(String.Format(regexFormatIds, attr), RegexOptions.Compiled));
+          dictAttributeRegex.Add(attr, new Regex(String.Format(regexFormatIds, attr), RegexOptions.Compiled | RegexOptions.IgnoreCase));
         }
       }
     }
