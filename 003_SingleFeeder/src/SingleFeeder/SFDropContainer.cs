@@ -135,7 +135,7 @@ namespace SingleFeeder
         /// </summary>
         private Inline getNextInlineFromSection(Section sec)
         {
-            foreach (Paragraph par in sec.Children)
+            foreach (Paragraph par in sec.Children.OfType<Paragraph>())
             {
                 foreach (Inline inline in par.Children)
                 {
