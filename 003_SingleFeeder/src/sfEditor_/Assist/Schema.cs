@@ -158,8 +158,8 @@ namespace sfEditor_.Assist
                     if(styleAlreadyApplied){break;}
                     if (node.HasChildNodes){
                         
-                        // The styles node is only remembered while scanning, so if a style matches
-                        // before this node is reached, it stays null for the append below.
+                        // The styles node is remembered while scanning; the append below looks it
+                        // up, or creates it, when it is still unset.
                         if(node.Name == "t:RadDocument.Styles"){
                             parentNodeForStyles = node;
                         }
@@ -198,6 +198,17 @@ namespace sfEditor_.Assist
 		            // root itself is dropped.
 		            parentChild = rootChild.FirstChild;
 		            XmlNode importedNode = doccument.ImportNode(parentChild,true);
+		            if (parentNodeForStyles == null)
+		            {
+		                foreach (XmlNode node in root.ChildNodes)
+		                {
+		                    if (node.Name == "t:RadDocument.Styles") { parentNodeForStyles = node; break; }
+		                }
+		                if (parentNodeForStyles == null)
+		                {
+		                    parentNodeForStyles = root.PrependChild(doccument.CreateElement("t:RadDocument.Styles", root.GetNamespaceOfPrefix("t")));
+		                }
+		            }
 		            parentNodeForStyles.AppendChild(importedNode);
                 } 
             }
@@ -214,7 +225,7 @@ namespace sfEditor_.Assist
             XmlElement root = xDoc.DocumentElement;
             foreach (XmlNode child in root.ChildNodes)
             {
-                if (child.Attributes.Count > 0)
+                if (child.Attributes != null && child.Attributes.Count > 0)
                 {
                     foreach (XmlAttribute attribute in child.Attributes)
                     {
