@@ -103,8 +103,8 @@ namespace sfEditor_.Assist {
             img.Width = 16;
             img.Height = 16;
             // Uses the first child's text for display, while the duplicate count uses the whole
-            // node text; a node with no children throws.
-            blk.Text = node.FirstChild.InnerText;
+            // node text; a node with no children shows its own text.
+            blk.Text = node.FirstChild != null ? node.FirstChild.InnerText : node.InnerText;
             img.Margin = new Thickness(0, 0, 8, 0);
             sp.Children.Add(img);
             sp.Children.Add(blk);
@@ -132,9 +132,11 @@ namespace sfEditor_.Assist {
             int offset = searchRange.Text.IndexOf(searchText);
             if (offset < 0) return null;
             for (TextPointer current = searchRange.Start.GetPositionAtOffset(offset);
-                !current.Equals(searchRange.End);
+                current != null && current.CompareTo(searchRange.End) < 0;
                 current = current.GetPositionAtOffset(1)) {
-                TextRange result = new TextRange(current, current.GetPositionAtOffset(searchText.Length));
+                TextPointer end = current.GetPositionAtOffset(searchText.Length);
+                if (end == null) break;
+                TextRange result = new TextRange(current, end);
                 if (result.Text == searchText) return result;
             }
             return null;
