@@ -803,7 +803,12 @@ namespace sfEditor_
         public Section getCurrentSection()
         {
             Telerik.Windows.Documents.DocumentPosition dPosition = this.richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition;
-            return (dPosition.GetCurrentInline().Parent.Parent as Section);
+            Inline currentInline = dPosition.GetCurrentInline();
+            if (currentInline == null || currentInline.Parent == null)
+            {
+                return null;
+            }
+            return (currentInline.Parent.Parent as Section);
         }
 
         private void richTextBox_editor_LostFocus(object sender, RoutedEventArgs e)
