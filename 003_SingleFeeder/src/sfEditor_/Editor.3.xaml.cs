@@ -345,13 +345,14 @@ namespace sfEditor_
         }
 
         /// <summary>
-        /// Expects the caret to be inside a table cell, and the cell's last paragraph to hold at
-        /// least one inline. Leaves the caret at the very end of the cell's content.
+        /// Expects the caret to be inside a table cell. Leaves the caret at the very end of the
+        /// cell's content.
         /// </summary>
         private void MoveToLastPositionInTableCell()
         {
             Paragraph pp = richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.GetCurrentTableCellBox().AssociatedTableCell.EnumerateChildrenOfType<Paragraph>().Last();
-            richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToInline(pp.Inlines.Last);
+            if (pp.Inlines.Last != null) { richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToInline(pp.Inlines.Last); }
+            else { richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToStartOfDocumentElement(pp); }
             richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToLastPositionInParagraph();
         }
 
@@ -674,8 +675,9 @@ namespace sfEditor_
                 }
                 if (cuted == true)
                 {
-                    // The selection was cleared earlier and still holds no range here. The cut
-                    // covers only startPos to the end of the cell.
+                    // The selection is cleared here, so the cut covers only startPos to the end
+                    // of the cell.
+                    sel.Clear();
                     sel.AddSelectionStart(startPos);
                     sel.AddSelectionEnd(lastEnd);
                     richTextBox_editor.ActiveDocumentEditor.Cut();
