@@ -27,6 +27,7 @@ namespace Telerik.Windows.Documents.RichTextBoxCommands
     public class InsertTextCommand : RichTextBoxCommandBase { public InsertTextCommand(RadRichTextBox box) : base(box) { } }
     public class InsertPictureCommand : RichTextBoxCommandBase { public InsertPictureCommand(RadRichTextBox box) : base(box) { } }
     public class InsertCommentCommand : RichTextBoxCommandBase { public InsertCommentCommand(RadRichTextBox box) : base(box) { } }
+    public class DeleteCommentCommand : RichTextBoxCommandBase { public DeleteCommentCommand(RadRichTextBox box) : base(box) { } }
     public class UpdateFieldCommand : RichTextBoxCommandBase { public UpdateFieldCommand(RadRichTextBox box) : base(box) { } }
     public class ToggleFormattingSymbolsCommand : RichTextBoxCommandBase { public ToggleFormattingSymbolsCommand(RadRichTextBox box) : base(box) { } }
     public class ShowFindReplaceDialogCommand : RichTextBoxCommandBase { public ShowFindReplaceDialogCommand(RadRichTextBox box) : base(box) { } }

@@ -114,9 +114,8 @@ namespace sfEditor_
                         double y = p.Y;
                         // Scrolling to the page's top offset alone may not change
                         // CurrentVisiblePage, so the offset moves down one unit at a time until
-                        // the visible page changes. If the page never becomes current, this loop
-                        // does not end.
-                        while (currentPage == richTextBox_editor.CurrentVisiblePage) 
+                        // the visible page changes, or until it passes the scroll maximum.
+                        while (currentPage == richTextBox_editor.CurrentVisiblePage && y <= richTextBox_editor.VerticalScrollBar.Maximum) 
                         {
                             richTextBox_editor.ScrollToVerticalOffset(y);
                             y = y + 1;
@@ -156,8 +155,8 @@ namespace sfEditor_
                 LayoutBox l = (LayoutBox)((DocumentElement)richTextBox_editor.Document).FirstLayoutBox.ChildLayoutBoxes.Last;
                 double y = l.GetPositionHandler().Location.Y;
                 // The offset is stepped until the visible page equals the page count, which is the
-                // 1-based number of the last page.
-                while (firstPage.ChildLayoutBoxes.Count !=richTextBox_editor.CurrentVisiblePage)
+                // 1-based number of the last page, or until it passes the scroll maximum.
+                while (firstPage.ChildLayoutBoxes.Count !=richTextBox_editor.CurrentVisiblePage && y <= richTextBox_editor.VerticalScrollBar.Maximum)
                 {
                     richTextBox_editor.ScrollToVerticalOffset(y);
                     y = y + 1;
@@ -616,6 +615,8 @@ namespace sfEditor_
 
             try
             {
+                DeleteCommentCommand deleteCommentCommand = new DeleteCommentCommand(richTextBox_editor);
+                deleteCommentCommand.Execute();
                 richTextBox_editor.SelectedComment = null;
                 main().setStatusLabelAndStatusProgress(null, false, false);
             }
