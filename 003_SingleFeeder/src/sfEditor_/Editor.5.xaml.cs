@@ -36,23 +36,11 @@ namespace sfEditor_
             main().setStatusLabelAndStatusProgress(null, true);
             try
             {
-                string selected_text = "";
-                // Only Span inlines are collected; other inline kinds in a selected paragraph add
-                // nothing to the text. Each span is followed by "\r\n", so two spans in one
-                // paragraph become two lines, e.g. "Hello" and "World" give "Hello\r\nWorld\r\n".
-                foreach (Paragraph paragraph in richTextBox_editor.Document.Selection.GetSelectedParagraphs())
-                {
-                    foreach (Inline inline in paragraph.Children)
-                    {
-                        if (inline is Span)
-                        {
-                            var Span = inline as Span;
-                            selected_text += Span.Text + "\r\n";
-                        }
-                    }
-                }
+                // The text within the selection bounds is taken as it stands, so formatting runs
+                // inside one paragraph stay on one line.
+                string selected_text = richTextBox_editor.Document.Selection.GetSelectedText();
 
-                // With no selection the loop adds nothing, and the translation dialog is opened
+                // With no selection the text is empty, and the translation dialog is opened
                 // with an empty string.
                 translation Translation = new translation(this, selected_text);
                 Translation.ShowDialog();
@@ -632,12 +620,12 @@ namespace sfEditor_
                     }
                     catch (Exception ex)
                     {
-                        // The message is empty, so both the status label and the message box show
-                        // empty text after an export error.
-                        string statusLabelMsg = string.Empty;
+                        // The exception message is shown in both the status label and the
+                        // message box after an export error.
+                        string statusLabelMsg = ex.Message;
                         SimpleHelper.LogExceptionAndMethod(ex);
-                        main().setStatusLabelAndStatusProgress(statusLabelMsg, false);
-                        FGMessageBox.Show(statusLabelMsg, null, MessageBoxButton.OK, MessageBoxImage.None, MessageBoxResult.OK);
+                        main().setStatusLabelAndStatusProgress(statusLabelMsg, false, false, log_target.formatted);
+                        FGMessageBox.Show(statusLabelMsg, null, MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
                     }
                 }
                 else if (result == false)
