@@ -51,7 +51,7 @@ namespace sfEditor_
                 // Content is encoded before the dialog opens, so a cancel still pays for the
                 // export.
                 string htmlString = richTextBox_editor.GetContent("html");
-                var enc = new System.Text.ASCIIEncoding();
+                var enc = new System.Text.UTF8Encoding();
                 byte[] bytes = enc.GetBytes(htmlString);
                 foreach (TextBlock textBlock in radTabItemSelected.ChildrenOfType<TextBlock>())
                 {
