@@ -36,9 +36,9 @@ namespace sfEditor_
                             var spanCountOnlyOneSpan = parent.Children.OfType<Span>().Count() == 1;
                             string text = span.Text;
                             text = text.Replace("¬", string.Empty);
-                            // When the span is its parent's only span, its whole text becomes a
-                            // single space, so the paragraph keeps one visible run.
-                            if (spanCountOnlyOneSpan)
+                            // When the span is its parent's only span and nothing else is left, its
+                            // text becomes a single space, so the paragraph keeps one visible run.
+                            if (spanCountOnlyOneSpan && text == string.Empty)
                             {
                                 text = " ";
                             }
