@@ -50,10 +50,15 @@ namespace SingleFeeder {
          adevidence.AddHost(new Zone(System.Security.SecurityZone.MyComputer));
          // Create the Application Domain.
          AppDomain domain = AppDomain.CreateDomain("IsolatedDOCXSave" , adevidence , domainSetup);
-         // Now we have to Create an instance of IsolatedDOCXSave inside the AppDomain
-         IsolatedDOCXSave instance = (domain.CreateInstanceAndUnwrap(myType.Assembly.FullName , myType.FullName)) as IsolatedDOCXSave;
-         // Save the document through that instance.
-         instance.SaveDocument(DOCXDocument , filepath);
+         try {
+            // Now we have to Create an instance of IsolatedDOCXSave inside the AppDomain
+            IsolatedDOCXSave instance = (domain.CreateInstanceAndUnwrap(myType.Assembly.FullName , myType.FullName)) as IsolatedDOCXSave;
+            // Save the document through that instance.
+            instance.SaveDocument(DOCXDocument , filepath);
+         }
+         finally {
+            AppDomain.Unload(domain);
+         }
       }
 
       System.Type myType = typeof(IsolatedDOCXSave);
