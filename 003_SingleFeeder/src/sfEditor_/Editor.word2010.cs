@@ -302,7 +302,6 @@ namespace sfEditor_
                             }
                             tabManagement tm = new tabManagement(this);
 
-                            var validator = new XamlValidator(xaml, bookId, Tree);
                             string lan = getSelectedShortLang();
 
                             // When the editor still has no book, the tab's book is taken over. A
@@ -323,6 +322,7 @@ namespace sfEditor_
                                 }
                             }
 
+                            var validator = new XamlValidator(xaml, bookId, Tree);
                             helperFunc.ClearAndGarbageCollect(ref xaml);
                             lan = getSelectedShortLang();
 
@@ -508,6 +508,26 @@ namespace sfEditor_
                 try
                 {
                     string log_menu = "titlebar/save_sentences_in_database";
+                    // When another tab was selected meanwhile, the saved document is not loaded
+                    // into the editor; its XAML is stored under the saved tab's own book and tree
+                    // and only that tab is marked as saved.
+                    var savedItem = tab_documents.Items.OfType<RadTabItem>().FirstOrDefault(t => (t.Tag as tabObject) == args.TabObject);
+                    if (savedItem == null || savedItem != tab_documents.SelectedItem)
+                    {
+                        args.DisplayXaml = null;
+                        args.XamlValidator = null;
+                        args.TabObject.getSaveRecall()(args.IntermediateXaml, true, args.Langshort, args.TabObject.BookId, args.TabObject.Tree, false, args.TabObject);
+                        args.IntermediateXaml = null;
+                        if (savedItem != null)
+                        {
+                            args.TabManagement.toSaved(savedItem);
+                            args.TabObject.setSaveStatus(true);
+                        }
+                        ProgressBarFinish();
+                        main().setStatusLabelAndStatusProgress(null, false, false, log_target.ALL, log_formatting.NONE);
+                        return;
+                    }
+
                     // The validator's module XAMLs are read here before the validator is released
                     // on the next lines. Changing this order would lose the module data.
                     Telerik.Windows.Documents.Model.RadDocument doc = setXaml(
