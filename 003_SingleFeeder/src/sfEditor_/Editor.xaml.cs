@@ -134,9 +134,9 @@ namespace sfEditor_
 
                                 ProgressBarStart();
 
-                                // The DoWork handler casts sender to BackgroundWorkerWrapper. With
-                                // a plain BackgroundWorker that cast gives null, so validation is
-                                // skipped and the container's XAML is imported as it is.
+                                // The DoWork handler wraps this worker in a BackgroundWorkerWrapper
+                                // so the validator can report progress while it validates the
+                                // container's XAML.
                                 bgw.RunWorkerAsync(container);
                             }
                         }
@@ -271,6 +271,10 @@ namespace sfEditor_
                     FGMessageBox.Show(SharedTextResources.Editor_msgInfinityLoopDuringInsert, SharedTextResources.ErrorHeader, System.Windows.MessageBoxButton.OK,
                         theMBImage, MessageBoxResult.OK);
                 }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message, SharedTextResources.ErrorHeader);
+                }
             }
 
             // The progress bar is finished on every path, including a null result and a caught
@@ -281,7 +285,7 @@ namespace sfEditor_
         private void bgwImportModule_DoWork(object sender, DoWorkEventArgs e)
         {
             SFDropContainer container = e.Argument as SFDropContainer;
-            BackgroundWorkerWrapper wrapper = sender as BackgroundWorkerWrapper;
+            BackgroundWorkerWrapper wrapper = new BackgroundWorkerWrapper() { BackgroundWorker = sender as BackgroundWorker };
 
 
             // The casts to Object compare references directly and avoid any overloaded == on these
@@ -430,13 +434,15 @@ namespace sfEditor_
                 }
                 result = XamlFormatProvider.Export(doc);
 
-                // An oversized export is retried once images have been checked. The recursion ends
-                // only when the re-exported XAML falls to 32 MB or below, so each pass has to
-                // shrink the output.
+                // An oversized export is retried once images have been checked. The retry runs
+                // only when the check changes the image setting; otherwise the result is returned.
                 if (this.CheckSizeOfXAML(result))
                 {
                     bool checkImages = this.checkInsertedImages(doc, true);
-                    return getXaml(doc, checkImages);
+                    if (checkImages != imagesChecked)
+                        return getXaml(doc, checkImages);
+                    this.XamlFormatProvider.ExportSettings = new XamlExportSettings();
+                    return result;
                 }
                 else
                 {
