@@ -273,10 +273,10 @@ namespace sfEditor_
             
 
 
-            foreach (TableCell tablecell in table.Rows.First.Cells)
+            foreach (TableCell tablecell in table.Rows.First.Cells.Skip(1))
             {
                 // Each MoveToNext steps the caret into the next cell of the first row, so this
-                // loop visits the columns left to right. It stops pasting as soon as one paste
+                // loop visits the remaining columns left to right. It stops pasting as soon as one paste
                 // reports no more overflow.
                 richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToNext();
                 dp.MoveToPosition(richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition);
@@ -300,10 +300,10 @@ namespace sfEditor_
 
                 dp.MoveToPosition(richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition);
                 // The first cell of the new table is filled before the loop below. That loop then
-                // moves the caret on once per cell before each paste.
+                // moves the caret on once per remaining cell before each paste.
                 TableNotYetProcessed = PasteIntoTableCellAndCutOverlapping(olds, dp.Location);
                 
-                foreach (TableCell tablecell in newtable.Rows.First.Cells)
+                foreach (TableCell tablecell in newtable.Rows.First.Cells.Skip(1))
                 {
                     richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToNext();
                     dp.MoveToPosition(richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition);
