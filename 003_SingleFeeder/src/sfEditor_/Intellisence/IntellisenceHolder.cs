@@ -12,7 +12,7 @@ namespace sfEditor_.Intellisence
 {
     /// <summary>
     /// Controls the sentence-suggestion popup. currentSearcher builds up the typed text across
-    /// calls and is cleared only by trimming.
+    /// calls and is cleared by trimming or when the popup is hidden.
     /// </summary>
     public class IntellisenceHolder
     {
@@ -57,6 +57,7 @@ namespace sfEditor_.Intellisence
         public void hidePopup()
         {
             intellisence.IsOpen = false;
+            currentSearcher = "";
             currentDatabaseResult = new List<string>();
         }
 
