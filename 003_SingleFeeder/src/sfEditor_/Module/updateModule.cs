@@ -40,8 +40,7 @@ namespace sfEditor_.Module
                 return formatProvider.Import(xamlTextTemp);
             }
 
-            // A module with no stored XAML yields null, which the caller then sets as the document
-            // of a fresh box.
+            // A module with no stored XAML yields null, and the caller then skips that module.
             return null;
         }
 
@@ -61,6 +60,10 @@ namespace sfEditor_.Module
                 int moduleId = Int32.Parse(match.Groups[2].Value);
                 int rangeId = Int32.Parse(match.Groups[1].Value);
                 radDoc = getUpdatedModul(moduleId, langShort);
+                if (radDoc == null)
+                {
+                    continue;
+                }
                 substrBefor = match.Value;// save to replace
 
 
@@ -84,8 +87,9 @@ namespace sfEditor_.Module
                 // xaml is saved
                 string xamlWithModul = new XamlFormatProvider().Export(rtb.Document);
                 
-                // If the exported XAML does not match the pattern, the result of the previous loop
-                // pass is kept in substrWithNewContent.
+                // If the exported XAML does not match the pattern, substrWithNewContent stays empty
+                // and nothing is replaced for this module.
+                substrWithNewContent = "";
                 if (reg.Match(xamlWithModul).Success)
                 {
                     //replace AnnotationID="{unique-bookmark-id}" with correct Annotation ID
