@@ -112,10 +112,11 @@ namespace sfEditor_.SFEditorBase
                             }
                             if (!appartsFromOtherSection)
                             {
-                                // Throws when the first paragraph's section has no Tag. An unknown
-                                // tag yields null from the string overload, which fails in the
-                                // foreach.
-                                foreach (string allowedChildForParent in getAllowedChildsForParent((paras[0].Parent as Section).Tag.ToString()))
+                                // When the first paragraph's section has no Tag, or its tag is
+                                // unknown to the string overload, nothing is offered.
+                                object firstTag = (paras[0].Parent as Section).Tag;
+                                List<string> allowedChilds = (firstTag != null) ? getAllowedChildsForParent(firstTag.ToString()) : null;
+                                foreach (string allowedChildForParent in allowedChilds ?? new List<string>())
                                 {
                                     string name = allowedChildForParent;
                                     bool foundEqualInList = false;
