@@ -44,10 +44,11 @@ namespace sfEditor_
                         text = spanName.Text;
                         var l = new Telerik.Windows.Documents.Model.TableOfContentsField();
 
-                        var number = (hyperlinkRange.NextSibling.NextSibling.NextSibling as Telerik.Windows.Documents.Model.Span);
+                        var second = hyperlinkRange.NextSibling.NextSibling;
+                        var number = ((second != null) ? second.NextSibling : null) as Telerik.Windows.Documents.Model.Span;
                         int num = 0;
                         // A page number that does not parse stays 0.
-                        if (int.TryParse(number.Text, out num))
+                        if (number != null && int.TryParse(number.Text, out num))
                         {
 
                         }
@@ -69,9 +70,10 @@ namespace sfEditor_
 
             Dictionary<System.Windows.Controls.TreeViewItem, int> dictIemDepth = new Dictionary<System.Windows.Controls.TreeViewItem, int>();
 
-            // Jumping to each bookmark moves the caret and view, so the scroll position is saved
-            // here and restored after the loop.
+            // Jumping to each bookmark moves the caret and view, so the caret and scroll position
+            // are saved here and restored after the loop.
             var v = editor.richTextBox_editor.VerticalScrollBar.Value;
+            var savedCaret = new Telerik.Windows.Documents.DocumentPosition(editor.richTextBox_editor.Document.CaretPosition);
             foreach (TocEntry toc in tocEntries)
             {
                 editor.richTextBox_editor.Document.GoToBookmark(toc.getHyperlinkReference());
@@ -110,6 +112,7 @@ namespace sfEditor_
                     item.IsSelected = true;
                 }
             }
+            editor.richTextBox_editor.Document.CaretPosition.MoveToPosition(savedCaret);
             editor.richTextBox_editor.ScrollToVerticalOffset(v);
 
 
@@ -167,6 +170,7 @@ namespace sfEditor_
         {
             System.Windows.Controls.TreeViewItem item = (sender as System.Windows.Controls.TreeViewItem);
             editor.richTextBox_editor.Document.GoToBookmark((item.Tag as TocEntry).getHyperlinkReference());
+            e.Handled = true;
         }
 
     }
