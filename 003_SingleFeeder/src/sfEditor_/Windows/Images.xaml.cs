@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -58,7 +59,7 @@ namespace sfEditor_.Windows
 
             currentImage = new SingleFeeder.SFDropContainer(SingleFeeder.DatabaseItemType.ImageForEditor)
             {
-                ImageStream = (img.Source as BitmapImage).StreamSource,
+                ImageStream = (img.Source as BitmapImage).StreamSource ?? new MemoryStream(File.ReadAllBytes((img.Source as BitmapImage).UriSource.LocalPath)),
                 SetId = -1
             };
             currentDragCreator = img;
