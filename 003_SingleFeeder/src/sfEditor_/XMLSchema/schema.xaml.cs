@@ -145,9 +145,8 @@ namespace sfEditor_.XMLSchema {
         }
 
         private void rb_addElement_Click(object sender, RoutedEventArgs e) {
-            // Adding needs a selected schema and at least one existing element, so a newly
-            // created, empty schema cannot get its first element here.
-            if(this.rlb_schemaElements.Items.Count > 0 && this.rcb_xmlschema.SelectedItem != null) {
+            // Adding needs a selected schema.
+            if(this.rcb_xmlschema.SelectedItem != null) {
                 // A name is rejected when it is empty, contains a space or is already in the list.
                 // Other characters that XML does not allow in names only fail when saving.
                 if(!this.rlb_schemaElements.Items.Contains(this.tb_elementname.Text) && !this.tb_elementname.Text.Equals("") && !this.tb_elementname.Text.Contains(" ")) {
@@ -183,14 +182,14 @@ namespace sfEditor_.XMLSchema {
         private void rb_save_Click(object sender, RoutedEventArgs e) {
             if(this.rcb_xmlschema.SelectedItem != null) {
                 String filename = this.rcb_xmlschema.SelectedItem.ToString();
-                // The whole file is rewritten from the list box, so the saved order is the display
-                // order.
-                createXML(filename);
                 this.rcb_xmlschema.IsEnabled = true;
                 this.rb_deleteXMLSchema.IsEnabled = true;
                 this.rb_newXMLSchema.IsEnabled = true;
                 this.rb_close.IsEnabled = true;
                 needSave = false;
+                // The whole file is rewritten from the list box, so the saved order is the display
+                // order.
+                createXML(filename);
             }
         }
 
@@ -222,6 +221,7 @@ namespace sfEditor_.XMLSchema {
                 } catch(Exception ex) {
                     MessageBox.Show("Fehler bei der XML-Schema Erstellung");
                     Console.Error.Write(ex.Message + " at " + ex.StackTrace);
+                    needToBeSaved();
                 }
             } else {
                 //Ordner erstellen
