@@ -101,10 +101,13 @@ namespace sfEditor_.dbSchnittstelle {
 
         #region insert
         /// <summary>
-        /// Adds to the lists without clearing them first, so calling this twice on the same
-        /// instance stores every style, list style and list setting twice.
+        /// Clears the lists first, so each call holds only the styles, list styles and list
+        /// settings of the current document.
         /// </summary>
         private void PrepareStylesheetForInsertion() {
+            elements.Clear();
+            listStyles.Clear();
+            listSerialzations.Clear();
             style.ExtractStylesheetFromDocument(doc, false);
 
             SFStylesheetElement element;
@@ -139,10 +142,9 @@ namespace sfEditor_.dbSchnittstelle {
                 StylesheetId = dbmanager.AddStyleSheet(stylesheetName);
                 if (StylesheetId > 0) {
                     AddElementsToStylesheet();
+                    // The book is linked only when AddStyleSheet returned a valid id.
+                    LinkToBook();
                 }
-                // This runs even when AddStyleSheet returned zero or less, so the book can be
-                // pointed at an id that has no stylesheet.
-                LinkToBook();
             }
         }
         #endregion
