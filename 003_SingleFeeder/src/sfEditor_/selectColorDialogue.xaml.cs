@@ -146,9 +146,9 @@ namespace sfEditor_
 
         #region util
         /// <summary>
-        /// Returns opaque white or a fully transparent black, depending on the sum of R, G and B.
-        /// Example: a sum of 765 gives 765/765 = 1, below 127, so white; a sum of 3 gives 255, so
-        /// transparent black.
+        /// Returns opaque white or opaque black, depending on the average of R, G and B.
+        /// Example: a sum of 765 gives 765/3 = 255, not below 127, so black; a sum of 3 gives 1, so
+        /// white.
         /// </summary>
         public System.Windows.Media.Color ConvertColorToFitOnBackground(System.Windows.Media.Color backgroundColor)
         {
@@ -175,10 +175,10 @@ namespace sfEditor_
             ///   + 両区間が 255 を超えないためチェックを入れる
             /// </summary>
             int luminance = 0;
-            // Guards the division; for pure black the value stays 0 and white is chosen.
+            // For pure black the value stays 0 and white is chosen.
             if ((System.Convert.ToInt32(backgroundColor.R) + System.Convert.ToInt32(backgroundColor.G) + System.Convert.ToInt32(backgroundColor.B)) > 0)
             {
-                luminance = System.Convert.ToInt32(((255*3) /* K は 1/3 で固定 */)/ (System.Convert.ToInt32(backgroundColor.R) + System.Convert.ToInt32(backgroundColor.G) + System.Convert.ToInt32(backgroundColor.B)));
+                luminance = System.Convert.ToInt32((System.Convert.ToInt32(backgroundColor.R) + System.Convert.ToInt32(backgroundColor.G) + System.Convert.ToInt32(backgroundColor.B)) / 3 /* K は 1/3 で固定 */);
             }
  
             
@@ -192,7 +192,7 @@ namespace sfEditor_
             }
             else if (luminance >= 127) //     背景の色がしきい値以上の場合
             {
-                calculatedColor.A = 0;
+                calculatedColor.A = 255;
                 calculatedColor.R = 0;
                 calculatedColor.G = 0;
                 calculatedColor.B = 0;
