@@ -391,6 +391,7 @@ namespace SingleFeeder
 						usedStyleId = first;
 
 					lastStyleIdentifier = styleIndex;
+					lastBisBaseLine = baselineAlignment;
 				}
 
 				var identifier = new SimpleCharacterStyleRangeIdentifier
