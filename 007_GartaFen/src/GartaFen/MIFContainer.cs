@@ -1209,8 +1209,8 @@ namespace SingleFeeder
         }
 
         /// <summary>
-        /// Sets UnchangedFlag on the external formats that match one of this container's formats,
-        /// both by Equals and by reference. The rest are replaced on update. Returns false when no
+        /// Sets UnchangedFlag on the external formats that match one of this container's formats
+        /// by Equals. The rest are replaced on update. Returns false when no
         /// format matches.
         /// </summary>
         public bool FlagUnchangedExternalXRefFormats(MIFXRefFormat[] externalFormats)
@@ -1226,7 +1226,7 @@ namespace SingleFeeder
             //rest (changed OR added OR deleted)keep changed flag false which means, they are replaced on update
             foreach (var myFormat in
                 from ex in externalFormats
-                where myFormats.Count(my => ex.Equals(my) && ex == my) != 0
+                where myFormats.Count(my => ex.Equals(my)) != 0
                 select ex)
             {
                 myFormat.UnchangedFlag = true;
