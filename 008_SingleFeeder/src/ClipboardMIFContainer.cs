@@ -85,11 +85,12 @@ namespace SingleFeeder
             {
                 this.FramemakerDocumentId = frameMakerDocumentId;
                 LoadMIFFileRoot();
-                textFlow = new MIFTextFlow(root.GetFirstTextFlow());
+                var firstTextFlow = root.GetFirstTextFlow();
+                textFlow = new MIFTextFlow(firstTextFlow);
 
-                // IsEmpty tracks only whether the wrapper is null; a text flow with no paragraphs
+                // IsEmpty tracks only whether a text flow was found; a text flow with no paragraphs
                 // still counts as not empty.
-                IsEmpty = textFlow == null;
+                IsEmpty = firstTextFlow == null;
             }
         }
 
