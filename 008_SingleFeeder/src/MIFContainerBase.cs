@@ -378,6 +378,8 @@ namespace SingleFeeder
         /// ends the escape.
         /// </summary>
         protected static Regex regexEncoded = new Regex(@"\\x(\w\w) ", RegexOptions.Compiled);
+        // Any MIF escape: a hex escape or one of the reserved sequences \Q, \q, \\ and \>.
+        private static Regex regexEscape = new Regex(@"\\(?:x(\w\w) |[Qq\\>])", RegexOptions.Compiled);
         // Characters encoded in MIF
         protected static Regex regexToEncode = new Regex(
             @"[^" +
@@ -438,15 +440,22 @@ namespace SingleFeeder
         }
         public static string MIFDecode(string text)
         {
-            // Hex escapes are decoded before the reserved sequences, so a decoded byte is then
-            // processed together with the \Q, \q, \\ and \> replacements.
-            return regexEncoded.Replace(
-                text.Replace(MIFNonBreakingSpace, SFConstants.NonBreakingSpace),
-                encoded => EncodingFrameRoman.GetString(new byte[] { Convert.ToByte(encoded.Groups[1].Value, 16) }))
-                .Replace(@"\Q", @"`")
-                .Replace(@"\q", @"'")
-                .Replace(@"\\", @"\")
-                .Replace(@"\>", @">");
+            // Hex escapes and the \Q, \q, \\ and \> sequences are decoded in a single pass, so
+            // the result of one escape is never read as part of another.
+            return regexEscape.Replace(
+                text,
+                encoded =>
+                {
+                    switch (encoded.Value)
+                    {
+                        case MIFNonBreakingSpace: return SFConstants.NonBreakingSpace;
+                        case @"\Q": return @"`";
+                        case @"\q": return @"'";
+                        case @"\\": return @"\";
+                        case @"\>": return @">";
+                    }
+                    return EncodingFrameRoman.GetString(new byte[] { Convert.ToByte(encoded.Groups[1].Value, 16) });
+                });
         }
         #endregion Special character conversion functions
 
