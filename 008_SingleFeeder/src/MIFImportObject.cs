@@ -160,15 +160,19 @@ namespace SingleFeeder
 				filterXPaths = new Dictionary<FilterXPathBegin, string>();
 			}
 			string format;
-			// The cache is keyed only by flags. With Self and a unique value, the stored format
-			// keeps a {0} placeholder that is filled on every call.
-			if (!filterXPaths.ContainsKey(begin))
+			// The cache is keyed only by flags. With Self and a unique value, the format is built
+			// with a {0} placeholder on every call and is not stored.
+			bool withUnique = begin.HasFlag(FilterXPathBegin.Self) && !string.IsNullOrEmpty(unique);
+			if (withUnique || !filterXPaths.ContainsKey(begin))
 			{
 				// The start is "/" when Global is set, "." for Frame, and ".." otherwise. An
 				// object matches if it has an inset of a known graphic type, or an external file
 				// whose updater is a known type.
 				format = string.Format("{0}/{1}[{2}({3}/{4}/{5} or ({6}/@{7} and {8}))]", begin.HasFlag(FilterXPathBegin.Global) ? "/" : (begin.HasFlag(FilterXPathBegin.Frame) ? "." : ".."), MIFElementName.ImportObject, (begin.HasFlag(FilterXPathBegin.Self) && !string.IsNullOrEmpty(unique)) ? string.Format("{0}/text() = '{{0}}' and ", XmlName.Unique) : string.Empty, MIFElementName.SFMIFInsets, MIFElementName.SFMIFInset, InsetTypeWithGraphicTypeCondition(supportedOnly), XmlName.ImportObFileDI, MIFSFXmlAttribute.SFMIFString, ExternalFileGraphicTypeCondition());
-				filterXPaths[begin] = format;
+				if (!withUnique)
+				{
+					filterXPaths[begin] = format;
+				}
 			}
 			else
 			{
