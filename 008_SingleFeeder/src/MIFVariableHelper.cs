@@ -190,7 +190,7 @@ namespace SingleFeeder
                 MIFVariableFormat variableFormat = variableFormats.GetVariableFormat(mifVariableName);
                 if (variableFormat != null)
                 {
-                    MatchVariableAndSelectValue(variables, variable.Name, variableFormat.Value, true);
+                    MatchVariableAndSelectValue(variables, variable.Name, MIFContainerBase.MIFDecode(variableFormat.Value), true);
                 }
             }
         }
