@@ -785,6 +785,16 @@ namespace SingleFeeder
         private void bgwSaveImage_Completed(object sender, RunWorkerCompletedEventArgs e)
         {
             IsEnabled = true;
+            if (e.Error != null)
+            {
+                SFDatabaseException dbEx = e.Error as SFDatabaseException;
+                if (dbEx != null && dbEx.Type == SFDBExceptionType.MaxAllowedPacketExceeded)
+                    FGMessageBox.Show(SharedTextResources.EnterNameForNewImage_msgImageTooBigForDatabase);
+                else
+                    FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null,
+                                        MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK);
+                return;
+            }
             // The worker only sets flags. Closing happens here on the UI thread, and a cancel
             // outcome takes precedence over confirm.
             if (needsCancel)
@@ -807,8 +817,11 @@ namespace SingleFeeder
             
             if(caller != null && image.isImageExistingInOtherLanguage(CategoryId, tbNewName_Text))
             {
-                string str = string.Format(SharedTextResources.EnterNameForNewImage_msgImageNameTakenInCategory1_Format, tbNewName_Text);
-                FGMessageBox.Show(str, SharedTextResources.EnterNameForNewImage_msgImageNameTakenInCategory1_Format_Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                {
+                    string str = string.Format(SharedTextResources.EnterNameForNewImage_msgImageNameTakenInCategory1_Format, tbNewName_Text);
+                    FGMessageBox.Show(str, SharedTextResources.EnterNameForNewImage_msgImageNameTakenInCategory1_Format_Title, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                }));
                 BufferCursor();
                 return;
             }
@@ -896,9 +909,12 @@ namespace SingleFeeder
                 }
                 string existingLanguageLong = dbmanager.GetLanguageLong(existingLanguageShort);
                 MessageBoxImage msgImage = MessageBoxImage.Error;
-                FGMessageBox.Show(string.Format(SharedTextResources.EnterNameForNewImage_msgImageUploadalreadyExists_Format, name, existingLanguageLong, existingName),
-                    SharedTextResources.EnterNameForNewImage_msgImageUploadalreadyExists_Format_Title,
-                    MessageBoxButton.OK, msgImage, MessageBoxResult.OK);
+                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                {
+                    FGMessageBox.Show(string.Format(SharedTextResources.EnterNameForNewImage_msgImageUploadalreadyExists_Format, name, existingLanguageLong, existingName),
+                        SharedTextResources.EnterNameForNewImage_msgImageUploadalreadyExists_Format_Title,
+                        MessageBoxButton.OK, msgImage, MessageBoxResult.OK);
+                }));
                 needsCancel = true;
                 cancelDialogResult = EnterImageNameResult.ImageFound;
             }
