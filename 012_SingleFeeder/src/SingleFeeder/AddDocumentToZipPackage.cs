@@ -17,10 +17,10 @@ namespace SingleFeeder
                 {
                     string packageFolder = uriSeperator;
                     AddFilesOfDirectory(directory, packageFolder, zip);
-                    zip.Flush();
+                    zip.Close();
                     using (var fileStream = new FileStream(zipFilename, FileMode.Create, FileAccess.Write))
                     {
-                        // The package is built in memory and written to disk only after Flush, so
+                        // The package is built in memory and written to disk only after Close, so
                         // a failure while adding parts leaves no partial zip file behind.
                         tempZipFile.Position = 0;
                         tempZipFile.CopyTo(fileStream);
