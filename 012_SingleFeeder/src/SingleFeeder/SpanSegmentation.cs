@@ -533,6 +533,7 @@ namespace SingleFeeder
         public Dictionary<int, SpanSegmentationConflict> DetectConflictsForeignCorrection(List<SFInline> inlines)
         {
             PreSeperateStep1(inlines);
+            Dictionary<int, SpanSegmentationConflict> conflicts = null;
             
             foreach (List<SFInline> spans in InlinesAndModules)
             {
@@ -541,7 +542,8 @@ namespace SingleFeeder
                 string fulltext;
                 PreSeperateStep2(spans, true, out fullyExclude,
                     out translationTexts, out fulltext);
-                Dictionary<int, SpanSegmentationConflict> conflicts = new Dictionary<int, SpanSegmentationConflict>();
+                if (conflicts == null)
+                    conflicts = new Dictionary<int, SpanSegmentationConflict>();
                 CheckTranslationIdsAllowed(translationTexts, ref conflicts);
 
                 int prevInvalidId = 0;
@@ -569,11 +571,10 @@ namespace SingleFeeder
                         AddConflict(prevInvalidId > 0 ? prevInvalidId * -1 : defaultId, SpanSegmentationConflict.TextOutside, ref conflicts);
                     }
                 }
-                // Returns after the first chunk only; later chunks are not examined.
-                return conflicts;
+                // Conflicts of all chunks are collected in one dictionary.
             }
 
-            return null;
+            return conflicts;
         }
         
         private List<KeyValuePair<int, string>> GetFulltextsGroupByTranslationSetId()
