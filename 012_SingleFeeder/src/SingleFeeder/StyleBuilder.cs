@@ -1035,10 +1035,10 @@ namespace SingleFeeder
                                     break;
                                 case ListLevelStyleAttribute.HangingIndent:
                                     double hangingIndent;
-                                    // Unlike the other numeric fields, this parse uses the current
-                                    // culture, so the decimal separator follows the machine's
-                                    // locale.
-                                    if (double.TryParse(value, out hangingIndent))
+                                    // Like the other numeric fields, this parse uses the invariant
+                                    // culture, so the decimal separator does not follow the
+                                    // machine's locale.
+                                    if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out hangingIndent))
                                     {
                                         if (!props.HangingIndent.Equals(hangingIndent))
                                         {
@@ -1048,7 +1048,7 @@ namespace SingleFeeder
                                     break;
                                 case ListLevelStyleAttribute.Indent:
                                     double indent;
-                                    if (double.TryParse(value, out indent))
+                                    if (double.TryParse(value, NumberStyles.Any, CultureInfo.InvariantCulture, out indent))
                                     {
                                         if (!props.Indent.Equals(indent))
                                         {
