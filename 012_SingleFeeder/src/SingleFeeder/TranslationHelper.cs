@@ -508,7 +508,7 @@ namespace SingleFeeder
                                         int duplSpanId = duplTranslationId;
                                         newGroup.AddSourceSentence(allSpans[duplSpanId], duplSpanId, styleSetIds[duplSpanId]);
                                     }
-                                    foreach (int duplTranslationId in duplicateTranslationIds[primaryTranslationId])
+                                    foreach (int duplTranslationId in duplicateTranslationIds[primaryTranslationId].Except(sourceSpanIds.Keys))
                                     {
                                         int duplSpanId = duplTranslationId;
                                         newGroup.AddSourceSentence(allSpans[duplSpanId], duplSpanId, styleSetIds[duplSpanId]);
@@ -902,7 +902,7 @@ namespace SingleFeeder
             SimpleHelper.DebugMethodName(MethodBase.GetCurrentMethod());
 
             bool firstBounds = mode.HasFlag(TranslationGroupEqBounds.AddingMode.FirstBounds);
-            bool restoreStyle = mode.HasFlag(TranslationGroupEqBounds.AddingMode.LookForLeftRemains);
+            bool restoreStyle = mode.HasFlag(TranslationGroupEqBounds.AddingMode.RestoreStyle);
             bool complexMode = mode.HasFlag(TranslationGroupEqBounds.AddingMode.ComplexAdding);
 
             // The literal "not_found" marks a missing target text. Such a sentence is dropped from
@@ -1093,9 +1093,8 @@ namespace SingleFeeder
 
             }
 
-            // The ids of every sentence that was unsaved at the start, whether or not its write
-            // succeeded.
-            List<int> idsWrittenToDB = unsavedSentences.Select(wrapper => wrapper.TranslationId).ToList();
+            // The ids of every sentence that was unsaved at the start and whose write succeeded.
+            List<int> idsWrittenToDB = unsavedSentences.Where(wrapper => !wrapper.Unsaved).Select(wrapper => wrapper.TranslationId).ToList();
             return idsWrittenToDB;
         }
 
