@@ -350,6 +350,10 @@ namespace SingleFeeder
                 foreach (Match m in reg.Matches(sPara))
                 {
                     var fromthere = m.ToString();
+                    if (!fromthere.Contains("TranslationSetID=\""))
+                    {
+                        continue;
+                    }
 
                     int translationSetId = getTranslationIDfromParagraphOrSpan(fromthere);
 
@@ -843,7 +847,15 @@ namespace SingleFeeder
                     List<SFInline> inlines = SaveTranslationUnits(segment, spansFromDb, paragraphTag, quickSave: quicksave);
                     //After the paragraphName is assigned to the first translationUnit, this param has to be null to avoid DocumnetPosition duplicates
                     paragraphTag = null;
-                    ReplaceInlines(paraToValidate, segment, inlines);
+                    if (inlines != null)
+                    {
+                        ReplaceInlines(paraToValidate, segment, inlines);
+                    }
+                    else
+                    {
+                        // A segment whose save failed stays as it is, and the book is not marked saved.
+                        editmodeDetected = true;
+                    }
                 }
                 if (bgwWrapper != null)
                 {
@@ -1765,12 +1777,13 @@ namespace SingleFeeder
                 try
                 {
                     // ToDictionary throws on duplicate tags. In that case the buffer stays null
-                    // and the ContainsKey or Where call below will throw.
+                    // and no paragraph is returned.
                     paragraphBuffer = this.SelectNodes(paragraphXPath + "[@Tag]").OfType<XmlElement>().ToDictionary(node => node.GetAttribute("Tag"), node => node);
                 }
                 catch
                 {
                     Console.WriteLine("XamlValidator.GetParagraph: Paragraph Tags are not unique");
+                    return null;
                 }
             }
 
