@@ -48,6 +48,7 @@ namespace SingleFeeder
 			{
 				strDots += ".";
 			}
+			tbMessage.Text = (string)GetValue(MessageProperty) + strDots;
 			countDots++;
 			// countDots cycles 0, 1, 2, 3, then back to 0, so successive ticks build "", ".",
 			// "..", "..." and repeat.
