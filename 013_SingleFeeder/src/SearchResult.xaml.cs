@@ -752,7 +752,7 @@ namespace SingleFeeder
             else
                 if (this.btnDocumentAction.Equals(sender) && this.DocumentButtonClick != null)
                 {
-                    this.DocumentButtonClick(this, e);
+                    this.DocumentButtonClick(sender, e);
                 }
                 else
                     if (this.btnRefresh.Equals(sender) && this.TranslationRefreshButtonClick != null)
