@@ -64,13 +64,14 @@ namespace SingleFeeder
                         break;
 
                     default:
-                        // Unsupported type: the method returns without setting DialogResult, so
-                        // the window stays open.
+                        // Unsupported type: DialogResult is set to false, which closes the window.
+                        window.DialogResult = false;
                         return;
                 }
             }
             else
             {
+                window.DialogResult = false;
                 return;
             }
             // The file name without its extension is inserted into the format text.
