@@ -156,11 +156,16 @@ namespace SingleFeeder
         {
             List<Variable> variableList = dbManager.GetAllVariables();      //get all Variables
 
-            // A null list from the database keeps the grid unbound and variableCollection null, so
-            // later Add and Remove calls need it to be set.
+            // A null list from the database binds an empty collection, so later Add and Remove
+            // calls always have a collection to work on.
             if (variableList != null)
             {
                 variableCollection = new ObservableCollection<Variable>(variableList);      //create observable collection
+                dgvVariables.ItemsSource = variableCollection;                              //data binding
+            }
+            else
+            {
+                variableCollection = new ObservableCollection<Variable>();                  //empty observable collection
                 dgvVariables.ItemsSource = variableCollection;                              //data binding
             }
         }
@@ -206,8 +211,11 @@ namespace SingleFeeder
         /// </summary>
         private void SaveDataGridSorting()
         {
-            // Assumes at least one sort description; if the user clears sorting, indexing [0]
-            // throws ArgumentOutOfRangeException.
+            // Without any sort description the previously saved sorting is kept.
+            if (dgvVariables.Items.SortDescriptions.Count == 0)
+            {
+                return;
+            }
             SortDescription sortDescription = dgvVariables.Items.SortDescriptions[0];       //current sorting description
 
             //save sorting property and direction
