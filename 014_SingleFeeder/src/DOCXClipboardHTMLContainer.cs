@@ -84,7 +84,7 @@ namespace SingleFeeder
         private void BuildLinkFileList()
         {
             LinkFiles = new List<DOCXLinkFileInfo>();
-            regexLinkFiles.Replace(HTML, match =>
+            HTML = regexLinkFiles.Replace(HTML, match =>
             {
                 System.Text.RegularExpressions.Group gHref = match.Groups["href"];
                 DOCXLinkFileInfo lfi = new DOCXLinkFileInfo(this, match.Groups["rel"].ToString(), gHref.ToString());
