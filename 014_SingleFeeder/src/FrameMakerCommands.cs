@@ -252,7 +252,7 @@ namespace SingleFeeder
                 ref result))
             {
                 // The large-file data is written only when the row insert succeeds.
-                large.UpdateFramemakerInset(insetId, stream);
+                return large.UpdateFramemakerInset(insetId, stream);
             }
             return false;
         }
