@@ -224,7 +224,7 @@ namespace SingleFeeder
         {
             return connector.ExecuteScalar("SELECT {0}_large_file_id FROM tbl_{1} WHERE id_{1} = '{2}'", field,
                                                                                      tableNamePart,
-                                                                                     documentId) as int?;
+                                                                                     SqlLiteral(documentId)) as int?;
         }
 
         /// <summary>
@@ -523,7 +523,7 @@ namespace SingleFeeder
             return connector.ExecuteScalar("SELECT {0} FROM tbl_{1} WHERE id_{1} = '{2}'",
                                                                         field,
                                                                         tableNamePart,
-                                                                        documentId) as byte[];
+                                                                        SqlLiteral(documentId)) as byte[];
         }
 
         // in: largeFileId (id_largefile)
