@@ -691,7 +691,7 @@ ON id_picture = picture_id
         public int UpdatePictureSetPictureId(int pictureSetId, int pictureId, string langShort)
         {
             int result = 0;
-            return connector.ExecuteNonQueryWithParams(string.Format("UPDATE tbl_picture_set SET picture_id={0} WHERE id_picture_set={1} AND languages_short_id=@lang);", pictureId, pictureSetId),
+            return connector.ExecuteNonQueryWithParams(string.Format("UPDATE tbl_picture_set SET picture_id={0} WHERE id_picture_set={1} AND languages_short_id=@lang;", pictureId, pictureSetId),
                 new System.Data.Common.DbParameter[] { MySqlWrapper.CreateParameter("@lang", langShort) }, ref result) ? 0 : -1;
         }
 
