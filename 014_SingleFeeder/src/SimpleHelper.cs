@@ -57,6 +57,11 @@ namespace SingleFeeder
                 // once.
                 using var fileStream = File.Open(filePath, FileMode.Open);
             }
+            catch (UnauthorizedAccessException)
+            {
+                // Missing write permission or a read-only file is not a lock.
+                return false;
+            }
             catch (IOException ioException)
             {
                 // Only sharing or lock violations count as locked; other IO errors such as a
@@ -446,6 +451,7 @@ namespace SingleFeeder
                 Console.WriteLine("SIDs: {0}", string.Join(",", SIDs.ToArray()));
 
                 List<FileSystemRights> userRights = new List<FileSystemRights>();
+                List<FileSystemRights> deniedRights = new List<FileSystemRights>();
 
                 foreach (FileSystemAccessRule accessRule in rules)
                 {
@@ -453,8 +459,7 @@ namespace SingleFeeder
                     if(SIDs.Contains(accessRule.IdentityReference.Value))
                     {
                         Console.WriteLine("{0}:", accessRule.IdentityReference.Value  );
-                        // A Deny rule removes the right only after an Allow added it; rule order
-                        // decides the outcome, and Remove drops only one entry per call.
+                        // Rules come in canonical ACL order; the first rule naming a right decides it.
                         foreach( FileSystemRights right in rights )
                         {
                             if (accessRule.FileSystemRights.HasFlag(right))
@@ -463,12 +468,12 @@ namespace SingleFeeder
                                 if (accessRule.AccessControlType == AccessControlType.Allow)
                                 {
                                     Console.WriteLine("Allow");
-                                    userRights.Add(right);
+                                    if (!deniedRights.Contains(right)) userRights.Add(right);
                                 }
                                 if (accessRule.AccessControlType == AccessControlType.Deny)
                                 {
                                     Console.WriteLine("Deny"); 
-                                    userRights.Remove(right);
+                                    if (!userRights.Contains(right)) deniedRights.Add(right);
                                 }
                             }     
                         }
