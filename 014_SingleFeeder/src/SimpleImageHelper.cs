@@ -248,7 +248,7 @@ namespace SingleFeeder
         /// </summary>
         public void CreatePreviewImage(string fileNameIn, string fileNameOut)
         {
-            using (FileStream msIn = new FileStream(fileNameIn, FileMode.Open))
+            using (FileStream msIn = new FileStream(fileNameIn, FileMode.Open, FileAccess.Read))
             {
                 var metafile = new System.Drawing.Bitmap(msIn);
                 int width = metafile.Width, height = metafile.Height;

@@ -780,7 +780,7 @@ namespace SingleFeeder
                 // separate array from the display bytes.
                 if (IsFileBased && _simpleImage.UseOriginalPath)
                 {
-                    using (var dataStream = new FileStream(FilePathOriginal, FileMode.Open))
+                    using (var dataStream = new FileStream(FilePathOriginal, FileMode.Open, FileAccess.Read))
                     {
                         updatePictureOriginalDataFromStream(PictureId, dataStream);
                     }
