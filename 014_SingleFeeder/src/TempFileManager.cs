@@ -39,9 +39,10 @@ namespace SingleFeeder
         }
         public static FileInfo GetTempFileInfo()
         {
-            // Path.GetTempFileName creates an empty file in the system temp folder that is never
-            // deleted.
+            // Path.GetTempFileName creates an empty file in the system temp folder; it is deleted
+            // straight away.
             var dummyTempFile = Path.GetTempFileName();
+            File.Delete(dummyTempFile);
             FileInfo fileInfo = null;
             // The loop draws random names until one does not exist. Only the name is reserved: the
             // file is not created here.
