@@ -213,7 +213,7 @@ namespace SingleFeeder
             DELETE FROM tbl_variable_value_set_entry WHERE variable_value_id IN ({0});
             DELETE FROM tbl_variable_value_translation WHERE variable_value_id IN ({0});
             DELETE FROM tbl_variable_value WHERE id_variable_value IN ({0});", variableValueIds.CommaSeperated());
-            if (connector.ExecuteScript(sqlScript))
+            if (!connector.ExecuteScript(sqlScript))
                 return false;
 
             return true;
@@ -225,7 +225,7 @@ namespace SingleFeeder
             string sqlScript = string.Format(@"
             DELETE FROM tbl_variable_value_translation WHERE variable_value_id = {0};
             DELETE FROM tbl_variable_value WHERE id_variable_value = {0};", variableValueId);
-            if (connector.ExecuteScript(sqlScript))
+            if (!connector.ExecuteScript(sqlScript))
                 return false;
 
             return true;
