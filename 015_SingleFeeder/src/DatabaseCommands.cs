@@ -131,6 +131,11 @@ namespace SingleFeeder
                 catch (Exception e)
                 {
                     Console.Error.WriteLine("SingleFeeder: Datenbankproblem: " + e.Message + e.StackTrace);
+                    if (dbConnection == null)
+                    {
+                        connection = null;
+                        return -1;
+                    }
                 }
             }
             else if (dbConnection != null || dbConnection.State == System.Data.ConnectionState.Open)
@@ -683,6 +688,7 @@ namespace SingleFeeder
                         MessageBoxShow("Error in SQL: " + sql);
                         return -1;
                     }
+                    DataTable schema = dataReader.GetSchemaTable();
                     while (dataReader.Read())
                     {
                         foreach (int returnNum in returnNums)
@@ -690,7 +696,7 @@ namespace SingleFeeder
                             if (!dataReader.IsDBNull(returnNum))
                             {
                                 result.Add(
-                                    dataReader.GetSchemaTable().Columns[returnNum].ColumnName,
+                                    schema.Rows[returnNum]["ColumnName"].ToString(),
                                     dataReader.GetValue(returnNum));
                             }
                         }
