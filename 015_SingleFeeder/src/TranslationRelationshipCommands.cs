@@ -349,7 +349,7 @@ AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1})
                 ? "COUNT(DISTINCT parats.translation_id)"
                 : "COUNT(parats.translation_id)";
 
-            if (includeTranslationInProgress)
+            if (includeTranslationInProgress && langshort != dbCommands.GetBaseLanguageShort())
             {
                  fields += ",  IFNULL(max(sta.translationInProgress IS NOT NULL AND tg_sts.translation_id IS NULL),0)  as 'containsTranslationInProgress' "; //as it is a n inner left join, if the value is null we assume it is not at trans prog
             }
@@ -375,7 +375,7 @@ AND child_document_id IN (SELECT id_document FROM tbl_document WHERE tree = {1})
 
             containsTranslationInProgress = false;
 
-            if (includeTranslationInProgress)
+            if (includeTranslationInProgress && langshort != baseLanguageShort)
             {
                 if (Convert.ToBoolean(counts[1]))
                 {
