@@ -16,6 +16,7 @@ namespace SingleFeeder
 
         public MySqlScriptWrapper(DbConnection dbConnection, string query)
         {
+            Query = query;
             // "as" turns a connection of any other provider into null here instead of throwing.
             script = new MySqlScript(dbConnection as MySqlConnection, query);
             script.ScriptCompleted += new EventHandler(script_ScriptCompleted);
