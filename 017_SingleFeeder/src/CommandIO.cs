@@ -248,10 +248,13 @@ namespace SingleFeeder
         private SingleFeederResponse VerifyLoginId(string clientLoginId)
         {
             int index;
+            if (!string.IsNullOrEmpty(ClientId))
+                return new SingleFeederRejectedResponse(SingleFeederRejectedResponse.RejectionCause.Busy);
             if (!string.IsNullOrEmpty(clientLoginId) &&
                 (index = SingleFeederIOCommand.children.ToList().IndexOf(clientLoginId)) >= 0 &&
                 index == childIndex)
             {
+                childIndex = -1;
                 return new SingleFeederHelloResponse(ClientId = Guid.NewGuid().ToString());
             }
             else
