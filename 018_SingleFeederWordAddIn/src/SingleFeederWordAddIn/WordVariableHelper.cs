@@ -291,9 +291,9 @@ namespace SingleFeederWordAddIn
             }
             else
             {
-                // Value may be null here if reading it failed in step 1, in which case Equals
-                // throws.
-                if (!args.WordDocProperty.Value.Equals(args.VariableValue))
+                // Value may be null here if reading it failed in step 1, in which case it counts
+                // as differing.
+                if (!object.Equals(args.WordDocProperty.Value, args.VariableValue))
                 {
                     // The property is rewritten only when its value differs; the field is inserted
                     // in either case.
