@@ -267,6 +267,7 @@ namespace SingleFeeder
         private void Save(WPFWordActionEventArgs actionEventArgs)
         {
             translationHelper.WriteChanges(bookTranslation, false, false); //do not write XAML's since we just want pushed spans to get recalculated
+            SaveDocumentIfBaseLanguage(actionEventArgs);
         }
 
         private void FilterDocumentSpans()
@@ -446,7 +447,7 @@ namespace SingleFeeder
                 if (excelFileCreator != null)
                 {
                     bookTranslation = excelFileCreator.BookTranslation;
-                    excelFilePath = bookTranslation.ReportPath;
+                    excelFilePath = excelFileCreator.SavedTo;
                     UpdateExcelTimestamp();
                 }
             }
