@@ -89,7 +89,7 @@ namespace SingleFeeder
 
             // create temp path only if the file does not exist in DB
             // WPFWordController will create the temp path and provide it to the next run of the macro
-            if (string.IsNullOrEmpty(path) && !System.IO.File.Exists(System.IO.Path.Combine(path, name)))
+            if (string.IsNullOrEmpty(path) || !System.IO.File.Exists(System.IO.Path.Combine(path, name)))
             {
                 tempPath = System.IO.Path.Combine(TempFileManager.GetTempPath(), helper.GetSafeFileName(string.Format("{0}.docx", name)));
             }
