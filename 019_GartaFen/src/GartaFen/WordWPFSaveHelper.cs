@@ -187,6 +187,10 @@ namespace SingleFeeder
             else
             {
                 radDocument = docxInterface.ImportStep2InForegroundThread<RadDocument>();
+                if (radDocument == null)
+                {
+                    return false;
+                }
                 foreach (ImageInline inline in radDocument.GetAllImages())
                 {
                     // Freezing the image sources lets the document be used on the UI dispatcher
