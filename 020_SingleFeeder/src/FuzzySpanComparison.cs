@@ -23,10 +23,9 @@ namespace SingleFeeder
         private ManualResetEvent mreSub = new ManualResetEvent(false);
         private List<SubComparison> subComparisons = new List<SubComparison>();
         /// <summary>
-        /// Static, so every instance shares one comparer; after Cancel its cancel state carries
-        /// over to every later comparison.
+        /// One comparer per instance, so a Cancel only affects this comparison.
         /// </summary>
-        private static FuzzySpanComparer comparer = new FuzzySpanComparer();
+        private FuzzySpanComparer comparer = new FuzzySpanComparer();
         private static StringLengthSortComparer lengthSortComparer = new StringLengthSortComparer();
         private static StringSortComparer sortComparer = new StringSortComparer();
 
@@ -38,6 +37,7 @@ namespace SingleFeeder
             private Thread processThread;
             private bool filterActive;
             private bool active;
+            public FuzzySpanComparer comparer;
 
             public bool Active
             {
@@ -151,6 +151,8 @@ namespace SingleFeeder
 
         private bool cancel = false;
 
+        private int subsFinished;
+
         private bool filterActive = false;
 
         /// <summary>
@@ -222,6 +224,7 @@ namespace SingleFeeder
                 for (int i = comparisonType ? 0 : 1; i + 1 < wrappersByLength.Count; i += 2)
                 {
                     SubComparison sub = new SubComparison(wrappersByLength[i], wrappersByLength[i + 1], filterActive);
+                    sub.comparer = comparer;
                     if (sub.ContinueByFilter)
                     {
                         sub.Finished += SubComparisonFinished;
@@ -231,6 +234,7 @@ namespace SingleFeeder
                 // Reset before starting threads, so a Set from the previous pass cannot release
                 // this wait early.
                 mreSub.Reset();
+                subsFinished = 0;
                 for (int i = 0; i < subComparisons.Count && i < threadsParallel; i++)
                 {
                     subComparisons[i].Start();
@@ -250,6 +254,7 @@ namespace SingleFeeder
             // Each finished sub hands its slot to the sub threadsParallel places later in the
             // list, e.g. sub 1 starts sub 5.
             int nextIndex = subComparisons.IndexOf(subComparison) + threadsParallel;
+            int done = Interlocked.Increment(ref subsFinished);
             if (!cancel && nextIndex < subComparisons.Count)
             {
                 subComparisons[nextIndex].Start();
@@ -257,10 +262,10 @@ namespace SingleFeeder
             else
             {
                 // The lock makes the check and Set happen once for concurrent finishers; the last
-                // inactive sub releases Subprocess.
+                // finished sub releases Subprocess.
                 lock (this)
                 {
-                    if (cancel || !subComparisons.Any(sc => sc.Active))
+                    if (cancel || done == subComparisons.Count)
                     {
                         mreSub.Set();
                     }
