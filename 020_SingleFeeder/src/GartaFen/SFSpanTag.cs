@@ -811,11 +811,11 @@ namespace SingleFeeder
 		}
 
 		/// <summary>
-		/// Based on the serialized text, so any field that ToString skips does not affect the hash.
+		/// Based on the span id only, which Equals compares too, so equal tags hash alike.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return ToString().GetHashCode();
+			return _spanId;
 		}
 
 		/// <summary>
@@ -851,12 +851,12 @@ namespace SingleFeeder
 
 		public bool Equals(SFSpanTag x, SFSpanTag y)
 		{
-			return x.HyperlinkUrl.Equals(y.HyperlinkUrl);
+			return String.Equals(x.HyperlinkUrl, y.HyperlinkUrl);
 		}
 
 		public int GetHashCode(SFSpanTag obj)
 		{
-			return obj.HyperlinkUrl.GetHashCode();
+			return obj.HyperlinkUrl == null ? 0 : obj.HyperlinkUrl.GetHashCode();
 		}
 
 		#endregion
