@@ -322,7 +322,7 @@ namespace SingleFeeder
                     CrcMetafile = splitted[4];
                 }
                 // The fifth field counts as a file-based CRC whenever the kind is neither
-                // Unsupported nor Metafile. This is decided before the paths are read, so
+                // Unsupported nor Metafile. It is offered again once the paths are read, so
                 // CrcFileBased stays unset when no path follows.
                 if (!Metafile && !Unsupported && splitted.Length > 4)
                 {
@@ -373,6 +373,10 @@ namespace SingleFeeder
                 if (!string.IsNullOrEmpty(FilePathOriginal) && string.IsNullOrEmpty(FilePathDisplay))
                 {
                     FilePathDisplay = FilePathOriginal;
+                }
+                if (!Metafile && !Unsupported && splitted.Length > 4)
+                {
+                    CrcFileBased = splitted[4];
                 }
                 if (errorInFileType && i + 1 < splitted.Length)
                 {
@@ -428,7 +432,7 @@ namespace SingleFeeder
                 {
                     PropertyInfo prop = pair.Value;
                     object value = prop.GetValue(this, null);
-                    if (value == null || ((prop.PropertyType == typeof(bool)) && ((bool)value == false)) || (prop.PropertyType == typeof(int) && ((int)value) <= 0))
+                    if (value == null || ((prop.PropertyType == typeof(bool)) && ((bool)value == false)) || (prop.PropertyType == typeof(int) && ((int)value) <= 0) || (value is string && ((string)value).Length == 0))
                     {
                         continue;
                     }
