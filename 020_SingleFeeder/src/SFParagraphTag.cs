@@ -85,6 +85,11 @@ namespace SingleFeeder
         /// but not spaces.
         /// </summary>
         private static string xRefRegexFormat = @"\s{0}:([\S]+)";
+        /// <summary>
+        /// Unbracketed values that may contain spaces or punctuation run to the next " Name:" pair
+        /// or to the end of the tag.
+        /// </summary>
+        private static string untilNextAttributeRegexFormat = @"\s{0}:(.+?)(?=\s+\w+:|\s*$)";
         private static string appendFormat = @" {0}:{1}";
 
         /// <summary>
@@ -118,12 +123,14 @@ namespace SingleFeeder
                         dictAttributeRegex.Add(attr, new Regex(String.Format(xRefRegexFormat, attr), RegexOptions.Compiled));
                     else if (attributesInPointedBrackets.Contains(attr))
                         dictAttributeRegex.Add(attr, new Regex(String.Format(pointedBracketsRegexFormat, attr), RegexOptions.Compiled));
+                    else if (attr == SFParagraphTagAttribute.LatentStyleName)
+                        dictAttributeRegex.Add(attr, new Regex(String.Format(untilNextAttributeRegexFormat, attr), RegexOptions.Compiled));
                     else
                         dictAttributeRegex.Add(attr, new Regex(String.Format(regexFormat, attr), RegexOptions.Compiled));
                 }
 
                 //internal attributes
-                dictAttributeRegex.Add(InternalAttribute.GlobalUnique, new Regex(String.Format(regexFormat, InternalAttribute.GlobalUnique), RegexOptions.Compiled));
+                dictAttributeRegex.Add(InternalAttribute.GlobalUnique, new Regex(String.Format(untilNextAttributeRegexFormat, InternalAttribute.GlobalUnique), RegexOptions.Compiled));
             }
 
             #endregion
