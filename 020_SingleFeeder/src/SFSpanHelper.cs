@@ -28,14 +28,14 @@ namespace SingleFeeder
         /// <param name="withCommentIds">if set to <c>true</c> the uniform comment ids are also considered.</param>
         public void CopyUniformStyle(List<SFSpan> source, List<SFSpan> target, bool withCommentIds)
         {
-            if (source.Count > 0)
+            if (source.Count > 0 && target.Count > 0)
             {
                 SFSpan sourceSpan1 = source[0];
                 // Uniform attributes must stay in the cache here, because the uniform values are
                 // read from the first span's cached style just below.
                 CacheStyle(source, true); //Uniform style have to be cached
 
-                // Throws if target is empty while source is not; only source is checked above.
+                // Both source and target are checked above to be non-empty.
                 SFSpan targetSpan1 = target[0];
                 CacheStyle(target, true);
 
@@ -52,6 +52,7 @@ namespace SingleFeeder
                     // Without comment ids only formatting is copied, and the target keeps its own
                     // comment.
                     uniformStyleSource.Remove(StyleAttribute.OwnCommentId);
+                    nonUniformStyleAttributesToRemoveFromProposal.Remove(StyleAttribute.OwnCommentId);
                 }
 
                 // Despite the name, false marks the first span; every later span gets true.
