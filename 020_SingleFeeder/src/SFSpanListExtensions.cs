@@ -232,10 +232,10 @@ namespace SingleFeeder
                 }
                 else if(i == affectedSpans.Count-1)
                 {
-                    var rangeIndex = span.FormatIndexRange.Intersect(spaceRange).First();
+                    var rangeIndex = span.FormatIndexRange.Intersect(spaceRange).Last();
                     var indexInSpan = span.GetIndexInSpan(rangeIndex);
-                    // Drops the rest of the last span from its first affected character on.
-                    text = text.Remove(indexInSpan);
+                    // Drops the start of the last span up to its last affected character.
+                    text = text.Remove(0, indexInSpan + 1);
                 }
                 else
                 {
