@@ -60,7 +60,7 @@ namespace SingleFeeder
                 // does not hash like one run.
                 byteCollection.Append('|');
                 foreach (var styleItem in
-                    styleDict.Where(p => p.Key == StyleAttribute.FormatStartIndex || p.Key == StyleAttribute.FormatLength))
+                    styleDict.Where(p => p.Key == StyleAttribute.FormatStartIndex || p.Key == StyleAttribute.FormatLength).OrderBy(p => p.Key))
                 {
                     byteCollection.AppendFormat("<{0},{1}>", styleItem.Key, styleItem.Value);
                 }

@@ -156,7 +156,7 @@ namespace SingleFeeder
         internal static int GetHashCode(Dictionary<StyleAttribute, object> obj, Dictionary<StyleAttribute, List<object>> stylesToSkip)
         {
             var s = new StringBuilder();
-            foreach (KeyValuePair<StyleAttribute, object> pair in obj)
+            foreach (KeyValuePair<StyleAttribute, object> pair in obj.OrderBy(p => p.Key))
             {
                 if (pair.Key == StyleAttribute.FormatStartIndex || pair.Key == StyleAttribute.FormatLength)
                 {
@@ -173,8 +173,8 @@ namespace SingleFeeder
                     continue;
                 }
 
-                // Example: a key Bold with value true adds "<Bold,True>"; the text depends on
-                // enumeration order, so equal sets built in different orders can hash differently.
+                // Example: a key Bold with value true adds "<Bold,True>"; pairs are visited in key
+                // order, so equal sets built in different orders hash the same.
                 s.AppendFormat("<{0},{1}>", pair.Key, pair.Value);
             }
 
