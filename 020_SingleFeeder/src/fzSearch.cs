@@ -46,9 +46,9 @@ namespace SingleFeeder {
         }
 
         /// <summary>
-        /// Damerau-Levenshtein with early exit. Returns false as soon as a checkpoint cell on the
-        /// scaled diagonal exceeds maxAllowedDistance, so the full matrix is filled only for likely
-        /// matches.
+        /// Damerau-Levenshtein with early exit. Returns false as soon as every cell of a checkpoint
+        /// row and the row before it exceeds maxAllowedDistance, so the full matrix is filled only
+        /// for likely matches.
         /// </summary>
         public static bool CheckAgainstLevenshteinDistance(SpanComparisonWrapper w1, SpanComparisonWrapper w2, int maxAllowedDistance) {
             int[,] matrix = new int[w1.Len + 1, w2.Len + 1];
@@ -100,10 +100,14 @@ namespace SingleFeeder {
                         matrix[i, j] = System.Math.Min(matrix[i, j], matrix[i - 2, j - 2] + temp);
                     }
 
-                    // A check runs only when i and j land on the checkpoint together. A checkpoint
-                    // past the matrix edge is never reached, and only the final cell decides.
-                    if (i == next_check1 && j == next_check2) {
-                        if (matrix[i, j] > maxAllowedDistance) {
+                    // A check runs when row i is a checkpoint row and is complete. Every path passes
+                    // through row i or row i - 1, and costs never decrease along a path.
+                    if (i == next_check1 && j == w2.Len) {
+                        var rowMin = int.MaxValue;
+                        for (var c = 0; c <= w2.Len; c++) {
+                            rowMin = System.Math.Min(rowMin, System.Math.Min(matrix[i, c], matrix[i - 1, c]));
+                        }
+                        if (rowMin > maxAllowedDistance) {
                             return false;
                         }
                         else {
@@ -299,6 +303,7 @@ namespace SingleFeeder {
             if (yList.Count == 0) {
                 thisList.Add(y);
             } else if (thisList.Count > 0) {
+                thisList.Add(y);
                 thisList.AddRange(yList);
                 yList.Clear();
             } else {
