@@ -15,6 +15,16 @@ namespace SingleFeeder.Tests
         private const string Xaml = "<t:RadDocument xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:t=\"clr-namespace:Telerik.Windows.Documents.Model;assembly=Telerik.Windows.Documents\" version=\"1.2\"><t:Section><t:Paragraph><t:Span Text=\"Der Motor läuft.\" /></t:Paragraph></t:Section></t:RadDocument>";
 
         [Fact]
+        public void ParagraphTagKeepsStyleNameAndGlobalUniqueWithSpacesAndPunctuation()
+        {
+            // as the editor writes the tag into the document's XAML and reads it back
+            var tag = new SFParagraphTag { LatentStyleName = "Heading 1", DisplayStyleName = "Heading 1", MIFXRefFormatName = "See.Page" };
+            tag.GlobalUnique = "7_See.Page_u 1";
+            var back = new SFParagraphTag(tag.ToString());
+            Assert.Equal(new[] { "Heading 1", "7_See.Page_u 1", "See.Page" }, new[] { back.LatentStyleName, back.GlobalUnique, back.MIFXRefFormatName });
+        }
+
+        [Fact]
         public void SavedDocumentOpensWithItsSentenceInTheBaseLanguageAndAsNotFoundInAnother()
         {
             using (var t = new TestDatabase("sf_test_editor_document"))

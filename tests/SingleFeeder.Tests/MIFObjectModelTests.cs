@@ -159,6 +159,8 @@ namespace SingleFeeder.Tests
             var unicode = new Container(Mif);
             Assert.Equal("a\u00A0b \\> c\\qs \\\\ \u2019", unicode.MIFEncode(text));
             Assert.Equal(text, MIFContainerBase.MIFDecode(unicode.MIFEncode(text)));
+            // an escaped backslash before an x is a backslash, not the start of a hex escape
+            Assert.Equal(@"C:\xyz Ordner", MIFContainerBase.MIFDecode(@"C:\\xyz Ordner"));
         }
     }
 }

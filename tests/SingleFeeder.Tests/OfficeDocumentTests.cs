@@ -152,6 +152,24 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
+        public void EmptyVariableValueIsWrittenAsAStringProperty()
+        {
+            string path = WriteDocx();
+            Variable edition = NewVariable("Edition", "");
+            edition.SelectedValue = edition.Values[0];
+            using (var doc = WordprocessingDocument.Open(path, true))
+            {
+                Assert.True(DOCXVariables.UpdateDOCXProperties(doc, new List<Variable> { edition }));
+            }
+            using (var doc = WordprocessingDocument.Open(path, false))
+            {
+                // a custom property holds one value element, or Word reports the file as damaged
+                var property = doc.CustomFilePropertiesPart.Properties.Elements<CustomDocumentProperty>().Single(p => p.Name == "sf_Edition");
+                Assert.Equal("", property.VTLPWSTR.Text);
+            }
+        }
+
+        [Fact]
         public void VariantCommentsAreLinkedTaggedStoredAndLoadedForTheDOCXDocument()
         {
             using (var t = new TestDatabase("sf_test_docx_variants"))
@@ -210,6 +228,26 @@ namespace SingleFeeder.Tests
                 Assert.Equal("Heading1Char", paragraphToCharacter["Heading1"]);
                 // the default style's font size (11 pt) goes to its new character style
                 Assert.Equal(14.67, Math.Round(styles.Single(style => style.Name == "NormalChar").SpanProperties.FontSize, 2));
+            }
+        }
+
+        [Fact]
+        public void DOCXWithoutThemeOrDocDefaultsStillGivesItsStyles()
+        {
+            // as other tools than Word often write them
+            string path = TempFile(".docx");
+            using (var doc = WordprocessingDocument.Create(path, WordprocessingDocumentType.Document))
+            {
+                var main = doc.AddMainDocumentPart();
+                main.AddNewPart<StyleDefinitionsPart>().Styles = new Styles(
+                    new Style(new StyleName { Val = "Normal" }) { Type = StyleValues.Paragraph, StyleId = "Normal", Default = true });
+                main.Document = new Document(new Body(new Paragraph(new Run(new Text("Introduction")))));
+            }
+            using (var word = WordprocessingDocument.Open(path, false))
+            {
+                Dictionary<string, string> paragraphToCharacter;
+                var styles = new DOCXStyleConverter(word, null).ConvertStyleDefinitions(out paragraphToCharacter).Styles;
+                Assert.Contains(styles, style => style.Name == "Normal");
             }
         }
 

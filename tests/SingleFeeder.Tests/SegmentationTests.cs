@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -15,6 +16,16 @@ namespace SingleFeeder.Tests
             replacer.GroupValues[2] = "5";
 
             Assert.Equal("<Module 1234 of 5>", replacer.Replaced);
+        }
+
+        [Fact]
+        public void SentenceWithABlacklistedAbbreviationIsCutWholeWithoutSkippingAWord()
+        {
+            var span = new SFSpan { Text = "Er kam z. B. heute. Dann ging er." };
+
+            var sentences = DocumentSegmentation.SplitSentences(span, new[] { "." }, new[] { ". " }, new[] { "z. B." }, "de", null);
+
+            Assert.Equal(new[] { "Er kam z. B. heute.", "Dann ging er." }, sentences.Select(s => s.Text).ToArray());
         }
     }
 }
