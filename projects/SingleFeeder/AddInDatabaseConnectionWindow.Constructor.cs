@@ -1,7 +1,7 @@
 namespace SingleFeeder
 {
     /// <summary>
-    /// The constructor of AddInDatabaseConnectionWindow (the file of the window has none).
+    /// The constructor of AddInDatabaseConnectionWindow.
     /// </summary>
     public partial class AddInDatabaseConnectionWindow
     {
