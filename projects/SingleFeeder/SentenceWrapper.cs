@@ -277,11 +277,11 @@ namespace SingleFeeder
             SentenceWrapper result;
             TranslationGroupEqSpan spanGroup;
             this.AutoTranslationInit(out spanGroup, out result);
-            bool styleMissing;
+            bool foundAll;
             List<SFSpanStyleWrapper> wrappers;
             // The existing target's wrappers supply the text whose style is restored from this
             // sentence.
-            TranslationSimplifier.RestoreStyleOfTranslation<SFSpanStyleWrapper>(existingTargetSentence.Wrappers, this, (targetLangShort != SFSpan.GetBaseLanguageShort()), out styleMissing, out wrappers);
+            TranslationSimplifier.RestoreStyleOfTranslation<SFSpanStyleWrapper>(existingTargetSentence.Wrappers, this, (targetLangShort != SFSpan.GetBaseLanguageShort()), out foundAll, out wrappers);
             result.Wrappers = wrappers;
             result.CopyWrappersToSentences(false);
             return result;
@@ -308,10 +308,10 @@ namespace SingleFeeder
             int styleSetId = this.Partner != null ? this.Partner.StyleSetId : -1;
             TranslationGroupEqSpan spanGroup = this.Parent.Parent;
             List<SFSpanStyleWrapper> complexSpansToBeReplaced;
-            bool styleMissing;
+            bool foundAll;
             // The last argument is true for any language other than the base language, so
             // restoring into the base language takes the other path.
-            TranslationSimplifier.RestoreStyleOfTranslation<SFSpan>(targetSimpleSpans, this, (targetLangShort != SFSpan.GetBaseLanguageShort()), out styleMissing, out complexSpansToBeReplaced);
+            TranslationSimplifier.RestoreStyleOfTranslation<SFSpan>(targetSimpleSpans, this, (targetLangShort != SFSpan.GetBaseLanguageShort()), out foundAll, out complexSpansToBeReplaced);
             SentenceWrapper result = new SentenceWrapper(spanGroup.TargetLanguage, this.TranslationId, styleSetId, spanGroup.TargetSpanId);
             result.Wrappers = complexSpansToBeReplaced;
             result.CopyWrappersToSentences(false);
@@ -319,8 +319,8 @@ namespace SingleFeeder
             result.Assign(this);
             result.AssignToParent(this.Parent, false);
             // The flag is set to the negation of what the restore reports, so result's
-            // TargetStylesMissing is true exactly when the restore reported no missing style.
-            result._targetStylesMissing = !styleMissing;
+            // TargetStylesMissing is true exactly when the restore did not find every style.
+            result._targetStylesMissing = !foundAll;
             result.Unsaved = true;
             return result;
         }
