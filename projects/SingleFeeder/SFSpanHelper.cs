@@ -55,16 +55,13 @@ namespace SingleFeeder
                     nonUniformStyleAttributesToRemoveFromProposal.Remove(StyleAttribute.OwnCommentId);
                 }
 
-                // Despite the name, false marks the first span; every later span gets true.
-                bool firstIterate = false;
+                // The first span gets false; every later span gets true.
+                bool exceptMarker = false;
                 foreach (SFSpan targetSpan2 in target)
                 {
-                    targetSpan2.RemoveStyles(nonUniformStyleAttributesToRemoveFromProposal, firstIterate);
-                    targetSpan2.AddStyles(uniformStyleSource, firstIterate);
-                    if (!firstIterate)
-                    {
-                        firstIterate = true;
-                    }
+                    targetSpan2.RemoveStyles(nonUniformStyleAttributesToRemoveFromProposal, exceptMarker);
+                    targetSpan2.AddStyles(uniformStyleSource, exceptMarker);
+                    exceptMarker = true;
                 }
             }
         }

@@ -27,20 +27,20 @@ namespace SingleFeeder
                 int thisStylePosition = thisStyleCollection[i].ContainsKey(StyleAttribute.FormatStartIndex)
                             ? (int)thisStyleCollection[i][StyleAttribute.FormatStartIndex]
                             : -1;
-                int thisStyleFixed = thisStyleCollection[i].ContainsKey(StyleAttribute.FormatLength)
+                int thisStyleLength = thisStyleCollection[i].ContainsKey(StyleAttribute.FormatLength)
                             ? (int)thisStyleCollection[i][StyleAttribute.FormatLength]
                             : -1;
 
                 int otherStylePosition = otherStyleCollection[i].ContainsKey(StyleAttribute.FormatStartIndex)
                     ? (int)otherStyleCollection[i][StyleAttribute.FormatStartIndex]
                     : -1;
-                int otherStyleFixed = otherStyleCollection[i].ContainsKey(StyleAttribute.FormatLength)
+                int otherStyleLength = otherStyleCollection[i].ContainsKey(StyleAttribute.FormatLength)
                     ? (int)otherStyleCollection[i][StyleAttribute.FormatLength]
                     : -1;
                 
                 // Only placement is compared; all other attributes are ignored.
                 if ((thisStylePosition != otherStylePosition) ||
-                    (thisStyleFixed != otherStyleFixed))
+                    (thisStyleLength != otherStyleLength))
                 {
                     return false;
                 }
