@@ -124,7 +124,7 @@ namespace SingleFeeder
                         }
                     }
                 }
-                // task #21531: only open the window when the document has exportable variables to show
+                // only open the window when the document has exportable variables to show
                 if (variables.Any(variable => variable.Exclude == false))
                 {
                     var variablesWindow = new UCVariableSelection(Mode.ExportDocument, documentId, tree, languageShort, variables);
