@@ -1254,11 +1254,7 @@ namespace SingleFeeder
 
         private DocumentVariable GetDocumentVariable(SFDocVariableType type)
         {
-            DocumentVariable res;
-
-            res = DocumentVariables.ChildElements.OfType<DocumentVariable>().FirstOrDefault(var => (string)var.Name == type.ToString());
-
-            return res;
+            return DocumentVariables.ChildElements.OfType<DocumentVariable>().FirstOrDefault(variable => (string)variable.Name == type.ToString());
         }
 
         private void ClearDocumentVariable(SFDocVariableType type)
