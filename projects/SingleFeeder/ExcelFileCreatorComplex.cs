@@ -232,8 +232,8 @@ namespace SingleFeeder
             PerfomColumnIndexes();
             for (int t = 0; t < targetLangs.Count; t++)
             {
-                string text = targetLangs[t];
-                string text2 = targetLangsShort[t];
+                string targetLang = targetLangs[t];
+                string targetLangShort = targetLangsShort[t];
                 List<string> list = new List<string>();
                 // Targets and new ids are reset per language so rows are never carried over into
                 // the next language's sheet.
@@ -241,17 +241,17 @@ namespace SingleFeeder
                 this.newTranslationIds.Clear();
                 if (includeTerminology)
                 {
-                    this.terminologyHelper = new TerminologyHelper(this.sourceLangShort, text2, terminologyCategoryIds);
+                    this.terminologyHelper = new TerminologyHelper(this.sourceLangShort, targetLangShort, terminologyCategoryIds);
                 }
                 // A failed fetch stops all remaining languages. A message is shown only for the
                 // "already in translation" case, or the error log is pointed to after a database
                 // error.
-                if (!FillSpanCollections(text2, filterByTranslationInProgressState, out var dbErrorOccurred))
+                if (!FillSpanCollections(targetLangShort, filterByTranslationInProgressState, out var dbErrorOccurred))
                 {
                     if (dbErrorOccurred == false && filterByTranslationInProgressState)
                     {
                         MessageBoxImage icon = MessageBoxImage.Asterisk;
-                        FGMessageBox.Show( string.Format(SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format, text2.ToUpper()), SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format_Title, MessageBoxButton.OK, icon, MessageBoxResult.OK);
+                        FGMessageBox.Show( string.Format(SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format, targetLangShort.ToUpper()), SharedTextResources.ExcelFileCreatorComplex_msgAlreadyInTranslation_Format_Title, MessageBoxButton.OK, icon, MessageBoxResult.OK);
                     }
                     else if (dbErrorOccurred)
                     {
@@ -260,14 +260,14 @@ namespace SingleFeeder
                     return false;
                 }
 
-                if (!CreateExcelFileWithInterop(text, text2))
+                if (!CreateExcelFileWithInterop(targetLang, targetLangShort))
                 {
                     return false;
                 }
 
                 // The in-progress status is recorded only after this language's file was created
                 // and saved.
-                AddTranslationInProgressStatus(text2);
+                AddTranslationInProgressStatus(targetLangShort);
 
                 // -2 is reported just before the per-file completion step for language t.
                 this.worker.ReportProgress(-2);
@@ -353,7 +353,7 @@ namespace SingleFeeder
             Workbook workbook = workbooks.Add(XlWBATemplate.xlWBATWorksheet);
             ExcelHelper.ReleaseComObject(workbooks);
 
-            if (!ExcelHelper.OpenFirstWorksheet(workbook, out var _Sheet))
+            if (!ExcelHelper.OpenFirstWorksheet(workbook, out var worksheet))
             {
                 return false;
             }
@@ -363,21 +363,21 @@ namespace SingleFeeder
             readOnlyRange = excelApp.get_Range((object)"A:XFD", System.Type.Missing);
             readOnlyRange.Locked = false;
             ExcelHelper.ReleaseComObject(readOnlyRange);
-            rangeTextHeader = _Sheet.get_Range((object)"A1", (object)"A1");
+            rangeTextHeader = worksheet.get_Range((object)"A1", (object)"A1");
             rangeTextHeader.Value2 = "IDs";
             // Headers are locked individually. Rows A to C and E to G are locked together after
             // the loop.
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = _Sheet.get_Range((object)"B1", (object)"B1");
+            rangeTextHeader = worksheet.get_Range((object)"B1", (object)"B1");
             rangeTextHeader.Value2 = isWordAddinMode ? CorrectionSourceHeader : sourceLang;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = _Sheet.get_Range((object)"C1", (object)"C1");
+            rangeTextHeader = worksheet.get_Range((object)"C1", (object)"C1");
             rangeTextHeader.Value2 = SharedTextResources.Status;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = _Sheet.get_Range((object)"D1", (object)"D1");
+            rangeTextHeader = worksheet.get_Range((object)"D1", (object)"D1");
             rangeTextHeader.Value2 = isWordAddinMode ? CorrectionTargetHeader : lang;
             rangeTextHeader.Locked = true;
             if (addFieldLength)
@@ -385,18 +385,18 @@ namespace SingleFeeder
                 ExcelHelper.ReleaseComObject(rangeTextHeader);
                 // The length header is always in column 5, matching the cells written to column 5
                 // below.
-                this.rangeTextHeader = _Sheet.Cells[1, 5];
+                this.rangeTextHeader = worksheet.Cells[1, 5];
                 rangeTextHeader.Value2 = "Länge\n(Wenn rot: zu lang)";
                 rangeTextHeader.Locked = true;
             }
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            this.rangeTextHeader = _Sheet.Cells[1, indexIsTranslated];
+            this.rangeTextHeader = worksheet.Cells[1, indexIsTranslated];
             rangeTextHeader.Value2 = "Bearbeitet?";
             rangeTextHeader.Locked = true;
             if (includeTerminology)
             {
                 ExcelHelper.ReleaseComObject(rangeTextHeader);
-                this.rangeTextHeader = _Sheet.Cells[1, indexTerminology];
+                this.rangeTextHeader = worksheet.Cells[1, indexTerminology];
                 rangeTextHeader.Value2 = "Terminologie";
                 rangeTextHeader.Locked = true;
                 rangeTextHeader.ColumnWidth = 64;
@@ -404,7 +404,7 @@ namespace SingleFeeder
             if (addErrors)
             {
                 ExcelHelper.ReleaseComObject(rangeTextHeader);
-                this.rangeTextHeader = _Sheet.Cells[1, indexError];
+                this.rangeTextHeader = worksheet.Cells[1, indexError];
                 rangeTextHeader.Value2 = "Fehler";
                 rangeTextHeader.Locked = true;
                 rangeTextHeader.ColumnWidth = 255;
@@ -412,21 +412,21 @@ namespace SingleFeeder
             if (addUserComment)
             {
                 ExcelHelper.ReleaseComObject(rangeTextHeader);
-                this.rangeTextHeader = _Sheet.Cells[1, indexUserComment];
+                this.rangeTextHeader = worksheet.Cells[1, indexUserComment];
                 rangeTextHeader.Value2 = UserCommentHeader;
                 rangeTextHeader.Locked = true;
                 rangeTextHeader.ColumnWidth = 64;
             }
 
-            dynamic obj = 0;
+            dynamic maxTargetWidth = 0;
             TranslationSFToExcelFormatConverter translationSFToExcelFormatConverter = new TranslationSFToExcelFormatConverter();
             int count = translationIdsToShow.Count;
             // 5% progress bar steps
-            int num = Math.Max(1, count / 20);
+            int progressStep = Math.Max(1, count / 20);
             worker.ReportProgress(-1, count);
-            // Row 1 holds the headers, so data starts at row 2. num2 ends one past the last
+            // Row 1 holds the headers, so data starts at row 2. row ends one past the last
             // written row.
-            int num2 = 2;
+            int row = 2;
             HashSet<int> hashSet = new HashSet<int>();
             for (int i = 0; i < count; i++)
             {
@@ -443,87 +443,87 @@ namespace SingleFeeder
 
                 }
 
-                bool flag = allTargetSpans.ContainsKey(translationId);
-                bool flag2 = allProposedSpansNoFormat.ContainsKey(translationId) && allProposedSpansNoFormat[translationId].Count > 0;
+                bool hasTarget = allTargetSpans.ContainsKey(translationId);
+                bool hasUnformattedProposal = allProposedSpansNoFormat.ContainsKey(translationId) && allProposedSpansNoFormat[translationId].Count > 0;
                 // If a segment has neither a target nor an unformatted proposal, the key of the
                 // duplicate group containing it is used to look for a proposal. The row still
                 // shows the segment's own id.
-                if (!flag && !flag2 && duplicateTranslationIds.Count((KeyValuePair<int, List<int>> pair) => pair.Value.Contains(translationId)) > 0)
+                if (!hasTarget && !hasUnformattedProposal && duplicateTranslationIds.Count((KeyValuePair<int, List<int>> pair) => pair.Value.Contains(translationId)) > 0)
                 {
                     idToDisplay = duplicateTranslationIds.First((KeyValuePair<int, List<int>> pair) => pair.Value.Contains(translationId)).Key;
                     if (allProposedSpansNoFormat.ContainsKey(idToDisplay) && allProposedSpansNoFormat[idToDisplay].Count > 0)
                     {
-                        flag2 = true;
+                        hasUnformattedProposal = true;
                     }
                 }
-                bool flag3 = allProposedSpansExactFormat.ContainsKey(translationId);
-                List<SFSpan> list = allSourceSpans[translationId];
-                List<SFSpan> list2 = new List<SFSpan>();
-                if (flag)
+                bool hasExactFormatProposal = allProposedSpansExactFormat.ContainsKey(translationId);
+                List<SFSpan> sourceSpans = allSourceSpans[translationId];
+                List<SFSpan> targetSpans = new List<SFSpan>();
+                if (hasTarget)
                 {
-                    list2 = allTargetSpans[translationId];
+                    targetSpans = allTargetSpans[translationId];
                     // A stored target that counts as not-found text is treated as if no target
                     // existed, so the row can fall back to proposals or "Neu".
-                    if (list2.IsNotFoundText())
+                    if (targetSpans.IsNotFoundText())
                     {
-                        flag = false;
+                        hasTarget = false;
                     }
                 }
                 // An exact-format proposal keyed by the segment's own id is preferred. Otherwise
                 // the first unformatted proposal is used, possibly the one found through the
                 // duplicate group.
-                if (!flag && (flag2 || flag3))
+                if (!hasTarget && (hasUnformattedProposal || hasExactFormatProposal))
                 {
-                    if (flag3)
+                    if (hasExactFormatProposal)
                     {
-                        list2 = allProposedSpansExactFormat[translationId];
+                        targetSpans = allProposedSpansExactFormat[translationId];
                     }
                     else
                     {
-                        list2 = allProposedSpansNoFormat[idToDisplay].First().Value;
+                        targetSpans = allProposedSpansNoFormat[idToDisplay].First().Value;
                     }
                 }
                 // Existing translations are skipped when includePreTranslated is false. Progress
                 // is still reported so the bar reaches the end.
-                if (!includePreTranslated && flag)
+                if (!includePreTranslated && hasTarget)
                 {
-                    if (i % num == 0 || i == count - 1)
+                    if (i % progressStep == 0 || i == count - 1)
                     {
                         worker.ReportProgress(i + 1);
                     }
                     continue;
                 }
-                rangeTranslationId = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)("A" + num2), Type.Missing);
-                rangeSourceTranslation = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)("B" + num2), Type.Missing);
-                rangeStatus = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)("C" + num2), Type.Missing);
-                rangeTargetTranslation = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)("D" + num2), Type.Missing);
+                rangeTranslationId = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("A" + row), Type.Missing);
+                rangeSourceTranslation = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("B" + row), Type.Missing);
+                rangeStatus = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("C" + row), Type.Missing);
+                rangeTargetTranslation = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("D" + row), Type.Missing);
                 rangeTranslationId.Value2 = translationId;
-                translationSFToExcelFormatConverter.FormatCell(list, list, ref rangeSourceTranslation, true, translationId, isWordAddinMode);
+                translationSFToExcelFormatConverter.FormatCell(sourceSpans, sourceSpans, ref rangeSourceTranslation, true, translationId, isWordAddinMode);
                 // existing
-                if (flag || flag3 || flag2)
+                if (hasTarget || hasExactFormatProposal || hasUnformattedProposal)
                 {
                     if (!hasReadInError)
                     {
-                        if (flag)
+                        if (hasTarget)
                         {
                             rangeStatus.Value2 = isWordAddinMode ? "Kein Konflikt" : "Vorübersetzt";
                             rangeStatus.Interior.Color = bgPretranslated;
                             rangeStatus.Font.Color = fgPretranslated;
                         }
-                        else if (flag3)
+                        else if (hasExactFormatProposal)
                         {
                             rangeStatus.Value2 = "Vorschl. (bitte prüfen)";
                             rangeStatus.Interior.Color = bgProposed;
                             rangeStatus.Font.Color = fgProposed;
                         }
-                        else if (flag2)
+                        else if (hasUnformattedProposal)
                         {
                             rangeStatus.Value2 = "Vorschl. (Format abweichend)";
                             rangeStatus.Interior.Color = bgProposedNoFormat;
                             rangeStatus.Font.Color = fgProposedNoFormat;
                         }
                     }
-                    translationSFToExcelFormatConverter.FormatCell(list2, list, ref rangeTargetTranslation, true, translationId, isWordAddinMode);
+                    translationSFToExcelFormatConverter.FormatCell(targetSpans, sourceSpans, ref rangeTargetTranslation, true, translationId, isWordAddinMode);
                 }
                 else
                 {
@@ -532,11 +532,11 @@ namespace SingleFeeder
                     newTranslationIds.Add(translationId);
                     // The source is written into the target cell as a starting point. A returned
                     // value above 1 selects the format-change status.
-                    int num3 = translationSFToExcelFormatConverter.FormatCell(list, list,
+                    int formatChangeCount = translationSFToExcelFormatConverter.FormatCell(sourceSpans, sourceSpans,
                         ref rangeTargetTranslation, true, translationId, false);
                     if (!hasReadInError)
                     {
-                        if (num3 <= 1)
+                        if (formatChangeCount <= 1)
                         {
                             rangeStatus.Value2 = "Neu";
                             rangeStatus.Interior.Color = bgNew;
@@ -561,39 +561,39 @@ namespace SingleFeeder
                 if (addFieldLength)
                 {
                     ExcelHelper.ReleaseComObject(rangeLength);
-                    this.rangeLength = _Sheet.Cells[num2, 5];
-                    rangeLength.Formula = string.Format(fieldLengthFormula, num2);
+                    this.rangeLength = worksheet.Cells[row, 5];
+                    rangeLength.Formula = string.Format(fieldLengthFormula, row);
                     // warnLength 0 shows the length without a red condition. Only a positive limit
                     // adds the condition.
                     if (warnLength > 0)
                     {
-                        FormatCondition formatCondition = (FormatCondition)rangeLength.FormatConditions.Add(XlFormatConditionType.xlExpression, System.Type.Missing, string.Format(fieldLengthCondition, num2, warnLength), System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+                        FormatCondition formatCondition = (FormatCondition)rangeLength.FormatConditions.Add(XlFormatConditionType.xlExpression, System.Type.Missing, string.Format(fieldLengthCondition, row, warnLength), System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
                         formatCondition.Font.Color = System.Drawing.ColorTranslator.ToOle(Color.FromArgb(255, 0, 0));
                     }
                 }
                 ExcelHelper.ReleaseComObject(rangeIsTranslated);
-                this.rangeIsTranslated = _Sheet.Cells[num2, indexIsTranslated];
-                rangeIsTranslated.Formula = string.Format(isTranslatedFormula, num2);
+                this.rangeIsTranslated = worksheet.Cells[row, indexIsTranslated];
+                rangeIsTranslated.Formula = string.Format(isTranslatedFormula, row);
                 // Tracks the widest target cell. Columns B and D are later set to twice this
                 // width.
-                if ((dynamic)rangeTargetTranslation.Width > obj)
+                if ((dynamic)rangeTargetTranslation.Width > maxTargetWidth)
                 {
-                    obj = rangeTargetTranslation.Width;
+                    maxTargetWidth = rangeTargetTranslation.Width;
                 }
                 if (includeTerminology)
                 {
-                    Dictionary<string, string> terminologyFoundInText = terminologyHelper.GetTerminologyFoundInText( SFSpan.TextFromList(list));
+                    Dictionary<string, string> terminologyFoundInText = terminologyHelper.GetTerminologyFoundInText( SFSpan.TextFromList(sourceSpans));
                     if (terminologyFoundInText.Count > 0)
                     {
                         ExcelHelper.ReleaseComObject(rangeTerminology);
-                        rangeTerminology = _Sheet.Cells[num2, indexTerminology];
+                        rangeTerminology = worksheet.Cells[row, indexTerminology];
                         rangeTerminology.Value2 = TerminologyHelper.TerminologyToString(terminologyFoundInText);
                     }
                 }
                 if (hasReadInError)
                 {
                     ExcelHelper.ReleaseComObject(rangeError);
-                    rangeError = _Sheet.Cells[num2, indexError];
+                    rangeError = worksheet.Cells[row, indexError];
                     // Errors other than span-count and locked are still shown, together with the
                     // raw status value.
                     switch( readInError.Value)
@@ -611,38 +611,38 @@ namespace SingleFeeder
                     rangeError.Interior.Color = bgError;
                     rangeError.Font.Color = fgError;
                 }
-                num2++;
-                if (i % num == 0 || i == count - 1)
+                row++;
+                if (i % progressStep == 0 || i == count - 1)
                 {
                     worker.ReportProgress(i + 1);
                 }
             }
-            readOnlyRange = _Sheet.get_Range((object)"A1", (object)("C" + num2));
+            readOnlyRange = worksheet.get_Range((object)"A1", (object)("C" + row));
             readOnlyRange.Locked = true;
             ExcelHelper.ReleaseComObject(readOnlyRange);
             // E to G are locked whether or not those columns hold length, edited, terminology or
             // comment cells. The comment column is reopened just below.
-            readOnlyRange = _Sheet.get_Range((object)"E1", (object)("G" + num2));
+            readOnlyRange = worksheet.get_Range((object)"E1", (object)("G" + row));
             readOnlyRange.Locked = true;
             // The comment column is unlocked again only if it lies inside the locked E:G block
-            // (index below 8) and at least one data row was written (num2 above 2).
-            if (addUserComment && indexUserComment < 8 && num2 > 2)
+            // (index below 8) and at least one data row was written (row above 2).
+            if (addUserComment && indexUserComment < 8 && row > 2)
             {
                 ExcelHelper.ReleaseComObject(readOnlyRange);
                 char columnLetter = ExcelHelper.GetColumnLetter(indexUserComment);
-                readOnlyRange = _Sheet.get_Range((object)(columnLetter.ToString() + 2), (object)(columnLetter.ToString() + num2));
+                readOnlyRange = worksheet.get_Range((object)(columnLetter.ToString() + 2), (object)(columnLetter.ToString() + row));
                 readOnlyRange.Locked = false;
             }
             translationSFToExcelFormatConverter.ReleaseComObjects();
-            this.rangeSourceAll = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)"B:B", Type.Missing);
-            this.rangeStatusAll = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)"C:C", Type.Missing);
-            this.rangeTargetAll = (Microsoft.Office.Interop.Excel.Range)_Sheet.get_Range((object)"D:D", Type.Missing);
-            rangeSourceAll.EntireColumn.ColumnWidth = (dynamic)obj * 2;
+            this.rangeSourceAll = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)"B:B", Type.Missing);
+            this.rangeStatusAll = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)"C:C", Type.Missing);
+            this.rangeTargetAll = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)"D:D", Type.Missing);
+            rangeSourceAll.EntireColumn.ColumnWidth = (dynamic)maxTargetWidth * 2;
             this.rangeSourceAll.WrapText = true;
             // Width 15 fits the status texts. Source and target wrap so long segments stay
             // readable.
             rangeStatusAll.EntireColumn.ColumnWidth = 15;
-            rangeTargetAll.EntireColumn.ColumnWidth = (dynamic)obj * 2;
+            rangeTargetAll.EntireColumn.ColumnWidth = (dynamic)maxTargetWidth * 2;
             this.rangeTargetAll.WrapText = true;
             List<string> allLanguagesLongCombined = dbmanager.GetAllLanguagesLongCombined();
             // In correction mode the given path is used as is. Otherwise the language names are
@@ -654,7 +654,7 @@ namespace SingleFeeder
             // The sheet is protected after SaveWorkbookAs. The protection reaches the file through
             // the workbook.Save call when Excel is not left open. When Excel is left open, it
             // reaches the file only once the user saves.
-            _Sheet.Protect(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
+            worksheet.Protect(System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, true, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing, System.Type.Missing);
             ExcelHelper.ApplyStandardSwitches(excelApp);
 
             // Without openExcel the workbook is saved again, so the protection reaches the file,
@@ -688,7 +688,7 @@ namespace SingleFeeder
             ExcelHelper.ReleaseComObject(rangeIsTranslated);
             ExcelHelper.ReleaseComObject(rangeLength);
             ExcelHelper.ReleaseComObject(readOnlyRange);
-            ExcelHelper.ReleaseComObject(_Sheet);
+            ExcelHelper.ReleaseComObject(worksheet);
             ExcelHelper.ReleaseComObject(workbook);
             ExcelHelper.ReleaseComObject(excelApp);
             // Every range and sheet reference is released and a collection is forced, so that no
