@@ -234,7 +234,6 @@ namespace SingleFeeder
             {
                 string targetLang = targetLangs[t];
                 string targetLangShort = targetLangsShort[t];
-                List<string> list = new List<string>();
                 // Targets and new ids are reset per language so rows are never carried over into
                 // the next language's sheet.
                 this.allTargetSpans = new Dictionary<int, List<SFSpan>>();
@@ -427,7 +426,6 @@ namespace SingleFeeder
             // Row 1 holds the headers, so data starts at row 2. row ends one past the last
             // written row.
             int row = 2;
-            HashSet<int> hashSet = new HashSet<int>();
             for (int i = 0; i < count; i++)
             {
                 int translationId = translationIdsToShow.ElementAt(i);
