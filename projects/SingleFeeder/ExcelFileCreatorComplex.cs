@@ -359,24 +359,24 @@ namespace SingleFeeder
             ExcelHelper.ApplySpeedUpSwitches(excelApp);
             // The whole sheet is unlocked first, so that after Protect only the ranges locked
             // below are write-protected.
-            readOnlyRange = excelApp.get_Range((object)"A:XFD", System.Type.Missing);
+            readOnlyRange = excelApp.get_Range("A:XFD", System.Type.Missing);
             readOnlyRange.Locked = false;
             ExcelHelper.ReleaseComObject(readOnlyRange);
-            rangeTextHeader = worksheet.get_Range((object)"A1", (object)"A1");
+            rangeTextHeader = worksheet.get_Range("A1", "A1");
             rangeTextHeader.Value2 = "IDs";
             // Headers are locked individually. Rows A to C and E to G are locked together after
             // the loop.
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = worksheet.get_Range((object)"B1", (object)"B1");
+            rangeTextHeader = worksheet.get_Range("B1", "B1");
             rangeTextHeader.Value2 = isWordAddinMode ? CorrectionSourceHeader : sourceLang;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = worksheet.get_Range((object)"C1", (object)"C1");
+            rangeTextHeader = worksheet.get_Range("C1", "C1");
             rangeTextHeader.Value2 = SharedTextResources.Status;
             rangeTextHeader.Locked = true;
             ExcelHelper.ReleaseComObject(rangeTextHeader);
-            rangeTextHeader = worksheet.get_Range((object)"D1", (object)"D1");
+            rangeTextHeader = worksheet.get_Range("D1", "D1");
             rangeTextHeader.Value2 = isWordAddinMode ? CorrectionTargetHeader : lang;
             rangeTextHeader.Locked = true;
             if (addFieldLength)
@@ -491,10 +491,10 @@ namespace SingleFeeder
                     }
                     continue;
                 }
-                rangeTranslationId = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("A" + row), Type.Missing);
-                rangeSourceTranslation = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("B" + row), Type.Missing);
-                rangeStatus = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("C" + row), Type.Missing);
-                rangeTargetTranslation = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)("D" + row), Type.Missing);
+                rangeTranslationId = worksheet.get_Range("A" + row, Type.Missing);
+                rangeSourceTranslation = worksheet.get_Range("B" + row, Type.Missing);
+                rangeStatus = worksheet.get_Range("C" + row, Type.Missing);
+                rangeTargetTranslation = worksheet.get_Range("D" + row, Type.Missing);
                 rangeTranslationId.Value2 = translationId;
                 translationSFToExcelFormatConverter.FormatCell(sourceSpans, sourceSpans, ref rangeSourceTranslation, true, translationId, isWordAddinMode);
                 // existing
@@ -615,12 +615,12 @@ namespace SingleFeeder
                     worker.ReportProgress(i + 1);
                 }
             }
-            readOnlyRange = worksheet.get_Range((object)"A1", (object)("C" + row));
+            readOnlyRange = worksheet.get_Range("A1", "C" + row);
             readOnlyRange.Locked = true;
             ExcelHelper.ReleaseComObject(readOnlyRange);
             // E to G are locked whether or not those columns hold length, edited, terminology or
             // comment cells. The comment column is reopened just below.
-            readOnlyRange = worksheet.get_Range((object)"E1", (object)("G" + row));
+            readOnlyRange = worksheet.get_Range("E1", "G" + row);
             readOnlyRange.Locked = true;
             // The comment column is unlocked again only if it lies inside the locked E:G block
             // (index below 8) and at least one data row was written (row above 2).
@@ -628,13 +628,13 @@ namespace SingleFeeder
             {
                 ExcelHelper.ReleaseComObject(readOnlyRange);
                 char columnLetter = ExcelHelper.GetColumnLetter(indexUserComment);
-                readOnlyRange = worksheet.get_Range((object)(columnLetter.ToString() + 2), (object)(columnLetter.ToString() + row));
+                readOnlyRange = worksheet.get_Range(columnLetter.ToString() + 2, columnLetter.ToString() + row);
                 readOnlyRange.Locked = false;
             }
             translationSFToExcelFormatConverter.ReleaseComObjects();
-            this.rangeSourceAll = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)"B:B", Type.Missing);
-            this.rangeStatusAll = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)"C:C", Type.Missing);
-            this.rangeTargetAll = (Microsoft.Office.Interop.Excel.Range)worksheet.get_Range((object)"D:D", Type.Missing);
+            this.rangeSourceAll = worksheet.get_Range("B:B", Type.Missing);
+            this.rangeStatusAll = worksheet.get_Range("C:C", Type.Missing);
+            this.rangeTargetAll = worksheet.get_Range("D:D", Type.Missing);
             rangeSourceAll.EntireColumn.ColumnWidth = (dynamic)maxTargetWidth * 2;
             this.rangeSourceAll.WrapText = true;
             // Width 15 fits the status texts. Source and target wrap so long segments stay
