@@ -172,9 +172,8 @@ namespace SingleFeeder
                 return this.ReportResult(false);
             }
 
-            // Despite its name this is the current worksheet row; it starts at 2 because row 1
-            // holds the headers.
-            int rowsWithError = 2;
+            // The current worksheet row; it starts at 2 because row 1 holds the headers.
+            int row = 2;
             // Seeded with non-empty values so the first loop test does not treat the sheet as
             // empty before any row is read.
             string targetText = "a";
@@ -251,8 +250,8 @@ namespace SingleFeeder
                     }
                     catch (Exception e)
                     {
-                        Console.WriteLine("Excel Import: Invalid Translation-Id in Cell A{0}. Exception: {1}", rowsWithError, e);
-                        AddTranslationError("Ungültiger Eintrag in der Zelle. Es wurde ein Zahlenwert erwartet.", "A", rowsWithError);
+                        Console.WriteLine("Excel Import: Invalid Translation-Id in Cell A{0}. Exception: {1}", row, e);
+                        AddTranslationError("Ungültiger Eintrag in der Zelle. Es wurde ein Zahlenwert erwartet.", "A", row);
 
                         translationSetIdReadInError = true;
                         break;
@@ -286,18 +285,18 @@ namespace SingleFeeder
             worker.ReportProgress(-3, numberOfRuns);
 
             DateTime start = DateTime.Now;
-            Microsoft.Office.Interop.Excel.Range dummyRange = null;
+            Microsoft.Office.Interop.Excel.Range dataRange = null;
 
             // Get target spans and write to DB
             // Sets are obtained both from Excel and from database and then pairwise compared
-            dummyRange = ws.Range["A1", string.Concat("D", this.lastRowNumber)];
+            dataRange = ws.Range["A1", string.Concat("D", this.lastRowNumber)];
 
             this.CollectUserComments();    //for comments in report
 
             countTextsEqual = 0;
 
             // The cell values are read as one array before the loop instead of cell by cell
-            object[,] cellArray = dummyRange.Value2 as object[,];
+            object[,] cellArray = dataRange.Value2 as object[,];
             Stopwatch timer = new Stopwatch();
             TranslationExcelToSFFormatConverter.FormattingTime = TimeSpan.Zero;
             timer.Start();
@@ -311,7 +310,7 @@ namespace SingleFeeder
                 // The loop ends at the first row where column B or D is empty, or when the row
                 // index reaches lastRowNumber. endOfFile is assigned inside the condition so it
                 // can be checked after the loop.
-                while (!isEmpty && !(endOfFile = rowsWithError >= lastRowNumber))
+                while (!isEmpty && !(endOfFile = row >= lastRowNumber))
                 {
                     bool newTranslation = true;
                     string cellIndex = "B";
@@ -321,30 +320,30 @@ namespace SingleFeeder
                         // A row without an entry (non-numeric column A) throws
                         // KeyNotFoundException here, which is reported as a read error for that
                         // row.
-                        translationSetId = allTranslationSetIds[rowsWithError];
-                        if (cellArray[rowsWithError, 2] is string)
+                        translationSetId = allTranslationSetIds[row];
+                        if (cellArray[row, 2] is string)
                         {
-                            emptyCheck = (string)cellArray[rowsWithError, 2];
+                            emptyCheck = (string)cellArray[row, 2];
                         }
                         else
                         {
-                            emptyCheck = Convert.ToString(cellArray[rowsWithError, 2]);
+                            emptyCheck = Convert.ToString(cellArray[row, 2]);
                         }
 
                         cellIndex = "C";
-                        if (cellArray[rowsWithError, 4] is string)
+                        if (cellArray[row, 4] is string)
                         {
-                            targetText = (string)cellArray[rowsWithError, 4];
+                            targetText = (string)cellArray[row, 4];
                         }
                         else
                         {
-                            targetText = Convert.ToString(cellArray[rowsWithError, 4]);
+                            targetText = Convert.ToString(cellArray[row, 4]);
                         }
                     }
                     catch (Exception e)
                     {
-                        Console.WriteLine("Excel Import: Error reading Data from {0}{1}: {2}", cellIndex, rowsWithError, e);
-                        AddTranslationError("Fehler beim Einlesen des Textes aus Zeile", cellIndex, rowsWithError);
+                        Console.WriteLine("Excel Import: Error reading Data from {0}{1}: {2}", cellIndex, row, e);
+                        AddTranslationError("Fehler beim Einlesen des Textes aus Zeile", cellIndex, row);
                         newTranslation = false;
                         failed = true;
                     }
@@ -360,23 +359,23 @@ namespace SingleFeeder
                     if (translationSetId != 0 && !string.IsNullOrEmpty(targetText))
                     {
                         ExcelHelper.ReleaseComObject(rangeNewTrans);
-                        rangeNewTrans = ws.Range["D" + rowsWithError, "D" + rowsWithError];
+                        rangeNewTrans = ws.Range["D" + row, "D" + row];
 
-                        Microsoft.Office.Interop.Excel.Range testDummyRangeOldTrans = ws.Range["B" + rowsWithError, "B" + rowsWithError];
+                        Microsoft.Office.Interop.Excel.Range rangeOldTrans = ws.Range["B" + row, "B" + row];
                         // Once noErrorInDB is false every remaining row is marked as failed
                         // without being collected.
                         if (noErrorInDB)
                         {
                             newTranslation = CollectTargetSpans(
                         rangeNewTrans,
-                        rowsWithError,
+                        row,
                         packageSheet,
                         sourceLangLong,
                         targetLangLong,
                         targetLangShort,
                         sourceLangShort,
                         translationSetId,
-                        testDummyRangeOldTrans);
+                        rangeOldTrans);
                         }
                         else
                         {
@@ -386,22 +385,22 @@ namespace SingleFeeder
                         failed |= !newTranslation;
                     }
 
-                    rowsWithError++;
+                    row++;
                     ReportProgress();
-                    ExcelHelper.ReleaseComObject(dummyRange);
+                    ExcelHelper.ReleaseComObject(dataRange);
                     isEmpty = string.IsNullOrEmpty(targetText) || string.IsNullOrEmpty(emptyCheck);
                 }
             }
 
             // Reaching here without endOfFile means the loop stopped on an empty B or D cell;
-            // rowsWithError was already advanced, so the empty cell is in the previous row.
+            // row was already advanced, so the empty cell is in the previous row.
             if (!translationSetIdReadInError && !endOfFile)
             {
                 if (isEmpty)
                 {
-                    string message = string.Format("Fehler: In Zelle B{0} oder D{0} fehlt Text.", rowsWithError - 1);
+                    string message = string.Format("Fehler: In Zelle B{0} oder D{0} fehlt Text.", row - 1);
                     failed = true;
-                    AddTranslationError(message, "D", rowsWithError - 1);
+                    AddTranslationError(message, "D", row - 1);
                 }
             }
 
