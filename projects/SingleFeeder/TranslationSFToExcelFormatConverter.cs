@@ -280,7 +280,7 @@ namespace SingleFeeder
                     ref FullXamlStyleResource);
             }
 
-            List<XmlAttribute> erg = new List<XmlAttribute>();
+            List<XmlAttribute> attributes = new List<XmlAttribute>();
 
             if (FullXamlStyleResource != null)
             {
@@ -291,13 +291,13 @@ namespace SingleFeeder
                     {
                         if (SFStyleDefinitionSpanStyle.ChildNodes.Count > 0)
                         {
-                            foreach (XmlNode erg1 in SFStyleDefinitionSpanStyle.ChildNodes)
+                            foreach (XmlNode spanStyleChild in SFStyleDefinitionSpanStyle.ChildNodes)
                             {
-                                if (erg1.Name == "s:SpanProperties")
+                                if (spanStyleChild.Name == "s:SpanProperties")
                                 {
-                                    foreach (XmlAttribute attribute in erg1.Attributes)
+                                    foreach (XmlAttribute attribute in spanStyleChild.Attributes)
                                     {
-                                        erg.Add(attribute);
+                                        attributes.Add(attribute);
                                     }
                                 }
                             }
@@ -306,17 +306,17 @@ namespace SingleFeeder
                 }
             }
 
-            return erg;
+            return attributes;
         }
 
         /// <summary>
         /// Depth-first search. It stops descending into a matching element, but sibling branches
-        /// are still searched and may overwrite erg.
+        /// are still searched and may overwrite foundElement.
         /// </summary>
         void getStyleElementWithName(
             string styleName,
             XmlNode curElement,
-            ref XmlNode erg)
+            ref XmlNode foundElement)
         {
             if (curElement.Name == "s:StyleDefinition")
             {
@@ -325,7 +325,7 @@ namespace SingleFeeder
                     if ((att.Name == "Name")
                         && (att.Value == styleName))
                     {
-                        erg = curElement;
+                        foundElement = curElement;
                         return;
                     }
                 }
@@ -337,7 +337,7 @@ namespace SingleFeeder
                 getStyleElementWithName(
                     styleName,
                     child,
-                ref erg);
+                ref foundElement);
             }
         }
 
@@ -347,12 +347,12 @@ namespace SingleFeeder
         /// </summary>
         private string getStyleDefinition(int transId, string fullXaml)
         {
-            XmlDocument erg = new XmlDocument();
-            erg.XmlResolver = null;
-            erg.LoadXml(fullXaml);
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            document.LoadXml(fullXaml);
 
             XmlNode r = null;
-            foreach (XmlNode elem in erg.ChildNodes)
+            foreach (XmlNode elem in document.ChildNodes)
             {
                 getElementWithTransId(transId, elem, ref r);
                 if (r != null) break;
@@ -374,7 +374,7 @@ namespace SingleFeeder
             return "";
         }
 
-        private void getElementWithTransId(int transId, XmlNode curElement, ref XmlNode erg)
+        private void getElementWithTransId(int transId, XmlNode curElement, ref XmlNode foundElement)
         {
             if (curElement.Name == "t:Span")
             {
@@ -383,7 +383,7 @@ namespace SingleFeeder
                     if ((att.Name == "TranslationSetID")
                         && (att.Value == "" + transId))
                     {
-                        erg = curElement;
+                        foundElement = curElement;
                         return;
                     }
                 }
@@ -394,7 +394,7 @@ namespace SingleFeeder
                 getElementWithTransId(
                     transId,
                     child,
-                    ref erg);
+                    ref foundElement);
             }
         }
 
