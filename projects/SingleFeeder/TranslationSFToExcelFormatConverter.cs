@@ -54,7 +54,7 @@ namespace SingleFeeder
 
                 // COM calls into Excel can fail while Excel is busy, so each write is retried up
                 // to 100 times with a 10 ms pause. The final failure is rethrown.
-                for (int tmp = 0; tmp < 100; tmp++)
+                for (int attempt = 0; attempt < 100; attempt++)
                 {
                     try
                     {
@@ -75,7 +75,7 @@ namespace SingleFeeder
                     catch (COMException exc)
                     {
                         Thread.Sleep(10);
-                        if (tmp < 99)
+                        if (attempt < 99)
                         {
                             continue; // try again
                         }
@@ -121,7 +121,7 @@ namespace SingleFeeder
                     charsFonts.Add(charsFont);
 
                     // set format of chars
-                    for (int tmp = 0; tmp < 100; tmp++)
+                    for (int attempt = 0; attempt < 100; attempt++)
                     {
                         try
                         {
@@ -174,7 +174,7 @@ namespace SingleFeeder
             {
                 if (charsFont.HasValues)
                 {
-                    for (int tmp = 0; tmp < 100; tmp++)
+                    for (int attempt = 0; attempt < 100; attempt++)
                     {
                         try
                         {
