@@ -54,7 +54,7 @@ namespace SingleFeeder
 
                 // COM calls into Excel can fail while Excel is busy, so each write is retried up
                 // to 100 times with a 10 ms pause. The final failure is rethrown.
-                for (int attempt = 0; attempt < 100; attempt++)
+                for (int attempt = 0; attempt < ExcelFileCreatorBase.comExceptionRetries; attempt++)
                 {
                     try
                     {
@@ -74,8 +74,8 @@ namespace SingleFeeder
                     }
                     catch (COMException exc)
                     {
-                        Thread.Sleep(10);
-                        if (attempt < 99)
+                        Thread.Sleep(ExcelFileCreatorBase.comExceptionDelay);
+                        if (attempt < ExcelFileCreatorBase.comExceptionRetries - 1)
                         {
                             continue; // try again
                         }
@@ -121,7 +121,7 @@ namespace SingleFeeder
                     charsFonts.Add(charsFont);
 
                     // set format of chars
-                    for (int attempt = 0; attempt < 100; attempt++)
+                    for (int attempt = 0; attempt < ExcelFileCreatorBase.comExceptionRetries; attempt++)
                     {
                         try
                         {
@@ -141,7 +141,7 @@ namespace SingleFeeder
                         }
                         catch (COMException exc)
                         {
-                            Thread.Sleep(10);
+                            Thread.Sleep(ExcelFileCreatorBase.comExceptionDelay);
                             continue; // retry
                         }
                         break; // success
@@ -174,7 +174,7 @@ namespace SingleFeeder
             {
                 if (charsFont.HasValues)
                 {
-                    for (int attempt = 0; attempt < 100; attempt++)
+                    for (int attempt = 0; attempt < ExcelFileCreatorBase.comExceptionRetries; attempt++)
                     {
                         try
                         {
@@ -185,7 +185,7 @@ namespace SingleFeeder
                         }
                         catch (COMException exc)
                         {
-                            Thread.Sleep(10);
+                            Thread.Sleep(ExcelFileCreatorBase.comExceptionDelay);
                             continue; // retry
                         }
                         break; // success
