@@ -251,7 +251,7 @@ namespace SingleFeeder
             {
                 // EPPlus reads the same file next to the interop workbook; tempPath is kept so
                 // CloseEP can delete the copy.
-                if (!ExcelHelper.OpenExelPackageSheet(CurrentImportFileName, out excelPackage, out packageSheet, out tempPath))
+                if (!ExcelHelper.OpenExcelPackageSheet(CurrentImportFileName, out excelPackage, out packageSheet, out tempPath))
                 {
                     return ReportResult(false);
                 }

@@ -167,7 +167,7 @@ namespace SingleFeeder
             this.cells = ws.Cells;
             ws.Unprotect(Missing.Value);
 
-            if (!ExcelHelper.OpenExelPackageSheet(path, out excelPackage, out packageSheet, out tempPath))
+            if (!ExcelHelper.OpenExcelPackageSheet(path, out excelPackage, out packageSheet, out tempPath))
             {
                 return this.ReportResult(false);
             }

@@ -113,7 +113,7 @@ namespace SingleFeeder
             ExcelHelper.ReleaseComObject(wbts);
         }
 
-        public static bool OpenExelPackageSheet(string path, out ExcelPackage ep, out ExcelWorksheet sheet, out string tempPath)
+        public static bool OpenExcelPackageSheet(string path, out ExcelPackage ep, out ExcelWorksheet sheet, out string tempPath)
         {
             int i = 0;
             // The copy gets the first free numeric suffix, e.g. "a.xlsx0", then "a.xlsx1", so an
