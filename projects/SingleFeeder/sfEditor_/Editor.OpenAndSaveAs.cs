@@ -809,7 +809,7 @@ namespace sfEditor_
 
             if (mifContainer != null) // MIF
             {
-                if (tabObject.getSaveStatus() && XamlValidator.isBookEditmode(bookId) == 2)
+                if (tabObject.getSaveStatus() && XamlValidator.isBookEditmode(bookId) == (int)BookSaveState.SegmentsSaved)
                 {
                     SaveMIF(lang, tabObject.BookId, tabObject.Tree, tabObject.getDocumentName(), mifContainer);
                 }
