@@ -106,7 +106,7 @@ namespace SingleFeeder
 		/// <summary>
 		/// Image Helper
 		/// </summary>
-		private SimpleImageHelper imageHelper = new SimpleImageHelper((Dictionary<string, int>)null, 1048576);
+		private SimpleImageHelper imageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
 
 		/// <summary>
 		/// Dictionary of downloaded Images

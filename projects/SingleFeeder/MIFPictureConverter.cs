@@ -73,7 +73,7 @@ namespace SingleFeeder
 			get
 			{
 				if(_simpleImageHelper == null)
-					_simpleImageHelper = new SimpleImageHelper((Dictionary<string, int>)null, 1048576);
+					_simpleImageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
 				return _simpleImageHelper;
 			}
 		}

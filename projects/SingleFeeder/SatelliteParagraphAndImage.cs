@@ -209,7 +209,7 @@ namespace SingleFeeder
             {
                 if (_imageHelper == null)
                 {
-                    _imageHelper = new SimpleImageHelper((Dictionary<string, int>)null, 1048576);
+                    _imageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
                 }
                 return _imageHelper;
             }

@@ -55,7 +55,7 @@
                 if (this._simpleImageHelper == null) {
                     // 1048576 bytes is 1 MiB; the helper is created lazily on first use with no
                     // dictionary.
-                    this._simpleImageHelper = new SimpleImageHelper((Dictionary<string, int>)null, 1048576);
+                    this._simpleImageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
                 }
                 return _simpleImageHelper;
             }
