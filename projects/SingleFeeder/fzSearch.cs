@@ -64,12 +64,12 @@ namespace SingleFeeder {
             if (w1.Len > w2.Len) {
                 var div2 = (double)w1.Len / checkInterval;
                 k1 = checkInterval;
-                k2 = div2 > 0 ? (int) ((double)w2.Len / div2) : (int) checkInterval;
+                k2 = div2 > 0 ? (int) ((double)w2.Len / div2) : checkInterval;
             }
             else {
                 var div1 = (double)w2.Len / checkInterval;
                 k2 = checkInterval;
-                k1 = div1 > 0 ? (int) ((double)w1.Len / div1) : (int) checkInterval;
+                k1 = div1 > 0 ? (int) ((double)w1.Len / div1) : checkInterval;
             }
 
             var next_check1 = k1;
