@@ -55,25 +55,25 @@ namespace SingleFeeder {
 
             int i, j, temp;
 
-            int k1, k2;
+            int checkStep1, checkStep2;
 
 
-            // The checkpoint steps follow the length ratio. With lengths 8 and 6, div2 = 2, k1 = 4
-            // and k2 = 3, so the checks fall at (4,3) and (8,6). When both strings are empty, k1
-            // and k2 both stay 4.
+            // The checkpoint steps follow the length ratio. With lengths 8 and 6, div2 = 2,
+            // checkStep1 = 4 and checkStep2 = 3, so the checks fall at (4,3) and (8,6). When both
+            // strings are empty, checkStep1 and checkStep2 both stay 4.
             if (w1.Len > w2.Len) {
                 var div2 = (double)w1.Len / checkInterval;
-                k1 = checkInterval;
-                k2 = div2 > 0 ? (int) ((double)w2.Len / div2) : checkInterval;
+                checkStep1 = checkInterval;
+                checkStep2 = div2 > 0 ? (int) ((double)w2.Len / div2) : checkInterval;
             }
             else {
                 var div1 = (double)w2.Len / checkInterval;
-                k2 = checkInterval;
-                k1 = div1 > 0 ? (int) ((double)w1.Len / div1) : checkInterval;
+                checkStep2 = checkInterval;
+                checkStep1 = div1 > 0 ? (int) ((double)w1.Len / div1) : checkInterval;
             }
 
-            var next_check1 = k1;
-            var next_check2 = k2;
+            var next_check1 = checkStep1;
+            var next_check2 = checkStep2;
 
             for (i = 0; i <= w1.Len; i++) {
                 matrix[i, 0] = i;
@@ -111,8 +111,8 @@ namespace SingleFeeder {
                             return false;
                         }
                         else {
-                            next_check1 += k1;
-                            next_check2 += k2;
+                            next_check1 += checkStep1;
+                            next_check2 += checkStep2;
                         }
                     }
 
