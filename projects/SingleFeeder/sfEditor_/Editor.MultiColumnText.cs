@@ -176,7 +176,7 @@ namespace sfEditor_
         /// </summary>
         /// <param name="table"></param>
         /// <returns></returns>
-        private int MultiComumnMode(Table table)
+        private int GetMultiColumnCount(Table table)
         {
             MultiColumnText mct = new MultiColumnText(table);
             // The comment on the method says 0 means the table is not a multi-column text.
@@ -212,7 +212,7 @@ namespace sfEditor_
                     {
                         currTable = (blck as Table);
                         // Only counts above 1 start or extend a multi-column text.
-                        tmc = MultiComumnMode(currTable); // always 1 column <= 1
+                        tmc = GetMultiColumnCount(currTable); // always 1 column <= 1
                         if (tmc > 1)
                         { if (tmc == numOfColumns) currMCText.AddTable(currTable);
                         else

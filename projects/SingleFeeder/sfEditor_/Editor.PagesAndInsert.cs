@@ -379,7 +379,7 @@ namespace sfEditor_
                 Table table = ActualMultiColumnTextTable();
                 if(table!=null) {
                          MultiColumnText m = new MultiColumnText(table);
-                        int oldmode = MultiComumnMode(table);
+                        int oldmode = GetMultiColumnCount(table);
                         // The caret position before the break is stored, because it marks where
                         // the content that moves to the new page starts.
                         DocumentPosition oldTablePositionstart = new DocumentPosition(richTextBox_editor.Document.CaretPosition);
@@ -396,7 +396,7 @@ namespace sfEditor_
                         // A table that already follows the break with the same column mode is
                         // reused. Otherwise a new table is built from the original layout at the
                         // position after the break.
-                        if (newTable != null && oldmode == MultiComumnMode(newTable))
+                        if (newTable != null && oldmode == GetMultiColumnCount(newTable))
                         {
                     }
                         else { 
