@@ -200,7 +200,7 @@ namespace sfEditor_
             Section section;
             Block blck;
             Table currTable;
-            int tmc;
+            int columnCount;
             foreach (DocumentElement sectionpart in richTextBox_editor.ActiveDocumentEditor.Document.Children)
             {
                 section = (Section)sectionpart;
@@ -212,14 +212,14 @@ namespace sfEditor_
                     {
                         currTable = (blck as Table);
                         // Only counts above 1 start or extend a multi-column text.
-                        tmc = GetMultiColumnCount(currTable); // always 1 column <= 1
-                        if (tmc > 1)
-                        { if (tmc == numOfColumns) currMCText.AddTable(currTable);
+                        columnCount = GetMultiColumnCount(currTable); // always 1 column <= 1
+                        if (columnCount > 1)
+                        { if (columnCount == numOfColumns) currMCText.AddTable(currTable);
                         else
                         {
                                 if (currMCText != null) MCTextTableList.Add(currMCText);
                                 currMCText = new MultiColumnText(currTable);
-                            numOfColumns = tmc;
+                            numOfColumns = columnCount;
                         }
                     }
                 }
