@@ -198,19 +198,17 @@ namespace sfEditor_
             int numOfColumns = 0;
 
             Section section;
-            Block blck;
             Table currTable;
             int columnCount;
             foreach (DocumentElement sectionpart in richTextBox_editor.ActiveDocumentEditor.Document.Children)
             {
                 section = (Section)sectionpart;
-                foreach (Block bl in section.Blocks)
+                foreach (Block block in section.Blocks)
                 {
-                    blck = bl;
                     // We search for any way to start a multiColumn text
-                    if (blck is Table)
+                    if (block is Table)
                     {
-                        currTable = (blck as Table);
+                        currTable = (block as Table);
                         // Only counts above 1 start or extend a multi-column text.
                         columnCount = GetMultiColumnCount(currTable); // always 1 column <= 1
                         if (columnCount > 1)
@@ -223,13 +221,13 @@ namespace sfEditor_
                         }
                     }
                 }
-                else if (blck is Paragraph)
+                else if (block is Paragraph)
                 {
                         // In this structure a multicolumn Text is determinate only with subsecuents tables,
                         // without any paragraph or other kind of block, between them. The only exception is
                         // an `empties paragraph between two tables`. So, if a block was an `no-empty paragraph` and
                         // the previous block was NOT an non-empty paragraph we reset the actual.
-                    if (!((blck as Paragraph).IsEmpty) || previousBlock is Paragraph)
+                    if (!((block as Paragraph).IsEmpty) || previousBlock is Paragraph)
                         {
                         if (currMCText != null) MCTextTableList.Add(currMCText);
                         currMCText = null;
@@ -240,7 +238,7 @@ namespace sfEditor_
 
                     // previousBlock is set for tables too, so a table between two empty paragraphs
                     // resets the "paragraph before" check.
-                    previousBlock = blck;
+                    previousBlock = block;
                 }
             }
 
