@@ -544,8 +544,8 @@ namespace sfEditor_
             // number of selected layout boxes, not characters.
             if (ds.GetSelectedBoxes().Count() > 1000)
             {
-                var dr2 = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
-                if (dr2 != MessageBoxResult.Yes) return;
+                var answer = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
+                if (answer != MessageBoxResult.Yes) return;
             }
 
             string tabName = "tab_formatting/group_page_setup/set_multicolumn_text_2";
@@ -585,8 +585,8 @@ namespace sfEditor_
             DocumentSelection ds = richTextBox_editor.ActiveDocumentEditor.Document.Selection;
             if (ds.GetSelectedBoxes().Count() > 1000)
             {
-                var dr2 = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
-                if (dr2 != MessageBoxResult.Yes) return;
+                var answer = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
+                if (answer != MessageBoxResult.Yes) return;
             }
 
             string tabName = "tab_formatting/group_page_setup/set_multicolumn_text_3";
@@ -622,8 +622,8 @@ namespace sfEditor_
             sp_multicolumns.Visibility = Visibility.Collapsed;
 
             // This always asks, because it reflows every multi-column text in the document.
-            var dr2 = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
-            if (dr2 != MessageBoxResult.Yes) return;
+            var answer = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
+            if (answer != MessageBoxResult.Yes) return;
 
             string tabName = "tab_formatting/group_page_setup/set_update_mcts";
 
