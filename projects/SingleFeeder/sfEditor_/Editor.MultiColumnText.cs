@@ -35,7 +35,7 @@ namespace sfEditor_
     /// </summary>
     public partial class Editor : UserControl, IEditorImageClient
     {
-        #region methods2
+        #region Multi-column text, styles and editor events
 
         /// <summary>
         /// Gets the page number from any layout box. 
