@@ -42,7 +42,7 @@ namespace sfEditor_
             try
             {
 
-                List<MultiColumnText> lmct = new List<MultiColumnText>();
+                List<MultiColumnText> multiColumnTexts = new List<MultiColumnText>();
 
                 // check if selection
                 DocumentSelection sel = richTextBox_editor.ActiveDocumentEditor.Document.Selection;
@@ -68,7 +68,7 @@ namespace sfEditor_
                         MultiColumnText mct = new MultiColumnText(t);
                         // A table is queued only when MultiColumnText finds a table in it to work
                         // on.
-                        if (mct.GetFirstTable() != null) { lmct.Add(mct); }
+                        if (mct.GetFirstTable() != null) { multiColumnTexts.Add(mct); }
                     }
                 }
                 else
@@ -97,7 +97,7 @@ namespace sfEditor_
                             MultiColumnText mct = new MultiColumnText(t);
                             if (mct.GetFirstTable() != null)
                             {
-                                lmct.Add(mct);
+                                multiColumnTexts.Add(mct);
                             }
                             lastTopLevelTable = t;
                         }
@@ -106,7 +106,7 @@ namespace sfEditor_
 
                 // format every multicolumntext
 
-                foreach (MultiColumnText mct in lmct)
+                foreach (MultiColumnText mct in multiColumnTexts)
                 {
                     MultiColumnText mct2 = mct;
                     Table t2 = mct2.GetFirstTable();
