@@ -245,11 +245,11 @@
                 }
                 Console.WriteLine("Editor(): 11");
 
-                var ToggleBottons = new RadToggleButton[] { TogStartFMProcess, TogStartWordProcess, TogStartPowerPointProcess };
+                var toggleButtons = new RadToggleButton[] { TogStartFMProcess, TogStartWordProcess, TogStartPowerPointProcess };
                 Console.WriteLine("Editor(): 12");
                 var NameToggle = cfgManager.GetAllToggleButtonsChecked();
                 Console.WriteLine("Editor(): 13");
-                foreach (var toggle in ToggleBottons)
+                foreach (var toggle in toggleButtons)
                 {
                     Console.WriteLine("Editor(): 14");
                     // Only toggles whose control name is stored with true are checked; missing
