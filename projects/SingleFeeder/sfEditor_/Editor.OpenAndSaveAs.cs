@@ -296,11 +296,11 @@ namespace sfEditor_
                     FGMessageBox.Show(mife.Message);
                     ProgressBarFinish();
                 }
-                catch (Exception mife)
+                catch (Exception ex)
                 {
                     MessageBoxImage img = MessageBoxImage.Error;
                     FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, img);
-                    Console.WriteLine("btn_openMIF_Click:\r\n" + mife);
+                    Console.WriteLine("btn_openMIF_Click:\r\n" + ex);
                     ProgressBarFinish();
                 }
             }
@@ -325,11 +325,11 @@ namespace sfEditor_
             {
                 FGMessageBox.Show(mife.Message);
             }
-            catch (Exception mife)
+            catch (Exception ex)
             {
                 MessageBoxImage img = MessageBoxImage.Error;
                 FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, img);
-                Console.WriteLine("btn_openMIF_Click:\r\n" + mife);
+                Console.WriteLine("btn_openMIF_Click:\r\n" + ex);
             }
         }
         /// <summary>
@@ -354,11 +354,11 @@ namespace sfEditor_
             {
                 FGMessageBox.Show(mife.Message);
             }
-            catch (Exception mife)
+            catch (Exception ex)
             {
                 MessageBoxImage img = MessageBoxImage.Error;
                 FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, img);
-                Console.WriteLine("btn_openMIF_Click:\r\n" + mife);
+                Console.WriteLine("btn_openMIF_Click:\r\n" + ex);
             }
             ProgressBarFinish();
         }
@@ -453,11 +453,11 @@ namespace sfEditor_
                         FGMessageBox.Show(mife.Message);
                         ProgressBarFinish();
                     }
-                    catch (Exception mife)
+                    catch (Exception ex)
                     {
                         MessageBoxImage img = MessageBoxImage.Error;
                         FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, img);
-                        Console.WriteLine("btn_updateMIF_Click:\r\n" + mife);
+                        Console.WriteLine("btn_updateMIF_Click:\r\n" + ex);
                         ProgressBarFinish();
                     }
                 }
@@ -483,11 +483,11 @@ namespace sfEditor_
                 {
                     FGMessageBox.Show(mife.Message);
                 }
-                catch (Exception mife)
+                catch (Exception ex)
                 {
                     MessageBoxImage img = MessageBoxImage.Error;
                     FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, img);
-                    Console.WriteLine("bgwUpdateMIF_DoWork:\r\n" + mife);
+                    Console.WriteLine("bgwUpdateMIF_DoWork:\r\n" + ex);
                 }
             }
         }
@@ -571,11 +571,11 @@ namespace sfEditor_
                     FGMessageBox.Show(mife.Message);
                     ProgressBarFinish();
                 }
-                catch (Exception mife)
+                catch (Exception ex)
                 {
                     MessageBoxImage img = MessageBoxImage.Error;
                     FGMessageBox.Show(SharedTextResources.Message_UnknownErrorPleaseInformUs, null, MessageBoxButton.OK, img);
-                    Console.WriteLine("bgwUpdateMIF_RunWorkerCompleted:\r\n" + mife);
+                    Console.WriteLine("bgwUpdateMIF_RunWorkerCompleted:\r\n" + ex);
                     ProgressBarFinish();
                 }
             }
