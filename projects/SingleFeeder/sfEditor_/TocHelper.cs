@@ -40,19 +40,19 @@ namespace sfEditor_
 
                     if (hyperlinkRange.NextSibling is Telerik.Windows.Documents.Model.Span)
                     {
-                        var spanName = hyperlinkRange.NextSibling as Telerik.Windows.Documents.Model.Span;
-                        text = spanName.Text;
+                        var headingSpan = hyperlinkRange.NextSibling as Telerik.Windows.Documents.Model.Span;
+                        text = headingSpan.Text;
                         var l = new Telerik.Windows.Documents.Model.TableOfContentsField();
 
                         var second = hyperlinkRange.NextSibling.NextSibling;
-                        var number = ((second != null) ? second.NextSibling : null) as Telerik.Windows.Documents.Model.Span;
-                        int num = 0;
+                        var pageNumberSpan = ((second != null) ? second.NextSibling : null) as Telerik.Windows.Documents.Model.Span;
+                        int pageNumber = 0;
                         // A page number that does not parse stays 0.
-                        if (number != null && int.TryParse(number.Text, out num))
+                        if (pageNumberSpan != null && int.TryParse(pageNumberSpan.Text, out pageNumber))
                         {
 
                         }
-                        TocEntry toc = new TocEntry(text, hyperLinkTarget, num);
+                        TocEntry toc = new TocEntry(text, hyperLinkTarget, pageNumber);
                         tocEntries.Add(toc);
 
                     }
