@@ -42,7 +42,6 @@ namespace sfEditor_
                     {
                         var headingSpan = hyperlinkRange.NextSibling as Telerik.Windows.Documents.Model.Span;
                         text = headingSpan.Text;
-                        var l = new Telerik.Windows.Documents.Model.TableOfContentsField();
 
                         var second = hyperlinkRange.NextSibling.NextSibling;
                         var pageNumberSpan = ((second != null) ? second.NextSibling : null) as Telerik.Windows.Documents.Model.Span;
