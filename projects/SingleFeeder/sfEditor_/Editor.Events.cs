@@ -97,8 +97,8 @@ namespace sfEditor_
 
         private void updateLabel_KindOfDocument(int bookID)
         {
-            int isBookInEditMode = XamlValidator.isBookEditmode(bookID);
-            updateSaveStateLabelText(isBookInEditMode);
+            int saveStatus = XamlValidator.isBookEditmode(bookID);
+            updateSaveStateLabelText(saveStatus);
     
         }
 
