@@ -35,7 +35,7 @@ namespace sfEditor_
     /// </summary>
     public partial class Editor : UserControl, IEditorImageClient
     {
-        #region methods2
+        #region Multi-column text, styles and editor events
 
         /// <summary>
         /// Gets the page number from any layout box. 
@@ -176,7 +176,7 @@ namespace sfEditor_
         /// </summary>
         /// <param name="table"></param>
         /// <returns></returns>
-        private int MultiComumnMode(Table table)
+        private int GetMultiColumnCount(Table table)
         {
             MultiColumnText mct = new MultiColumnText(table);
             // The comment on the method says 0 means the table is not a multi-column text.
@@ -198,38 +198,36 @@ namespace sfEditor_
             int numOfColumns = 0;
 
             Section section;
-            Block blck;
             Table currTable;
-            int tmc;
+            int columnCount;
             foreach (DocumentElement sectionpart in richTextBox_editor.ActiveDocumentEditor.Document.Children)
             {
                 section = (Section)sectionpart;
-                foreach (Block bl in section.Blocks)
+                foreach (Block block in section.Blocks)
                 {
-                    blck = bl;
                     // We search for any way to start a multiColumn text
-                    if (blck is Table)
+                    if (block is Table)
                     {
-                        currTable = (blck as Table);
+                        currTable = (block as Table);
                         // Only counts above 1 start or extend a multi-column text.
-                        tmc = MultiComumnMode(currTable); // always 1 column <= 1
-                        if (tmc > 1)
-                        { if (tmc == numOfColumns) currMCText.AddTable(currTable);
+                        columnCount = GetMultiColumnCount(currTable); // always 1 column <= 1
+                        if (columnCount > 1)
+                        { if (columnCount == numOfColumns) currMCText.AddTable(currTable);
                         else
                         {
                                 if (currMCText != null) MCTextTableList.Add(currMCText);
                                 currMCText = new MultiColumnText(currTable);
-                            numOfColumns = tmc;
+                            numOfColumns = columnCount;
                         }
                     }
                 }
-                else if (blck is Paragraph)
+                else if (block is Paragraph)
                 {
                         // In this structure a multicolumn Text is determinate only with subsecuents tables,
                         // without any paragraph or other kind of block, between them. The only exception is
                         // an `empties paragraph between two tables`. So, if a block was an `no-empty paragraph` and
                         // the previous block was NOT an non-empty paragraph we reset the actual.
-                    if (!((blck as Paragraph).IsEmpty) || previousBlock is Paragraph)
+                    if (!((block as Paragraph).IsEmpty) || previousBlock is Paragraph)
                         {
                         if (currMCText != null) MCTextTableList.Add(currMCText);
                         currMCText = null;
@@ -240,7 +238,7 @@ namespace sfEditor_
 
                     // previousBlock is set for tables too, so a table between two empty paragraphs
                     // resets the "paragraph before" check.
-                    previousBlock = blck;
+                    previousBlock = block;
                 }
             }
 
@@ -546,8 +544,8 @@ namespace sfEditor_
             // number of selected layout boxes, not characters.
             if (ds.GetSelectedBoxes().Count() > 1000)
             {
-                var dr2 = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
-                if (dr2 != MessageBoxResult.Yes) return;
+                var answer = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
+                if (answer != MessageBoxResult.Yes) return;
             }
 
             string tabName = "tab_formatting/group_page_setup/set_multicolumn_text_2";
@@ -587,8 +585,8 @@ namespace sfEditor_
             DocumentSelection ds = richTextBox_editor.ActiveDocumentEditor.Document.Selection;
             if (ds.GetSelectedBoxes().Count() > 1000)
             {
-                var dr2 = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
-                if (dr2 != MessageBoxResult.Yes) return;
+                var answer = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
+                if (answer != MessageBoxResult.Yes) return;
             }
 
             string tabName = "tab_formatting/group_page_setup/set_multicolumn_text_3";
@@ -624,8 +622,8 @@ namespace sfEditor_
             sp_multicolumns.Visibility = Visibility.Collapsed;
 
             // This always asks, because it reflows every multi-column text in the document.
-            var dr2 = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
-            if (dr2 != MessageBoxResult.Yes) return;
+            var answer = MessageBox.Show(SharedTextResources.Editor_msgFormatingStartCanTakeMinutes, SharedTextResources.Editor_msgFormatingStartCanTakeMinutes_Title, MessageBoxButton.YesNo);
+            if (answer != MessageBoxResult.Yes) return;
 
             string tabName = "tab_formatting/group_page_setup/set_update_mcts";
 

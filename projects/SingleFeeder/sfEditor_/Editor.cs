@@ -55,7 +55,7 @@
                 if (this._simpleImageHelper == null) {
                     // 1048576 bytes is 1 MiB; the helper is created lazily on first use with no
                     // dictionary.
-                    this._simpleImageHelper = new SimpleImageHelper((Dictionary<string, int>)null, 1048576);
+                    this._simpleImageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
                 }
                 return _simpleImageHelper;
             }
@@ -245,11 +245,11 @@
                 }
                 Console.WriteLine("Editor(): 11");
 
-                var ToggleBottons = new RadToggleButton[] { TogStartFMProcess, TogStartWordProcess, TogStartPowerPointProcess };
+                var toggleButtons = new RadToggleButton[] { TogStartFMProcess, TogStartWordProcess, TogStartPowerPointProcess };
                 Console.WriteLine("Editor(): 12");
                 var NameToggle = cfgManager.GetAllToggleButtonsChecked();
                 Console.WriteLine("Editor(): 13");
-                foreach (var toggle in ToggleBottons)
+                foreach (var toggle in toggleButtons)
                 {
                     Console.WriteLine("Editor(): 14");
                     // Only toggles whose control name is stored with true are checked; missing
