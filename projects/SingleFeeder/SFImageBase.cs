@@ -96,7 +96,7 @@ namespace SingleFeeder
                 if (_imageHelper == null)
                 {
                     // Kilobyte * 1024 == Megabyte
-                    _imageHelper = new SimpleImageHelper(null, 1024 * 1024);
+                    _imageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
                 }
                 return _imageHelper;
             }
@@ -114,7 +114,7 @@ namespace SingleFeeder
                 // Generated once and reused by every instance, including by LoadImageIntoStream.
                 if (_notFoundImage == null)
                 {
-                    _notFoundImage = new SimpleImageHelper(null, 1024 * 1024).GenerateTextBitmapImage(Properties.Resources.SFImageBase_NotFoundImage);
+                    _notFoundImage = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize).GenerateTextBitmapImage(Properties.Resources.SFImageBase_NotFoundImage);
                 }
                 return _notFoundImage;
             }

@@ -31,7 +31,7 @@ namespace SingleFeeder
             {
                 if (_simpleHelper == null)
                 {
-                    _simpleHelper = new SimpleImageHelper(null, 1048576);
+                    _simpleHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
                 }
                 return _simpleHelper;
             }
@@ -1140,7 +1140,7 @@ namespace SingleFeeder
 
             // Use a new SimpleImageHelper here since the object can be shared. If we use a shared
             // object, a race condition may occur.
-            SimpleImageHelper simpleHelper = new SimpleImageHelper(null, 1048576);
+            SimpleImageHelper simpleHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
 
             _bitmapImage = simpleHelper.CopyImage(SFImageBase.NotFoundImage);
             _imageBytesDisplay = _bitmapImageByteArrayNotFound;
