@@ -388,12 +388,10 @@ namespace SingleFeeder
             return false;
         }
 
-        public static int isBookEditmode(int bookID)
+        public static int GetBookSaveStatus(int bookID)
         {
             IDatabaseCommands d = SF_Resolver.Resolve<IDatabaseCommands>();  
-            int ret = -1;
-            ret = d.GetDocumentSaveStatus(bookID);
-            return ret;
+            return d.GetDocumentSaveStatus(bookID);
         }
 
         public static BookSaveState convertValueToEnum(int value)

@@ -42,7 +42,7 @@ namespace SingleFeeder.Tests
                 Assert.DoesNotContain("Motor", stored);
                 Assert.Single(db.GetTranslationIdsForDocument(doc, DocumentTree.Document, false));
                 // the state the DOCX, PPTX and MIF exports of the editor ask for
-                Assert.Equal(2, XamlValidator.isBookEditmode(doc));
+                Assert.Equal(2, XamlValidator.GetBookSaveStatus(doc));
 
                 // Editor.bgwValidateXAML_DoWork, then displayXamlAndSaveBookId_RunWorkerCompleted reads the stream.
                 Assert.Contains("Text=\"Der Motor läuft.\"", Open(stored, doc, "de", out bool errorDe));

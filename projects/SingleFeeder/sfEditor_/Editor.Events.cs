@@ -97,7 +97,7 @@ namespace sfEditor_
 
         private void updateLabel_KindOfDocument(int bookID)
         {
-            int saveStatus = XamlValidator.isBookEditmode(bookID);
+            int saveStatus = XamlValidator.GetBookSaveStatus(bookID);
             updateSaveStateLabelText(saveStatus);
     
         }

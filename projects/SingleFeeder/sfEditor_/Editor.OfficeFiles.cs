@@ -402,7 +402,7 @@ namespace sfEditor_
             DOCXContainer docxContainer = CurrentTab.SpecialTypeObject as DOCXContainer;
             if (docxContainer != null)
             {
-                if (CurrentTab.getSaveStatus() && XamlValidator.isBookEditmode(bookId) == (int)BookSaveState.SegmentsSaved)
+                if (CurrentTab.getSaveStatus() && XamlValidator.GetBookSaveStatus(bookId) == (int)BookSaveState.SegmentsSaved)
                 {
                     string language = getSelectedShortLang();
                     string documentName = currentTab.getDocumentName();
@@ -656,7 +656,7 @@ namespace sfEditor_
             PPTXContainer pptxContainer = CurrentTab.SpecialTypeObject as PPTXContainer;
             if (pptxContainer != null)
             {
-                if (CurrentTab.getSaveStatus() && XamlValidator.isBookEditmode(bookId) == (int)BookSaveState.SegmentsSaved)
+                if (CurrentTab.getSaveStatus() && XamlValidator.GetBookSaveStatus(bookId) == (int)BookSaveState.SegmentsSaved)
                 {
                     string language = getSelectedShortLang();
                     string documentName = currentTab.getDocumentName();

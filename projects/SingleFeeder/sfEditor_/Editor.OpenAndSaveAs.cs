@@ -809,7 +809,7 @@ namespace sfEditor_
 
             if (mifContainer != null) // MIF
             {
-                if (tabObject.getSaveStatus() && XamlValidator.isBookEditmode(bookId) == (int)BookSaveState.SegmentsSaved)
+                if (tabObject.getSaveStatus() && XamlValidator.GetBookSaveStatus(bookId) == (int)BookSaveState.SegmentsSaved)
                 {
                     SaveMIF(lang, tabObject.BookId, tabObject.Tree, tabObject.getDocumentName(), mifContainer);
                 }
