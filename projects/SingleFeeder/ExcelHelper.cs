@@ -16,9 +16,6 @@ namespace SingleFeeder
 {
     public class ExcelHelper
     {
-        [ThreadStatic]
-        private static bool _saveFailed;
-
         private static IHelperFunctions _helper;
         private static IHelperFunctions Helper
         {
@@ -301,10 +298,13 @@ namespace SingleFeeder
             return true;
         }
 
-        private static void killExcel(Excel.Application xlApp, Excel.Workbook wb, Excel.Worksheet ws, string path)
+        /// <summary>
+        /// Saves, closes and releases everything; returns false when the workbook could not be saved.
+        /// </summary>
+        private static bool killExcel(Excel.Application xlApp, Excel.Workbook wb, Excel.Worksheet ws, string path)
         {
+            bool saved = false;
             //save and close the worksheet
-            _saveFailed = true;
             try
             {
                 wb.SaveAs(path, Excel.XlFileFormat.xlOpenXMLWorkbook, System.Type.Missing, System.Type.Missing,
@@ -313,7 +313,7 @@ namespace SingleFeeder
                 // Inside the try so any COM failure during saving or closing still reaches the
                 // releases below.
                 wb.Save();
-                _saveFailed = false;
+                saved = true;
                 wb.Close(System.Reflection.Missing.Value, System.Reflection.Missing.Value, System.Reflection.Missing.Value);
 
                 //quit and release
@@ -338,6 +338,7 @@ namespace SingleFeeder
             GC.Collect();
             GC.WaitForPendingFinalizers();
             System.Threading.Thread.Sleep(3000);
+            return saved;
         }
         
         public static bool CreateSimpleExcelFile(List<List<List<SFSpan>>> spans, string path, List<string> headers, bool replaceHardSpaces)
@@ -400,8 +401,7 @@ namespace SingleFeeder
             range.AutoFit();
             ReleaseComObject(range);
 
-            killExcel(xlApp, wb, ws, path);
-            return !_saveFailed;
+            return killExcel(xlApp, wb, ws, path);
         }
 
         /// <summary>
@@ -436,8 +436,7 @@ namespace SingleFeeder
                 columnIndex++;
             }
 
-            killExcel(xlApp, wb, ws, path);
-            return !_saveFailed;
+            return killExcel(xlApp, wb, ws, path);
         }
 
         public static string MoveFileToFinishedFolderReturnMessage(string fileName)
