@@ -1011,16 +1011,9 @@ namespace SingleFeeder
 				pictureInfo.Set(imageData);
 				pictureInfo.Set(oleObject);
 
-				if (oleObject.Type.Value == DocumentFormat.OpenXml.Vml.Office.OleValues.Embed)
-				{
-					pictureInfo.IsEmbedded = true;
-					relationshipId = imageData.RelationshipId;
-				}
-				else
-				{
-					pictureInfo.IsEmbedded = true;
-					relationshipId = imageData.RelationshipId;
-				}
+				// Embedded or linked, the OLE object's preview image is embedded in the document.
+				pictureInfo.IsEmbedded = true;
+				relationshipId = imageData.RelationshipId;
 			}
 
 			if (pictureInfo.IsEmbedded)
