@@ -321,13 +321,6 @@ namespace SingleFeeder
                 {
                     CrcMetafile = splitted[4];
                 }
-                // The fifth field counts as a file-based CRC whenever the kind is neither
-                // Unsupported nor Metafile. It is offered again once the paths are read, so
-                // CrcFileBased stays unset when no path follows.
-                if (!Metafile && !Unsupported && splitted.Length > 4)
-                {
-                    CrcFileBased = splitted[4];
-                }
                 int i = 5;
                 bool errorInFileType = false;
                 // The first field that is not a "Type:path" entry ends the path list, and that
@@ -374,6 +367,9 @@ namespace SingleFeeder
                 {
                     FilePathDisplay = FilePathOriginal;
                 }
+                // The fifth field counts as a file-based CRC whenever the kind is neither
+                // Unsupported nor Metafile. It is read after the paths, since CrcFileBased keeps a
+                // value only for a file-based tag; it stays unset when no path follows.
                 if (!Metafile && !Unsupported && splitted.Length > 4)
                 {
                     CrcFileBased = splitted[4];
