@@ -373,12 +373,8 @@ namespace SingleFeeder
         /// </summary>
         public static readonly Encoding EncodingFrameRoman = Encoding.GetEncoding(10000);
 
-        /// <summary>
-        /// Matches an escape such as "\xd5 ", two word characters followed by a trailing space that
-        /// ends the escape.
-        /// </summary>
-        protected static Regex regexEncoded = new Regex(@"\\x(\w\w) ", RegexOptions.Compiled);
-        // Any MIF escape: a hex escape or one of the reserved sequences \Q, \q, \\ and \>.
+        // Any MIF escape: a hex escape such as "\xd5 ", two word characters followed by a
+        // trailing space that ends the escape, or one of the reserved sequences \Q, \q, \\ and \>.
         private static Regex regexEscape = new Regex(@"\\(?:x(\w\w) |[Qq\\>])", RegexOptions.Compiled);
         // Characters encoded in MIF
         protected static Regex regexToEncode = new Regex(

@@ -168,7 +168,7 @@ namespace SingleFeeder
 				// The start is "/" when Global is set, "." for Frame, and ".." otherwise. An
 				// object matches if it has an inset of a known graphic type, or an external file
 				// whose updater is a known type.
-				format = string.Format("{0}/{1}[{2}({3}/{4}/{5} or ({6}/@{7} and {8}))]", begin.HasFlag(FilterXPathBegin.Global) ? "/" : (begin.HasFlag(FilterXPathBegin.Frame) ? "." : ".."), MIFElementName.ImportObject, (begin.HasFlag(FilterXPathBegin.Self) && !string.IsNullOrEmpty(unique)) ? string.Format("{0}/text() = '{{0}}' and ", XmlName.Unique) : string.Empty, MIFElementName.SFMIFInsets, MIFElementName.SFMIFInset, InsetTypeWithGraphicTypeCondition(supportedOnly), XmlName.ImportObFileDI, MIFSFXmlAttribute.SFMIFString, ExternalFileGraphicTypeCondition());
+				format = string.Format("{0}/{1}[{2}({3}/{4}/{5} or ({6}/@{7} and {8}))]", begin.HasFlag(FilterXPathBegin.Global) ? "/" : (begin.HasFlag(FilterXPathBegin.Frame) ? "." : ".."), MIFElementName.ImportObject, withUnique ? string.Format("{0}/text() = '{{0}}' and ", XmlName.Unique) : string.Empty, MIFElementName.SFMIFInsets, MIFElementName.SFMIFInset, InsetTypeWithGraphicTypeCondition(supportedOnly), XmlName.ImportObFileDI, MIFSFXmlAttribute.SFMIFString, ExternalFileGraphicTypeCondition());
 				if (!withUnique)
 				{
 					filterXPaths[begin] = format;
@@ -178,7 +178,7 @@ namespace SingleFeeder
 			{
 				format = filterXPaths[begin];
 			}
-			return begin.HasFlag(FilterXPathBegin.Self) && !string.IsNullOrEmpty(unique) ? string.Format(format, unique) : format;
+			return withUnique ? string.Format(format, unique) : format;
 		}
 
 		public static string InsetTypeWithGraphicTypeCondition(bool supportedOnly = true)
