@@ -120,9 +120,10 @@ namespace SingleFeeder
                 foreach (SFDocVariableType type in types)
                 {
                     startId++;
-                    // Each new start goes at the very front, after any paragraph properties, so the last type in the
-                    // array ends up first in the paragraph. IDs count up from the value the
-                    // container returned plus one: a startId of 10 with two types gives 11 and 12.
+                    // Each new start goes at the very front, after any paragraph properties, so the
+                    // last type in the array ends up first in the paragraph. IDs count up from the
+                    // value the container returned plus one: a startId of 10 with two types gives
+                    // 11 and 12.
                     var pPr = Para.GetFirstChild<DocumentFormat.OpenXml.Wordprocessing.ParagraphProperties>();
                     var newStart = new DocumentFormat.OpenXml.Wordprocessing.BookmarkStart { Name = type.ToString(), Id = startId.ToString() };
                     var bookmarkStart = pPr != null ? pPr.InsertAfterSelf(newStart) : Para.PrependChild(newStart);

@@ -95,7 +95,6 @@ namespace SingleFeeder
                 // Created on first use and then shared by every instance.
                 if (_imageHelper == null)
                 {
-                    // Kilobyte * 1024 == Megabyte
                     _imageHelper = new SimpleImageHelper(null, SimpleImageHelper.DefaultMaxDisplayFileSize);
                 }
                 return _imageHelper;

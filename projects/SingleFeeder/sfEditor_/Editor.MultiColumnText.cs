@@ -274,8 +274,8 @@ namespace sfEditor_
             foreach (TableCell tablecell in table.Rows.First.Cells.Skip(1))
             {
                 // Each MoveToNext steps the caret into the next cell of the first row, so this
-                // loop visits the remaining columns left to right. It stops pasting as soon as one paste
-                // reports no more overflow.
+                // loop visits the remaining columns left to right. It stops pasting as soon as one
+                // paste reports no more overflow.
                 richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition.MoveToNext();
                 dp.MoveToPosition(richTextBox_editor.ActiveDocumentEditor.Document.CaretPosition);
                 if (TableNotYetProcessed)
