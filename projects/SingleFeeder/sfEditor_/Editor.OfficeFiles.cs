@@ -600,6 +600,11 @@ namespace sfEditor_
                 {
                     HandleMemoryException();
                 }
+                catch (Exception ex)
+                {
+                    SimpleHelper.LogExceptionAndMethod(ex);
+                    FGMessageBox.ShowErrorDetailsInLog();
+                }
             }
         }
 
