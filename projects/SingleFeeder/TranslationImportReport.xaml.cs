@@ -40,6 +40,7 @@ namespace SingleFeeder
             new[]
             {
                 TranslationImportReportCategory.UnknownError,
+                TranslationImportReportCategory.UnknownErrorContinue,
 
                 TranslationImportReportCategory.UnknownRowErrors,
 
