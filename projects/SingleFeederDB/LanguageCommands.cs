@@ -262,8 +262,8 @@ namespace SingleFeeder
                 && AddFramemakerLanguage(MIFLanguageConstant.Greek.ToString(), "Ελληνικά", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Bulgarian.ToString(), "Български", orderBy++)
                 && AddFramemakerLanguage(MIFLanguageConstant.Russian.ToString(), "Русский", orderBy++))
-                return false;
-            return true;
+                return true;
+            return false;
         }
 
         private bool AddFramemakerLanguage(string languageId, string description, int orderBy)
@@ -447,13 +447,13 @@ namespace SingleFeeder
 
         #region Seperator
 
-        public int GetSeperatorId(string seperator)
+        public int GetSeperatorId(string seperator, string langshort = null)
         {
-            // The lookup ignores the language, so the same separator text under any language
-            // counts as a match.
-            using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParam(
-                string.Format("SELECT id_seperator FROM tbl_seperator WHERE seperator = @data"),
-                MySqlWrapper.CreateParameter("@data", seperator.EncodeString())))
+            // Without a language the lookup ignores it, so the same separator text under any
+            // language counts as a match.
+            using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParams(
+                "SELECT id_seperator FROM tbl_seperator WHERE seperator = @data" + (langshort == null ? "" : " AND languages_short_id = @lang"),
+                new[] { MySqlWrapper.CreateParameter("@data", seperator.EncodeString()), MySqlWrapper.CreateParameter("@lang", langshort) }))
             {
                 // Returns -1 when no reader was opened, 0 when nothing matched, otherwise the
                 // first id found.
@@ -584,9 +584,9 @@ namespace SingleFeeder
 
         public int AddSeperator(string separator, string langshort, bool excludedFromSentence)
         {
-            // Any existing separator with the same text is reused, whatever its language, and no
-            // new row is written.
-            int existingSeperatorId = GetSeperatorId(separator);
+            // An existing separator with the same text in this language is reused, and no new
+            // row is written.
+            int existingSeperatorId = GetSeperatorId(separator, langshort);
 
             if (existingSeperatorId > 0) return existingSeperatorId;
             long result = -1;

@@ -124,6 +124,16 @@ namespace SingleFeeder.Tests
                 Assert.Equal(doc, details[DocumentDetails.id_document]);
                 Assert.Equal("Handbuch", details[DocumentDetails.name]);
                 Assert.Equal(0L, Convert.ToInt64(details[DocumentDetails.pic_count]));
+
+                // The file type filter keeps the books that hold a file of that type.
+                int slides = db.CreateDocument("Folien", 1, 1, DocumentTree.Document, BookSaveState.Saved);
+                Assert.True(db.AddPPTXDocument(slides, "folien.pptx", "de") > 0);
+                Assert.Equal(slides, db.GetDocumentIdsNamesAndCategorys(DocumentType.PPTX, DocumentTree.Document, null, null).Single()[DocumentDetails.id_document]);
+
+                // Several rows: each column keeps one value.
+                var values = new Dictionary<string, object>();
+                Assert.Equal(1, ((IDatabaseConnector)db).ExecuteSql("SELECT name FROM tbl_document", new[] { 0 }, ref values));
+                Assert.Equal(new[] { "name" }, values.Keys);
             }
         }
 
@@ -142,6 +152,8 @@ namespace SingleFeeder.Tests
                 Assert.False(db.LanguageInUse("fr"));
                 Assert.True(db.DeleteLanguage("fr"));
                 Assert.Equal(new List<string> { "de" }, db.GetAllLanguagesShort());
+                Assert.True(db.AddFrameMakerLanguages());
+                Assert.Equal(38, db.GetFramemakerLanguageCount());
             }
         }
 

@@ -22,6 +22,11 @@ namespace SingleFeeder.Tests
                 Assert.False(db.GetIsSegmentationBySentence());
                 db.InitSegmentation(1);
                 Assert.True(db.GetIsSegmentationBySentence());
+                Assert.True(db.AddLanguage("Deutsch", "de") && db.AddLanguage("English", "en"));
+                int german = db.AddSeperator(";", "de", false);
+                Assert.Equal(german, db.AddSeperator(";", "de", false));
+                Assert.NotEqual(german, db.AddSeperator(";", "en", false));
+                Assert.Equal(new List<string> { ";" }, db.GetSeperators("en", false));
                 TestDatabase.Execute(t.Name, "DELETE FROM tbl_segmentation");
                 Assert.Null(db.GetIsSegmentationBySentence());
             }
