@@ -695,9 +695,8 @@ namespace SingleFeeder
                         {
                             if (!dataReader.IsDBNull(returnNum))
                             {
-                                result.Add(
-                                    schema.Rows[returnNum]["ColumnName"].ToString(),
-                                    dataReader.GetValue(returnNum));
+                                result[schema.Rows[returnNum]["ColumnName"].ToString()] =
+                                    dataReader.GetValue(returnNum);
                             }
                         }
                     }

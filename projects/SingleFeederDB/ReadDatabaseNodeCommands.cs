@@ -204,8 +204,7 @@ namespace SingleFeeder
             string xliffJoin = "LEFT OUTER";
 
             // Only the filtered type is joined with INNER, which keeps only documents that have a
-            // row of that type. Pptx has no branch, so a Pptx filter leaves every join as LEFT
-            // OUTER.
+            // row of that type.
             if(filter.HasValue)
             {
                 // set the filtered one to inner
@@ -216,6 +215,10 @@ namespace SingleFeeder
                 else if(filter.Value == DocumentType.DOCX)
                 {
                     docxJoin = "INNER";
+                }
+                else if (filter.Value == DocumentType.PPTX)
+                {
+                    pptxJoin = "INNER";
                 }
                 else if (filter.Value == DocumentType.IDML)
                 {
