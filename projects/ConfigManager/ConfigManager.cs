@@ -555,7 +555,7 @@ namespace SingleFeeder
         public double getManagementWidth()
         {
             avoidPresetManagementWidth = false;
-            return (Convert.ToDouble(getConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), "ManagementWidth", "1.0")));
+            return (Convert.ToDouble(getConfigValue(SharedAppSettingsSection.GeneralSettings.ToString(), "ManagementWidth", "1")));
         }
 
         public void setManagementWidth(double width)

@@ -100,6 +100,21 @@ namespace SingleFeeder.Tests
         }
 
         [Fact]
+        public void TheManagementWidthNotYetStoredIsOneAlsoWhereTheDecimalSeparatorIsAComma()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.0, SF_Resolver.Resolve<IConfigManager>().getManagementWidth());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void CheckAsAdminCreatesTheMissingKeysThatCheckThenFinds()
         {
             string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
