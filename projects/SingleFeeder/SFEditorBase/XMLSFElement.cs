@@ -6,12 +6,11 @@ namespace SFEditorBase
     {
         public string name;
         public sfElement element;
-        public static List<sfElement> allowedChildren;
+        public List<sfElement> allowedChildren;
         public XMLSFElement parent;
         public List<XMLSFElement> children = new List<XMLSFElement>();
         /// <summary>
-        /// The parent must be non-null, or the constructor throws. allowedChildren is static, so
-        /// each new element overwrites it for all instances.
+        /// The parent must be non-null, or the constructor throws.
         /// </summary>
         public XMLSFElement(sfElement element, XMLSFElement parent)
         {
