@@ -69,15 +69,13 @@ namespace SingleFeederWordAddIn
 
         public bool BeforeNextAction(WPFWordActionEventArgs actionArgs)
         {
-            // Closing is attempted first, so the document is closed even for a non-base language,
-            // which then still returns false.
-            bool success = helper.TryToCloseDocument(actionArgs);
-
+            // A document in another language than the base language stays open, and the next
+            // action does not start.
             if (actionArgs.Language != SFSpan.GetBaseLanguageShort())
             {
                 return false;
             }
-            return success;
+            return helper.TryToCloseDocument(actionArgs);
         }
     }
 }

@@ -138,6 +138,11 @@ namespace SingleFeeder.Tests
             Assert.Equal(SFAddInStep.SecondWPFStep, args.Step);
             Assert.Equal("Dear reader,\r", new Document(args.DOCXCopyPathXAML).Range().Text);
             Assert.True(File.Exists(args.DOCXCopyPathOriginal));
+            // Reopened afterwards in the base language only; in another it stays open.
+            args.Language = "en";
+            Assert.False(addIn.ActionSelector.GetAction(WordAction.SaveCorrections).BeforeNextAction(args));
+            Assert.Equal(1, word.Documents.Count);
+            Assert.Null(args.Warning);
         }
 
         [Fact]
