@@ -1308,7 +1308,8 @@ namespace SingleFeeder
                     // A span id of 0 means no text match was found, and -1 makes
                     // SaveSpansInDatabase create a new span.
                     int createdSpanId = nextSentence.SpanId == 0 ? -1 : nextSentence.SpanId;
-                    this.SaveSpansInDatabase(nextSentence.SentenceComplex, languageShort, false, ref createdTranslationId, ref createdStyleSetId, ref createdSpanId);
+                    if (!this.SaveSpansInDatabase(nextSentence.SentenceComplex, languageShort, false, ref createdTranslationId, ref createdStyleSetId, ref createdSpanId))
+                        throw new Exception(string.Format("MatchOrSaveTranslationUnits: the sentence could not be saved: {0}", nextSentence.TextOverride));
                     nextSentence.TranslationId = createdTranslationId;
                     nextSentence.StyleSetId = createdStyleSetId;
                     nextSentence.SpanId = createdSpanId;
