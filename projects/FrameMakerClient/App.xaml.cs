@@ -6,8 +6,8 @@ namespace SingleFeeder
     public partial class App : Application
     {
         /// <summary>
-        /// Runs once at startup; every exit path either shows the main window or calls Shutdown, so
-        /// a failed start never leaves a hidden process.
+        /// Runs once at startup; every exit path shows the main window, leaves it hidden behind its
+        /// tray icon, or calls Shutdown, so a failed start never leaves a hidden process.
         /// </summary>
         private void Application_Startup(
             object sender, 

@@ -70,9 +70,9 @@ namespace SingleFeeder
                 {
                     id_table1 = idt;
                     // The parent row's foreign key must be cleared before the style row is
-                    // deleted, or the later DELETE would leave a dangling reference; each update
-                    // is expected to touch exactly one row, and any other count stops the loop and
-                    // makes the method return false.
+                    // deleted, or the later DELETE would leave a dangling reference; ExecuteSql
+                    // gives 1 for a statement that ran, whatever its row count, and a failed one
+                    // stops the loop and makes the method return false.
                     noProblem = noProblem && this.ExecuteSql(String.Format("UPDATE tbl_{0} SET {1}_id = null WHERE {1}_id = {2}", recordIdColumnName, styleTableName1, id_table1)) == 1;
                     if (!noProblem)
                         break;
@@ -88,8 +88,7 @@ namespace SingleFeeder
             if (typeof(T) == typeof(StyleDefAttribute))
             {
                 // LinkedStyle_id and BasedOn_id can reference other style definitions, so they are
-                // nulled before the rows are removed; the call must report exactly one row, which
-                // means a parent with several or zero style definitions makes noProblem false.
+                // nulled before the rows are removed, for every style definition of the parent.
                 noProblem = noProblem && this.ExecuteSql(String.Format("UPDATE tbl_{0} set LinkedStyle_id = null, BasedOn_id = null WHERE {1}_id = {2}", styleTableName1, recordIdColumnName, parentId)) == 1;
                 additionalRelationTableDelete = true;
                 relatedTypes = stylePropertyTypes;
@@ -137,8 +136,7 @@ namespace SingleFeeder
             // An empty IN () list is invalid SQL, so nothing to delete is treated as success.
             if (recordIds.Count == 0) // avoids sql exception
                 return true;
-            // Success requires exactly one deleted row; deleting several ids in one statement
-            // therefore returns false even when all rows were removed.
+            // ExecuteSql gives 1 when the statement ran, however many rows it deleted.
             return this.ExecuteSql(String.Format("DELETE FROM tbl_{0} WHERE id_{0} IN ({1})", GetStyleTableNamePart<T>(), String.Join(", ", recordIds.ToArray()))) == 1;
 
         }
