@@ -452,7 +452,7 @@ namespace SingleFeeder
             // Without a language the lookup ignores it, so the same separator text under any
             // language counts as a match.
             using (DataReaderWrapper reader = dbCommands.ExecuteReaderWithParams(
-                "SELECT id_seperator FROM tbl_seperator WHERE seperator = @data" + (langshort == null ? "" : " AND languages_short_id = @lang"),
+                "SELECT id_seperator FROM tbl_seperator WHERE seperator = @data AND (@lang IS NULL OR languages_short_id = @lang)",
                 new[] { MySqlWrapper.CreateParameter("@data", seperator.EncodeString()), MySqlWrapper.CreateParameter("@lang", langshort) }))
             {
                 // Returns -1 when no reader was opened, 0 when nothing matched, otherwise the
